@@ -1,0 +1,13 @@
+using TT.Data;
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum ConfirmRequestType
+    {
+        YesNo,
+        OK,
+        GoldPurchase,
+        Error
+    }
+}

@@ -1,0 +1,10 @@
+namespace CALNEVEL
+{
+    public enum CutsceneResumeType
+    {
+        None,
+        OnMonsterDeath,
+        OnKeyItem,
+        OnNodeWarp
+    }
+}

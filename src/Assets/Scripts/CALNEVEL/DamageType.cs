@@ -1,0 +1,16 @@
+namespace CALNEVEL
+{
+    public enum DamageType
+    {
+        Physical,
+        Magical,
+        Light,
+        Dark,
+        Fire,
+        Ice,
+        Lightning,
+        Earth,
+        Poison,
+        Bleed
+    }
+}

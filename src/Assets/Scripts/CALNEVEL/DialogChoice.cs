@@ -1,0 +1,10 @@
+namespace CALNEVEL
+{
+    public enum DialogChoice
+    {
+        NoChoice = -1,
+        One,
+        Two,
+        Three,
+    }
+}

@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+    public enum DialogMood
+    {
+        Happy, Sad, Angry, Normal, Scared
+    }
+}

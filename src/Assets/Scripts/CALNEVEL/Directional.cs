@@ -1,0 +1,17 @@
+using TT.Aether;
+
+namespace CALNEVEL
+{
+    public enum Directional
+    {
+        None,
+        Current,
+        Up,
+        Down,
+        Left,
+        Right,
+        Opposite,
+        LeftTurn,
+        RightTurn
+    }
+}

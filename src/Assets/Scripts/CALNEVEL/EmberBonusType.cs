@@ -1,0 +1,9 @@
+namespace CALNEVEL
+{
+    public enum EmberBonusType
+    {
+        Normal,
+        Loop,
+        Dragon
+    }
+}

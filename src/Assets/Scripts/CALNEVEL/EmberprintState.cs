@@ -1,0 +1,9 @@
+namespace CALNEVEL
+{
+    public enum EmberprintState
+    {
+        Disabled,
+        Active,
+        Printed
+    }
+}

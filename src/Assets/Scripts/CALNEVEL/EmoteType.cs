@@ -1,0 +1,9 @@
+namespace CALNEVEL
+{
+    public enum EmoteType
+    {
+        Idle,
+        Surprise,
+        Other
+    }
+}

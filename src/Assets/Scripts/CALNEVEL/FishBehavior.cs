@@ -1,0 +1,14 @@
+namespace CALNEVEL
+{
+    public enum FishBehavior
+    {
+        Wander,
+        Still,
+        Baited,
+        Nibbling,
+        BackingOff,
+        HookedReeling,
+        HookedFighting,
+        Fleeing
+    }
+}

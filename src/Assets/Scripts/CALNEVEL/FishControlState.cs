@@ -1,0 +1,13 @@
+using TT.Data;
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum FishControlState
+    {
+        Leave,
+        Release,
+        PullIn,
+        Disabled
+    }
+}

@@ -1,0 +1,10 @@
+namespace CALNEVEL
+{
+    public enum FishSize
+    {
+        Large,
+        Medium,
+        Small,
+        Tiny
+    }
+}

@@ -1,0 +1,12 @@
+namespace CALNEVEL
+{
+    public enum FleeingReason
+    {
+        NotFleeing,
+        FishGod,
+        PulledOut,
+        Ignored,
+        LineBroke,
+        TooFar
+    }
+}

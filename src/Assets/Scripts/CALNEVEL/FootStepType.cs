@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+    public enum FootStepType
+    {
+        None, Dust, Shadow, Liquid
+    }
+}

@@ -1,0 +1,12 @@
+namespace CALNEVEL
+{
+    public enum ForgingRewardType
+    {
+        None,
+        ForgingGearBasic,
+        ForgingGearMagical,
+        ForgingGearRare,
+        ForgingGearMythic,
+        ForgingGearLegendary,
+    }
+}

@@ -1,0 +1,10 @@
+namespace CALNEVEL
+{
+    public enum GameFocus
+    {
+        MainMenu,
+        AdventureMode,
+        Credits,
+        TownNode
+    }
+}

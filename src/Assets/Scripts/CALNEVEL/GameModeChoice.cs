@@ -1,0 +1,17 @@
+using TT.Data;
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    // ==================================================================
+    // Name: GameModeChoice
+    // Role: Enum assocaited with  GameModeChoiceSign
+    // ==================================================================
+
+    public enum GameModeChoice
+    {
+        MiniGame,
+        Dungeon,
+        Fishing
+    }
+}

@@ -1,0 +1,15 @@
+namespace CALNEVEL
+{
+    public enum GameState
+    {
+        Loading = 0,
+        Idle,
+        Playing,
+        Paused,
+        GameOver,
+        CreditsRoll,
+        Cutscene,
+        Quitting,
+        ViewingTownNode
+    }
+}

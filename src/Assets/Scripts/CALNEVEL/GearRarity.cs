@@ -1,0 +1,8 @@
+namespace CALNEVEL
+{
+    public enum GearSpecialBlock
+    {
+        None = 0,
+        Count = 1
+    }
+}

@@ -1,0 +1,17 @@
+using TT.Data;
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum GenEffectDirection
+    {
+        Right,
+        TopRight,
+        Top,
+        TopLeft,
+        Left,
+        BottomLeft,
+        Bottom,
+        BottomRight
+    }
+}

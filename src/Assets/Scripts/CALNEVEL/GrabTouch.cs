@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+    public struct GrabTouch
+    {
+        public int id;
+    }
+}

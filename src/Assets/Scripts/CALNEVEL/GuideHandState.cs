@@ -1,0 +1,9 @@
+namespace CALNEVEL
+{
+    public enum GuideHandState
+    {
+        Inactive,
+        Moving,
+        AtTarget
+    }
+}

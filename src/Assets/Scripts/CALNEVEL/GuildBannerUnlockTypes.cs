@@ -1,0 +1,12 @@
+namespace CALNEVEL
+{
+    public enum GuildBannerUnlockTypes
+    {
+        Trophies,
+        Contributions,
+        Powerups,
+        Raids,
+        Others,
+        Count
+    }
+}

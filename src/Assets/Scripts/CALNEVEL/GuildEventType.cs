@@ -1,0 +1,12 @@
+namespace CALNEVEL
+{
+    public enum GuildEventType
+    {
+        RaidComplete,
+
+        OmniBonusActivated,
+        OmniBonusLevelUp,
+        AirshipUpgrade,
+        GemPowerupPurchased
+    }
+}

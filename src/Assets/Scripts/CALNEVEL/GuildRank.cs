@@ -1,0 +1,10 @@
+namespace CALNEVEL
+{
+    public enum GuildRank
+    {
+        Leader,
+        Commander,
+        Captain,
+        Member
+    }
+}

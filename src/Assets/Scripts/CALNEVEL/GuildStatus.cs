@@ -1,0 +1,11 @@
+namespace CALNEVEL
+{
+    public enum GuildStatus
+    {
+        Invite,
+        Open,
+        Apply,
+        Closed,
+        Count
+    }
+}

@@ -1,0 +1,10 @@
+namespace CALNEVEL
+{
+    public enum GuildTimeSpans
+    {
+        Week,
+        Month,
+        Tournament,
+        Overall
+    }
+}

@@ -1,0 +1,14 @@
+using TT.Data;
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum HandbookTab
+    {
+        KeyItems,
+        Achievements,
+        Perks,
+        Beastiary,
+        Mail
+    }
+}

@@ -1,0 +1,13 @@
+using TT.Data;
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public interface ICollectable
+    {
+        CollectableType GetCollectableType();
+        UIAnimationType GetBgAnimation();
+        UIAtlas GetIconAtlas();
+        string GetIconName();
+    }
+}

@@ -1,0 +1,11 @@
+using TT.Data;
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public interface IGuildMessageData
+    {
+        string GetBackgroundSpriteName();
+        int GetCreatedUnixTimestamp();
+    }
+}

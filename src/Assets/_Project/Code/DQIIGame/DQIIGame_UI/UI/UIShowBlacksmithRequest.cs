@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+  public class UIShowBlacksmithRequest : UIRequest
+  {
+    public int blacksmithDefId;
+  }
+}

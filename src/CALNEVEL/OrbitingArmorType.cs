@@ -1,0 +1,10 @@
+namespace CALNEVEL
+{
+    public enum OrbitingArmorType
+    {
+        FrostArmor = 0,
+        RadianceArmor,
+        BladeArmor,
+        FireArmor
+    }
+}

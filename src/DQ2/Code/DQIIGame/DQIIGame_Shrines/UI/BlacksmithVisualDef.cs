@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    [System.Serializable]
+    public class BlacksmithVisualDef
+    {
+        public int blacksmithId;
+        public UITinyAnimClip idleClip;
+        public UITinyAnimClip hammerClip;
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+	public class BattleItem_128 : BattleItem
+	{
+		public BattleItem_128(ItemInst itemInst) : base(itemInst)
+		{
+		}
+
+		public override void UseItem(bool freeUse = false)
+		{
+			base.UseItem(freeUse);
+			Game.CreateGenEffect(_player.transform.position, GenEffectType.EatEffect, -1, _player.transform);
+			_player.HealHP(_itemInst.Def.value1, true);
+		}
+	}
+}

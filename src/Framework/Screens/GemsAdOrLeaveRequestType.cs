@@ -1,0 +1,11 @@
+using TT.Data;
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum GemsAdOrLeaveRequestType
+    {
+        RestockNook,
+        RepairRod
+    }
+}

@@ -1,0 +1,11 @@
+namespace CALNEVEL
+{
+    public enum GuildTabs
+    {
+        Raid,
+        GuildHall,
+        PowerUps,
+        Members,
+        Chat
+    }
+}

@@ -1,0 +1,19 @@
+using TT.Data;
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum IAPShopSectionType
+    {
+        Bundles,
+        Items,
+        Gear,
+        GemBundles,
+        GoldBundles,
+        Chests,
+        SocialMedia,
+        Blessings,
+        SpecialGear,
+        Expansions
+    }
+}

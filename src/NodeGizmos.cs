@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+	public class NodeGizmos : UnityEngine.MonoBehaviour
+	{
+		
+	}
+}

@@ -1,0 +1,15 @@
+using Ara;
+using Functions;
+using UnityEngine;
+
+namespace CALNEVEL {
+		public enum UITransType {
+			CenterBlock,
+			TopDown,
+			CenterDiamond,
+			TopLeft,
+			LeftBlock,
+			CustomDiamond
+		}
+
+} // end namespace

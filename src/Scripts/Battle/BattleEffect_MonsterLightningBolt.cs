@@ -1,0 +1,57 @@
+#pragma warning disable 0649
+#pragma warning disable 0168
+
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+using UnityEngine.Events;
+
+using System;
+
+using Random = CALNEVEL.Utils.Random;
+
+namespace CALNEVEL
+{
+    public class MonsterLightningBolt : BattleEffect
+    {
+        public MonsterLightningBolt ( Monster monsterSource, int level, Vector3 position, DamageData baseDamageData ) : base( monsterSource, level, baseDamageData )
+        {
+			EnemyLightningBoltData data = Game.Def.battleEffectDefs.enemyLightningBoltData;
+            // Set the positions and movements.
+            var start = position;
+            var bottomOffsetPos = start;
+            var offset = new Vector3( 0.875f, 3.59375f, 0 );
+            var moveAmount = new Vector3( 0.875f, 3.125f, 0 );
+
+            bottomOffsetPos.x += offset.x;
+            bottomOffsetPos.y += offset.y;
+
+            const int cone_depth = 5;
+            for ( int cone_idx = 0; cone_idx < cone_depth; cone_idx++ )
+            {
+                Game.CreateGenEffect( bottomOffsetPos, GenEffectType.LightningLoop );
+                bottomOffsetPos.x += moveAmount.x;
+                bottomOffsetPos.y += moveAmount.y;
+            }
+
+            Game.CreateGenEffect( position, GenEffectType.LightningHitEffect, 2 );
+
+			float radiusOffset = ( this.level - 1 ) * data.radiusGrowth;
+			finalDamageData.minimumRadius += radiusOffset;
+			finalDamageData.maximumRadius += radiusOffset;
+            Game.DelayedFunction( () =>
+            {
+				Game.DamagePlayersInRadius(position, finalDamageData.maximumRadius, monsterSource, finalDamageData, () =>
+				{
+					Game.player.PlayFullPaletteAnim(Game.Def.animPaletteDefs.shockAnim);
+				});
+                Game.CreateGenEffect( position, GenEffectType.LightningScorch );
+                CameraController.CameraShake( 0.25f, 0.5f );
+            }, 0.15f );
+
+            Audio.PlaySequence( Game.Def.battleEffectDefs.lightningBoltData.soundSequence );
+
+             dead = true;
+        }
+    }
+}

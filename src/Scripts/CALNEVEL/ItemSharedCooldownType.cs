@@ -1,0 +1,16 @@
+namespace CALNEVEL
+{
+    public enum ItemSharedCooldownType
+    {
+        None = -1,
+        HPPotion,
+        APPotion,
+        Bomb,
+        AltThrow,
+        AltPotion,
+        Special,
+        Core,
+        Throw,
+        Count
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum KeyItemCategory
+    {
+        Uncategorized,
+        Wallet,
+        FishingRod,
+        InvExpansion,
+        COUNT
+    }
+}

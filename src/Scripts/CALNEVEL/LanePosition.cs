@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum LanePosition
+    {
+        LeftLane,
+        CenterLane,
+        RightLane,
+        Count
+    }
+}

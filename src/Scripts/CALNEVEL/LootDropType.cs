@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum LootDropType
+    {
+        Currency,
+        Xp,
+        Gear,
+        Item,
+        KeyItem,
+        Chest,
+        ToolMod,
+        Tool,
+        Fish
+    }
+}

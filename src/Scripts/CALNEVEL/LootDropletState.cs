@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum LootDropletState
+    {
+        Alive = 0,
+        Dying,
+        Dead
+    }
+}

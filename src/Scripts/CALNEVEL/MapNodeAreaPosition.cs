@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum MapNodeAreaPosition
+    {
+        AreaMiddle = 0,
+        AreaStart,
+        AreaEnd
+    }
+}

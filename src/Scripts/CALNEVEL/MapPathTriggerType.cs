@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum MapPathTriggerType
+    {
+        None
+    }
+}

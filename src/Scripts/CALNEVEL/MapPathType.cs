@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum MapPathType
+    {
+        Straight = 0,
+        Right,
+        Left
+    }
+}

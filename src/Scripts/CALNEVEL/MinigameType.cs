@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum MinigameType
+    {
+        Archery = 0,
+        ChooseChest,
+        MinecartMadness
+    }
+}

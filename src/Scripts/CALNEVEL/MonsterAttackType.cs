@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum MonsterAttackType
+    {
+        Melee,
+        Ranged,
+        Ability
+    }
+}

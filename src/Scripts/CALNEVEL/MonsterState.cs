@@ -1,0 +1,9 @@
+namespace CALNEVEL
+{
+    public enum MonsterState
+    {
+        Alive = 0,
+        Dying,
+        Dead
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum MonsterSummon
+    {
+        None = 0,
+        ReaperSummon
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum MysteryChestType
+    {
+        Mystery = 0,
+        SuperMystery
+    }
+}

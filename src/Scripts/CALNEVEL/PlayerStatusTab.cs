@@ -1,0 +1,12 @@
+namespace CALNEVEL
+{
+    public enum PlayerStatusTab
+    {
+        Status = 0,
+        Quests,
+        Map,
+        Events,
+
+        Count
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum PlayerSuperAnimations
+    {
+        None = 0,
+        WarriorAttack,
+        WarriorAttack2
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public static class ResourcePaths
+	{
+		public const string ANIMATIONS_REFS = "Animations/";
+	}
+}

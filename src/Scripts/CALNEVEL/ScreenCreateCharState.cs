@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum ScreenCreateCharState
+    {
+        Idle = 0,
+        CreatingAccount,
+        CheckingPlatformLogin
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum ShopMode
+    {
+        Buy = 0,
+        Sell
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    [Serializable]
+    public class GameModeChoiceSignDef
+    {
+
+        public GameModeChoiceSignType signType;
+        public Vector2 positionOffset;
+
+        [Header("Visual")]
+        public float sortOrderOffset;
+        public Sprite normalPalette;
+        public int palleteVariation;
+
+
+        public TinyAnimationClip activeClip;
+        
+    }
+}

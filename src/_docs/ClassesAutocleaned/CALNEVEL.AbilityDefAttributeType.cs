@@ -1,0 +1,10 @@
+namespace CALNEVEL
+{
+	public enum AbilityDefAttributeType
+	{
+		None,
+		STR,
+		INT,
+		DEX
+	}
+}

@@ -1,0 +1,9 @@
+namespace CALNEVEL
+{
+	public enum ActConditionType
+	{
+		Container,
+		MonsterKills,
+		DialogChoice
+	}
+}

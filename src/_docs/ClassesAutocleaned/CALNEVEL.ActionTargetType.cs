@@ -1,0 +1,12 @@
+namespace CALNEVEL
+{
+	public enum ActionTargetType
+	{
+		Self,
+		RandomMonsters,
+		ClosestMonsters,
+		RandomPlayers,
+		ClosestPlayers,
+		RelativeScreenPosition
+	}
+}

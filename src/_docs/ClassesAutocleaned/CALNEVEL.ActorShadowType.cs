@@ -1,0 +1,11 @@
+namespace CALNEVEL
+{
+	public enum ActorShadowType
+	{
+		ShadowSmall,
+		ShadowMedium,
+		ShadowLarge,
+		None,
+		Count
+	}
+}

@@ -1,0 +1,9 @@
+namespace CALNEVEL
+{
+	public enum AdNetworkType
+	{
+		Unity,
+		Chartboost,
+		AdMob
+	}
+}

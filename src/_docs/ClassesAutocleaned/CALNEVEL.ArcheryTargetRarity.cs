@@ -1,0 +1,10 @@
+namespace CALNEVEL
+{
+	public enum ArcheryTargetRarity
+	{
+		Basic,
+		Rare,
+		Mythic,
+		Legendary
+	}
+}

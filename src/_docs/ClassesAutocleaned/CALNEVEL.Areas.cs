@@ -1,0 +1,38 @@
+namespace CALNEVEL
+{
+	public enum Areas
+	{
+		NONE,
+		Unused1,
+		Unused2,
+		Unused3,
+		Unused4,
+		RollingHills,
+		GoblinMines,
+		GoblinFortress,
+		ForgottenCaves,
+		TestingStuff,
+		ShroudedForest,
+		Unused11,
+		FoggyBog,
+		ShiftingSands,
+		OvergrownCaves,
+		ForestTemple,
+		Archery,
+		CoinChaser,
+		FishingNook,
+		MineCartMadness,
+		DoomCastle,
+		Unused21,
+		DashTown,
+		Unused23,
+		Unused24,
+		Unused25,
+		Unused26,
+		Unused27,
+		Unused28,
+		Unused29,
+		RuinedTemple,
+		CityOfTheDead
+	}
+}

@@ -1,0 +1,9 @@
+namespace CALNEVEL
+{
+	public enum AttackType
+	{
+		Melee,
+		Ranged,
+		Other
+	}
+}

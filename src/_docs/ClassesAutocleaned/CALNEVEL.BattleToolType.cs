@@ -1,0 +1,13 @@
+namespace CALNEVEL
+{
+	public enum BattleToolType
+	{
+		None = -1,
+		Boomerang,
+		MagicBow,
+		ArcaneSpellbook,
+		Caltrops,
+		AncientUrn,
+		MegaHammer
+	}
+}

@@ -1,0 +1,13 @@
+namespace CALNEVEL
+{
+	public enum BonusEventType
+	{
+		DoubleGoldGlobal,
+		DoubleGoldMonsters,
+		DoubleGoldBosses,
+		NOT_IMPLEMENTED_DoubleGoldChests,
+		DoubleXPGlobal,
+		DoubleXPMonster,
+		DoubleXPBosses
+	}
+}

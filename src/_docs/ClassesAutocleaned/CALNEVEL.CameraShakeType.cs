@@ -1,0 +1,11 @@
+namespace CALNEVEL
+{
+	public enum CameraShakeType
+	{
+		None,
+		Small,
+		Medium,
+		Large,
+		Count
+	}
+}

@@ -1,0 +1,12 @@
+namespace CALNEVEL
+{
+	public enum CameraState
+	{
+		FollowPlayer,
+		StayStill,
+		FocusToPlayer,
+		FollowPlayerCenter,
+		PlayerFishing,
+		DraggablePan
+	}
+}

@@ -1,0 +1,17 @@
+namespace CALNEVEL
+{
+	public enum CastingAnimationType
+	{
+		None,
+		Magical,
+		Light,
+		Dark,
+		Fire,
+		Ice,
+		Lightning,
+		Earth,
+		Poison,
+		Bleed,
+		Healing
+	}
+}

@@ -1,0 +1,9 @@
+namespace CALNEVEL
+{
+	public enum ChestState
+	{
+		Locked,
+		Unlocking,
+		Unlocked
+	}
+}

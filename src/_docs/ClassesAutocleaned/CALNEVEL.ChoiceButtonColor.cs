@@ -1,0 +1,12 @@
+namespace CALNEVEL
+{
+	// Distinct from ButtonColorType
+	public enum ChoiceButtonColor
+	{
+		Blue,
+		LightBlue,
+		Green,
+		Red,
+		Yellow
+	}
+}

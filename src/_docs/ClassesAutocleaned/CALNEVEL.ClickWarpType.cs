@@ -1,0 +1,9 @@
+namespace CALNEVEL
+{
+	public enum ClickWarpType
+	{
+		Minigame,
+		Dungeon,
+		Fishing
+	}
+}

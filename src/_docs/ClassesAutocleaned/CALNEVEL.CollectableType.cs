@@ -1,0 +1,10 @@
+namespace CALNEVEL
+{
+	public enum CollectableType
+	{
+		Achievement,
+		ProgressChest,
+		MysteryChest,
+		COUNT
+	}
+}

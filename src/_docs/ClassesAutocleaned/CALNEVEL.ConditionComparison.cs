@@ -1,0 +1,12 @@
+namespace CALNEVEL
+{
+	public enum ConditionComparison
+	{
+		Equalto,
+		LessThan,
+		LessThanOrEqualTo,
+		GreaterThanOrEqualTo,
+		GreaterThan,
+		NotEqualTo
+	}
+}

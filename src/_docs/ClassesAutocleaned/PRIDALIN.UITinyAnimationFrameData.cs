@@ -1,0 +1,10 @@
+using System;
+
+namespace PRIDALIN
+{
+	[Serializable]
+	public struct UITinyAnimationFrameData
+	{
+		public string sendMsgString;
+	}
+}

@@ -1,0 +1,10 @@
+namespace CALNEVEL
+{
+    public enum LeaderboardTimeframe
+    {
+        None = 0,
+        Overall,
+        Weekly,
+        Tournament
+    }
+}

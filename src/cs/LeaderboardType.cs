@@ -1,0 +1,10 @@
+namespace CALNEVEL
+{
+    public enum LeaderboardType
+    {
+        Minigame = 0,
+        Dungeon,
+        Fishing,
+        Distance
+    }
+}

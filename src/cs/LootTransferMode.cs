@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace CALNEVEL
+{
+    public enum LootTransferMode
+    {
+        Battle,
+        Rewards
+    }
+}

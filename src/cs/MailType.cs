@@ -1,0 +1,9 @@
+namespace CALNEVEL
+{
+    public enum MailType
+    {
+        General = 0,
+        Admin,
+        GuildInvite
+    }
+}

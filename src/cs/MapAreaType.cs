@@ -1,0 +1,11 @@
+namespace CALNEVEL
+{
+    public enum MapAreaType
+    {
+        Normal = 0,
+        Dungeon,
+        Minigame,
+        Fishing,
+        Rush
+    }
+}

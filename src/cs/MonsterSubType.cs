@@ -1,0 +1,12 @@
+namespace CALNEVEL
+{	
+	public enum MonsterSubType
+	{
+		NONE = 0,
+		Magi,
+		Knight,
+		Boss,
+
+		COUNT
+	}
+}

@@ -1,0 +1,9 @@
+namespace CALNEVEL
+{
+    public enum NPCStateType
+    {
+        NonResident = -1,
+        Closed = 0,
+        InTown = 1
+    }
+}

@@ -1,0 +1,11 @@
+namespace CALNEVEL
+{
+    public enum QuestState
+    {
+        Disabled = 0,
+        Unavailable,
+        Available,
+        Active,
+        Complete
+    }
+}
