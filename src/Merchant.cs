@@ -1,3 +1,4 @@
+using PRIDALIN;
 namespace CALNEVEL
 {
 	[System.Serializable]

@@ -36,6 +36,7 @@ namespace CALNEVEL
         InvisibleBlocker,
         Quake,
         WildThorn,
-        BilePuddle
+        BilePuddle,
+        ThickSoledSpike
 }
 }

@@ -4,6 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 using CALNEVEL;
 using CALNEVEL.Utils;
+using PRIDALIN;
+using PRIDALIN.DQ2;
 
 namespace CALNEVEL
 {

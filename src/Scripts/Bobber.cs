@@ -1,6 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using PRIDALIN;
+using PRIDALIN.DQ2;
 
 namespace CALNEVEL {
     public class Bobber : MonoBehaviour {

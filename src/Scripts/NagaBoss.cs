@@ -1,4 +1,3 @@
-using I2.Loc;
 using System.Collections;
 using System.Collections.Generic;
 using PRIDALIN;

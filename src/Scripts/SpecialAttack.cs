@@ -2,6 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System;
+using PRIDALIN;
+using PRIDALIN.DQ2;
 
 
 namespace CALNEVEL

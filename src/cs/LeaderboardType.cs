@@ -5,6 +5,7 @@ namespace CALNEVEL
         Minigame = 0,
         Dungeon,
         Fishing,
-        Distance
+        Distance,
+        Exp
     }
 }

@@ -6,6 +6,7 @@ namespace CALNEVEL
         Dungeon,
         Minigame,
         Fishing,
-        Rush
+        Rush,
+        Overworld
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using CALNEVEL.Utils;
+using PRIDALIN;
 
 namespace CALNEVEL
 {

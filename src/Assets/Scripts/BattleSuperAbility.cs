@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using CALNEVEL.Utils;
+using PRIDALIN;
+using PRIDALIN.DQ2;
 
 namespace CALNEVEL
 {

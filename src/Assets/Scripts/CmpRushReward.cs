@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using GALDARA.ExtensionMethods;
 
 namespace CALNEVEL
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PRIDALIN.Metrics;
 using UnityEngine;
 
 namespace CALNEVEL

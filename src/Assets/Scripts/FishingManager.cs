@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using CALNEVEL.Utils;
-using CALNEVEL.Utils.Curvatures;
 using UnityEngine;
+using PRIDALIN;
 
 namespace CALNEVEL
 {

@@ -41,7 +41,7 @@ namespace CALNEVEL
             ApplyAllMaterialProperties();
         }
 
-        public void SetPalette(Sprite palette, int paletteVariation)
+        public void SetPalette(Sprite palette, int paletteVariation = 0)
         {
             if (palette == null)
             {

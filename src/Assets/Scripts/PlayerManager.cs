@@ -746,7 +746,7 @@ namespace CALNEVEL
 			get { return PlayerClassDef.Name; }
 		}
 
-		public static void AddXp(float xp, Vector3 spawnPosition, int areaId, bool syncBattleState, bool showEffect = true, bool doLootChecks = true, bool trackXp = false)
+		public static void AddXp(float xp, Vector3 spawnPosition, int areaId, bool syncBattleState = true, bool showEffect = true, bool doLootChecks = true, bool trackXp = false)
 		{
 			xp = xp * (1f + Game.player.GetAttributeValue(Attrib.XPRate) / 100f);
 			float xpRateIncrease = 1f + Game.player.GetAttributeValue(Attrib.XPRateIncrease) / 100f;
@@ -2580,7 +2580,7 @@ namespace CALNEVEL
 			return toReturn;
 		}
 
-		public static void IncreaseUsageCount(UsageType type, int defId, int count)
+		public static void IncreaseUsageCount(UsageType type, int defId, int count = 1)
 		{
 			_favouriteData.AddUsage(type, defId, count);
 		}

@@ -2,6 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PRIDALIN;
+using PRIDALIN.DQ2;
 
 namespace CALNEVEL
 {

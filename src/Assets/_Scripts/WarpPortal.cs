@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
+using PRIDALIN;
+using PRIDALIN.DQ2;
 
 namespace CALNEVEL
 {

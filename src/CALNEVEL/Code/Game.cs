@@ -1,13 +1,10 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UnityEngine.UI;
 using System.Collections;
 using System;
 using System.IO;
 using System.Linq;
-using UnityEngine.SceneManagement;
 using PRIDALIN;
-using UnityEngine.Events;
 
 namespace CALNEVEL
 {
@@ -671,7 +668,7 @@ namespace CALNEVEL
 				yield return new WaitWhile(() => defDataRequest.isDone == false);
 				defsByFilename = ReadDataZipFile(defDataRequest.bytes);
 			}
-			DefManager.LoadAllDefs(loadFromDiskIfAvailable: false, defsByFilename: defsByFilename);
+			DefManager.LoadAllDefs(defsByFilename: defsByFilename);
 			screenLoad.ItemLoaded ();
 
 			screenLoad.SetLoadingToken("ui_loading_tables");

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using CALNEVEL;
-using CALNEVEL.Scriptable;
-using CALNEVEL.Misc;
 
 namespace CALNEVEL
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using CALNEVEL;
-using CALNEVEL.Scriptable;
-using CALNEVEL.Misc;
 
 namespace CALNEVEL
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using CALNEVEL;
-using CALNEVEL.Scriptable;
 
 namespace CALNEVEL
 {

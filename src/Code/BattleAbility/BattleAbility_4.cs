@@ -1,5 +1,4 @@
 using CALNEVEL;
-using CALNEVEL.Scriptable;
 
 namespace CALNEVEL
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using CALNEVEL;
-using CALNEVEL.Scriptable;
 
 namespace CALNEVEL
 {

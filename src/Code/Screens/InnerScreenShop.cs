@@ -463,7 +463,7 @@ public class InnerScreenShop : UIInnerScreen {
         }
     }
 
-    public void Refresh(bool recreateBundles = false) {
+    public void Refresh(bool recreateBundles = false, bool resetScroll = true) {
         if (recreateBundles) {
             CreateBundleSection();
         }
@@ -471,6 +471,9 @@ public class InnerScreenShop : UIInnerScreen {
         for (int k = 0; k < _allSections.Count; k++) {
             CmpIAPShopSection cmpSection = _allSections[k];
             cmpSection.Refresh();
+        }
+        if (resetScroll) {
+            ShopScroll_UIScrollView.ResetPosition();
         }
     }
 

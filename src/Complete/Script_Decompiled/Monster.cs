@@ -3,6 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using CreativeSpore.SuperTilemapEditor;
 using UnityEngine;
+using PRIDALIN;
+using PRIDALIN.DQ2;
 
 namespace CALNEVEL
 {
@@ -2541,7 +2543,7 @@ namespace CALNEVEL
             this.DoingAction = this.TryPlayAnimation(animation, new Action(this.DoneDoingAction), false);
         }
 
-        public bool TryPlayAnimations(string animation1, string animation2, Action callback)
+        public bool TryPlayAnimations(string animation1, string animation2, Action callback = null)
         {
             return this.TryPlayAnimation(animation1, (Action)(() => this.TryPlayAnimation(animation2, callback, false)), false);
         }

@@ -1,4 +1,3 @@
-using TT.Data;
 using UnityEngine;
 
 namespace CALNEVEL
@@ -6,6 +5,7 @@ namespace CALNEVEL
     public enum IAPShopKeyItemType
     {
         WalletExpansion,
-        InventoryExpansion
+        InventoryExpansion,
+        GoldExpansion
     }
 }

@@ -1,4 +1,3 @@
-using TT.Data;
 using UnityEngine;
 
 namespace CALNEVEL
@@ -7,6 +6,8 @@ namespace CALNEVEL
     {
         Inventory,
         Claimed,
-        Reward
+        Reward,
+        RewardsUnclaimed,
+        BattleUnclaimed
     };
 }

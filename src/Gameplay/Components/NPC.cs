@@ -1,4 +1,6 @@
 using UnityEngine;
+using PRIDALIN;
+using PRIDALIN.DQ2;
 
 namespace CALNEVEL
 {

@@ -1,8 +1,6 @@
-using Com.LuisPedroFonseca.ProCamera2D;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PRIDALIN.TinySM;
 using UnityEngine;
 
 namespace CALNEVEL

@@ -57,7 +57,7 @@ namespace CALNEVEL
         }
 
         // Spawn a single game object
-        public static GameObject Spawn(GameObject prefab, string name, Vector3 pos, Quaternion rot, Transform parent)
+        public static GameObject Spawn(GameObject prefab, string name, Vector3 pos, Quaternion rot, Transform parent = null)
         {
             GameObject go = null;
             List<GameObject> pool;

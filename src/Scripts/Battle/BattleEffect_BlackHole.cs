@@ -3,9 +3,6 @@
 using System.Collections.Generic;
 	
 using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.SceneManagement;
-using UnityEngine.Events;
 
 using System;
 

@@ -2,9 +2,6 @@
 #pragma warning disable 0168
 
 using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.SceneManagement;
-using UnityEngine.Events;
 
 using System;
 

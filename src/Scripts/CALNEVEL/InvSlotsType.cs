@@ -10,6 +10,7 @@ namespace CALNEVEL
         Abilities,
         Tools,
         ToolMod,
-        Other
+        Other,
+        Materialsbar
     }
 }

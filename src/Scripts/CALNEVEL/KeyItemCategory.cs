@@ -8,6 +8,8 @@ namespace CALNEVEL
         Wallet,
         FishingRod,
         InvExpansion,
-        COUNT
+        COUNT,
+        None = -1,
+        NumCategoriesIncludingForOrdering = COUNT
     }
 }

@@ -12,6 +12,8 @@ namespace CALNEVEL
         FishingNook,
         Minigame,
 
-		WorldEnd = 1000
+		WorldEnd = 1000,
+		ModeStart,
+		Event
     }
 }

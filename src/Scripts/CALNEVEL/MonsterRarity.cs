@@ -9,6 +9,8 @@ namespace CALNEVEL
         Rare,
         Unique,
         Boss,
-        Other
+        Other,
+        Normal,
+        Common
     }
 }

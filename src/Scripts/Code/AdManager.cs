@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Soomla.Store;
 using GoogleMobileAds.Api;
 using ChartboostSDK;
 using UnityEngine.Advertisements;

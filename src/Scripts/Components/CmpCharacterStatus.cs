@@ -39,7 +39,7 @@ namespace CALNEVEL
 			return foundNew;
 		}
 
-		public void RefreshStats(CmpInventorySlot selectedInventorySlot)
+		public void RefreshStats(CmpInventorySlot selectedInventorySlot = null)
 		{
 			CharacterClassInst currentClass = PlayerManager.CurrentClassInst;
 

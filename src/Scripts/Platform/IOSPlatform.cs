@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.SocialPlatforms.GameCenter;
-using General;
 using UnityEngine.Purchasing;
 
 namespace CALNEVEL

@@ -1,6 +1,7 @@
 namespace CALNEVEL {
 	using System.Collections.Generic;
 	using UnityEngine;
+	using PRIDALIN;
 
 	[System.Serializable]
 	public class DropletDef {

@@ -2,6 +2,7 @@ namespace CALNEVEL {
 	using System;
 	using System.Collections.Generic;
 	using UnityEngine;
+	using PRIDALIN;
 
 	[Serializable]
 	public class EnemyProjectileDef

@@ -1,6 +1,8 @@
 namespace CALNEVEL {
 	using System.Collections.Generic;
 	using UnityEngine;
+	using PRIDALIN;
+	using PRIDALIN.DQ2;
 
 	[System.Serializable]
 	public class FishAnimations

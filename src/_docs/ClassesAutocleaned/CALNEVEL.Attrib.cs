@@ -378,6 +378,9 @@ namespace CALNEVEL
 		MiracleChance,
 		DefenceMod,
 		MagicDefenceMod,
-		Count
+		Count,
+		END = Count,
+		Size = Count,
+		TOTAL = Count
 	}
 }

@@ -9,65 +9,14 @@ using CALNEVEL;
 
 namespace CALNEVEL
 {
-    public class ScreenDebug : UIBase
+    public partial class ScreenDebug : UIBase
     {
         #region UI
-        [NonSerialized] public Transform PlayerAttribsGrid_T;
-        [NonSerialized] public UIGrid PlayerAttribsGrid_UIGrid;
-        [NonSerialized] public UILabel ToggleDebugMode_LBL_UILabel;
-        [NonSerialized] public UILabel DropletOnClick_LBL_UILabel;
-        [NonSerialized] public UILabel GoldRainMode_LBL_UILabel;
-        [NonSerialized] public UILabel ExplosionClick_LBL_UILabel;
-        [NonSerialized] public UILabel RainbowMode_LBL_UILabel;
-        [NonSerialized] public UILabel MatrixMode_LBL_UILabel;
-        [NonSerialized] public UILabel AutoModeOnClick_LBL_UILabel;
-        [NonSerialized] public UILabel ActLabel_UILabel;
-        [NonSerialized] public UILabel DragSizeLabel_UILabel; 
-        [NonSerialized] public UILabel AbsoluteMoveLabel_UILabel; 
-        [NonSerialized] public UILabel NetworkDebugLabel_UILabel;
-        [NonSerialized] public UILabel NetworkDebugButtonLabel_UILabel;
-        [NonSerialized] public UILabel Invincible_LBL_UILabel;
-        [NonSerialized] public UILabel NoDamage_LBL_UILabel;
-        [NonSerialized] public UILabel TogglePlayerSpeed_LBL_UILabel;
-        [NonSerialized] public UILabel GiveXpValue_UILabel;
-		[NonSerialized] public UILabel Cooldowns_LBL_UILabel;
-		[NonSerialized] public UILabel GearDefIdValue_UILabel;
-        [NonSerialized] public UILabel LevelValue_UILabel;
-        [NonSerialized] public UILabel RarityValue_UILabel;
-        [NonSerialized] public UILabel ItemDefIdValue_UILabel;
-        [NonSerialized] public UILabel ItemCountValue_UILabel;
-        [NonSerialized] public UILabel SetPerkValue1_UILabel;
-        [NonSerialized] public UILabel SetPerkValue2_UILabel;
-        [NonSerialized] public UILabel SetPerkValue3_UILabel;
-        [NonSerialized] public UILabel MonsterSpawningBtn_LBL_UILabel;
-        [NonSerialized] public UILabel EnemyLevelSlider_Label_UILabel;
-        [NonSerialized] public UILabel MonsterInstaKillText_UILabel;
-        [NonSerialized] public UILabel NodeWarpInputCurrent_UILabel;
-        [NonSerialized] public UILabel LinkAccountValue_UILabel;
-        [NonSerialized] public UIScrollView PlayerAttribsScroll_UIScrollView;
-        [NonSerialized] public UISlider cmpSliderBar_UISlider;
-        [NonSerialized] public UISlider EnemyLevelSlider_UISlider;
         #endregion
 
-        public static ScreenDebug instance;
         public static int enemySpawnLevel = 1;
-        DebugTab[] tabContents;
-        public static int currentSelectionIndex;
-        public static bool randDropletOnClick;
-		public static bool goldRainOnClick;
-		public static bool explosionOnClick;
-        public static bool cooldownsOff;
-        public static bool disableMonsterSpawning;
-        public static bool instaMonsterKill;
 
-        bool _givingGear;
-        bool _givingItem;
-        bool _givingXp;
-		public static bool rainbowMode;
-		public static bool matrixMode;
 
-        public static bool networkDebug;
-        public static float networkDelay;
 
 
         void DebugPushNotif()

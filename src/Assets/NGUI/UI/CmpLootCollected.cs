@@ -4,8 +4,6 @@ using System;
 using Random = UnityEngine.Random;
 using System.Collections.Generic;
 using CALNEVEL.Utils;
-using CALNEVEL.Data;
-using CALNEVEL.Config;
 
 namespace CALNEVEL
 {

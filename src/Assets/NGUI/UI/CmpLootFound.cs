@@ -1,12 +1,7 @@
 using UnityEngine;
 using System;
-using CALNEVEL.Data;
 using System.Collections.Generic;
-using CALNEVEL.Build.Spawning;
 using Random = UnityEngine.Random;
-using CALNEVEL.Config;
-using CALNEVEL.ExtensionMethods;
-using CALNEVEL.UI;
 
 namespace CALNEVEL{
 public class CmpLootFound: TinyCmp{

@@ -5,6 +5,7 @@ namespace CALNEVEL
         None,
         OnMonsterDeath,
         OnKeyItem,
-        OnNodeWarp
+        OnNodeWarp,
+        FromIdle
     }
 }

@@ -13,6 +13,7 @@ namespace CALNEVEL
         HealAP = 5,
         Critical = 7,
         Magical = 8,
-        MagicalCrit = 9
+        MagicalCrit = 9,
+        Arena
     }
 }

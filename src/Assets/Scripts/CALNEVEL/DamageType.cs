@@ -11,6 +11,7 @@ namespace CALNEVEL
         Lightning,
         Earth,
         Poison,
-        Bleed
+        Bleed,
+        None = -1
     }
 }

@@ -1,5 +1,3 @@
-using TT.Aether;
-using TT.Data;
 using UnityEngine;
 
 namespace CALNEVEL

@@ -1,4 +1,3 @@
-using TT.Aether;
 
 namespace CALNEVEL
 {

@@ -22,5 +22,8 @@ namespace CALNEVEL
         GenericHelmet = 15,
 
         Count,
+        LightHelmet,
+        MediumHelmet,
+        HeavyHelmet
     }
 }

@@ -1,4 +1,3 @@
-using TT.Data;
 using UnityEngine;
 
 namespace CALNEVEL

@@ -1,4 +1,3 @@
-using TT.Data;
 using UnityEngine;
 
 namespace CALNEVEL
@@ -426,6 +425,13 @@ namespace CALNEVEL
         FoggyWall2,
         SpikedShield,
 
-        Count
+        Count,
+        AdventurerSuperDashMovingEnemy,
+        AdventurerSuperDashIdleEnemy,
+        PebbleSlow,
+        PebbleFast,
+        Zu_BuffFace,
+        Warg_BuffFace,
+        Bear_BuffFace
     }
 }

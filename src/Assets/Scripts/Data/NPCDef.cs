@@ -1,6 +1,8 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using PRIDALIN;
+using PRIDALIN.DQ2;
 
 namespace CALNEVEL
 {

@@ -1,5 +1,7 @@
 using UnityEngine;
 using System;
+using PRIDALIN;
+using PRIDALIN.DQ2;
 
 namespace CALNEVEL
 {

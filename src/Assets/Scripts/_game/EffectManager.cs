@@ -126,7 +126,7 @@ namespace CALNEVEL {
 
 		public static void PlayEffect(EffectType effectType,
 							   Vector3 position,
-							   Transform parentTransform,
+							   Transform parentTransform = null,
 							   bool setWorldPosition = false,
 							   Action completeCallback = null,
 							   float lifetime = 0f,

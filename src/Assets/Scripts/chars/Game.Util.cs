@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using CALNEVEL.Utils;
-using Stores;
 
 using Random = UnityEngine.Random;
 
@@ -499,7 +498,7 @@ namespace CALNEVEL
 			Player playerSource,
 			int level,
 			Vector3 targetPosition,
-			bool fromWeaponSpecial,
+			bool fromWeaponSpecial = false,
 			Monster target = null)
 		{
 			switch (type)
@@ -601,12 +600,12 @@ namespace CALNEVEL
 			_battleEffects.Add(new NightmaresEmbrace(playerSource, level, fromWeaponSpecial));
 		}
 
-		public static void SpawnEndlessStrikes(Player playerSource, Monster targetMonster, int level, bool fromWeaponSpecial)
+		public static void SpawnEndlessStrikes(Player playerSource, Monster targetMonster, int level, bool fromWeaponSpecial = false)
 		{
 			_battleEffects.Add(new EndlessStrike(playerSource, level, targetMonster, fromWeaponSpecial));
 		}
 
-		public static void SpawnSolarFlare(Player playerSource, Monster targetMonster, int level, bool fromWeaponSpecial)
+		public static void SpawnSolarFlare(Player playerSource, Monster targetMonster, int level, bool fromWeaponSpecial = false)
 		{
 			_battleEffects.Add(new SolarFlare(playerSource, targetMonster, level, fromWeaponSpecial));
 		}
@@ -626,7 +625,7 @@ namespace CALNEVEL
 			_battleEffects.Add(new Azure(playerSource, level, fromWeaponSpecial));
 		}
 
-		public static void SpawnStaticShock(Player playerSource, int level, bool fromWeaponSpecial)
+		public static void SpawnStaticShock(Player playerSource, int level, bool fromWeaponSpecial = false)
 		{
 			_battleEffects.Add(new StaticShock(playerSource, level, fromWeaponSpecial));
 		}
@@ -636,12 +635,12 @@ namespace CALNEVEL
 			_battleEffects.Add(new BrillianceMantle(playerSource, level, fromWeaponSpecial));
 		}
 
-		public static void SpawnQuake(Player playerSource, int level, int numRuptures, bool fromWeaponSpecial)
+		public static void SpawnQuake(Player playerSource, int level, int numRuptures, bool fromWeaponSpecial = false)
 		{
 			_battleEffects.Add(new Quake(playerSource, level, numRuptures, fromWeaponSpecial));
 		}
 
-		public static void SpawnTombstone(Player playerSource, int level, int count, bool fromWeaponSpecial)
+		public static void SpawnTombstone(Player playerSource, int level, int count, bool fromWeaponSpecial = false)
 		{
 			_battleEffects.Add(new Tombstone(playerSource, level, count, fromWeaponSpecial));
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using CALNEVEL.Utils;
+using PRIDALIN;
 
 namespace CALNEVEL{
   [System.Serializable]

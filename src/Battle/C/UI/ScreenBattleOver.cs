@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CALNEVEL.Data;
 using CALNEVEL.Utils;
-using PRIDALIN.Data.Serialization;
 using UnityEngine;
 
 namespace CALNEVEL

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using PRIDALIN.GameResources;
 using UnityEngine;
-using CALNEVEL.Scriptable;
 
 namespace CALNEVEL
 {

@@ -329,7 +329,7 @@ namespace CALNEVEL
             ServerManager.authToken = authToken;
         }
 
-        public static void SendRequest(BaseServerRequest request, Action<string> completeCallback, Action<string> errorCallback = null)
+        public static void SendRequest(BaseServerRequest request, Action<string> completeCallback = null, Action<string> errorCallback = null)
         {
             request.completeCallback = completeCallback;
             request.errorCallback = errorCallback;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CALNEVEL.Utils.Extensions;
 using System;
 using CALNEVEL.Utils;
 

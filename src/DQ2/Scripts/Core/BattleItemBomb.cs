@@ -213,7 +213,7 @@ namespace CALNEVEL
 
 			if (explosionEffect != EffectType.None)
 			{
-				EffectManager.PlayEffect(explosionEffect, _transform.position, enablePlayerImmuneChance : enablePlayerImmuneChance);
+				EffectManager.PlayEffect(explosionEffect, _transform.position);
 			}
 
 			ObjectPooling.Despawn(gameObject, battleItemType.ToString());

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using CALNEVEL.Utils;
 using UnityEngine;
-using static Game;
+using static CALNEVEL.Game;
 
 namespace CALNEVEL
 {

@@ -22,8 +22,8 @@ namespace CALNEVEL
             Vector3 alittleHigher = transform.position;
             if (playEffect)
             {
-                EffectManager.PlayFgEffect(EffectType.HealPlusFg, alittleHigher, transform, parent: this, sourceType: 0);
-                EffectManager.PlayBgEffect(EffectType.HealPlusBg, alittleHigher, transform, parent: this, sourceType: 0);
+                EffectManager.PlayFgEffect(EffectType.HealPlusFg, alittleHigher, transform, parent: this, paletteVariation: 0);
+                EffectManager.PlayBgEffect(EffectType.HealPlusBg, alittleHigher, transform, parent: this, paletteVariation: 0);
                 PlayFullPaletteAnim(Game.Def.animPaletteDefs.greenAnim, 1);
             }
 
@@ -71,7 +71,7 @@ namespace CALNEVEL
                 
                 if (playGainEffect)
                 {
-                    EffectManager.PlayFgEffect(EffectType.ap_gain, alittleHigher, transform, parent: this, sourceType: 1);
+                    EffectManager.PlayFgEffect(EffectType.ap_gain, alittleHigher, transform, parent: this, paletteVariation: 1);
                     PlayFullPaletteAnim(Game.Def.animPaletteDefs.blueAnim, 1);
                 }
                 if (showNumber)
@@ -128,9 +128,9 @@ namespace CALNEVEL
             
             if (playGainEffect)
             {
-                EffectManager.PlayFgEffect(EffectType.ap_gain, alittleHigher, transform, parent: this, sourceType: 3);
-                EffectManager.PlayFgEffect(EffectType.HealPlusFg, alittleHigher, transform, parent: this, sourceType: 3);
-                EffectManager.PlayBgEffect(EffectType.HealPlusBg, alittleHigher, transform, parent: this, sourceType: 3);
+                EffectManager.PlayFgEffect(EffectType.ap_gain, alittleHigher, transform, parent: this, paletteVariation: 3);
+                EffectManager.PlayFgEffect(EffectType.HealPlusFg, alittleHigher, transform, parent: this, paletteVariation: 3);
+                EffectManager.PlayBgEffect(EffectType.HealPlusBg, alittleHigher, transform, parent: this, paletteVariation: 3);
                 PlayFullPaletteAnim(Game.Def.animPaletteDefs.lightPurpleAnim, 1);
             }
 
@@ -1059,7 +1059,6 @@ namespace CALNEVEL
             }
         }
 
-        private bool inStopWalkingCR = false;
         public void StopWalking(float stopDist = 0.5f, System.Action onFullyStopped = null)
         {
             if (stopDist <= 0 || finalVelocity <= 0)

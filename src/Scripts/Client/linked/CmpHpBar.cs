@@ -1,6 +1,5 @@
 namespace CALNEVEL
 {
-    using CALNEVEL.Extensions;
     using CALNEVEL.Utils;
     using UnityEngine;
 

@@ -1,7 +1,6 @@
 namespace CALNEVEL
 {
     using System.Collections.Generic;
-    using CALNEVEL.Extensions;
     using UnityEngine;
 
     public class CmpSpecialAttackBar : TinyCmp

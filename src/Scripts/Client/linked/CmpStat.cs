@@ -1,7 +1,6 @@
 namespace CALNEVEL
 {
     using UnityEngine;
-    using CALNEVEL.Extensions;
 
     public class CmpStat : TinyCmp
     {

@@ -1,11 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CALNEVEL.Sprites;
-using CALNEVEL.Sprites.Tiny;
 using CALNEVEL.Utils;
 using UnityEngine;
-using UnityEngine.UI;
+using PRIDALIN;
+using PRIDALIN.DQ2;
 
 namespace CALNEVEL
 {

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using CALNEVEL.Utils;
 using UnityEngine;
+using PRIDALIN;
 
 namespace CALNEVEL {
 

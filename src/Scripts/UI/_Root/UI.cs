@@ -953,7 +953,7 @@ namespace CALNEVEL
             return page;
         }
 
-        public static void ShowAnimationAt(Transform parent, Vector3 worldPos, UIAnimationType type, int depth)
+        public static void ShowAnimationAt(Transform parent, Vector3 worldPos, UIAnimationType type, int depth = 100)
         {
             CmpParticle particle = CmpParticle.Spawn(parent, depth);
             particle.PlayAnimation(type);

@@ -1,7 +1,7 @@
-using PRIDALIN.Debug;
 using CALNEVEL;
 using CALNEVEL.Utils;
 using UnityEngine;
+using PRIDALIN.DQ2;
 
 namespace CALNEVEL
 {

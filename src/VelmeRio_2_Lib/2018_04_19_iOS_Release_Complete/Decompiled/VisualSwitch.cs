@@ -1,8 +1,8 @@
 using UnityEngine;
 using System;
 using UnityEngine.Advertisements;
-using eltelorIAP;
 using CALNEVEL.Utils;
+using PRIDALIN.DQ2;
 
 namespace CALNEVEL
 {

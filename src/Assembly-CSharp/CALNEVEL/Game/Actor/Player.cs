@@ -1,10 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CALNEVEL.Game;
-using CALNEVEL.Game.Ads;
-using CALNEVEL.Game.GameObject;
-using CALNEVEL.Game.Sound;
-using CALNEVEL.Game.UI;
 using CALNEVEL.Utils;
 using UnityEngine;
 
@@ -140,14 +135,14 @@ namespace CALNEVEL
 					}
 				}
 				int num2 = 0;
-				if (global::CALNEVEL.Utils.Random.PassesRandomRoll(global::CALNEVEL.Game.Game.player.GetAttributeValue(Attrib.DeepWound)) && global::CALNEVEL.Game.Game.player.HasPerkId(157, out num2))
+				if (global::CALNEVEL.Utils.Random.PassesRandomRoll(global::CALNEVEL.Game.player.GetAttributeValue(Attrib.DeepWound)) && global::CALNEVEL.Game.player.HasPerkId(157, out num2))
 				{
-					m.AddStatusEffect(new StatusEffect(StatusEffectType.Bleed, global::CALNEVEL.Game.Game.player, num2));
+					m.AddStatusEffect(new StatusEffect(StatusEffectType.Bleed, global::CALNEVEL.Game.player, num2));
 				}
 				int num3 = 0;
-				if (global::CALNEVEL.Utils.Random.PassesRandomRoll(global::CALNEVEL.Game.Game.player.GetAttributeValue(Attrib.SilentStrikeChance)) && global::CALNEVEL.Game.Game.player.HasPerkId(129, out num3))
+				if (global::CALNEVEL.Utils.Random.PassesRandomRoll(global::CALNEVEL.Game.player.GetAttributeValue(Attrib.SilentStrikeChance)) && global::CALNEVEL.Game.player.HasPerkId(129, out num3))
 				{
-					AddStatusEffect(new StatusEffect(StatusEffectType.SilentStrike, global::CALNEVEL.Game.Game.player, num3));
+					AddStatusEffect(new StatusEffect(StatusEffectType.SilentStrike, global::CALNEVEL.Game.player, num3));
 				}
 				if (GetAttributeValue(Attrib.EndlessStrikes) > 0f && _endlessStrikesTimer <= 0f)
 				{

@@ -273,7 +273,7 @@ namespace CALNEVEL {
 			LeaderboardEntryData playerEntryData = null;
 
 			// Just to make sure...
-			Array.Sort( leaderboardData.entries, ( a, b ) => {
+			System.Array.Sort( leaderboardData.entries, ( a, b ) => {
 				return a.rank - b.rank;
 			});
 

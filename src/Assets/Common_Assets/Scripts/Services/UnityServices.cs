@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using GooglePlayGames;
-using OneSkyUnity;
 using CALNEVEL;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.Purchasing.Security;
 using UnityEngine.SocialPlatforms;
-using UnityEngine.SocialPlatforms.Impl;
 
 namespace CALNEVEL
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CALNEVEL.Editor;
 using UnityEngine;
 
 namespace CALNEVEL

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using CALNEVEL.Utils;
-using CALNEVEL.Utils.Static;
 
 namespace CALNEVEL
 {

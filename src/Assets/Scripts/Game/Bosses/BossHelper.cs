@@ -212,7 +212,7 @@ namespace CALNEVEL
 
         private void PlayAnimation(string animName, bool flipX)
         {
-            if (!helper.Sprite_TinyAnimator.PlayAnimationName(animName, out var _, setFlipX: flipX))
+            if (!helper.Sprite_TinyAnimator.PlayAnimationName(animName, out var _, flipOnX: flipX))
             {
             }
         }

@@ -683,7 +683,7 @@ namespace CALNEVEL
 				{
 					Action retry = UpgradeGear;
 					UI.ShowNotEnoughGoldPopup("UpgradeGearLevelInventoryItem", goldCost, retryPurchaseCallback: retry, 
-						notEnoughGemCallback: ()=> {UI.ShowNotEnoughGems();});
+						notEnoughGemsCallback: ()=> {UI.ShowNotEnoughGems();});
 				}
 				else
 				{
@@ -975,7 +975,7 @@ namespace CALNEVEL
 				}
 				else if (itemInst.Def.currencyType == CurrencyType.Gold && PlayerManager.Gold < itemInst.Def.cost)
 				{
-					UI.ShowNotEnoughGoldPopup("BuyMoreItemCmpInventoryItem", itemInst.Def.cost, retryPurchaseCallback: BuyMoreItems, notEnoughGemCallback: ()=>
+					UI.ShowNotEnoughGoldPopup("BuyMoreItemCmpInventoryItem", itemInst.Def.cost, retryPurchaseCallback: BuyMoreItems, notEnoughGemsCallback: ()=>
 					{
 						UI.ShowNotEnoughGems();
 					});

@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using TinyTitans;
 using UnityEngine;
-using GDatas;
 namespace CALNEVEL
 {
     public class ScreenShop : UIBase

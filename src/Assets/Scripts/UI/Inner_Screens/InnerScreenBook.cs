@@ -1488,7 +1488,7 @@ namespace CALNEVEL
             _selectedMessage = null;
 
             var messages = PlayerManager.MailBox.ToArray();
-            Array.Sort(messages, (a, b) => (Int32)(b.SortOrder - a.SortOrder));
+            System.Array.Sort(messages, (a, b) => (Int32)(b.SortOrder - a.SortOrder));
 
             for (var i = 0; i < messages.Length; i++)
             {

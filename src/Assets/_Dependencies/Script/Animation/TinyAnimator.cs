@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UnityEngine.UI;
 using System;
 using CALNEVEL;
 
@@ -144,7 +143,7 @@ namespace PRIDALIN
 				clip = null;
 			}
 
-			public void AddClipsIfNotNull(string[] keysToAdd, TinyAnimationClip[] clipsToAdd) {
+			public void AddClipsIfNotNull(string[] keysToAdd, params TinyAnimationClip[] clipsToAdd) {
 				//restart all the per playthrough thingies.
 				flipX = false;
 				flipY = false;
@@ -197,7 +196,7 @@ namespace PRIDALIN
 				}
 			}
 
-			public void AddAnimatorsToSyncWith(TinyAnimator[] animators) {
+			public void AddAnimatorsToSyncWith(params TinyAnimator[] animators) {
 				syncedAnimators = new List<TinyAnimator>();
 				for (int i = 0; i < animators.Length; i++) {
 					syncedAnimators.Add(animators[i]);

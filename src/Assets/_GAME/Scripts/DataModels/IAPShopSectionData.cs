@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using CALNEVEL.Utils;
-using SimpleJson;
 
 namespace CALNEVEL
 { 

@@ -3,6 +3,7 @@ using CALNEVEL;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using PRIDALIN.DQ2;
 
 namespace CALNEVEL
 {
@@ -64,7 +65,7 @@ namespace CALNEVEL
         public TinySprite tinySpriteHelmet = new TinySprite();
         public TinySprite tinySpriteWeapon = new TinySprite();
 
-        private Transform transform;
+        new public Transform transform;
 
         private Gear[] _allGear;
         private bool _initialized = false;

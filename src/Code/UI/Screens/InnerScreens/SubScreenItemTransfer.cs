@@ -648,7 +648,7 @@ public class SubScreenItemTransfer : UIBase
 		if (flag)
 		{
 			Game.SaveLocalDataToDisk();
-			InnerScreenInventory.instance.RefreshUI(full: true);
+			InnerScreenInventory.instance.RefreshUI(recreateItemList: true);
 			ScreenGame.instance.CheckForNewNotifications();
 		}
 	}

@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using CALNEVEL.Utils;
 using GameObjects = CALNEVEL.Utils.GameObjects;
+using PRIDALIN.DQ2;
 
 namespace CALNEVEL
 {

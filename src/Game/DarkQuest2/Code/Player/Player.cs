@@ -1,8 +1,9 @@
-using PRIDALIN.Core;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections;
+using PRIDALIN;
+using PRIDALIN.DQ2;
 
 namespace CALNEVEL
 {
@@ -721,7 +722,7 @@ namespace CALNEVEL
 			}
 		}
 
-		public void PlayForwardCheer(float time, System.Action onFinished)
+		public void PlayForwardCheer(float time, System.Action onFinished = null)
 		{
 			StartCoroutine(PlayAnimForTimeCR(time, Player.ANIM_loading_dance, onFinished));
 		}
@@ -781,7 +782,7 @@ namespace CALNEVEL
 
 		public static TinyAnimationClip PlayAnimation(Gear[] allGear, TinyAnimator body , string animation, bool forcePlay = false, float speedMultiplier = 1f, bool ignoreAlt = false)
 		{
-			body.PlayAnimationName(animation, out TinyAnimationClip clip, forcePlay, speedMultiplier, ignoreAltOverride: ignoreAlt);
+			body.PlayAnimationName(animation, out TinyAnimationClip clip, forcePlay, speedMultiplier, ignoreAlt: ignoreAlt);
 
 			for (int i = 0; i < allGear.Length; i++)
 			{
@@ -791,7 +792,7 @@ namespace CALNEVEL
 			
 
 
-				if (!gearAnimator.PlayAnimationName(animation, out TinyAnimationClip clip1, forcePlay, speedMultiplier, ignoreAltOverride: ignoreAlt))
+				if (!gearAnimator.PlayAnimationName(animation, out TinyAnimationClip clip1, forcePlay, speedMultiplier, ignoreAlt: ignoreAlt))
 				{
 					continue;
 				}
@@ -806,7 +807,7 @@ namespace CALNEVEL
 		public static void SetAnimationFrame(Gear[] allGear, TinyAnimator body, string animation, int frame, bool forcePlay = false, float speedMultiplier = 1f)
 		{
 
-			body.PlayAnimationName(animation, out TinyAnimationClip clip, forcePlay, speedMultiplier, ignoreAltOverride: false);
+			body.PlayAnimationName(animation, out TinyAnimationClip clip, forcePlay, speedMultiplier, ignoreAlt: false);
 			body.Stop();
 			body.SetFrame(frame);
 
@@ -819,7 +820,7 @@ namespace CALNEVEL
 
 
 
-				if (!gearAnimator.PlayAnimationName(animation, out TinyAnimationClip playClip, forcePlay, speedMultiplier, ignoreAltOverride: false))
+				if (!gearAnimator.PlayAnimationName(animation, out TinyAnimationClip playClip, forcePlay, speedMultiplier, ignoreAlt: false))
 				{
 					continue;
 				}

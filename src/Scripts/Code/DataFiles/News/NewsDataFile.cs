@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using SimpleJSON;
-using PRIDALIN.Scripting;
-using ICSharpCode.SharpZipLib.Zip;
 
 namespace CALNEVEL {
     [Serializable]

@@ -445,7 +445,7 @@ namespace CALNEVEL {
                 3,
                 goblin_mech_fist_L_T.position,
                 goblin_mech_fist_L_T.position + Vector3.up,
-                scatter: 0.5f, randAngle: 30, maxSpeed: 0.8f, white: true
+                0.5f, 30, 0.8f, true
             );
             Game.CreateRandomPebble( goblin_mech_fist_L_T.position, 3);
             TinyScreenShake();
@@ -456,7 +456,7 @@ namespace CALNEVEL {
                 3,
                 goblin_mech_fist_R_T.position,
                 goblin_mech_fist_R_T.position + Vector3.up,
-                scatter: 0.5f, randAngle: 30, maxSpeed: 0.8f, white: true
+                0.5f, 30, 0.8f, true
             );
             Game.CreateRandomPebble( goblin_mech_fist_R_T.position, 3);
             TinyScreenShake();

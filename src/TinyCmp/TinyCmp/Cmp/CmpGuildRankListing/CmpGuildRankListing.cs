@@ -4,7 +4,6 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-    using CALNEVEL.Models;
 
     public class CmpGuildRankListing : TinyCmp
     {

@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts;
 using UnityEngine;
-using UnityEngine.UI;
-using UnityStandardAssets.ImageEffects;
 using Object = UnityEngine.Object;
+using PRIDALIN;
+using PRIDALIN.DQ2;
 // ReSharper disable once CheckNamespace - namespace intentionally doesn't match folder structure
 namespace CALNEVEL {
 	public class Breakable : MonoBehaviour {

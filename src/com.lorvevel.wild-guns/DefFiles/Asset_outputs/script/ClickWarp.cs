@@ -1,8 +1,7 @@
 using System;
-using Assets.Scripts;
 using UnityEngine;
-using UnityStandardAssets.ImageEffects;
 using Object = UnityEngine.Object;
+using PRIDALIN.DQ2;
 // ReSharper disable once CheckNamespace - namespace intentionally doesn't match folder structure
 namespace CALNEVEL {
 	public class ClickWarp : MonoBehaviour {

@@ -1,8 +1,8 @@
 using System;
-using Assets.Scripts;
 using UnityEngine;
-using UnityStandardAssets.ImageEffects;
 using Object = UnityEngine.Object;
+using PRIDALIN;
+using PRIDALIN.DQ2;
 // ReSharper disable once CheckNamespace - namespace intentionally doesn't match folder structure
 namespace CALNEVEL {
 	public class Clickable : MonoBehaviour {

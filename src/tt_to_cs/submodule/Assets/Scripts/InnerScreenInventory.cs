@@ -290,7 +290,7 @@ namespace CALNEVEL {
 			ToolTabNewIcon_TinyUIAnim.gameObject.SetActive(false);
 			ItemTabNewIcon_TinyUIAnim.gameObject.SetActive(false);
 
-			characterStats = CmpCharacterStats.Spawn(StatContainer_T, changeType: false, makePotionsButton: true);
+			characterStats = CmpCharacterStats.Spawn(StatContainer_T, showCharacterSelect: false, showStatPopup: true);
 			
 			instance = this;
 		}

@@ -129,7 +129,7 @@ namespace CALNEVEL {
         refs.dpsLabel.text = string.Empty;
       } else if (this.GearDef.type == GearType.Accessory) {
         this.HideElementalIcon(refs);
-        if (this.GearDef.displayAttrib != DisplayAttrib.NONE) {
+        if (this.GearDef.displayAttrib != GearPrimaryDisplayAttrib.None) {
           Attrib accessoryAttrib = (Attrib)this.GearDef.displayAttrib;
           int attrVal = Mathf.RoundToInt( attributes.GetAttributeValue(accessoryAttrib) );
           refs.atkAmount.text = attrVal.ToString();
@@ -400,7 +400,7 @@ namespace CALNEVEL {
     }
     
     private void SetAccessoryAttribues(GearDef gearDef, GlobalGearValues gearValues) {
-      if (gearDef.displayAttrib != DisplayAttrib.NONE) {
+      if (gearDef.displayAttrib != GearPrimaryDisplayAttrib.None) {
         AccessoryBaseStats stats = gearValues.GetAccessoryStats(gearDef.displayAttrib);
         if (stats != null) {
           Attrib accessoryAttrib = (Attrib)gearDef.displayAttrib;
@@ -498,7 +498,7 @@ namespace CALNEVEL {
 
     public void Unequip(CharacterClassInst character) {
       var equipSlots = character.GetEquipSlotsOfType(this.GetEquipSlotType());
-      for (var i=0; i<equipSlots.Count; ++i) {
+      for (var i=0; i<equipSlots.Length; ++i) {
         var equipSlot = equipSlots[i];
         if (character.IsEquipped(equipSlot.slotType, equipSlot.slotIndex, this.id)) {
           character.Unequip(equipSlot.slotType, equipSlot.slotIndex);
@@ -621,7 +621,7 @@ namespace CALNEVEL {
       } else if (this.GearDef.type == GearType.Helmet) {
         statDisplayAttrib = DisplayAttrib.DEF;
       } else if (this.GearDef.type == GearType.Accessory) {
-        if (this.GearDef.displayAttrib != DisplayAttrib.NONE) {
+        if (this.GearDef.displayAttrib != GearPrimaryDisplayAttrib.None) {
           statDisplayAttrib = (DisplayAttrib)this.GearDef.displayAttrib;
         } else {
           text = this.GearDef.Name;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using TinyTeam.UI;
-using CALNEVEL.Upgrades;
 using CALNEVEL.Utils;
 using UnityEngine;
 

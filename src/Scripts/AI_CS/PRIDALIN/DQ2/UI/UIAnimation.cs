@@ -1,6 +1,4 @@
-using Ara;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace CALNEVEL {
 	#region Enums Consts Statics Delegates
@@ -86,7 +84,9 @@ namespace CALNEVEL {
 			SydneyTalk,
 
 			COUNT,
-			NONE
+			NONE,
+			HUDWebRightIdle,
+			HUDWebLeftIdle
 		}
 	#endregion
 

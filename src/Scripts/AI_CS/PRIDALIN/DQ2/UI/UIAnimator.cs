@@ -1,5 +1,4 @@
 using UnityEngine;
-using Ara;
 
 namespace CALNEVEL {
 	#region Enums Consts Statics Delegates

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Ara;
-using Functions;
 
 namespace CALNEVEL {
 	#region Enums Consts Statics Delegates

@@ -1,4 +1,3 @@
-using Ara;
 using UnityEngine;
 
 namespace CALNEVEL {

@@ -1,4 +1,3 @@
-using Ara;
 using UnityEngine;
 
 namespace CALNEVEL {
@@ -17,7 +16,7 @@ namespace CALNEVEL {
 
 		// What kind of thing an unlock grants.
 		public enum UnlockType {
-			Skill, AbilityBookItem
+			Skill, AbilityBookItem, SkillTree
 		}
 	#endregion
 }

@@ -1,5 +1,3 @@
-using Ara;
-using Functions;
 using UnityEngine;
 
 namespace CALNEVEL {

@@ -1,6 +1,4 @@
-using Ara;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace CALNEVEL {
 	#region Enums Consts Statics Delegates

@@ -1,8 +1,7 @@
 namespace CALNEVEL {
 	using System.Collections.Generic;
 	using UnityEngine;
-	using PRIDALIN.Audio;
-	using PRIDALIN.Def;
+	using PRIDALIN;
 	
 	// This monobehaviour handles movement input, attacking, and has things like current level,
 	// equipment, stats, and previous moves performed, and other such useful things.

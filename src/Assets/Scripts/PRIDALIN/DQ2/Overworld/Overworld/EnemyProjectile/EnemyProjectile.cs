@@ -3,6 +3,8 @@ using UnityEngine;
 using CALNEVEL.Utils;
 using System;
 using Random = System.Random;
+using PRIDALIN;
+using PRIDALIN.DQ2;
 
 namespace CALNEVEL {
     public class EnemyProjectile : MonoBehaviour {

@@ -1,9 +1,6 @@
 using UnityEngine;
-using TinyTataru;
 
 using System.Collections.Generic;
-using TinyExtensions;
-using UILocalization;
 
 namespace CALNEVEL
 {
@@ -793,7 +790,7 @@ namespace CALNEVEL
                     Game.SaveLocalDataToDisk();
 
                     InnerScreenShop.instance.Refresh(resetScroll: false);
-                    InnerScreenInventory.instance.RefreshUI(crossFade: true);
+                    InnerScreenInventory.instance.RefreshUI(recreateItemList: true);
                     ScreenGame.instance.CheckForNewNotifications();
 
                     ShowSuccessfulPurchasePopup();
@@ -859,7 +856,7 @@ namespace CALNEVEL
 
                     // Refresh will also redraw the callback() onto this cell, but since no info changed, we should be fine
                     InnerScreenShop.instance.Refresh(resetScroll: false);
-                    InnerScreenInventory.instance.RefreshUI(crossFade: true);
+                    InnerScreenInventory.instance.RefreshUI(recreateItemList: true);
                     ScreenGame.instance.CheckForNewNotifications();
 
                     if ( chest.IsFreeSlot )

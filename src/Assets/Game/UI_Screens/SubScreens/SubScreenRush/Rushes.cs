@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+namespace CALNEVEL
+{
+	public static class Rushes
+	{
+	}
+}

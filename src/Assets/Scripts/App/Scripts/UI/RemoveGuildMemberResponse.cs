@@ -1,0 +1,11 @@
+using System;
+
+namespace CALNEVEL
+{
+	[Serializable]
+	public class RemoveGuildMemberResponse : BaseServerResponse
+	{
+		public bool success;
+		public int memberId;
+	}
+}

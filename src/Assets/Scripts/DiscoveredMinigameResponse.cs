@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+namespace CALNEVEL
+{
+	[Serializable]
+	public class DiscoveredMinigameResponse : BaseServerResponse
+	{
+	}
+}

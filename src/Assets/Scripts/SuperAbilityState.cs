@@ -1,0 +1,9 @@
+namespace CALNEVEL
+{
+	public enum SuperAbilityState
+	{
+		NotActive,
+		Intro,
+		Active,
+	}
+}

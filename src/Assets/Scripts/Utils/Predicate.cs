@@ -1,0 +1,4 @@
+namespace CALNEVEL.Utils
+{
+	public delegate bool Predicate<T>(T obj);
+}

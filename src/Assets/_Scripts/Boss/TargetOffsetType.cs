@@ -1,0 +1,13 @@
+namespace CALNEVEL
+{
+	public enum TargetOffsetType
+	{
+		Basic,
+		Random,
+		RandomX,
+		RandomY,
+		RandomFlipX,
+		RandomFlipY,
+		RandomFlip,
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace CALNEVEL
+{
+	[Serializable]
+	public class ItemTurnInDef
+	{
+		public int id;
+		public ItemIdCountPair[] itemDefs;
+	}
+}

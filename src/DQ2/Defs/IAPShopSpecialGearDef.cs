@@ -1,0 +1,8 @@
+namespace CALNEVEL
+{
+	[System.Serializable]
+	public class IAPShopSpecialGearDef
+	{
+		public ServerTimeSpans timeSpans;
+	}
+}

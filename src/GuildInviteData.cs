@@ -1,0 +1,12 @@
+using System;
+
+namespace CALNEVEL
+{
+	[Serializable]
+	public class GuildInviteData
+	{
+		public string guildName;
+		public string memberOriginName;
+		public GuildRank memberRank;
+	}
+}

@@ -1,0 +1,8 @@
+namespace CALNEVEL
+{
+	public enum TipState
+	{
+		NotSeen,
+		Seen
+	}
+}

@@ -1,0 +1,6 @@
+namespace CALNEVEL
+{
+	public enum Skill
+	{
+	}
+}

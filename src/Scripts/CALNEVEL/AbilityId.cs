@@ -1,0 +1,48 @@
+namespace CALNEVEL
+{
+    // ability def ids, one per BattleAbility_<id> class
+    public enum AbilityId
+    {
+        ChargingStrike = 0,
+        WheelOfFortune = 1,
+        Sweep = 2,
+        Provoke = 3,
+        FlashFire = 4,
+        Fend = 5,
+        PowerPinata = 6,
+        PureStrength = 7,
+        MagicalMending = 8,
+        MortalDraw = 9,
+        CleansingLight = 10,
+        ConfiningDark = 11,
+        TranscendingTime = 12,
+        Volcanis = 13,
+        Tsunamika = 14,
+        Typhoonia = 15,
+        Diamondoss = 16,
+        LightningLordes = 17,
+        ChillHand = 18,
+        PrescientStrike = 19,
+        Rend = 20,
+        Preempt = 21,
+        Restoration = 22,
+        Glare = 23,
+        DarkPulse = 24,
+        TemporalFlux = 25,
+        Purification = 26,
+        CurseSeal = 27,
+        GreenGenius = 28,
+        ForcedEvolution = 29,
+        AnimalInstinct = 30,
+        Repent = 31,
+        PrideGuard = 32,
+        MultiTargeting = 33,
+        WorldShaper = 34,
+        BerserkerRage = 35,
+        Hegemony = 36,
+        RegalStrut = 37,
+        Atrophy = 38,
+        Greed = 39,
+        Puppeteer = 40
+    }
+}

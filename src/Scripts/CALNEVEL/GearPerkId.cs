@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+    public static class GearPerkId
+    {
+        public const int ShadowTouch = 252;
+    }
+}

@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+    public enum KeyItemDefOf
+    {
+        KeyItemHeroChronicle = 21
+    }
+}

@@ -1,0 +1,14 @@
+namespace CALNEVEL
+{
+	public enum LocalizedLanguage
+	{
+		English,
+		French,
+		Italian,
+		German,
+		Spanish,
+		Chinese,
+		Korean,
+		Japanese
+	}
+}

@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+    public enum SkillDefOf
+    {
+        Root = -1
+    }
+}

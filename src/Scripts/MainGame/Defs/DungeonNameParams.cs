@@ -1,0 +1,13 @@
+using System;
+
+namespace CALNEVEL
+{
+    // timing of the banner shown on screen
+    [Serializable]
+    public class DungeonNameParams
+    {
+        public float fadeInTime = 0.3f;
+        public float displayTime = 2f;
+        public float fadeOutTime = 0.3f;
+    }
+}

@@ -1,0 +1,6 @@
+namespace CALNEVEL
+{
+	public class OkRequest : ConfirmRequest
+	{
+	}
+}

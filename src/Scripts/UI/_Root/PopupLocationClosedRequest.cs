@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+	public class PopupLocationClosedRequest : UIRequest
+	{
+		public int nodeDefId;
+	}
+}

@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+	public class UIBannerSelectRequest : UIRequest
+	{
+		public UIRequest returnRequest;
+	}
+}

@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+	public class UIGuildApplicantsPopupRequest : UIRequest
+	{
+		public int guildId;
+	}
+}

@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+	public class UIGuildDetailsPopupRequest : UIRequest
+	{
+		public int guildId;
+	}
+}

@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+	public class UIGuildIconRequest : UIRequest
+	{
+		public UIRequest returnRequest;
+	}
+}

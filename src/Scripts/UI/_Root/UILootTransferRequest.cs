@@ -1,0 +1,11 @@
+using System;
+
+namespace CALNEVEL
+{
+	public class UILootTransferRequest : UIRequest
+	{
+		public LootTransferMode mode;
+		public ILootDrop[] lootToTransfer;
+		public Action closeCallback;
+	}
+}

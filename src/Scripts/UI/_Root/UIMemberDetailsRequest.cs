@@ -1,0 +1,8 @@
+namespace CALNEVEL
+{
+	public class UIMemberDetailsRequest : UIRequest
+	{
+		public GuildMemberData member;
+		public UIRequest returnTo;
+	}
+}

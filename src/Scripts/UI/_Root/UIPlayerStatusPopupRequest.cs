@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+	public class UIPlayerStatusPopupRequest : UIRequest
+	{
+		public PlayerStatusTab startingTab;
+	}
+}

@@ -1,0 +1,8 @@
+namespace CALNEVEL
+{
+	public class UIShowErrorReportPopup : UIRequest
+	{
+		public string logMessage;
+		public string stackTrace;
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace CALNEVEL
+{
+	public class UISocialScreenShareRequest : UIRequest
+	{
+		public Action closeCallback;
+	}
+}

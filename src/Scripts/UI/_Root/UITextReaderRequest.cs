@@ -1,0 +1,9 @@
+namespace CALNEVEL
+{
+	public class UITextReaderRequest : UIRequest
+	{
+		public string title;
+		public string textAssetName;
+		public UIRequest returnTo;
+	}
+}

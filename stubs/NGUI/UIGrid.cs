@@ -1,0 +1,41 @@
+// Part of the stand-in for NGUI (a paid Unity UI asset no registry serves): UIGrid, which lays its children out in a row of cells.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIGrid : UIWidgetContainer
+{
+	public enum Arrangement
+	{
+		Horizontal,
+	}
+
+	public float cellWidth = 200f;
+	public float cellHeight = 200f;
+	public bool hideInactive;
+	public UIWidget.Pivot pivot;
+
+	void Start()
+	{
+		Reposition();
+	}
+
+	// Puts each (active, if hideInactive) child in its cell, the row centred on the grid.
+	public void Reposition()
+	{
+		List<Transform> children = new List<Transform>();
+		for (int i = 0; i < transform.childCount; i++)
+		{
+			Transform child = transform.GetChild(i);
+			if (!hideInactive || child.gameObject.activeSelf)
+			{
+				children.Add(child);
+			}
+		}
+		float start = -(children.Count - 1) * cellWidth * 0.5f;
+		for (int i = 0; i < children.Count; i++)
+		{
+			Transform child = children[i];
+			child.localPosition = new Vector3(start + i * cellWidth, 0f, child.localPosition.z);
+		}
+	}
+}
