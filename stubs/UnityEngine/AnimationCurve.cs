@@ -34,7 +34,6 @@ namespace UnityEngine
 		public Keyframe[] keys
 		{
 			get { return (Keyframe[])m_Curve.Clone(); }
-			set { m_Curve = (Keyframe[])value.Clone(); }
 		}
 
 		public int length { get { return m_Curve.Length; } }

@@ -1,4 +1,4 @@
-// Part of the stand-in for the Unity engine: the engine's other components held as plain state (Animator, AudioSource, SortingGroup).
+// Part of the stand-in for the Unity engine: the engine's other components held as plain state (Animator, AudioSource and AudioClip, SortingGroup).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -21,8 +21,45 @@ namespace UnityEngine
 		}
 	}
 
+	public sealed class AudioClip : Object
+	{
+		internal float m_Length;
+
+		public float length { get { return m_Length; } }
+	}
+
+	// Plays nothing: it keeps what it was told to play and whether it is playing.
 	public class AudioSource : Behaviour
 	{
+		private bool _playing;
+		private bool _paused;
+
+		public AudioClip clip { get; set; }
+		public float volume { get; set; } = 1f;
+		public float pitch { get; set; } = 1f;
+		public bool loop { get; set; }
+
+		public void Play()
+		{
+			_playing = clip != null;
+			_paused = false;
+		}
+
+		public void Stop()
+		{
+			_playing = false;
+			_paused = false;
+		}
+
+		public void Pause()
+		{
+			_paused = _playing;
+		}
+
+		public void UnPause()
+		{
+			_paused = false;
+		}
 	}
 }
 

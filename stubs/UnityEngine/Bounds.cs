@@ -24,13 +24,11 @@ namespace UnityEngine
 		public Vector3 min
 		{
 			get { return center - extents; }
-			set { SetMinMax(value, max); }
 		}
 
 		public Vector3 max
 		{
 			get { return center + extents; }
-			set { SetMinMax(min, value); }
 		}
 
 		public void SetMinMax(Vector3 min, Vector3 max)
@@ -50,11 +48,6 @@ namespace UnityEngine
 			Encapsulate(bounds.center + bounds.extents);
 		}
 
-		public void Expand(float amount)
-		{
-			extents += new Vector3(amount, amount, amount) * 0.5f;
-		}
-
 		public bool Contains(Vector3 point)
 		{
 			Vector3 lo = min;
@@ -69,11 +62,6 @@ namespace UnityEngine
 			Vector3 blo = bounds.min;
 			Vector3 bhi = bounds.max;
 			return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
-		}
-
-		public Vector3 ClosestPoint(Vector3 point)
-		{
-			return Vector3.Max(min, Vector3.Min(max, point));
 		}
 
 		public override string ToString()

@@ -23,20 +23,9 @@ namespace UnityEngine
 	{
 	}
 
-	public abstract class CustomYieldInstruction : IEnumerator
+	public abstract class CustomYieldInstruction
 	{
 		public abstract bool keepWaiting { get; }
-
-		public object Current { get { return null; } }
-
-		public bool MoveNext()
-		{
-			return keepWaiting;
-		}
-
-		public void Reset()
-		{
-		}
 	}
 
 	public sealed class WaitWhile : CustomYieldInstruction
@@ -55,7 +44,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour _owner;
-		internal readonly IEnumerator _routine;
 		internal readonly string _methodName;
 		private readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
 		private object _waitFor;
@@ -66,7 +54,6 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
 			_owner = owner;
-			_routine = routine;
 			_methodName = methodName;
 			_stack.Push(routine);
 		}

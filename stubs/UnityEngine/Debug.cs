@@ -25,7 +25,7 @@ namespace UnityEngine
 			Write(LogType.Error, message, null);
 		}
 
-		public static void LogException(Exception exception)
+		internal static void LogException(Exception exception)
 		{
 			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
 		}

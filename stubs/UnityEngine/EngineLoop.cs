@@ -12,27 +12,18 @@ namespace UnityEngine
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		private static readonly List<KeyValuePair<Object, double>> _pendingDestroy = new List<KeyValuePair<Object, double>>();
-		private static readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
 		private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> _methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
-
-		private sealed class InvokeEntry
-		{
-			public MonoBehaviour target;
-			public string methodName;
-			public double time;
-			public float repeatRate;
-		}
 
 		// Set by Application.Quit; the host stops running frames when it turns true.
 		public static bool quitRequested { get; internal set; }
 
-		// Folder behind Application.persistentDataPath (and PlayerPrefs); null = the default folder.
+		// Folder behind Application.persistentDataPath; null = <user's local data folder>/<Application.identifier>.
 		public static string persistentDataPath { get; set; }
 
 		// Folder behind Application.dataPath, whose "Resources" folders Resources reads; null = the repository's src/.
 		public static string dataPath { get; set; }
 
-		// One frame: Start of new scripts, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, then destruction.
+		// One frame: Start of new scripts, Update, coroutines, LateUpdate, end-of-frame coroutines, then destruction.
 		public static void RunFrame(float deltaTime)
 		{
 			Time.Advance(deltaTime);
@@ -54,7 +45,6 @@ namespace UnityEngine
 					Call(mb, "Update");
 				}
 			}
-			RunInvokes();
 			foreach (Coroutine co in coroutines.ToArray())
 			{
 				co.Resume(false);
@@ -83,7 +73,8 @@ namespace UnityEngine
 			}
 		}
 
-		// Destroys every scene object and resets the clock, input, random seed and cached state, for a clean start.
+		// Destroys every scene object (OnDisable/OnDestroy run) and resets the clock, the random seed, the quit flag
+		// and the Resources cache, for a clean start.
 		public static void Reset()
 		{
 			foreach (GameObject go in sceneObjects.ToArray())
@@ -97,7 +88,6 @@ namespace UnityEngine
 			behaviours.Clear();
 			coroutines.Clear();
 			_pendingDestroy.Clear();
-			_invokes.Clear();
 			Physics2D.colliders.Clear();
 			Time.Reset();
 			Random.Seed(0);
@@ -313,7 +303,6 @@ namespace UnityEngine
 			if (mb != null)
 			{
 				StopCoroutines(mb);
-				CancelInvokes(mb, null);
 				if (mb._onEnableCalled)
 				{
 					mb._onEnableCalled = false;
@@ -326,52 +315,6 @@ namespace UnityEngine
 			}
 			c._destroyed = true;
 			c.gameObject._components.Remove(c);
-		}
-
-		internal static void AddInvoke(MonoBehaviour target, string methodName, float time, float repeatRate)
-		{
-			_invokes.Add(new InvokeEntry { target = target, methodName = methodName, time = Time._time + time, repeatRate = repeatRate });
-		}
-
-		internal static void CancelInvokes(MonoBehaviour target, string methodName)
-		{
-			_invokes.RemoveAll(e => e.target == target && (methodName == null || e.methodName == methodName));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour target, string methodName)
-		{
-			return _invokes.Exists(e => e.target == target && e.methodName == methodName);
-		}
-
-		private static void RunInvokes()
-		{
-			foreach (InvokeEntry e in _invokes.ToArray())
-			{
-				if (!_invokes.Contains(e) || Time._time + 1E-06 < e.time)
-				{
-					continue;
-				}
-				if (e.target._destroyed)
-				{
-					_invokes.Remove(e);
-					continue;
-				}
-				if (e.repeatRate > 0f)
-				{
-					e.time += e.repeatRate;
-				}
-				else
-				{
-					_invokes.Remove(e);
-				}
-				MethodInfo m = FindMethod(e.target.GetType(), e.methodName);
-				if (m == null)
-				{
-					Debug.LogError("Trying to Invoke method: " + e.target.GetType().Name + "." + e.methodName + " couldn't be called.");
-					continue;
-				}
-				Invoke(m, e.target, null);
-			}
 		}
 
 		private static void Call(MonoBehaviour mb, string message)

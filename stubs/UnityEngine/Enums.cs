@@ -24,17 +24,13 @@ namespace UnityEngine
 	public enum TouchPhase
 	{
 		Began = 0,
-		Moved = 1,
-		Stationary = 2,
 		Ended = 3,
 		Canceled = 4
 	}
 
 	public enum DeviceType
 	{
-		Unknown = 0,
 		Handheld = 1,
-		Console = 2,
 		Desktop = 3
 	}
 
@@ -46,8 +42,7 @@ namespace UnityEngine
 
 	public enum TextureWrapMode
 	{
-		Repeat = 0,
-		Clamp = 1
+		Repeat = 0
 	}
 
 	public enum CameraClearFlags

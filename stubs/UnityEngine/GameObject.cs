@@ -53,7 +53,7 @@ namespace UnityEngine
 
 		public int layer { get; set; }
 
-		public bool CompareTag(string tag)
+		internal bool CompareTag(string tag)
 		{
 			return _tag == tag;
 		}
@@ -102,16 +102,13 @@ namespace UnityEngine
 			return (T)AddComponent(typeof(T));
 		}
 
-		public Component AddComponent(Type componentType)
+		internal Component AddComponent(Type componentType)
 		{
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type t in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+				if (GetComponent(req.m_Type0) == null)
 				{
-					if (t != null && GetComponent(t) == null)
-					{
-						AddComponent(t);
-					}
+					AddComponent(req.m_Type0);
 				}
 			}
 			if (componentType.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(componentType) != null)
@@ -145,7 +142,7 @@ namespace UnityEngine
 			return (T)(object)GetComponent(typeof(T));
 		}
 
-		public Component GetComponent(Type type)
+		internal Component GetComponent(Type type)
 		{
 			foreach (Component c in _components)
 			{
@@ -157,7 +154,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T[] GetComponents<T>()
+		internal T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
 			CollectComponents(list);
@@ -175,12 +172,12 @@ namespace UnityEngine
 			}
 		}
 
-		public T GetComponentInChildren<T>(bool includeInactive = false)
+		internal T GetComponentInChildren<T>(bool includeInactive)
 		{
 			return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
 		}
 
-		public Component GetComponentInChildren(Type type, bool includeInactive = false)
+		private Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			if (includeInactive || activeInHierarchy)
 			{
@@ -220,23 +217,7 @@ namespace UnityEngine
 			}
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = _transform; t != null; t = t._parent)
-			{
-				if (t.gameObject.activeInHierarchy)
-				{
-					Component c = t.gameObject.GetComponent(typeof(T));
-					if (c != null)
-					{
-						return (T)(object)c;
-					}
-				}
-			}
-			return default(T);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
+		internal void SendMessage(string methodName, SendMessageOptions options)
 		{
 			SendMessage(methodName, null, options);
 		}

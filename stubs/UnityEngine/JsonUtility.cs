@@ -15,16 +15,11 @@ namespace UnityEngine
 	{
 		public static string ToJson(object obj)
 		{
-			return ToJson(obj, false);
-		}
-
-		public static string ToJson(object obj, bool prettyPrint)
-		{
 			if (obj == null)
 			{
 				return "";
 			}
-			return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
+			return JsonConvert.SerializeObject(obj, Formatting.None, Settings);
 		}
 
 		public static T FromJson<T>(string json)
@@ -32,7 +27,7 @@ namespace UnityEngine
 			return (T)FromJson(json, typeof(T));
 		}
 
-		public static object FromJson(string json, Type type)
+		internal static object FromJson(string json, Type type)
 		{
 			if (string.IsNullOrEmpty(json))
 			{
@@ -134,6 +129,7 @@ namespace UnityEngine
 			ContractResolver = new UnityContractResolver(),
 			Converters = { new ObjectReferenceConverter() },
 			DateParseHandling = DateParseHandling.None,
+			NullValueHandling = NullValueHandling.Ignore,
 			MetadataPropertyHandling = MetadataPropertyHandling.Ignore,
 			TypeNameHandling = TypeNameHandling.None,
 			ObjectCreationHandling = ObjectCreationHandling.Replace,

@@ -14,6 +14,7 @@ namespace UnityEngine
 		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Acos(float f) { return (float)Math.Acos(f); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
+		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int Abs(int value) { return Math.Abs(value); }
 		public static float Min(float a, float b) { return a < b ? a : b; }
@@ -35,6 +36,7 @@ namespace UnityEngine
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+		public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
 
 		public static float Clamp(float value, float min, float max)
@@ -70,15 +72,18 @@ namespace UnityEngine
 			return a + (b - a) * t;
 		}
 
-		public static float Repeat(float t, float length)
+		public static float MoveTowards(float current, float target, float maxDelta)
 		{
-			return Clamp(t - Floor(t / length) * length, 0f, length);
+			if (Math.Abs(target - current) <= maxDelta)
+			{
+				return target;
+			}
+			return current + Math.Sign(target - current) * maxDelta;
 		}
 
-		public static float PingPong(float t, float length)
+		private static float Repeat(float t, float length)
 		{
-			t = Repeat(t, length * 2f);
-			return length - Math.Abs(t - length);
+			return Clamp(t - Floor(t / length) * length, 0f, length);
 		}
 
 		public static float DeltaAngle(float current, float target)

@@ -1,4 +1,4 @@
-// Part of the stand-in for the Unity engine: MonoBehaviour, the base of game scripts (coroutines, Invoke).
+// Part of the stand-in for the Unity engine: MonoBehaviour, the base of game scripts (coroutines started, waited on and stopped).
 using System.Collections;
 using System.Reflection;
 
@@ -57,17 +57,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine co in EngineLoop.coroutines.ToArray())
-			{
-				if (co._owner == this && co._routine == routine)
-				{
-					co.Stop();
-				}
-			}
-		}
-
 		public void StopCoroutine(string methodName)
 		{
 			foreach (Coroutine co in EngineLoop.coroutines.ToArray())
@@ -82,31 +71,5 @@ namespace UnityEngine
 		public void StopAllCoroutines()
 		{
 			EngineLoop.StopCoroutines(this);
-		}
-
-		public void Invoke(string methodName, float time)
-		{
-			EngineLoop.AddInvoke(this, methodName, time, 0f);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			EngineLoop.AddInvoke(this, methodName, time, repeatRate);
-		}
-
-		public void CancelInvoke()
-		{
-			EngineLoop.CancelInvokes(this, null);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			EngineLoop.CancelInvokes(this, methodName);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return EngineLoop.IsInvoking(this, methodName);
-		}
-	}
+		}	}
 }

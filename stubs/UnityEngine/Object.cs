@@ -88,14 +88,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			if (!IsNull(obj))
-			{
-				EngineLoop.DestroyNow(obj);
-			}
-		}
-
 		// No scene is ever unloaded in the stand-in, so every object already survives.
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -318,7 +310,7 @@ namespace UnityEngine
 					{
 						continue;
 					}
-					if (IsSerializableType(f.FieldType, true))
+					if (IsSerializableType(f.FieldType, true) && !list.Exists(g => g.Name == f.Name))
 					{
 						list.Add(f);
 					}

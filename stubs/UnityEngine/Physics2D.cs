@@ -13,20 +13,11 @@ namespace UnityEngine
 
 		public Collider2D collider { get { return m_Collider; } }
 		public Vector2 point { get { return m_Point; } }
-		public Vector2 normal { get { return m_Normal; } }
-		public float distance { get { return m_Distance; } }
-		public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-
-		public static implicit operator bool(RaycastHit2D hit)
-		{
-			return hit.m_Collider != null;
-		}
-	}
+		public Vector2 normal { get { return m_Normal; } }	}
 
 	public class Physics2D
 	{
-		public const int IgnoreRaycastLayer = 1 << 2;
-		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+		private const int DefaultRaycastLayers = ~(1 << 2);
 		public const int AllLayers = ~0;
 
 		internal static readonly List<Collider2D> colliders = new List<Collider2D>();

@@ -90,12 +90,6 @@ namespace UnityEngine
 			set { m_Material = value; }
 		}
 
-		// World bounds of what is drawn; an empty box at the object's position when nothing is.
-		public virtual Bounds bounds
-		{
-			get { return new Bounds(transform.position, Vector3.zero); }
-		}
-
 		public void GetPropertyBlock(MaterialPropertyBlock properties)
 		{
 			properties._values.Clear();
@@ -142,13 +136,14 @@ namespace UnityEngine
 			set { m_FlipX = value; }
 		}
 
-		public override Bounds bounds
+		// World bounds of the drawn sprite; an empty box at the object's position without one.
+		public Bounds bounds
 		{
 			get
 			{
 				if (m_Sprite == null)
 				{
-					return base.bounds;
+					return new Bounds(transform.position, Vector3.zero);
 				}
 				Bounds local = m_Sprite.bounds;
 				Vector3 c = local.center;

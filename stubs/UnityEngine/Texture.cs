@@ -57,6 +57,10 @@ namespace UnityEngine
 		private Vector2 _pivot;
 		private float _pixelsPerUnit;
 
+		private Sprite()
+		{
+		}
+
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
 		{
 			Sprite s = new Sprite();

@@ -1,10 +1,9 @@
 // Part of the stand-in for the Unity engine: Transform, the position/rotation/scale of a GameObject and its place in the hierarchy.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Vector3 _localPosition;
 		internal Quaternion _localRotation = Quaternion.identity;
@@ -46,19 +45,13 @@ namespace UnityEngine
 			set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 localEulerAngles
 		{
 			get { return _localRotation.eulerAngles; }
 			set { _localRotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 lossyScale
+		internal Vector3 lossyScale
 		{
 			get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
 		}
@@ -99,11 +92,6 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public Transform root
-		{
-			get { return _parent == null ? this : _parent.root; }
-		}
-
 		public int childCount { get { return _children.Count; } }
 
 		public Transform GetChild(int index)
@@ -126,11 +114,6 @@ namespace UnityEngine
 		private static Vector3 DivideScale(Vector3 v, Vector3 scale)
 		{
 			return new Vector3(scale.x == 0f ? 0f : v.x / scale.x, scale.y == 0f ? 0f : v.y / scale.y, scale.z == 0f ? 0f : v.z / scale.z);
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			position += rotation * translation;
 		}
 
 		public void SetParent(Transform parent)
@@ -203,18 +186,6 @@ namespace UnityEngine
 			return t;
 		}
 
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t._parent)
-			{
-				if (t == parent)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
 		public int GetSiblingIndex()
 		{
 			return _parent == null ? EngineLoop.RootIndex(this) : _parent._children.IndexOf(this);
@@ -229,21 +200,6 @@ namespace UnityEngine
 			List<Transform> siblings = _parent._children;
 			siblings.Remove(this);
 			siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
-		public IEnumerator GetEnumerator()
-		{
-			return _children.ToArray().GetEnumerator();
 		}
 	}
 }

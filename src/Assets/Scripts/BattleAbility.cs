@@ -301,7 +301,7 @@ namespace CALNEVEL
             return currentCooldownTime > 0.0f && _player.GetAttributeValue(Attrib.DeepThought) > 0.0f; //Always do a cooldown check (on top of the Deep Thought attrib) to prevent this function from returning true with on-hit Deep Thought procs, etc.
         }
 
-        public static int GetModifiedApCost(Player player, AbilityDef def, bool isDesperationActive)
+        public static int GetModifiedApCost(Player player, AbilityDef def, bool isDesperationActive = false)
         {
             if (def.abilityPoints <= 0)
             {

@@ -1,10 +1,11 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class ItemIdCountPair
 	{
+		public int itemDefId;
+		public int count;
 	}
 }

@@ -1,10 +1,11 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class RydianTradeInst
 	{
+		public int defId;
+		public int remaining;
 	}
 }

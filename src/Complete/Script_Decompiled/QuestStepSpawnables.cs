@@ -1,10 +1,12 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class QuestStepSpawnables
 	{
+		public int questId;
+		public int stepId;
+		public Spawnables spawnables;
 	}
 }

@@ -38,7 +38,7 @@ namespace CALNEVEL
 			ObjectPooling.Despawn(this, CmpGrid.cmpName);
 		}
 
-		public void AddBackgroundFrame(int depth)
+		public void AddBackgroundFrame(int depth = 0)
 		{
 			if (this.frame == null)
 			{

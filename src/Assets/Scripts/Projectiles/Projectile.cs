@@ -726,7 +726,7 @@ namespace CALNEVEL
                 {
                     LootDroplet droplet = activeDroplets[i];
 
-                    if (droplet.state == LootDroplet.State.Available &&
+                    if (droplet.state == LootDropletState.Alive &&
                         Vector2.Distance(droplet.transform.position.Vec2(), boomMidPos) < Game.def.boomerangPickupDistance && droplet.currentDropletDef.currentDropType != LootItemTypes.keyItemDroplet)
                     {
                         droplet.HandlePlayerGotDroplet(playerSource);

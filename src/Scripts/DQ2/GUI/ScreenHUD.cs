@@ -385,7 +385,7 @@ namespace CALNEVEL
 				MetricManager.Submit(MetricType.ReviveSkip);
 
 				// if on skip ui, show x% chance of sad sound and /better/trombone
-				int roll = Random.Range(0, 100);
+				int roll = UnityEngine.Random.Range(0, 100);
 				SoundFXType type = SoundFXType.UiClickNegative;
 				if (roll < 20)
 				{

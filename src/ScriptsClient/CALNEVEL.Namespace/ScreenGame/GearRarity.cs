@@ -1,9 +1,7 @@
-using System;
-using UnityEngine;
-
 namespace CALNEVEL
 {
 	public static class GearRarity
 	{
+		public const Rarity Uncommon = Rarity.Magical;
 	}
 }

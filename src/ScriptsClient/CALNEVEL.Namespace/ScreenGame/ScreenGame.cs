@@ -698,7 +698,7 @@ namespace CALNEVEL {
 							string reason = string.Empty;
 							bool canEquip = gearInst.CanEquip(PlayerManager.CurrentClassInst, out reason);
 							if (canEquip == true) {
-								TipManager.Check(TipType.GearDetails, onlyPeek: false, param: gearInst);
+								TipManager.Check(TipType.GearDetails, context: gearInst);
 								break;
 							}
 						}
@@ -712,7 +712,7 @@ namespace CALNEVEL {
 					var gearInst = equippedGear[i];
 					int goldCost = gearInst.GetUpgradeGoldCost();
 					if (gearInst.CanUpgrade() && PlayerManager.Gold >= goldCost) {
-						TipManager.Check(TipType.GearUpgrading, onlyPeek: false, param: gearInst);
+						TipManager.Check(TipType.GearUpgrading, context: gearInst);
 						break;
 					}
 				}
@@ -725,7 +725,7 @@ namespace CALNEVEL {
 					    var gearInst = equippedGear[i];
 					    int goldCost = gearInst.GetUpgradeGoldCost();
 					    if (gearInst.CanUpgrade() && PlayerManager.Gold >= goldCost) {
-						    TipManager.Check(TipType.GearUpgradingLight, onlyPeek: false, param: gearInst);
+						    TipManager.Check(TipType.GearUpgradingLight, context: gearInst);
 						    break;
 					    }
 				    }
@@ -762,7 +762,7 @@ namespace CALNEVEL {
 				for (int i = 0; i < classes.Count; i++) {
 					var classInst = classes[i];
 					if (classInst.isNew) {
-						TipManager.Check(TipType.ClassesInfo, onlyPeek: false, param: classInst);
+						TipManager.Check(TipType.ClassesInfo, context: classInst);
 						break;
 					}
 				}
@@ -794,7 +794,7 @@ namespace CALNEVEL {
 						bool canPlayerAfford = cost == CurrencyType.Gem ? PlayerManager.Gems >= value : PlayerManager.Gold >= value;
 						bool isMaxed = toolInst.level >= DefManager.toolDataFile.maxToolLevel;
 						if (canPlayerAfford && !isMaxed) {
-							TipManager.Check(TipType.ToolUpgrading, onlyPeek: false, param: toolInst);
+							TipManager.Check(TipType.ToolUpgrading, context: toolInst);
 							break;
 						}
 					}
@@ -815,7 +815,7 @@ namespace CALNEVEL {
 							upgrade.GetCurrencyAndCost(abilityInst.level, out cost, out value);
 							bool canPlayerAfford = cost == CurrencyType.Gem ? PlayerManager.Gems >= value : PlayerManager.Gold >= value;
 							if (canPlayerAfford) {
-								TipManager.Check(TipType.AbilityUpgrading, onlyPeek: false, param: abilityInst);
+								TipManager.Check(TipType.AbilityUpgrading, context: abilityInst);
 								break;
 							}
 						}
@@ -827,7 +827,7 @@ namespace CALNEVEL {
 				if (InnerScreenInventory.instance != null) {
 					PlayerAchievementInst achievementInst;
 					if (PlayerManager.playerAchievements.AreAnyAchievementsReadyToCollect(out achievementInst) == true) {
-						TipManager.Check(TipType.AchievementReady, onlyPeek: false, param: achievementInst);
+						TipManager.Check(TipType.AchievementReady, context: achievementInst);
 					}
 				}
 			}

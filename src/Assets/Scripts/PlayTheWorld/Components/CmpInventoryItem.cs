@@ -701,7 +701,7 @@ namespace CALNEVEL
 							InnerScreenInventory.instance.RefreshUI(false);
 							ShowStarBurst();
 							UI.ShowTextSlamFade(Game.TEXT("ui_common_level").Replace ("{LEVEL}", gear.level.ToString()), 
-								this.ItemIcon_T.position, UILabelColorType.White, fontSizeModifier:1000);
+								this.ItemIcon_T.position, UILabelColorType.White, depth:1000);
 							Audio.PlaySound(SoundFXType.UiAbilityUpgrade, (gear.level * Audio.data.levelUpgradePitchMod));
 						});
 				}
@@ -1067,14 +1067,14 @@ namespace CALNEVEL
                         if (toolInst.level == maxLevel)
                         {
                             Audio.PlaySound(SoundFXType.UiAbilityMaxed);
-                            UI.ShowTextSlamFade(Game.TEXT("ui_common_maxed"), this.ItemIcon_T.position, UILabelColorType.White, fontSizeModifier: 1000);
+                            UI.ShowTextSlamFade(Game.TEXT("ui_common_maxed"), this.ItemIcon_T.position, UILabelColorType.White, depth: 1000);
                             UI.ShowFireworkLine(Bg_UISprite, 15, 0.05f);
                         }
                         else if (toolInst.level < maxLevel)
                         {
                             Audio.PlaySound(SoundFXType.UiAbilityUpgrade, (toolInst.level * Audio.data.levelUpgradePitchMod));
                             UI.ShowTextSlamFade(Game.TEXT("ui_common_level").Replace ("{LEVEL}", toolInst.level.ToString()), 
-                                this.ItemIcon_T.position, UILabelColorType.White, fontSizeModifier:1000);
+                                this.ItemIcon_T.position, UILabelColorType.White, depth:1000);
                         }
 						PlayerManager.playerAchievements.ModProgress(Achieve.NowYoureLearning, 1);
 						flashOnRefresh = true;

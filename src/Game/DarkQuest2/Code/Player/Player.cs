@@ -727,7 +727,7 @@ namespace CALNEVEL
 			StartCoroutine(PlayAnimForTimeCR(time, Player.ANIM_loading_dance, onFinished));
 		}
 
-		public Coroutine PlayAnimForTime(float time, string animationName, System.Action onFinished)
+		public Coroutine PlayAnimForTime(float time, string animationName, System.Action onFinished = null)
 		{
 			return StartCoroutine(PlayAnimForTimeCR(time, animationName, onFinished));
 		}

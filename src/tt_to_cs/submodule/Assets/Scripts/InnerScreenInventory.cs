@@ -397,7 +397,7 @@ namespace CALNEVEL {
 			var items = PlayerManager.GetInventoryForType(selectedInventoryType, PlayerManager.CurrentClassInst);
 
 
-			cmpInventoryItems.Fill(items, parentT: InventoryGrid_T, parentGridUI: InventoryGrid_UIGrid, parentScrollView: InventoryScroll_UIScrollView, parentScrollBar: InventoryScrollBar_UIScrollBar);
+			cmpInventoryItems.Fill(items, p: InventoryGrid_T, grid: InventoryGrid_UIGrid, sv: InventoryScroll_UIScrollView, sb: InventoryScrollBar_UIScrollBar);
 			FlashCurrentItems();
 		}
 		

@@ -238,7 +238,7 @@ namespace CALNEVEL {
 			}
 		}
 	
-		public void AddOrbitingArmor(OrbitingArmorType armorType, int level, GenEffectType genEffectType, float totalHPArmor, int totalArmorCount, bool fromWeaponSpecial,
+		public void AddOrbitingArmor(OrbitingArmorType armorType, int level, GenEffectType genEffectType, float totalHPArmor, int totalArmorCount, bool fromWeaponSpecial = false,
 			int revolutions = -1, float startRadius = 0.25f, float finalRadius = 1f)
 		{
 			switch (armorType)

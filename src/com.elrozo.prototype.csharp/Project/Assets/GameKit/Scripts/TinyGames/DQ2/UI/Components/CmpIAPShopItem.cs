@@ -516,8 +516,8 @@ namespace CALNEVEL
                 BgBacking_TinyButton.clickCallback = () => 
                 {
                     UI.ShowGearDetailsPopup(this.shopItem as GearInstance, 
-                        PlayerManager.CurrentClassInst, showConfirm: false, showSellingValue: false, showEquippedGearComparison: false, showingForIAPShop: true, 
-                        purchaseCallback: PurchaseGear);
+                        PlayerManager.CurrentClassInst, showSell: false, showReroll: false, showUpgrade: false, showBuyButton: true, 
+                        onBuyCallback: PurchaseGear);
                 };
             }
             else if ( this.shopItem as IAPShopChestInst != null )

@@ -1,0 +1,11 @@
+using System;
+
+namespace CALNEVEL
+{
+	[Serializable]
+	public class EndRushResponse : BaseServerResponse
+	{
+		public bool success;
+		public int freePlayTimestampUnix;
+	}
+}

@@ -1,0 +1,8 @@
+namespace CALNEVEL
+{
+	public enum SocialMediaPlatform
+	{
+		Facebook,
+		Twitter
+	}
+}

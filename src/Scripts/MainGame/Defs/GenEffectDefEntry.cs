@@ -1,0 +1,11 @@
+using System;
+
+namespace CALNEVEL
+{
+    [Serializable]
+    public class GenEffectDefEntry
+    {
+        public GenEffectType type;
+        public GenEffectDef def;
+    }
+}
