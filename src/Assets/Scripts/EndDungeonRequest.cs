@@ -1,10 +1,13 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class EndDungeonRequest : AuthenticatedServerRequest
 	{
+		public static bool inRequest = false;
+		public int dungeonDefId;
+		public int runTimeInMiliseconds;
+		public bool completed;
 	}
 }

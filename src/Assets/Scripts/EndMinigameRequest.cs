@@ -1,10 +1,11 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class EndMinigameRequest : AuthenticatedServerRequest
 	{
+		public int minigameDefId;
+		public int score;
 	}
 }

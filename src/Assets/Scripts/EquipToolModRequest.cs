@@ -1,10 +1,11 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class EquipToolModRequest : AuthenticatedServerRequest
 	{
+		public int toolDefId;
+		public int toolModDefId;
 	}
 }

@@ -149,7 +149,7 @@ namespace CALNEVEL
 
 			if (playerData.emberPrint != null && playerData.emberPrint.startingNodeId != -1)
 			{
-				emberPrint = EmberPrint.GetClone(playerData.emberPrint);
+				emberPrint = Emberprint.GetClone(playerData.emberPrint);
 			}
 			else
 			{
@@ -2751,7 +2751,7 @@ namespace CALNEVEL
 		public static MonsterMastery monsterMastery;
 		public static PlayerAchievements playerAchievements;
 		public static KeyItems keyItems;
-		public static EmberPrint emberPrint;
+		public static Emberprint emberPrint;
 		public static PlayerBanners playerBanners;
 
 		public static AreaData areaData;

@@ -1,10 +1,13 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class SpeedUpUnlockDungeonResponse : BaseServerResponse
 	{
+		public bool success;
+		public bool purchasedSpeedUp;
+		public long newGemBalance;
+		public int openedAfterUnixTimestamp;
 	}
 }

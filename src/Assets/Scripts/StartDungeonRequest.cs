@@ -1,10 +1,11 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class StartDungeonRequest : AuthenticatedServerRequest
 	{
+		public int dungeonDefId;
+		public bool foundNaturally;
 	}
 }

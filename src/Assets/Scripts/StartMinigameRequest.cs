@@ -1,10 +1,10 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class StartMinigameRequest : AuthenticatedServerRequest
 	{
+		public int minigameDefId;
 	}
 }

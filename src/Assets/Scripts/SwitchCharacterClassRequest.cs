@@ -1,10 +1,10 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class SwitchCharacterClassRequest : AuthenticatedServerRequest
 	{
+		public int classDefId;
 	}
 }

@@ -1,10 +1,12 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class SwitchCharacterClassResponse : BaseServerResponse
 	{
+		public bool success;
+		public int newSelectedClass;
+		public bool removedEmberprint;
 	}
 }

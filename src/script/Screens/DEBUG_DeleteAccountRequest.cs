@@ -1,10 +1,12 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class DEBUG_DeleteAccountRequest : AuthenticatedServerRequest
 	{
+		public PlatformType platformType;
+		public string platformId;
+		public bool deleteOldData;
 	}
 }

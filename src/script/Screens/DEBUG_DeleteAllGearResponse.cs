@@ -1,10 +1,10 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class DEBUG_DeleteAllGearResponse : BaseServerResponse
 	{
+		public bool success;
 	}
 }

@@ -1,10 +1,10 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class DEBUG_GiveAllGearResponse : BaseServerResponse
 	{
+		public bool success;
 	}
 }

@@ -1,10 +1,12 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class DEBUG_GiveGearRequest : AuthenticatedServerRequest
 	{
+		public int gearDefId;
+		public int rarity;
+		public int level;
 	}
 }

@@ -1,10 +1,11 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class DEBUG_GiveItemRequest : AuthenticatedServerRequest
 	{
+		public int itemDefId;
+		public int count;
 	}
 }

@@ -1,10 +1,12 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class DEBUG_LinkAccountRequest : AuthenticatedServerRequest
 	{
+		public PlatformType platformType;
+		public string platformId;
+		public int newPlayerId;
 	}
 }

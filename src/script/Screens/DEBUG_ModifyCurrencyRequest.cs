@@ -1,10 +1,13 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class DEBUG_ModifyCurrencyRequest : AuthenticatedServerRequest
 	{
+		public int goldToAdd;
+		public bool zeroGold;
+		public int gemsToAdd;
+		public bool zeroGems;
 	}
 }

@@ -1,10 +1,11 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class DEBUG_ModifyCurrencyResponse : BaseServerResponse
 	{
+		public long serverGoldBalance;
+		public long serverGemBalance;
 	}
 }

@@ -1,10 +1,11 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class OutpostSyncRequest : AuthenticatedServerRequest
 	{
+		public long[] securedGearIds;
+		public long[] securedChestIds;
 	}
 }

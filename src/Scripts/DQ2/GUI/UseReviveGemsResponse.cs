@@ -1,10 +1,11 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class UseReviveGemsResponse : BaseServerResponse
 	{
+		public bool success;
+		public long newGemBalance;
 	}
 }

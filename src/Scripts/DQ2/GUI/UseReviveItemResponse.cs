@@ -1,10 +1,10 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class UseReviveItemResponse : BaseServerResponse
 	{
+		public bool success;
 	}
 }

@@ -12,6 +12,8 @@ namespace CALNEVEL
 
 		static readonly string[] CLIP_KEYS = { "startAnim", "idleAnim", "endAnim" };
 
+		public GenEffectType type;
+
 		[Header("Animation")]
 		public TinyAnimationClip startClip;
 		public TinyAnimationClip idleClip;

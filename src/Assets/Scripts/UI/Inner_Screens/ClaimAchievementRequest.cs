@@ -1,10 +1,11 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class ClaimAchievementRequest : AuthenticatedServerRequest
 	{
+		public int achieveId;
+		public int rewardedLevel;
 	}
 }

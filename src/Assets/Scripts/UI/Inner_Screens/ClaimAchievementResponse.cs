@@ -1,10 +1,13 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class ClaimAchievementResponse : BaseServerResponse
 	{
+		public bool success;
+		public int achieveId;
+		public int newRewardedLevel;
+		public long gemBalance;
 	}
 }

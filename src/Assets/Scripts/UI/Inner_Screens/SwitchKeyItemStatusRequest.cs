@@ -1,10 +1,11 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class SwitchKeyItemStatusRequest : AuthenticatedServerRequest
 	{
+		public int keyItemId;
+		public int newStatus;
 	}
 }

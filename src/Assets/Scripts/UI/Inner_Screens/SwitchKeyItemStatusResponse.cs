@@ -1,10 +1,12 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class SwitchKeyItemStatusResponse : BaseServerResponse
 	{
+		public bool success;
+		public int keyItemId;
+		public int newStatus;
 	}
 }

@@ -15,6 +15,8 @@ namespace PRIDALIN
 		public bool flipY;
 		public Vector2 offset;
 		public float alpha;
+		public float colliderRadius;
+		public Vector2 colliderOffset;
 		public SoundFXType soundEffect;
 		public CameraShakeType camShakeType;
 		public TinyAnimationFrameData enterData;

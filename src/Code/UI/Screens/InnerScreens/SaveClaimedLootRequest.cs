@@ -1,10 +1,11 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class SaveClaimedLootRequest : AuthenticatedServerRequest
 	{
+		public long[] claimedGearIds;
+		public long[] claimedChestIds;
 	}
 }

@@ -1,10 +1,12 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class SaveClaimedLootResponse : BaseServerResponse
 	{
+		public bool success;
+		public GearInstance[] newGear;
+		public ChestInst[] newChests;
 	}
 }

@@ -1,10 +1,10 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class SaveRewardGearRequest : AuthenticatedServerRequest
 	{
+		public long[] rewardGearIds;
 	}
 }

@@ -1,10 +1,11 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class SaveRewardGearResponse : BaseServerResponse
 	{
+		public bool success;
+		public GearInstance[] newGear;
 	}
 }

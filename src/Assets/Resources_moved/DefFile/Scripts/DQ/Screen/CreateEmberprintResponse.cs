@@ -1,10 +1,11 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class CreateEmberprintResponse : BaseServerResponse
 	{
+		public bool success;
+		public int startingNodeId;
 	}
 }

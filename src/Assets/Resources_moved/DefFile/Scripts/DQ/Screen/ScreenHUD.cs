@@ -528,7 +528,7 @@ namespace CALNEVEL
 			MapNodeDef node = Map.CurrentMap.GetMapNode(outpostId);
 			if (node != null && node.nodeType == MapNodeType.Outpost)
 			{
-				PlayerManager.emberPrint = new EmberPrint
+				PlayerManager.emberPrint = new Emberprint
 				{
 					startingNodeId = outpostId,
 					loopCount = Game.currentStats.loopCount,
