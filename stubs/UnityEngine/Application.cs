@@ -15,9 +15,9 @@ namespace UnityEngine
 		// The stand-in never runs short of memory, so nothing raises it.
 		public static event LowMemoryCallback lowMemory;
 
-		// The stand-in runs like the editor on a desktop: the game takes its editor code paths.
-		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsEditor; } }
-		public static bool isEditor { get { return true; } }
+		// The device the stand-in plays, EngineLoop.platform (a phone unless set otherwise); the editors take the game's editor code paths.
+		public static RuntimePlatform platform { get { return EngineLoop.platform; } }
+		public static bool isEditor { get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor; } }
 		public static bool isPlaying { get { return true; } }
 		public static string identifier { get { return "com.dradalio.dq2"; } }
 		public static int targetFrameRate { get; set; } = -1;

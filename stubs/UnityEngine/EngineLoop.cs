@@ -17,6 +17,9 @@ namespace UnityEngine
 		// Set by Application.Quit; the host stops running frames when it turns true.
 		public static bool quitRequested { get; internal set; }
 
+		// The platform behind Application.platform and Application.isEditor: the phone the game is made for.
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+
 		// Folder behind Application.persistentDataPath; null = <user's local data folder>/<Application.identifier>.
 		public static string persistentDataPath { get; set; }
 
@@ -71,6 +74,12 @@ namespace UnityEngine
 			{
 				RunFrame(deltaTime);
 			}
+		}
+
+		// The objects now in the scene, in the order they came in (the host looks among them for what the player taps).
+		public static GameObject[] SceneObjects()
+		{
+			return sceneObjects.FindAll(go => !go._destroyed).ToArray();
 		}
 
 		// Destroys every scene object (OnDisable/OnDestroy run) and resets the clock, the random seed, the quit flag

@@ -15,6 +15,7 @@
 //    of the prefab's root.
 //  * ScriptableObject, "<path>.asset.json": the values of its fields, same rules; its type is the "type" key
 //    ("Namespace.TypeName") or else the requested type.
+//  * TextAsset, "<path>.txt": its text.
 // Anything else (sprites, textures) is not there: Load returns null, as the engine does for a missing asset.
 using System;
 using System.Collections.Generic;
@@ -33,10 +34,21 @@ namespace UnityEngine
 		public Object asset { get; internal set; }
 	}
 
+	public class TextAsset : Object
+	{
+		public TextAsset(string text)
+		{
+			this.text = text;
+		}
+
+		public string text { get; private set; }
+	}
+
 	public sealed class Resources
 	{
 		private const string PrefabExtension = ".prefab.json";
 		private const string AssetExtension = ".asset.json";
+		private const string TextExtension = ".txt";
 
 		private static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
 		private static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
@@ -155,6 +167,14 @@ namespace UnityEngine
 			if (asset == null && (anyType || typeof(ScriptableObject).IsAssignableFrom(type)))
 			{
 				asset = LoadScriptableObject(path, type);
+			}
+			if (asset == null && (anyType || type == typeof(TextAsset)))
+			{
+				string file = FindFile(path, TextExtension);
+				if (file != null)
+				{
+					asset = new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
+				}
 			}
 			GameObject go = asset as GameObject;
 			if (go != null && !anyType && type != typeof(GameObject))

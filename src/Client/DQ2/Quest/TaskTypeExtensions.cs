@@ -14,5 +14,20 @@ namespace CALNEVEL
 					return false;
 			}
 		}
+
+		public static bool SupportsCount(this TaskType type)
+		{
+			switch (type)
+			{
+				case TaskType.DefeatMonsters:
+				case TaskType.LevelInClass:
+				case TaskType.ScoreInMinigame:
+				case TaskType.FishingScore:
+				case TaskType.CompleteDungeon:
+					return true;
+				default:
+					return false;
+			}
+		}
 	}
 }
