@@ -1,4 +1,5 @@
-// Part of the stand-in for the Unity engine: AndroidJavaClass; there is no Java VM outside Android, so calls fail as in the engine.
+// Part of the stand-in for the Unity engine: AndroidJavaClass. The device's Java plugins are not here, so a call
+// does nothing and answers the type's default.
 using System;
 
 namespace UnityEngine
@@ -14,22 +15,16 @@ namespace UnityEngine
 
 		public void CallStatic(string methodName, params object[] args)
 		{
-			throw NoJavaVM(methodName);
 		}
 
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
 		{
-			throw NoJavaVM(methodName);
+			return default(ReturnType);
 		}
 
 		// The engine releases the Java reference here; the stand-in never holds one.
 		public void Dispose()
 		{
-		}
-
-		private Exception NoJavaVM(string methodName)
-		{
-			return new PlatformNotSupportedException("AndroidJavaClass " + _className + "." + methodName + ": no Java VM on this platform.");
 		}
 	}
 }

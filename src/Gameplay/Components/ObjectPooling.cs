@@ -32,7 +32,7 @@ namespace CALNEVEL
                     {
                         // Due to bugs in Unity, we sometimes have to leak a component as it seems to be already deleted at this point, but still count as not null.
                         // Log the leak, let it deallocate (just by dropping from queue, causing GC) and retry to spawn another component.
-                        Game.Log("Trying to spawn non-existent component from object pool", Game.LogType.Warning);
+                        Game.Log("Trying to spawn non-existent component from object pool", LogType.Warning);
                         return Spawn(prefab, pos, rot);
                     }
                     else

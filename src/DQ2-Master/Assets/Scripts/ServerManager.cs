@@ -308,7 +308,7 @@ namespace CALNEVEL
             _setNewVersionTimeCallback = setNewVersionTimeCallback;
             _bannedCallback = bannedCallback;
 
-            baseUrl = "https://game.example";
+            baseUrl = Environment.GetEnvironmentVariable("CALNEVEL_SERVER_URL") ?? "https://game.example";
 
             versionedUrl = baseUrl + "/v1.5.4";
 

@@ -237,7 +237,7 @@ namespace CALNEVEL
         private void OnPlayerBlocked()
         {
             if (currentState != null && !currentState.canBeBlocked) return;
-            Game.CameraController.TinyScreenShake();
+            CameraController.TinyScreenShake();
             SetStateToSpecific(STUNNED_ID);
         }
         #endregion
@@ -291,7 +291,7 @@ namespace CALNEVEL
             yield return PlayAnim(DEATH);
             monster.PlayPaletteAnim(Def.animPaletteDefs.redYellowAnim, -1);
             yield return new WaitUntil(0.2f, Game.NotPaused);
-            StartCR(Game.SpawnGeneffectsInRadiusCR(GenEffectType.PerkExplosion, monster.BodyPos, 3.2f, 4f, 0.2f, 0.2f, Game.MediumScreenShake));
+            StartCR(Game.SpawnGeneffectsInRadiusCR(GenEffectType.PerkExplosion, monster.BodyPos, 3.2f, 4f, 0.2f, 0.2f, MediumScreenShake));
             yield return new WaitUntil(0.4f, Game.NotPaused);
             yield return monster.spriteRenderer.Fade(1f, 0f, 4f, null, 0f, null);
             monster.tinyAnimator.Stop();
@@ -341,7 +341,7 @@ namespace CALNEVEL
         public void SpawnAcidCloud()
         {
             Vector2 start = monster.Position.AddOffset(data.acidCloudPos);
-            Vector2 dest = start.SetY(Game.CameraController.worldBounds.min.y - 2f);
+            Vector2 dest = start.SetY(CameraController.worldBounds.min.y - 2f);
             acidClouds.Add(new MovingHazard(data.cloudArgs, null, start, dest, new StatusEffect(StatusEffectType.BasiliskAcid, this, monster.level, false)));
         }
 

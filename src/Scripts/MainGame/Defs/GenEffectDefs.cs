@@ -6,6 +6,7 @@ namespace CALNEVEL
     [CreateAssetMenu(fileName = "GenEffectDefs", menuName = "DQ2/Defs/GenEffectDefs")]
     public class GenEffectDefs : TinyData
     {
+        public GenEffect genEffectPrefab;
         public GenEffectDefEntry[] data;
 
         private Dictionary<GenEffectType, GenEffectDef> _genEffectDefs;

@@ -5,6 +5,7 @@ namespace CALNEVEL
     [Serializable]
     public class MonsterRangeAttackData
     {
+        public EnemyProjectileType projectileType;
         public float apCostPerUse;
         public float rangedAttackRate;
         public bool randomizeAttackRate;

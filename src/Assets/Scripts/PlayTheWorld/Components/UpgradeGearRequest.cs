@@ -1,0 +1,11 @@
+using System;
+
+namespace CALNEVEL
+{
+	// raises a gear's level by one for gold
+	[Serializable]
+	public class UpgradeGearRequest : AuthenticatedServerRequest
+	{
+		public long gearId;
+	}
+}

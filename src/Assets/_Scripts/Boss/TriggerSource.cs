@@ -1,0 +1,9 @@
+namespace CALNEVEL
+{
+	// where a battle trigger was registered from
+	public enum TriggerSource
+	{
+		None = 0,
+		GearPerk
+	}
+}

@@ -1,0 +1,10 @@
+namespace CALNEVEL
+{
+	public enum TrunkState
+	{
+		Idle = 0,
+		Opening,
+		CanRecieveItems,
+		Closed
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace CALNEVEL
+{
+	[Serializable]
+	public class PurchaseGearInventoryRowRequest : AuthenticatedServerRequest
+	{
+		public int rowIndex;
+	}
+}

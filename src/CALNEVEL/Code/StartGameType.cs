@@ -1,0 +1,8 @@
+namespace CALNEVEL
+{
+	public enum StartGameType
+	{
+		Adventure = 0,
+		Rush
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace CALNEVEL
+{
+	[Serializable]
+	public class SyncBattleStateRequest : AuthenticatedServerRequest
+	{
+		public long battleId;
+		public int classDefId;
+		public int level;
+		public float xp;
+		public long gold;
+		public ItemIdCountPair[] usedItems;
+	}
+}

@@ -1,0 +1,10 @@
+namespace CALNEVEL
+{
+	public enum TriggerActionConditionType
+	{
+		Container = 0,
+		LimitedTimeInterval,
+		EnemiesOnScreen,
+		Source
+	}
+}

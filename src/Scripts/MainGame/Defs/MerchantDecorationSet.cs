@@ -1,0 +1,11 @@
+using System;
+
+namespace CALNEVEL
+{
+    [Serializable]
+    public class MerchantDecorationSet
+    {
+        public int id;
+        public MerchantDecoration[] decorations;
+    }
+}
