@@ -45,6 +45,20 @@ namespace UnityEngine
 			return RayHits(origin, direction, distance, layerMask).ToArray();
 		}
 
+		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
+		{
+			foreach (Collider2D c in Live(layerMask))
+			{
+				bool inside;
+				c.ClosestPoint(point, out inside);
+				if (inside)
+				{
+					return c;
+				}
+			}
+			return null;
+		}
+
 		public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers)
 		{
 			int count = 0;

@@ -115,6 +115,12 @@ namespace UnityEngine
 			}
 		}
 
+		// The engine frees the assets nothing references; the stand-in's cache holds only what the game loaded.
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			return new AsyncOperation { isDone = true };
+		}
+
 		internal static void ClearCache()
 		{
 			_cache.Clear();

@@ -1308,7 +1308,7 @@ namespace CALNEVEL
                             damageType = DamageType.Light,
                             minimumRadius = attributeValue5,
                             maximumRadius = attributeValue5
-                        }, 1f, (Action)null);
+                        }, 1f, (Action<Monster>)null);
                     }
                 }
                 if (player == Game.player)

@@ -7,6 +7,22 @@ namespace CALNEVEL
 		public GameObject gameObject;
 		public Transform transform;
 
+		public string name
+		{
+			get { return gameObject.name; }
+			set { gameObject.name = value; }
+		}
+
+		public T GetComponent<T>()
+		{
+			return gameObject.GetComponent<T>();
+		}
+
+		public T[] GetComponentsInChildren<T>()
+		{
+			return gameObject.GetComponentsInChildren<T>();
+		}
+
 		public void Spawn()
 		{
 			this.gameObject = new GameObject();

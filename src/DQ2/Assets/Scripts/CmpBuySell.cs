@@ -249,7 +249,7 @@ namespace CALNEVEL
 
 		public static CmpBuySell Spawn(Transform parent,Vector3 pos)
 		{
-			CmpBuySell cmp = UIComponents.ObjFromPrefab(ref prefab, CMP_NAME, parent) as CmpBuySell;
+			CmpBuySell cmp = UIComponents.ObjFromPrefab<CmpBuySell>(ref prefab, CMP_NAME, parent) as CmpBuySell;
 
 			if (!cmp.instafound)
 			{

@@ -428,7 +428,7 @@ namespace CALNEVEL
         //  anim call: bite
         public void DoDamage()
         {
-            Game.DamagePlayersInRadius(monster.AttackPos, monster.monsterDef.offsets.attackRadius, monster, GetDamageData(), onPlayerBlocked: OnPlayerBlocked);
+            Game.DamagePlayersInRadius(monster.AttackPos, monster.monsterDef.offsets.attackRadius, monster, GetDamageData(), playerBlocked: OnPlayerBlocked);
         }
 
         //  anim call: tongue start

@@ -24,6 +24,11 @@ namespace CALNEVEL
 			return new Vector3(v.x, y, v.z);
 		}
 
+		public static Vector3 SetXY(this Vector3 v, float x, float y)
+		{
+			return new Vector3(x, y, v.z);
+		}
+
 		public static Vector3 SetZ(this Vector3 v, float z)
 		{
 			return new Vector3(v.x, v.y, z);

@@ -39,7 +39,7 @@ namespace CALNEVEL
 
 		public static CmpKeyItemRequired Spawn(Transform parent)
 		{
-			var cmp = UIComponents.ObjFromPrefab(ref prefab, CMP_NAME, parent) as CmpKeyItemRequired;
+			var cmp = UIComponents.ObjFromPrefab<CmpKeyItemRequired>(ref prefab, CMP_NAME, parent) as CmpKeyItemRequired;
 			if (!cmp.instafound)
 			{
 				cmp.Instafind();

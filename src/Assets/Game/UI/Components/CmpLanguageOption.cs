@@ -46,7 +46,7 @@ namespace CALNEVEL
 
 		public static CmpLanguageOption Spawn(Transform parent)
 		{
-			var cmp = UIComponents.ObjFromPrefab(ref prefab, CMP_NAME, parent) as CmpLanguageOption;
+			var cmp = UIComponents.ObjFromPrefab<CmpLanguageOption>(ref prefab, CMP_NAME, parent) as CmpLanguageOption;
 			if (!cmp.instafound)
 			{
 				cmp.Instafind();

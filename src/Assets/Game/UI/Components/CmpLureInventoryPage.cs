@@ -28,7 +28,7 @@ namespace CALNEVEL
 
 		public static CmpLureInventoryPage Spawn(Transform parent)
 		{
-			var cmp = UIComponents.ObjFromPrefab(ref prefab, CMP_NAME, parent) as CmpLureInventoryPage;
+			var cmp = UIComponents.ObjFromPrefab<CmpLureInventoryPage>(ref prefab, CMP_NAME, parent) as CmpLureInventoryPage;
 			if (!cmp.instafound)
 			{
 				cmp.Instafind();

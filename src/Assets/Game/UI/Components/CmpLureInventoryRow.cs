@@ -29,7 +29,7 @@ namespace CALNEVEL
 
 		public static CmpLureInventoryRow Spawn(Transform parent)
 		{
-			var cmp = UIComponents.ObjFromPrefab(ref prefab, CMP_NAME, parent) as CmpLureInventoryRow;
+			var cmp = UIComponents.ObjFromPrefab<CmpLureInventoryRow>(ref prefab, CMP_NAME, parent) as CmpLureInventoryRow;
 			if (!cmp.instafound)
 			{
 				cmp.Instafind();

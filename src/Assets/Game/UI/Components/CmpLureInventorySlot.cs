@@ -84,7 +84,7 @@ namespace CALNEVEL
 
 		public static CmpLureInventorySlot Spawn(Transform parent)
 		{
-			var cmp = UIComponents.ObjFromPrefab(ref prefab, CMP_NAME, parent) as CmpLureInventorySlot;
+			var cmp = UIComponents.ObjFromPrefab<CmpLureInventorySlot>(ref prefab, CMP_NAME, parent) as CmpLureInventorySlot;
 			if (!cmp.instafound)
 			{
 				cmp.Instafind();

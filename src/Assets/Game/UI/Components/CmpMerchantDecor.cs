@@ -28,7 +28,7 @@ namespace CALNEVEL
 
 		public static CmpMerchantDecor Spawn(Transform parent)
 		{
-			var cmp = UIComponents.ObjFromPrefab(ref prefab, CMP_NAME, parent) as CmpMerchantDecor;
+			var cmp = UIComponents.ObjFromPrefab<CmpMerchantDecor>(ref prefab, CMP_NAME, parent) as CmpMerchantDecor;
 			if (!cmp.instafound)
 			{
 				cmp.Instafind();

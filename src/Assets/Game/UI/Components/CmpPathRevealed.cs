@@ -42,7 +42,7 @@ namespace CALNEVEL
 
 		public static CmpPathRevealed Spawn(Transform parent)
 		{
-			var cmp = UIComponents.ObjFromPrefab(ref prefab, CMP_NAME, parent) as CmpPathRevealed;
+			var cmp = UIComponents.ObjFromPrefab<CmpPathRevealed>(ref prefab, CMP_NAME, parent) as CmpPathRevealed;
 			if (!cmp.instafound)
 			{
 				cmp.Instafind();
