@@ -363,11 +363,11 @@ namespace CALNEVEL
         public void PlayPhaseAnim(TinyAnimator animator, SpriteRenderer renderer,int phase)
         {
             TinyAnimationClip clip;
-            if (animator.PlayAnimationName(SpecialAttackAnimRefs.AnimIntroName(phase), out clip, loop: true))
+            if (animator.PlayAnimationName(SpecialAttackAnimRefs.AnimIntroName(phase), out clip, forcePlay: true))
             {
-                animator.onFinished = () => { animator.PlayAnimationName(SpecialAttackAnimRefs.AnimLoopName(phase), out clip, loop: true); };
+                animator.onFinished = () => { animator.PlayAnimationName(SpecialAttackAnimRefs.AnimLoopName(phase), out clip, forcePlay: true); };
             }
-            else if (!animator.PlayAnimationName(SpecialAttackAnimRefs.AnimLoopName(phase), out clip, loop: true))
+            else if (!animator.PlayAnimationName(SpecialAttackAnimRefs.AnimLoopName(phase), out clip, forcePlay: true))
             {
                 animator.clip = null;
                 renderer.sprite = null;

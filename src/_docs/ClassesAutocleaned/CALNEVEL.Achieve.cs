@@ -39,6 +39,7 @@ namespace CALNEVEL
 		PayRespect,
 		FishFighter,
 		NoTimetoExplain,
-		COUNT
+		COUNT,
+		Patience
 	}
 }

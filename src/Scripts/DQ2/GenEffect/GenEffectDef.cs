@@ -68,6 +68,11 @@ namespace CALNEVEL
 		public string[] clipAnimationKeys { get { return CLIP_KEYS; } }
 		public TinyAnimationClip[] clipAnimations { get { return new TinyAnimationClip[] { startClip, idleClip, endClip }; } }
 
+		public bool HasDirectionalClips()
+		{
+			return directionalClips != null && directionalClips.Length > 0;
+		}
+
 		public TinyAnimationClip GetDirectionalClip(GenEffectDirection direction)
 		{
 			if (directionalClips != null && directionalClips.IndexInRange((int)direction))

@@ -997,7 +997,7 @@ namespace CALNEVEL
         /// transition or not, this is a function where you support shopId and transition bool, then we load from the server to get the
         /// shops content, then we navigate
         /// </summary>
-        public static void ShowMerchant(int defId, bool transition, Action callback = null)
+        public static void ShowMerchant(int defId, bool transition = true, Action callback = null)
         {
             OpenMerchantRequest req = new OpenMerchantRequest
             {
