@@ -540,7 +540,7 @@ namespace CALNEVEL
 	{
 		public enum TutorialActionType
 		{ 
-			None = 0, TapLeft,TapRight,Charge,Swap,SwapLeft,
+			None = 0, TapLeft,TapRight,Charge,Swap,SwapLeft,GoblinQueenFeetLeftLane,GoblinQueenFeetRightLane,
 			
 		}
 		public TutorialActionType tutorialAction;

@@ -9,6 +9,7 @@ namespace CALNEVEL
         SwitchingLanes,
         Block,
         RidingMinecart,
-        TutorialDying
+        TutorialDying,
+        Normal = Alive
     }
 }

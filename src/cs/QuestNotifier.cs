@@ -9,6 +9,7 @@ namespace CALNEVEL
         TrimlyTownSquare,
         BlacksmithDashTown,
         SnuxFoggyBog,
-        COUNT
+        COUNT,
+        Off = None
     }
 }

@@ -110,7 +110,7 @@ namespace GameServer
 
 		// A new player: GlobalPlayerData's starting gold, gems and class, wearing its starting weapon and armor, with the
 		// first wallet.
-		static JObject NewPlayerData(int playerId, JObject looks)
+		public static JObject NewPlayerData(int playerId, JObject looks)
 		{
 			JObject global = Server.defs.File("GlobalPlayerData");
 			JObject start = global["startingPlayerData"] as JObject ?? new JObject();
@@ -172,6 +172,7 @@ namespace GameServer
 		{
 			string token = Guid.NewGuid().ToString("N");
 			player["authToken"] = token;
+			Social.DeliverMail(player);
 			response["newAuthToken"] = token;
 			response["playerData"] = player["playerData"];
 			return response;

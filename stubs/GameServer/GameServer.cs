@@ -7,7 +7,7 @@
 //
 //   --port     0 (the default) takes a free port; the first line written is the server's address
 //   --state    the folder of players.json (default: the folder of this program)
-//   --data     the folder of the def files, one <Name>.json each, served in data.tar (default: stubs/GameServer/data)
+//   --data     the folder of the def files, one <Name>.json each, served in data.tar (default: src/DefFiles, the def files the game ships)
 //   --version  the client version served (default: 1.5.4, the version ServerManager sends)
 using System;
 using System.Collections.Generic;
@@ -72,6 +72,12 @@ namespace GameServer
 			defs = new Defs(data ?? DefaultDataFolder());
 			Accounts.Register();
 			Play.Register();
+			PlayerCalls.Register();
+			Battle.Register();
+			Activities.Register();
+			Social.Register();
+			Shop.Register();
+			DebugCalls.Register();
 
 			if (port == 0)
 			{
@@ -107,7 +113,7 @@ namespace GameServer
 			{
 				if (File.Exists(Path.Combine(dir.FullName, "GameServer.csproj")))
 				{
-					return Path.Combine(dir.FullName, "data");
+					return Path.GetFullPath(Path.Combine(dir.FullName, "..", "..", "src", "DefFiles"));
 				}
 			}
 			return Path.Combine(Directory.GetCurrentDirectory(), "data");

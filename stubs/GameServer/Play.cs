@@ -26,7 +26,7 @@ namespace GameServer
 		const int MERCHANT_RESTOCK_SECONDS = 60 * 60;
 		const int MERCHANT_GEAR_COUNT = 5;
 
-		static readonly Random _random = new Random();
+		public static readonly Random random = new Random();
 
 		public static void Register()
 		{
@@ -43,12 +43,12 @@ namespace GameServer
 			Server.authenticated["DungeonService.SpeedUpUnlocking"] = SpeedUpDungeon;
 		}
 
-		static JObject Result(bool success)
+		public static JObject Result(bool success)
 		{
 			return new JObject { ["success"] = success };
 		}
 
-		static JArray Array(JObject data, string field)
+		public static JArray Array(JObject data, string field)
 		{
 			JArray array = data[field] as JArray;
 			if (array == null)
@@ -59,7 +59,7 @@ namespace GameServer
 			return array;
 		}
 
-		static JObject Object(JObject data, string field)
+		public static JObject Object(JObject data, string field)
 		{
 			JObject o = data[field] as JObject;
 			if (o == null)
@@ -70,7 +70,7 @@ namespace GameServer
 			return o;
 		}
 
-		static JObject FindIn(JArray array, string field, long value)
+		public static JObject FindIn(JArray array, string field, long value)
 		{
 			return array.Children<JObject>().FirstOrDefault(o => ((long?)o[field] ?? 0) == value);
 		}
@@ -92,8 +92,9 @@ namespace GameServer
 			};
 		}
 
-		// Gear of a def, at the level clamped to the def's range, its perks rolled as the def's perk types say.
-		public static JObject NewGear(int gearDefId, int level)
+		// Gear of a def, at the level clamped to the def's range, of the def's rarity unless another is given, its perks
+		// rolled as the def's perk types say.
+		public static JObject NewGear(int gearDefId, int level, int rarity = -1)
 		{
 			JObject def = Server.defs.Find("GearDefs", "gearDefs", "id", gearDefId);
 			if (def == null)
@@ -106,29 +107,27 @@ namespace GameServer
 			{
 				["id"] = Server.store.Next("lastGearId"),
 				["gearDefId"] = gearDefId,
-				["rarity"] = (int?)def["rarity"] ?? 0,
+				["rarity"] = rarity >= 0 ? rarity : (int?)def["rarity"] ?? 0,
 				["level"] = Math.Max(level, 1),
 				["upgradeLevel"] = 0,
-				["randomRoll"] = _random.Next(0, 101),
+				["randomRoll"] = random.Next(0, 101),
 				["createdAtUnixTime"] = Server.Now,
 				["savedToInventory"] = true
 			};
 			for (int i = 1; i <= 3; i++)
 			{
-				gear["perk" + i + "DefId"] = Perk((int?)def["perkType" + i] ?? -1, def);
+				gear["perk" + i + "DefId"] = Perk((int?)def["perkType" + i] ?? -1, (int)gear["rarity"], (int?)def["subtype"] ?? 0);
 			}
 			return gear;
 		}
 
 		// GearPerkDef: -1 none, -2 random of the gear's rarity or lower, -3..-6 random Magical..Legendary, else that perk.
-		static int Perk(int perkType, JObject gearDef)
+		static int Perk(int perkType, int rarity, int subtype)
 		{
 			if (perkType >= -1)
 			{
 				return perkType;
 			}
-			int rarity = (int?)gearDef["rarity"] ?? 0;
-			int subtype = (int?)gearDef["subtype"] ?? 0;
 			List<JObject> choices = Server.defs.List("GearPerkDefs", "gearPerkDefs").Where(p =>
 			{
 				int perkRarity = (int?)p["rarity"] ?? 0;
@@ -137,7 +136,7 @@ namespace GameServer
 					&& (perkType == -2 ? perkRarity <= rarity : perkRarity == -2 - perkType)
 					&& (subtypes == null || subtypes.Count == 0 || subtypes.Any(s => (int)s == subtype));
 			}).ToList();
-			return choices.Count == 0 ? -1 : (int)choices[_random.Next(choices.Count)]["id"];
+			return choices.Count == 0 ? -1 : (int)choices[random.Next(choices.Count)]["id"];
 		}
 
 		public static int SlotOf(JObject gear)
@@ -147,12 +146,12 @@ namespace GameServer
 			return SLOT_OF_GEAR_TYPE[Math.Clamp(type, 0, 3)];
 		}
 
-		static JObject ClassInst(JObject data, int classId)
+		public static JObject ClassInst(JObject data, int classId)
 		{
 			return FindIn(Array(data, "characterData"), "classDefId", classId);
 		}
 
-		static int Level(JObject data)
+		public static int Level(JObject data)
 		{
 			JObject inst = ClassInst(data, (int)data["currentClass"]);
 			return inst != null ? (int)inst["level"] : 1;
@@ -171,7 +170,7 @@ namespace GameServer
 		}
 
 		// Takes the instance out of every slot of those types, of every class.
-		static void Unequip(JObject data, long instanceId, params int[] slotTypes)
+		public static void Unequip(JObject data, long instanceId, params int[] slotTypes)
 		{
 			foreach (JObject inst in Array(data, "characterData"))
 			{
@@ -277,8 +276,8 @@ namespace GameServer
 
 		#region Merchant
 
-		// GearInstance.GetMerchantBuyCost with GlobalGearValues.costValues.
-		static int GearCost(JObject gear, out bool gems)
+		// GearInstance.GetMerchantBuyCost with GlobalGearValues.costValues: the gear's worth in gold.
+		public static int GearGold(JObject gear)
 		{
 			JObject def = Server.defs.Find("GearDefs", "gearDefs", "id", (long)gear["gearDefId"]);
 			JObject costs = Server.defs.File("GlobalGearValues")["costValues"] as JObject ?? new JObject();
@@ -286,12 +285,20 @@ namespace GameServer
 			int rarity = Math.Clamp((int)gear["rarity"], 0, 4);
 			float levelValue = ((int)gear["level"] - 1) * ((float?)costs["gearLvGrowth"] ?? 0f) * ((float?)costs[mults[rarity]] ?? 1f);
 			float randomness = levelValue * (((float?)costs["gearCostRandMod"] ?? 0f) / 100f * ((int)gear["randomRoll"] / 100f));
+			return (int)((def != null ? (int?)def["baseCost"] ?? 10 : 10) + levelValue + randomness);
+		}
+
+		// The merchant's price: the gold worth, or GetMerchantGemBuyCost for gear whose def costs gems.
+		public static int GearCost(JObject gear, out bool gems)
+		{
+			JObject def = Server.defs.Find("GearDefs", "gearDefs", "id", (long)gear["gearDefId"]);
+			JObject costs = Server.defs.File("GlobalGearValues")["costValues"] as JObject ?? new JObject();
 			gems = def != null && ((bool?)def["costsGems"] ?? false);
-			int gold = (int)((def != null ? (int?)def["baseCost"] ?? 10 : 10) + levelValue + randomness);
+			int gold = GearGold(gear);
 			return gems ? (int)Math.Ceiling((float)gold / Math.Max((int?)costs["goldPerGem"] ?? 1, 1)) : gold;
 		}
 
-		static int SellValue(int buyCost)
+		public static int SellValue(int buyCost)
 		{
 			JObject costs = Server.defs.File("GlobalGearValues")["costValues"] as JObject ?? new JObject();
 			return Math.Max(1, (int)(((float?)costs["sellRate"] ?? 0f) / 100f * buyCost));
@@ -314,7 +321,7 @@ namespace GameServer
 			JArray gear = new JArray();
 			for (int i = 0; i < MERCHANT_GEAR_COUNT && gearDefs.Count > 0; i++)
 			{
-				gear.Add(NewGear((int)gearDefs[_random.Next(gearDefs.Count)]["id"], level));
+				gear.Add(NewGear((int)gearDefs[random.Next(gearDefs.Count)]["id"], level));
 			}
 			JArray keyItems = new JArray();
 			foreach (JObject def in Server.defs.List("KeyItemDefs", "defs"))
@@ -404,7 +411,7 @@ namespace GameServer
 			return MerchantResponse(player, merchant, null, null, null);
 		}
 
-		static bool Pay(JObject data, long cost, bool gems)
+		public static bool Pay(JObject data, long cost, bool gems)
 		{
 			string field = gems ? "gems" : "gold";
 			if ((long)data[field] < cost)
@@ -499,12 +506,11 @@ namespace GameServer
 			{
 				soldGear = FindIn(Array(data, "gear"), "id", itemId);
 				JObject gearDef = soldGear == null ? null : Server.defs.Find("GearDefs", "gearDefs", "id", (long)soldGear["gearDefId"]);
-				bool gems;
 				if (gearDef == null || !((bool?)def["buysGear"] ?? false) || !Takes(def["gearFilter"], (int?)gearDef["type"] ?? 0))
 				{
 					return Result(false);
 				}
-				value = SellValue(GearCost(soldGear, out gems));
+				value = SellValue(GearGold(soldGear));
 			}
 			else if (type == MERCHANT_ITEM)
 			{
@@ -550,7 +556,7 @@ namespace GameServer
 			return types == null || types.Count == 0 || types.Any(t => (int)t == type);
 		}
 
-		static long WalletLimit(JObject data)
+		public static long WalletLimit(JObject data)
 		{
 			long limit = long.MaxValue;
 			int best = int.MinValue;

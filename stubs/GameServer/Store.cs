@@ -1,5 +1,6 @@
 // Stands in for the game's server: its storage. Store keeps the players (their PlayerData as the game reads it, their
-// sign-in and their merchants' stock) in players.json; Defs reads the def files the game is given in data.tar.
+// sign-in, and beside it what only the server sees: merchants' and shop stock, loot waiting to be claimed, ...) and the
+// guilds in players.json; Defs reads the def files the game is given in data.tar.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,11 +21,11 @@ namespace GameServer
 			Directory.CreateDirectory(folder);
 			file = Path.GetFullPath(Path.Combine(folder, "players.json"));
 			_root = File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject();
-			foreach (string key in new string[] { "players", "registerTokens" })
+			foreach (string key in new string[] { "players", "registerTokens", "guilds" })
 			{
 				if (_root[key] == null)
 				{
-					_root[key] = key == "players" ? (JToken)new JArray() : new JObject();
+					_root[key] = key == "registerTokens" ? (JToken)new JObject() : new JArray();
 				}
 			}
 		}
@@ -32,6 +33,12 @@ namespace GameServer
 		public JArray Players
 		{
 			get { return (JArray)_root["players"]; }
+		}
+
+		// The guilds: { id, members: [{ playerId, rank, joinedUnixTime }], activePowerups }.
+		public JArray Guilds
+		{
+			get { return (JArray)_root["guilds"]; }
 		}
 
 		// Sign-up tokens handed out by a login that found no player: token -> { guid, social ids }.
@@ -56,7 +63,7 @@ namespace GameServer
 			return null;
 		}
 
-		// The next number of a counter kept in the store: player ids, gear, chest and mail instance ids.
+		// The next number of a counter kept in the store: player ids, gear, chest, mail, fish and trade instance ids.
 		public long Next(string counter)
 		{
 			long value = ((long?)_root[counter] ?? 0) + 1;

@@ -7,7 +7,7 @@ namespace UnityEngine
 	public struct Keyframe
 	{
 		[SerializeField]
-		internal float time;
+		public float time;
 		[SerializeField]
 		internal float value;
 		[SerializeField]

@@ -19,6 +19,19 @@ namespace UnityEngine
 			_stateByLayer.Clear();
 			_timeByLayer.Clear();
 		}
+
+		// holds no clips: the state playing on a layer lasts no time
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo();
+		}
+	}
+
+	public struct AnimatorStateInfo
+	{
+		internal float m_Length;
+
+		public float length { get { return m_Length; } }
 	}
 
 	public sealed class AudioClip : Object

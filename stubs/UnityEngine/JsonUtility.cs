@@ -27,7 +27,7 @@ namespace UnityEngine
 			return (T)FromJson(json, typeof(T));
 		}
 
-		internal static object FromJson(string json, Type type)
+		public static object FromJson(string json, Type type)
 		{
 			if (string.IsNullOrEmpty(json))
 			{

@@ -1,10 +1,11 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class DiscoveredDungeonResponse : BaseServerResponse
 	{
+		public bool success;
+		public DungeonInst dungeonInst;
 	}
 }

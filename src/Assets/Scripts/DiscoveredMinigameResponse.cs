@@ -1,10 +1,12 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class DiscoveredMinigameResponse : BaseServerResponse
 	{
+		public bool success;
+		public MinigameInst minigameInst;
+		public int freePlayCharges;
 	}
 }

@@ -246,7 +246,7 @@ namespace CALNEVEL
 			current = new Vector2(_curNookDef.currentX, _curNookDef.currentY);
 			bobber.SetContent();
 			_fishingNookNC = fishingNC;
-			fishingLocation = (Vector2)(fishingNC.WorldPos + fishingNC.offset);
+			fishingLocation = (Vector2)(fishingNC.WorldPos + (Vector3)fishingNC.offset);
 			fishingBounds = fishingNC.bounds * 0.5f;
 			effectBounds = new Bounds(fishingLocation, (Vector3)fishingNC.effectBounds);
 			worldBounds = new Bounds(fishingLocation, fishingBounds * 2);
@@ -483,7 +483,7 @@ namespace CALNEVEL
 		{
 			ScreenHUD.instance.SetFishControl(FishControlState.Disabled);
 			LostLure();
-			QuestManager.AddQuestProgress(TaskType.FishingScore, x: currentNookInstance.id, y: thisGuy.basedFish.CalculateScore(), paramsMatter: false);
+			QuestManager.AddQuestProgress(TaskType.FishingScore, defId: currentNookInstance.id, count: thisGuy.basedFish.CalculateScore(), increment: false);
 			_caughtFish.Add(thisGuy.basedFish);
 			fishies.Remove(thisGuy);
 			LootDroplet dropGuy = Game.CreateGenericDroplet(Game.player.transform.position, thisGuy, LootItemTypes.fishDroplet, -1, false);
@@ -731,7 +731,7 @@ namespace CALNEVEL
 			{
 				anglerData.UpdateAnglerData(fr.anglerData);
 				fr.AddNewFishItemInsts();
-				QuestManager.AddQuestProgress(TaskType.FishingScore, x: -1, y: anglerData.FishScore(), paramsMatter: true);
+				QuestManager.AddQuestProgress(TaskType.FishingScore, defId: -1, count: anglerData.FishScore(), increment: true);
 			}
 		}
 

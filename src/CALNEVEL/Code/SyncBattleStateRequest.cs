@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace CALNEVEL
 {
@@ -11,5 +12,6 @@ namespace CALNEVEL
 		public float xp;
 		public long gold;
 		public ItemIdCountPair[] usedItems;
+		public List<int> visitedAreaIds;
 	}
 }

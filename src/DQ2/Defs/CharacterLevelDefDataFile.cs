@@ -6,10 +6,5 @@ namespace CALNEVEL
     public class CharacterLevelDefDataFile : BaseDataFile
     {
         public CharacterLevelDef[] characterLevelDefs;
-
-        public override void ProcessDataForDefEditor()
-        {
-            Array.Sort(characterLevelDefs, (a, b) => (a.level - b.level));
-        }
     }
 }

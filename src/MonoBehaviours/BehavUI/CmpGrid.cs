@@ -42,7 +42,7 @@ namespace CALNEVEL
 		{
 			if (this.frame == null)
 			{
-				this.frame = CmpFrame.AddFrameToTransform(Game.Def.uiAtlas, "panel_frame_brown", this.transform, Vector3.zero, depth, CmpFrame.LayoutGroundStyle.Both);
+				this.frame = CmpFrame.AddFrameToTransform(Game.Def.uiAtlas, "panel_frame_brown", this.transform, Vector3.zero, depth, (int)CmpFrame.LayoutGroundStyle.Both);
 			}
 		}
 	}

@@ -34,8 +34,8 @@ namespace CALNEVEL
 
 		public void ShowLevelText(Transform target)
 		{
-			string levelText = Game.TEXT("ui_common_level").Replace("{LEVEL}", level.ToString());
-			UI.ShowTextSlamFade(levelText, target.position, UILabelColorType.White, fontSizeModifier: 1000);
+			string levelText = LocalizationManager.GetText("ui_common_level").Replace("{LEVEL}", level.ToString());
+			UI.ShowTextSlamFade(levelText, target.position, UILabelColorType.White, depth: 1000);
 		}
 	}
 }

@@ -10,5 +10,6 @@ namespace CALNEVEL
 		public AbilityInst[] newAbilities;
 		public EquipSlot[] newEquipSlots;
 		public IAPShopGearInst[] specialGearData;
+		public CharacterClassInst[] newCharacters;
 	}
 }

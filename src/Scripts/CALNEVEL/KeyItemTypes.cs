@@ -25,5 +25,6 @@ namespace CALNEVEL
         MageMark,
         FightersCrest,
         ShadowTalisman,
+        Fishing,
     }
 }

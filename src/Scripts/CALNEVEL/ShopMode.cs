@@ -5,6 +5,7 @@ namespace CALNEVEL
     public enum ShopMode
     {
         Buy = 0,
-        Sell
+        Sell,
+        Shop = Buy
     }
 }

@@ -5,6 +5,7 @@ namespace CALNEVEL
 		Continue = 0,
 		Goto = 1,
 		EndScene = 2,
-		SuspendScene = 3
+		SuspendScene = 3,
+		Next = Continue
 	}
 }

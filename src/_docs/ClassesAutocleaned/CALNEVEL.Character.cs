@@ -33,6 +33,7 @@ namespace CALNEVEL
 		AvianBoss,
 		UnknownFemale,
 		AncientBasilisk,
-		COUNT
+		COUNT,
+		TOTAL = COUNT
 	}
 }

@@ -1,10 +1,11 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class DEBUG_GiveItemResponse : BaseServerResponse
 	{
+		public bool success;
+		public ItemInst itemInst;
 	}
 }

@@ -1,10 +1,12 @@
 using System;
-using UnityEngine;
 
 namespace CALNEVEL
 {
 	[Serializable]
 	public class DEBUG_GiveXpResponse : BaseServerResponse
 	{
+		public bool success;
+		public float xp;
+		public CharacterLevelUpData levelUpData;
 	}
 }

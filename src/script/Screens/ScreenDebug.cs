@@ -332,7 +332,7 @@ namespace CALNEVEL
 
             if (cmpSliderBar_UISlider.value == 0)
                 cmpSliderBar_UISlider.value = 0.01f;
-            ButtonDebug.alpha = cmpSliderBar_UISlider.value;
+            ScreenDebug_UIPanel.alpha = cmpSliderBar_UISlider.value;
 
 			enemySpawnLevel = (int)Mathf.Lerp(1, 100, EnemyLevelSlider_UISlider.value);
 

@@ -5,6 +5,8 @@ namespace CALNEVEL
         MainMenu,
         AdventureMode,
         Credits,
-        TownNode
+        TownNode,
+        Menu = MainMenu,
+        Login = MainMenu
     }
 }

@@ -1,9 +1,5 @@
-using System;
-using UnityEngine;
-
 namespace CALNEVEL
 {
-	[Serializable]
 	public class GearArmor : Gear
 	{
 	}

@@ -14,6 +14,11 @@ namespace CALNEVEL
 			t.localScale = Vector3.one;
 		}
 
+		public static void Hide(this Transform t)
+		{
+			t.gameObject.SetActive(false);
+		}
+
 		public static void SetParentAndReset(this Transform t, Transform parent)
 		{
 			t.SetParent(parent, false);

@@ -357,7 +357,7 @@ namespace CALNEVEL
 				{
 					Index = CurrentSettings.Transitions.RandomIndex();
 				}
-				transition = CurrentSettings.Transitions.GetValueClampedAt(Index);
+				transition = CurrentSettings.Transitions.ClampedElement(Index);
 			}
 			if (transition == null)
 			{

@@ -590,7 +590,7 @@ namespace CALNEVEL {
                     item.itemWeight += superDropletWeightIncrease;
                 }
                 
-                if (item.type >= LootItemTypes.HPDropletHeart && item.type < LootItemTypes.gearCommon) {//is a droplet
+                if (item.type >= LootItemTypes.smDropletHP && item.type < LootItemTypes.gearCommon) {//is a droplet
                     item.itemWeight += allDropletWeightIncrease;
 
                     float weightMultiplierFromPercent = 1 + (Game.player.GetAttributeValue(Attrib.DropletDropChanceInc) / 100);

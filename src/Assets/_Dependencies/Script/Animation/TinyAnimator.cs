@@ -358,7 +358,7 @@ namespace PRIDALIN
 				}
 				else {
 					Audio.PlaySound(frame.soundEffect);
-					if (frame.camShakeType != CameraController.CameraShakeType.None) {
+					if (frame.camShakeType != CameraShakeType.None) {
 						CameraController.ScreenShake(frame.camShakeType);
 					}
 					_spriteRenderer.sprite = frame.sprite;

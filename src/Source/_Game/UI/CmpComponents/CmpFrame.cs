@@ -6,6 +6,12 @@ namespace CALNEVEL
 	public class CmpFrame : TinyCmp
 	{
 		public static string cmpName = "CmpFrame";
+
+		public enum LayoutGroundStyle
+		{
+			Both
+		}
+
 		public UISprite frameSprite;
 
 		public static CmpFrame Spawn(UIAtlas atlas, string spriteName, Transform parent, Transform widgetsParent, Vector3 localPos, int depth, int size)

@@ -108,11 +108,11 @@ namespace CALNEVEL
 			ludwig = new NPC(GenEffectType.NPC_Ludwig, Character.Ludvig);
 			ludwig.PlayAnimation("Cheer");
 
-			// the chests stand where the section's chest props are
-			if (_chestPositions == null)
+			// the chests stand where the section's chest props are (on a restart, where they stood)
+			List<GenEffect> props = Game.GetCurrentPropsOfType(GenEffectType.ChooseChest_ChestIdle);
+			if (props.Count > 0 || _chestPositions == null)
 			{
 				_chestPositions = new List<Vector3>();
-				List<GenEffect> props = Game.GetCurrentPropsOfType(GenEffectType.ChooseChest_ChestIdle);
 				for (int i = 0; i < props.Count; i++)
 				{
 					_chestPositions.Add(props[i].GenEffect_T.position);

@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+
+namespace CALNEVEL
+{
+	// What happened at a fishing nook since the last update: the fish caught and the ones that got away, the lures
+	// whose counts changed, and when the rod last mended by itself.
+	[Serializable]
+	public class FishyRequest : AuthenticatedServerRequest
+	{
+		public static bool inRequest;
+
+		public int nookId;
+		public FishInstance[] caughtFish;
+		public FishInstance[] fledFish;
+		public LureInstance[] lures;
+		public int lastRodRepairTickUnixTimestamp;
+
+		public void SetFishyRequestData(int nookId, List<FishInstance> caught, List<FishInstance> fled, List<LureInstance> changedLures, int lastRodRepairTick)
+		{
+			this.nookId = nookId;
+			caughtFish = caught.ToArray();
+			fledFish = fled.ToArray();
+			lures = changedLures.ToArray();
+			lastRodRepairTickUnixTimestamp = lastRodRepairTick;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace CALNEVEL
+{
+	[Serializable]
+	public class RepairRodResponse : FishyResponse
+	{
+		public bool forGems;
+		public int newGemBalance;
+	}
+}

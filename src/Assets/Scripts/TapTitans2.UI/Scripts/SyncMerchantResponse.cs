@@ -1,0 +1,11 @@
+using System;
+
+namespace CALNEVEL
+{
+	[Serializable]
+	public class SyncMerchantResponse : BaseServerResponse
+	{
+		public bool success;
+		public ServerMerchantData merchantData;
+	}
+}

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace CALNEVEL
+{
+	// Lightning Lordes: lightning bolts strike the monsters.
+	public class BattleAbility_17 : BattleAbility
+	{
+		public override void Use(bool freeCast = false)
+		{
+			base.Use(freeCast);
+			PlayCastingAnimation("generic_casting", CastingAnimationType.Lightning);
+		}
+
+		protected override void CastingEffectFinished()
+		{
+			base.CastingEffectFinished();
+			List<Monster> targets = BattleEffect.GetRandomMonstersOnScreen((int)GetValue(0));
+			if (targets.Count == 0)
+			{
+				Game.SpawnBattleEffect(BattleEffectType.LightningBolt, _player, BattleEffectLevel, BattleEffect.GetSpawnPosRelativeToPlayer(_player), false);
+			}
+			for (int i = 0; i < targets.Count; i++)
+			{
+				Game.SpawnBattleEffect(BattleEffectType.LightningBolt, _player, BattleEffectLevel, targets[i].Position, false);
+			}
+			AbilityDone();
+		}
+	}
+}

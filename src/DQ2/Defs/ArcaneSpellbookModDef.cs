@@ -1,0 +1,9 @@
+using System;
+
+namespace CALNEVEL
+{
+    [Serializable]
+    public class ArcaneSpellbookModDef : ToolModDef
+    {
+    }
+}

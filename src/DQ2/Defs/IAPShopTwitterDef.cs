@@ -1,0 +1,19 @@
+namespace CALNEVEL
+{
+	[System.Serializable]
+	public class IAPShopTwitterDef : IAPShopItemDef
+	{
+		public string url;
+		public int gemAmount;
+
+		public override string GetIAPShopCurrencyQuantity()
+		{
+			return "+" + gemAmount.ToCommaString();
+		}
+
+		public override bool IsIAPShopItemSoldOut()
+		{
+			return HasFollowed(SocialMediaPlatform.Twitter);
+		}
+	}
+}

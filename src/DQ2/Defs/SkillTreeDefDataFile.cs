@@ -1,0 +1,10 @@
+using System;
+
+namespace CALNEVEL
+{
+    [Serializable]
+    public class SkillTreeDefDataFile : BaseDataFile
+    {
+        public SkillTreeDef[] skillTreeDefs;
+    }
+}

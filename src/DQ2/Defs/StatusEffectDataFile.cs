@@ -1,0 +1,10 @@
+using System;
+
+namespace CALNEVEL
+{
+    [Serializable]
+    public class StatusEffectDataFile : BaseDataFile
+    {
+        public StatusEffectDef[] statusEffectDefs;
+    }
+}

@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+	public class AbilityDetailsRequest : UIRequest
+	{
+		public CmpInventoryItem item;
+	}
+}

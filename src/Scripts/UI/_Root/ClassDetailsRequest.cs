@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+	public class ClassDetailsRequest : UIRequest
+	{
+		public CmpInventoryItem item;
+	}
+}

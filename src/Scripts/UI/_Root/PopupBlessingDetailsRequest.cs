@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+	public class PopupBlessingDetailsRequest : UIRequest
+	{
+		public IAPShopBlessingDef def;
+	}
+}

@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+	public class PopupDialogRequest : UIRequest
+	{
+		public DialogueData data;
+	}
+}

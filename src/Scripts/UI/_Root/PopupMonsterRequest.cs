@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+	public class PopupMonsterRequest : UIRequest
+	{
+		public MonsterDef monsterDef;
+	}
+}

@@ -1,0 +1,11 @@
+namespace CALNEVEL
+{
+	public class SubscreenGradesRequest : UIRequest
+	{
+		public int kills;
+		public MapAreaDef area;
+		public long bonusGold;
+		public int rank;
+		public float time;
+	}
+}

@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+	public class UICaughtAFishRequest : UIRequest
+	{
+		public FishInstance caught;
+	}
+}

@@ -1,0 +1,7 @@
+namespace CALNEVEL
+{
+	public class UIShowNewBundlesRequest : UIRequest
+	{
+		public IAPShopBundleDef newBundle;
+	}
+}

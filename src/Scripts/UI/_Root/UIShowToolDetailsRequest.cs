@@ -1,0 +1,8 @@
+namespace CALNEVEL
+{
+	public class UIShowToolDetailsRequest : UIRequest
+	{
+		public ToolInst toolInst;
+		public CmpInventoryItem cmpInventory;
+	}
+}

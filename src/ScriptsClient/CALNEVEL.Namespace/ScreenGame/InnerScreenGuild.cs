@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace CALNEVEL
+{
+	/// <summary>
+	/// The guild inner screen: the members of the player's guild, each a button that opens their details; a notice
+	/// when the player has no guild. Prefab Resources/UI/InnerScreens/InnerScreenGuild: a UIWidget on the root;
+	/// children "MembersGrid" (UIGrid) holding copies of its inactive child "MemberTemplate" (UILabel, TinyButton,
+	/// BoxCollider2D), and "NoGuild" (shown without a guild).
+	/// </summary>
+	public class InnerScreenGuild : UIInnerScreen
+	{
+		public static InnerScreenGuild instance;
+
+		[NonSerialized] public UIGrid MembersGrid_UIGrid;
+		[NonSerialized] public Transform MemberTemplate_T;
+		[NonSerialized] public Transform NoGuild_T;
+
+		List<GameObject> _memberEntries = new List<GameObject>();
+
+		void Awake()
+		{
+			instance = this;
+			Dictionary<string, Component> d;
+			InstaFinderUtils.DicAll(gameObject, out d);
+			MembersGrid_UIGrid = InstaFinderUtils.SetField<UIGrid>("InnerScreenGuild", "MembersGrid_UIGrid", d);
+			MemberTemplate_T = InstaFinderUtils.SetField<Transform>("InnerScreenGuild", "MemberTemplate_T", d);
+			NoGuild_T = InstaFinderUtils.SetField<Transform>("InnerScreenGuild", "NoGuild_T", d);
+			MemberTemplate_T.gameObject.SetActive(false);
+		}
+
+		public override void Init()
+		{
+			base.Init();
+			RefreshMainContent();
+		}
+
+		public void RefreshMainContent()
+		{
+			for (int i = 0; i < _memberEntries.Count; i++)
+			{
+				Destroy(_memberEntries[i]);
+			}
+			_memberEntries.Clear();
+			GuildData guild = PlayerManager.GuildData;
+			bool hasGuild = guild != null && guild.members != null;
+			NoGuild_T.gameObject.SetActive(!hasGuild);
+			if (!hasGuild)
+			{
+				return;
+			}
+			for (int i = 0; i < guild.members.Length; i++)
+			{
+				GuildMemberData member = guild.members[i];
+				GameObject entry = Instantiate(MemberTemplate_T.gameObject, MembersGrid_UIGrid.transform);
+				entry.SetActive(true);
+				entry.GetComponent<UILabel>().text = member.displayData.name;
+				entry.GetComponent<TinyButton>().clickCallback = () => UI.ShowMemberDetailsPopup(member, null);
+				_memberEntries.Add(entry);
+			}
+			MembersGrid_UIGrid.Reposition();
+		}
+
+		public void RemovedFromGuild()
+		{
+			RefreshMainContent();
+			ScreenGame.instance.CenterTo(InnerScreenType.InnerScreenInventory);
+		}
+	}
+}
