@@ -2,6 +2,7 @@
 // loading the first scene would) and runs the engine stand-in's frames, 60 a second, until Application.Quit or for
 // the seconds given on the command line. The player's touches come as lines on standard input, handled between frames:
 //   tap NAME    a touch on the active object of that name, delivered as NGUI's UICamera delivers one
+//   tap NAME N  the same on the Nth (from 1, in the order `list` prints) of several objects of that name
 //   keys TEXT   TEXT typed into the selected input field
 //   list        the names of the active objects that take clicks
 // CALNEVEL_DEVICE_DATA, if set, is the device's storage folder (Application.persistentDataPath).
@@ -70,7 +71,16 @@ public static class Host
 		string argument = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
 		if (command == "tap")
 		{
-			Tap(argument);
+			int n;
+			int last = argument.LastIndexOf(' ');
+			if (last > 0 && int.TryParse(argument.Substring(last + 1), out n))
+			{
+				Tap(argument.Substring(0, last), n);
+			}
+			else
+			{
+				Tap(argument, 0);
+			}
 		}
 		else if (command == "keys")
 		{
@@ -99,15 +109,20 @@ public static class Host
 		}
 	}
 
-	// The touch lands on the last such object to come into the scene, the one drawn on top.
-	static void Tap(string name)
+	// The touch lands on the Nth such object, or (n = 0) on the last to come into the scene, the one drawn on top.
+	static void Tap(string name, int n)
 	{
 		GameObject target = null;
+		int count = 0;
 		foreach (GameObject go in EngineLoop.SceneObjects())
 		{
-			if (go.name == name && TakesClicks(go))
+			if (go.name == name && TakesClicks(go) && (n == 0 || ++count == n))
 			{
 				target = go;
+				if (n > 0)
+				{
+					break;
+				}
 			}
 		}
 		if (target == null)

@@ -50,6 +50,11 @@ namespace GameServer
 			return Server.defs.File("MinigameDefs");
 		}
 
+		static int Cooldown()
+		{
+			return Math.Max(60, ((int?)MinigameFile()["cooldownTimeMinutes"] ?? 0) * 60);
+		}
+
 		// The free plays: a charge comes back every cooldownTimeMinutes (freePlayTimestampUnix is when the next one comes),
 		// up to maxFreeCharges; the claimed score prizes are cleared every prizeResetTimeHours.
 		static JObject MinigameData(JObject player)
@@ -58,13 +63,12 @@ namespace GameServer
 			JObject minigames = Play.Object(Loot.Data(player), "minigameData");
 			Play.Array(minigames, "minigameInsts");
 			int max = (int?)file["maxFreeCharges"] ?? 0;
-			int cooldown = Math.Max(60, ((int?)file["cooldownTimeMinutes"] ?? 0) * 60);
 			int charges = minigames["freePlayTimestampUnix"] == null ? max : (int?)minigames["freePlayCharges"] ?? 0;
 			int next = (int?)minigames["freePlayTimestampUnix"] ?? 0;
 			while (charges < max && Server.Now >= next)
 			{
 				charges++;
-				next += cooldown;
+				next += Cooldown();
 			}
 			minigames["freePlayCharges"] = charges;
 			minigames["freePlayTimestampUnix"] = next;
@@ -124,7 +128,7 @@ namespace GameServer
 			{
 				if (charges >= ((int?)MinigameFile()["maxFreeCharges"] ?? 0))
 				{
-					minigames["freePlayTimestampUnix"] = Server.Now + Math.Max(60, ((int?)MinigameFile()["cooldownTimeMinutes"] ?? 0) * 60);
+					minigames["freePlayTimestampUnix"] = Server.Now + Cooldown();
 				}
 				minigames["freePlayCharges"] = charges - 1;
 			}
@@ -195,7 +199,7 @@ namespace GameServer
 			if (buy)
 			{
 				minigames["freePlayCharges"] = charges + 1;
-				minigames["freePlayTimestampUnix"] = Server.Now + Math.Max(60, ((int?)file["cooldownTimeMinutes"] ?? 0) * 60);
+				minigames["freePlayTimestampUnix"] = Server.Now + Cooldown();
 			}
 			JObject response = Play.Result(true);
 			response["purchasedSpeedUp"] = buy;
@@ -218,7 +222,7 @@ namespace GameServer
 		{
 			JObject rod = Loot.BestKeyItemDef(data, KEY_ITEM_CATEGORY_FISHING_ROD);
 			int keyItem = rod != null ? (int)rod["id"] : WOODEN_ROD;
-			JObject upgrade = Server.defs.Find("FishingDefs", "rodUpgrades", "keyItem", keyItem);
+			JObject upgrade = Server.defs.Find("FishingDefs", "rodUpgradeDefs", "keyItem", keyItem);
 			return upgrade != null ? (float?)upgrade["durability"] ?? 100f : 100f;
 		}
 
@@ -268,7 +272,7 @@ namespace GameServer
 		static JObject Nook(JObject player, JObject request)
 		{
 			int nookId = (int?)request["nookId"] ?? -1;
-			if (Server.defs.Find("FishingDefs", "fishNookDefs", "id", nookId) == null)
+			if (Server.defs.Find("FishingDefs", "fishingNookDefs", "id", nookId) == null)
 			{
 				return null;
 			}

@@ -261,6 +261,10 @@ namespace GameServer
 			}
 			data["gold"] = Math.Clamp((long?)request["gold"] ?? (long)data["gold"], 0, Play.WalletLimit(data));
 			Loot.RemoveItems(data, request["usedItems"]);
+			if (request["visitedAreaIds"] is JArray visited)
+			{
+				data["areaData"] = new JObject { ["visitedAreaIds"] = visited };
+			}
 			return Play.Result(true);
 		}
 	}
