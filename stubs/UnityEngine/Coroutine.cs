@@ -147,15 +147,9 @@ namespace UnityEngine
 					_stack.Pop();
 					continue;
 				}
+				// a custom yield instruction is first asked the next frame: a routine that loops on one waits a frame a turn
 				object current = top.Current;
-				if (current is CustomYieldInstruction)
-				{
-					if (!((CustomYieldInstruction)current).keepWaiting)
-					{
-						continue;
-					}
-				}
-				else if (current is IEnumerator)
+				if (current is IEnumerator)
 				{
 					_stack.Push((IEnumerator)current);
 					continue;

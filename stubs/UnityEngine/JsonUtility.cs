@@ -75,7 +75,7 @@ namespace UnityEngine
 		// As in the engine, serialized class fields are never left null after reading: they get empty values.
 		private static void FillNulls(object obj, int depth)
 		{
-			if (obj == null || depth > 7 || obj is Object)
+			if (obj == null || depth > 7 || (depth > 0 && obj is Object))
 			{
 				return;
 			}
@@ -95,7 +95,7 @@ namespace UnityEngine
 					}
 					else if (t.IsClass && t != typeof(string) && !typeof(Object).IsAssignableFrom(t))
 					{
-						value = Activator.CreateInstance(t, true);
+						value = CreateSerializable(t);
 					}
 					else
 					{
@@ -118,6 +118,16 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		// As the engine does, a serialized class without a parameterless constructor is made without running one.
+		internal static object CreateSerializable(Type t)
+		{
+			if (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+			{
+				return Activator.CreateInstance(t, true);
+			}
+			return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 		}
 
 		// Set while Resources reads an asset: turns {"ref": ...} / {"asset": ...} into engine objects.
@@ -181,7 +191,7 @@ namespace UnityEngine
 				contract.MemberSerialization = MemberSerialization.Fields;
 				if (!objectType.IsAbstract && !objectType.IsInterface)
 				{
-					contract.DefaultCreator = () => Activator.CreateInstance(objectType, true);
+					contract.DefaultCreator = () => CreateSerializable(objectType);
 					contract.DefaultCreatorNonPublic = false;
 				}
 				return contract;

@@ -282,7 +282,7 @@ namespace UnityEngine
 				}
 				return dst;
 			}
-			object copy = Activator.CreateInstance(type, true);
+			object copy = JsonUtility.CreateSerializable(type);
 			foreach (FieldInfo f in SerializedFields(type))
 			{
 				f.SetValue(copy, CopyValue(f.GetValue(value), map, depth + 1));

@@ -488,7 +488,7 @@ namespace CALNEVEL
 			}
 			else
 			{
-				PlayerManager.SetData(playerData);
+				SetPlayerData(playerData);
 				UpdateDisplayPlayer();
 				SaveCharacterDisplayDataToDisk(PlayerManager.displayData);
 			}

@@ -143,6 +143,18 @@ namespace CALNEVEL
 			}
 		}
 
+		// the player's data from the server; the player's actor is made (and put away) first, as its gear's values depend on it
+		public static void SetPlayerData(PlayerData playerData)
+		{
+			if (player == null)
+			{
+				player = ActorFactory.CreatePlayer(playerData.displayData);
+				player.gameObject.SetActive(false);
+			}
+			player.playerVisual = playerData.displayData;
+			PlayerManager.SetData(playerData);
+		}
+
 		public static void ToggleDisplayPlayer(bool show)
 		{
 			displayPlayer.gameObject.SetActive(show);
@@ -476,10 +488,10 @@ namespace CALNEVEL
 			SetGameState(focus == GameFocus.AdventureMode ? GameState.Playing : GameState.Idle);
 		}
 
-		// the first start: straight into the adventure at the start of the map
+		// the first start: straight into the adventure at the start of the map (the HUD is preloaded unless the player was just made)
 		public static IEnumerator LoadIntoIntroCR()
 		{
-			UI.SetActiveScreen(ScreenHUD.instance);
+			UI.SetActiveScreen(ScreenHUD.instance != null ? ScreenHUD.instance : UI.PreLoadScreen(UISubType.ScreenHUD));
 			yield return null;
 			MapNodesDef map = Def.AdventureMap;
 			StartGame(new StartGameParams(StartGameType.Adventure, map.GetMapArea(map.startingAreaId).startingNodeId, 0, StartGameEntryPoint.Main));

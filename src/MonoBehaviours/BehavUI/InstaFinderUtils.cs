@@ -5,7 +5,8 @@ namespace CALNEVEL
 {
 	/// <summary>
 	/// Finds the components of a prefab instance by name: every object under the root is listed as
-	/// "ObjectName_T" (its Transform) and "ObjectName_ComponentType" for each of its other components.
+	/// "ObjectName_T" (its Transform) and "ObjectName_ComponentType" for each of its other components; an instance's
+	/// root goes by its prefab's name, without "(Clone)".
 	/// </summary>
 	public static class InstaFinderUtils
 	{
@@ -16,7 +17,7 @@ namespace CALNEVEL
 			for (int i = 0; i < all.Length; i++)
 			{
 				Transform t = all[i];
-				string objName = t.name;
+				string objName = t.name.Replace("(Clone)", string.Empty);
 				AddOnce(dic, objName + "_T", t);
 				Component[] components = t.GetComponents<Component>();
 				for (int c = 0; c < components.Length; c++)

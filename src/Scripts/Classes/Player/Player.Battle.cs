@@ -213,6 +213,7 @@ namespace CALNEVEL
 			}
 
 			distanceOnSection += velocity * dt;
+			EnterNextSectionIfPast();
 
 			float laneProgress = state == PlayerState.SwitchingLanes ? Mathf.Clamp01(_currentLaneTransitionTime / LANE_TRANSITION_TIME) : 0f;
 			LanePosition targetLane = state == PlayerState.SwitchingLanes ? _targetLane : currentLane;
@@ -220,6 +221,25 @@ namespace CALNEVEL
 			Vector3 worldPos;
 			PlayerPositionOnPath(currentLane, targetLane, out progress, out worldPos, laneProgress);
 			transform.position = worldPos;
+		}
+
+		// Past the end of its section the player walks on into the next one (a camera transition hands the player over itself).
+		void EnterNextSectionIfPast()
+		{
+			float length = onSection.LengthOfCenterLanePath();
+			MapSection next = Map.nextSection;
+			if (distanceOnSection <= length || next == null || next == onSection || Map.currentInTransition != CameraTransition.None)
+			{
+				return;
+			}
+			MapNodeDef previousNode = onSection.currentNode;
+			distanceOnSection -= length;
+			onSection = next;
+			HandleAreaTransition(previousNode);
+			if (onSection.currentNode.nodeType == MapNodeType.Outpost)
+			{
+				EnterOutpost();
+			}
 		}
 
 		// Throws the player up in the air (by a monster's knock-up); the tick brings them back down.

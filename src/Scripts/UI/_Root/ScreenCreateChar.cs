@@ -158,13 +158,13 @@ namespace CALNEVEL
 				});
 				return;
 			}
-			PlayerManager.SetData(playerData);
+			Game.SetPlayerData(playerData);
 			Game.SaveCharacterDisplayDataToDisk(PlayerManager.displayData);
 			Game.playerDataNotFound = false;
 			UIComponents.HideSpinner(Spinner_TinyUIAnim);
-			Close();
 			Game.inTutorial = true;
 			Game.StartCR(Game.LoadIntoIntroCR());
+			Close();
 		}
 	}
 }

@@ -83,6 +83,7 @@ namespace CALNEVEL
 		void LanguageSelected(LocalizedLanguage language)
 		{
 			Game.gameSettings.initialLanguageSet = true;
+			Game.SaveGameSettingsToDisk();
 			UI.LocalizationChanged(language);
 			_languageSelector.Destroy();
 			_languageSelector = null;
@@ -109,16 +110,6 @@ namespace CALNEVEL
 				yield return null;
 			}
 			panel.alpha = 0f;
-		}
-
-		// the next screen takes over without closing this one through UI, so it turns itself off
-		public override void Cleanup()
-		{
-			base.Cleanup();
-			if (UI.activeScreen != this)
-			{
-				gameObject.SetActive(false);
-			}
 		}
 	}
 }

@@ -140,6 +140,11 @@ namespace CALNEVEL
 			ClearEvents();
 			Cleanup();
 			state = State.NotActive;
+			// a screen the next one took over from without UI closing it turns itself off
+			if (UI.activeScreen != this && UI.activeSubscreen != this && UI.activePopup != this)
+			{
+				gameObject.SetActive(false);
+			}
 		}
 
 		public virtual IEnumerator TransInCR()

@@ -42,6 +42,7 @@ namespace CALNEVEL
 		void OptionClicked(CmpLanguageOption option)
 		{
 			LocalizationManager.currentLanguage = option.language;
+			Game.gameSettings.selectedLanguage = option.language;
 			LocalizationChanged(option.language);
 			if (_onSelected != null)
 			{

@@ -1,0 +1,118 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using UnityEngine;
+
+namespace Tests
+{
+	// Runs the game for the tests as the start does: the game-server stand-in on a free port of 127.0.0.1 (in this
+	// process), the GameObject holding Game, and the engine stand-in's frames; a touch is delivered as the host's `tap`.
+	public static class GameRun
+	{
+		const float FRAME_TIME = 1f / 60f;
+
+		static string _serverUrl;
+
+		public static string folder;
+
+		public static void StartServer()
+		{
+			if (_serverUrl != null)
+			{
+				return;
+			}
+			folder = Path.Combine(Path.GetTempPath(), "calnevel-tests-" + Guid.NewGuid().ToString("N"));
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			string src = Path.Combine(RepoFolder(), "src");
+			string[] args = { "--port", port.ToString(), "--state", Path.Combine(folder, "server"), "--data", Path.Combine(src, "DefFiles") };
+			Thread server = new Thread(() => GameServer.Server.Main(args));
+			server.IsBackground = true;
+			server.Start();
+			_serverUrl = "http://127.0.0.1:" + port;
+			Until(() => Answers(port), 10f);
+			Environment.SetEnvironmentVariable("CALNEVEL_SERVER_URL", _serverUrl);
+		}
+
+		// The repository, found from this file's path as the compiler saw it (the tests may run from any build folder).
+		static string RepoFolder([CallerFilePath] string path = "")
+		{
+			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), ".."));
+		}
+
+		static bool Answers(int port)
+		{
+			try
+			{
+				using (TcpClient client = new TcpClient())
+				{
+					client.Connect(IPAddress.Loopback, port);
+					return true;
+				}
+			}
+			catch (SocketException)
+			{
+				return false;
+			}
+		}
+
+		// A fresh start of the app on the device whose storage is the named folder.
+		public static void Launch(string device)
+		{
+			StartServer();
+			EngineLoop.Reset();
+			EngineLoop.dataPath = Path.Combine(RepoFolder(), "src");
+			EngineLoop.persistentDataPath = Path.Combine(folder, device);
+			new GameObject("Game").AddComponent<CALNEVEL.Game>();
+		}
+
+		// Runs frames until done answers true; false if it hasn't within the seconds of real time given.
+		public static bool Until(Func<bool> done, float seconds = 30f)
+		{
+			Stopwatch clock = Stopwatch.StartNew();
+			while (!done())
+			{
+				if (clock.Elapsed.TotalSeconds > seconds)
+				{
+					return false;
+				}
+				EngineLoop.RunFrame(FRAME_TIME);
+				Thread.Sleep(1);
+			}
+			return true;
+		}
+
+		public static void Frames(float seconds)
+		{
+			EngineLoop.RunSeconds(seconds, FRAME_TIME);
+		}
+
+		// A touch on the last active object of that name to come into the scene that takes clicks.
+		public static bool Tap(string name)
+		{
+			GameObject target = null;
+			foreach (GameObject go in EngineLoop.SceneObjects())
+			{
+				Collider2D collider = go.GetComponent<Collider2D>();
+				if (go.name == name && go.activeInHierarchy && collider != null && collider.enabled)
+				{
+					target = go;
+				}
+			}
+			if (target == null)
+			{
+				return false;
+			}
+			UICamera.Notify(target, "OnPress", true);
+			UICamera.Notify(target, "OnPress", false);
+			UICamera.Notify(target, "OnClick", null);
+			return true;
+		}
+	}
+}
