@@ -561,6 +561,8 @@ namespace GameServer
 				}
 			}
 			Loot.RemoveItems(data, request["usedItems"]);
+			// the game takes the current steps' tasks from activeTasks, each quest's in a row
+			Play.Object(data, "questData")["activeTasks"] = new JArray(quests.SelectMany(q => Loot.Each(q["currentStepTasks"])));
 			JObject response = Play.Result(true);
 			response["rewardData"] = rewardData;
 			return response;

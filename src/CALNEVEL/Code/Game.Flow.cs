@@ -143,7 +143,8 @@ namespace CALNEVEL
 			}
 		}
 
-		// the player's data from the server; the player's actor is made (and put away) first, as its gear's values depend on it
+		// the player's data from the server; the player's actor is made (and put away) first, as its gear's values depend on
+		// it, and takes the current class
 		public static void SetPlayerData(PlayerData playerData)
 		{
 			if (player == null)
@@ -153,6 +154,7 @@ namespace CALNEVEL
 			}
 			player.playerVisual = playerData.displayData;
 			PlayerManager.SetData(playerData);
+			player.Init(PlayerManager.CurrentClassInst);
 		}
 
 		public static void ToggleDisplayPlayer(bool show)
@@ -194,6 +196,7 @@ namespace CALNEVEL
 			_battleTime = 0f;
 			quickExit = false;
 			focus = GameFocus.AdventureMode;
+			EffectManager.Initialize();
 
 			if (player == null)
 			{
@@ -202,6 +205,8 @@ namespace CALNEVEL
 			player.gameObject.SetActive(true);
 			player.Init(PlayerManager.CurrentClassInst);
 			instance.currentGear = PlayerManager.GetAllGear();
+			BattleTriggers.InitializeForBattle();
+			BattleTriggers.RegisterGearEffects(instance.currentGear, player);
 
 			CameraController.Reset();
 			Map.SetMap(Def.AdventureMap, startGameParams.startNodeId);
