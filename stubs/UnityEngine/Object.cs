@@ -282,6 +282,15 @@ namespace UnityEngine
 				}
 				return dst;
 			}
+			if (value is IDictionary)
+			{
+				IDictionary entries = (IDictionary)JsonUtility.CreateSerializable(type);
+				foreach (DictionaryEntry e in (IDictionary)value)
+				{
+					entries[e.Key] = CopyValue(e.Value, map, depth + 1);
+				}
+				return entries;
+			}
 			object copy = JsonUtility.CreateSerializable(type);
 			foreach (FieldInfo f in SerializedFields(type))
 			{
