@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -46,20 +47,19 @@ namespace Tests
 			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), ".."));
 		}
 
+		// Listening, seen without connecting: a connection made while HttpListener.Start is still setting up crashes it
+		// (its first accept then completes at once, before the listener's lock exists).
 		static bool Answers(int port)
 		{
-			try
+			foreach (IPEndPoint endPoint in IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners())
 			{
-				using (TcpClient client = new TcpClient())
+				if (endPoint.Port == port)
 				{
-					client.Connect(IPAddress.Loopback, port);
+					Thread.Sleep(100);
 					return true;
 				}
 			}
-			catch (SocketException)
-			{
-				return false;
-			}
+			return false;
 		}
 
 		// A fresh start of the app on the device whose storage is the named folder.

@@ -1,0 +1,10 @@
+using System;
+
+namespace CALNEVEL
+{
+	[Serializable]
+	public class ChangeDisplayNameRequest : AuthenticatedServerRequest
+	{
+		public string name;
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace CALNEVEL
+{
+	[Serializable]
+	public class ChangeMemberBannerResponse : BaseServerResponse
+	{
+		public bool success;
+		public int bannerId;
+	}
+}
