@@ -8,8 +8,13 @@ namespace Tests
 	// The battle's rules: how attributes add up, how the player's weapon damage is made, how a monster takes damage and
 	// deals it, and what status effects do, through Attributes, Player, Monster and StatusEffect.
 	[Collection("Game")]
-	public class BattleRuleTests
+	public class BattleRuleTests : IDisposable
 	{
+		public void Dispose()
+		{
+			Rules.Finish();
+		}
+
 		// A monster of MonsterDefs' first kind, without defenses unless the caller gives it some.
 		static Monster Spawn(int level, Action<MonsterDef> tune = null)
 		{

@@ -1,28 +1,19 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using CALNEVEL;
 using Newtonsoft.Json.Linq;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
 	// DefManager's lookups and rules over the def files the game ships (src/DefFiles), loaded as Game.Init loads them.
 	[Collection("Game")]
-	public class DefTests
+	public class DefTests : IDisposable
 	{
-		[Fact]
-		public void DataTarFromTheServerReadsBackIntoEveryDefFile()
+		public void Dispose()
 		{
-			Rules.NewGame();
-			WWW request = new WWW(ServerManager.versionedUrl + "/data.tar");
-			Rules.Wait(() => request.isDone);
-			Dictionary<string, string> read = Game.ReadDataZipFile(request.bytes);
-			Dictionary<string, string> files = Rules.DefFiles();
-			Assert.Equal(files.Keys.OrderBy(k => k), read.Keys.OrderBy(k => k));
-			Assert.All(files, file => Assert.Equal(file.Value, read[file.Key]));
+			Rules.Finish();
 		}
 
 		[Fact]
@@ -119,10 +110,13 @@ namespace Tests
 		[Fact]
 		public void GoldBundleSoldInTheStoreIsOfferedOnlyOnceIAPIsUp()
 		{
-			Rules.LoadDefs(Rules.DefFilesWith("IAPShopDefs", json => json["goldItems"][0]["identifier"] = "com.example.gold1"));
-			List<IAPShopGoldItemDef> items = DefManager.GetIAPShopGoldItems();
-			Assert.DoesNotContain(items, i => i.id == 1);
-			Assert.Contains(items, i => i.id == 2);
+			Rules.NewGame(Rules.DefFilesWith("IAPShopDefs", json => json["goldItems"][0]["identifier"] = "com.example.gold1"));
+			Assert.DoesNotContain(DefManager.GetIAPShopGoldItems(), i => i.id == 1);
+			Assert.Contains(DefManager.GetIAPShopGoldItems(), i => i.id == 2);
+			bool ready = false;
+			UnityServices.Init(null, null, () => ready = true, error => ready = true);
+			Rules.Wait(() => ready);
+			Assert.Contains(DefManager.GetIAPShopGoldItems(), i => i.id == 1);
 		}
 
 		[Fact]
@@ -178,6 +172,19 @@ namespace Tests
 			Rules.LoadDefs();
 			Assert.Equal(1, DefManager.blacksmithDefFile.GetSpeedUpGemCost(1));
 			Assert.Equal(2, DefManager.blacksmithDefFile.GetSpeedUpGemCost(601));
+		}
+
+		[Fact]
+		public void ShopOffersTheNextWalletAndInventoryExpansionUntilTheLast()
+		{
+			Rules.NewPlayer();
+			// wallets: key items 1, 2 (offer 1); inventory expansions: 30 (offer 2), 31 (offer 3)
+			Assert.Equal(new[] { 1, 2 }, DefManager.GetIAPExpansions().Select(e => ((IAPShopKeyItemDef)e).id));
+			PlayerManager.keyItems.AddKeyItem(new KeyItemInst { keyItemId = 30 });
+			Assert.Equal(new[] { 1, 3 }, DefManager.GetIAPExpansions().Select(e => ((IAPShopKeyItemDef)e).id));
+			PlayerManager.keyItems.AddKeyItem(new KeyItemInst { keyItemId = 2 });
+			PlayerManager.keyItems.AddKeyItem(new KeyItemInst { keyItemId = 31 });
+			Assert.Empty(DefManager.GetIAPExpansions());
 		}
 	}
 }

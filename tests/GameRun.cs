@@ -93,16 +93,21 @@ namespace Tests
 			EngineLoop.RunSeconds(seconds, FRAME_TIME);
 		}
 
-		// A touch on the last active object of that name to come into the scene that takes clicks.
-		public static bool Tap(string name)
+		// A touch on the Nth (from 1) active object of that name that takes clicks, or (n = 0) the last to come into the scene.
+		public static bool Tap(string name, int n = 0)
 		{
 			GameObject target = null;
+			int count = 0;
 			foreach (GameObject go in EngineLoop.SceneObjects())
 			{
 				Collider2D collider = go.GetComponent<Collider2D>();
-				if (go.name == name && go.activeInHierarchy && collider != null && collider.enabled)
+				if (go.name == name && go.activeInHierarchy && collider != null && collider.enabled && (n == 0 || ++count == n))
 				{
 					target = go;
+					if (n > 0)
+					{
+						break;
+					}
 				}
 			}
 			if (target == null)

@@ -1,3 +1,4 @@
+using System;
 using CALNEVEL;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -6,12 +7,17 @@ namespace Tests
 {
 	// GearInstance: its stats from GlobalGearValues, its perks, and what it costs at the merchant, to upgrade and to reroll.
 	[Collection("Game")]
-	public class GearTests
+	public class GearTests : IDisposable
 	{
+		public void Dispose()
+		{
+			Rules.Finish();
+		}
+
 		// gear def 3: a basic axe costing 40 (axes: 13 damage); def 40: a magical accessory showing DEX, with perk 6 of its own
 		static GearInstance Gear(int defId, Rarity rarity, int level, int randomRoll, int perk1 = -1, int perk2 = -1)
 		{
-			GearInstance gear = new GearInstance { id = 900 + defId, gearDefId = defId, rarity = rarity, level = level, randomRoll = randomRoll, perk1DefId = perk1, perk2DefId = perk2, perk3DefId = -1 };
+			GearInstance gear = new GearInstance { id = 1000000 + defId, gearDefId = defId, rarity = rarity, level = level, randomRoll = randomRoll, perk1DefId = perk1, perk2DefId = perk2, perk3DefId = -1 };
 			Assert.NotNull(gear.GearDef);
 			return gear;
 		}

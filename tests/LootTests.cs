@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using CALNEVEL;
@@ -8,8 +9,13 @@ namespace Tests
 {
 	// LootTableData: the tables of src/DefFiles/LootTableData.json as Init sorts them, and the rolls the drops come from.
 	[Collection("Game")]
-	public class LootTests
+	public class LootTests : IDisposable
 	{
+		public void Dispose()
+		{
+			Rules.Finish();
+		}
+
 		static LootTable Table(params Item[] items)
 		{
 			return new LootTable { reqMonsterLevel = false, reqRandomTierRoll = false, items = new List<Item>(items) };

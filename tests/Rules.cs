@@ -10,12 +10,6 @@ using Xunit;
 
 namespace Tests
 {
-	// The game is full of statics: the classes that touch them run one at a time.
-	[CollectionDefinition("Game", DisableParallelization = true)]
-	public class GameCollection
-	{
-	}
-
 	// The game's state for the rule tests, set up as Game.Init sets it up: the defs of src/DefFiles in DefManager and
 	// Game.lootTableData, the local data, ServerManager talking to the game-server stand-in; NewPlayer signs a new player
 	// up through PlatformManager and takes its data as ScreenCreateChar does.
@@ -70,18 +64,16 @@ namespace Tests
 			EngineLoop.Reset();
 			EngineLoop.dataPath = SrcFolder();
 			EngineLoop.persistentDataPath = Path.Combine(GameRun.folder, "rules-" + Guid.NewGuid().ToString("N"));
-			// a request still in flight when the last test's objects were destroyed would hold the queue forever
-			typeof(ServerManager).GetField("currentRequest", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			Game.player = null;
-			ScreenHUD.instance = null;
-			Game.currentStats = null;
+			ClearStatics();
 			Game game = new GameObject("Game").AddComponent<Game>();
 			game.StopAllCoroutines();
 			LoadDefs(defFiles);
 			Game.displayPlayer = UnityEngine.Object.Instantiate(Game.Def.displayPlayer);
 			Game.displayPlayer.Init();
 			Game.localDataInstance = Game.LoadNotificationDataFromDisk();
+			MetricManager.Init();
 			calls.Clear();
+			ServerManager.SetPlayerIdAndToken(0, string.Empty);
 			ServerManager.Initialize(game, e => calls.Add("error " + e.message), () => calls.Add("invalidSession"),
 				v => calls.Add("versionMismatch " + v), () => calls.Add("highLoad"), () => calls.Add("inMaintenance"),
 				t => calls.Add("maintenanceTime " + t), t => calls.Add("newVersionTime " + t), p => calls.Add("banned " + p));
@@ -111,6 +103,8 @@ namespace Tests
 			Player player = NewPlayer(defFiles);
 			player.gameObject.SetActive(true);
 			player.Reset();
+			Game.cameraController = UnityEngine.Object.Instantiate(Game.Def.CameraController);
+			Game.mainCamera = CameraController.mainCam;
 			// the damage numbers and hp bars of the battle go under the HUD: its screen object, without its widgets
 			GameObject hud = new GameObject("ScreenHUD");
 			hud.SetActive(false);
@@ -122,6 +116,34 @@ namespace Tests
 		public static void Wait(Func<bool> done)
 		{
 			Assert.True(GameRun.Until(done, 10f), "timed out");
+		}
+
+		// The statics an app start finds clear, that a game stopped mid-way may have left set.
+		static void ClearStatics()
+		{
+			// a request in flight when its game's objects were destroyed would hold the queue forever
+			CurrentRequest.SetValue(null, null);
+			Game.player = null;
+			Game.currentStats = null;
+			ScreenHUD.instance = null;
+			QuestManager.sendingInStepComplete = QuestManager.turningInQuestItems = CmpQuestComplete.showingCmp = false;
+			CmpQuestComplete.instance = null;
+			CmpQuestComplete.onClose = null;
+			UnityServices.StoreController = null;
+			UnityServices.ExtensionProvider = null;
+		}
+
+		static FieldInfo CurrentRequest
+		{
+			get { return typeof(ServerManager).GetField("currentRequest", BindingFlags.NonPublic | BindingFlags.Static); }
+		}
+
+		// After a test: frames until no request is left in flight, then the statics cleared, for the next test (whichever its
+		// set-up) to start as the app does.
+		public static void Finish()
+		{
+			GameRun.Until(() => CurrentRequest.GetValue(null) == null, 10f);
+			ClearStatics();
 		}
 
 		// Runs frames until the server has answered everything sent so far.

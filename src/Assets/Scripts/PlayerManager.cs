@@ -2719,7 +2719,7 @@ namespace CALNEVEL
 
 		#region Blessings
 		private static List<BlessingInst> _blessings;
-		private static float _nextBlessingExpiry = 0;
+		private static double _nextBlessingExpiry = 0;
 		#endregion
 
 		#region Display Variables

@@ -1038,7 +1038,7 @@ namespace CALNEVEL
 				numIter++;
 
 				PlayerManager.EvaluateLevelUpAchievement(this);
-				QuestManager.AddQuestProgress(TaskType.LevelInClass, (int)classDefId, level);
+				QuestManager.AddQuestProgress(TaskType.LevelInClass, (int)classDefId, level, false);
 
 
 				if (showEffect && OnLevelUp != null)

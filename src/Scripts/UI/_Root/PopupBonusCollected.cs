@@ -5,14 +5,9 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-	/// <summary>
-	/// Shows the rewards just collected (Game.HandleRewards has already given them to the player): the chest opening,
-	/// the gold, gems and xp, the items and gear. On closing, gear that found no room goes to the item transfer screen
-	/// before the reward sequence is over.
-	/// Children: "BGDim" (UISprite), "Window" (UIWidget), "Chest" (UISprite, UITinyAnimator), "LevelUp" (UISprite,
-	/// TinyUIAnim), "Gold", "Gems", "Xp" (objects, each with a child label "GoldVal", "GemsVal", "XpVal"),
-	/// "Loot" (UILabel), "OkButton" (TinyButton).
-	/// </summary>
+	// Shows the rewards just collected (Game.HandleRewards has already given them to the player): the chest opening,
+	// the gold, gems and xp, the items and gear. On closing, gear that found no room goes to the item transfer screen
+	// before the reward sequence is over.
 	public class PopupBonusCollected : UIBase
 	{
 		[NonSerialized] public UISprite BGDim_UISprite;

@@ -5,13 +5,8 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-	/// <summary>
-	/// The details of a chest: name, icon, level and class, the gold and gems it holds at that level; and, when the
-	/// chest is for sale, its price and a buy button that runs the request's buy callback.
-	/// Children: "BGDim" (UISprite), "Window" (UIWidget), "Name" (UILabel, TinyLabel), "Icon", "Frame" (UISprite),
-	/// "DescLineOne", "DescLineTwo", "Level" (UILabel), "Contents" (UIGrid), "Buy" (with "BuyButton" (TinyButton),
-	/// "BuyIcon" (UISprite), "BuyVal" (UILabel)), "CloseButton" (TinyButton).
-	/// </summary>
+	// The details of a chest: name, icon, level and class, the gold and gems it holds at that level; and, when the
+	// chest is for sale, its price and a buy button that runs the request's buy callback.
 	public class PopupChestDetails : UIBase
 	{
 		[NonSerialized] public UISprite BGDim_UISprite;
@@ -26,7 +21,7 @@ namespace CALNEVEL
 		[NonSerialized] public Transform Contents_T;
 		[NonSerialized] public UIGrid Contents_UIGrid;
 		[NonSerialized] public Transform Buy_T;
-		[NonSerialized] public TinyButton BuyButton_TinyButton;
+		[NonSerialized] public TinyButton BuyChestButton_TinyButton;
 		[NonSerialized] public UISprite BuyIcon_UISprite;
 		[NonSerialized] public UILabel BuyVal_UILabel;
 		[NonSerialized] public TinyButton CloseButton_TinyButton;
@@ -39,7 +34,7 @@ namespace CALNEVEL
 		{
 			InstaFindFields();
 			CloseButton_TinyButton.clickCallback = Close;
-			BuyButton_TinyButton.clickCallback = Buy;
+			BuyChestButton_TinyButton.clickCallback = Buy;
 			_refs = new UIDetailsRefs
 			{
 				nameLabel = Name_UILabel, nameTinyLabel = Name_TinyLabel, icon = Icon_UISprite, frame = Frame_UISprite,

@@ -4,12 +4,8 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-	/// <summary>
-	/// Between two rounds of the choose-chest minigame: the round cleared, the chests left closed and the bonus they
-	/// earned, the hearts left. Continue closes it and the next round starts.
-	/// Children: "BGDim" (UISprite), "Window" (UIWidget), "Round", "Unopened", "Bonus", "Hearts" (UILabel),
-	/// "ContinueButton" (TinyButton).
-	/// </summary>
+	// Between two rounds of the choose-chest minigame: the round cleared, the chests left closed and the bonus they
+	// earned, the hearts left. Continue closes it and the next round starts.
 	public class PopupChooseChestRoundOver : UIBase
 	{
 		[NonSerialized] public UISprite BGDim_UISprite;

@@ -6,12 +6,8 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-	/// <summary>
-	/// The rules of the current minigame (Game.currentStats.currentMiniGameDef): its rules title and picture, and each
-	/// of its localized rules ("minigame_rules_ID_N"), one per line.
-	/// Children: "BGDim" (UISprite), "Window" (UIWidget) with "Title", "Rules" (UILabel), "Icon" (UISprite),
-	/// "OkButton" (TinyButton).
-	/// </summary>
+	// The rules of the current minigame (Game.currentStats.currentMiniGameDef): its rules title and picture, and each
+	// of its localized rules ("minigame_rules_ID_N"), one per line.
 	public class PopupMinigameRules : UIBase
 	{
 		[NonSerialized] public UISprite BGDim_UISprite;

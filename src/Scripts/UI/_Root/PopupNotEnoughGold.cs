@@ -48,6 +48,7 @@ namespace CALNEVEL
 			}
 			Items_UILabel.text = items.ToString();
 			GemCost_UILabel.text = _gemCost.ToString();
+			_inServerRequest = false;
 			BuyButton_TinyButton.SetActive(true);
 			UIComponents.HideSpinner(Spinner_TinyUIAnim);
 		}

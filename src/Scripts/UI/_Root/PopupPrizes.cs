@@ -5,13 +5,9 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-	/// <summary>
-	/// The prizes of the current minigame (Game.currentStats.currentMiniGameDef): the score each prize needs and its
-	/// reward, those claimed since the last prize reset marked, and when the prizes reset; then the one-time prizes,
-	/// marked once claimed.
-	/// Children: "BGDim" (UISprite), "Window" (UIWidget) with "Prizes", "OneTimePrizes", "ResetTime" (UILabel),
-	/// "OkButton" (TinyButton).
-	/// </summary>
+	// The prizes of the current minigame (Game.currentStats.currentMiniGameDef): the score each prize needs and its
+	// reward, those claimed since the last prize reset marked, and when the prizes reset; then the one-time prizes,
+	// marked once claimed.
 	public class PopupPrizes : UIBase
 	{
 		[NonSerialized] public UISprite BGDim_UISprite;

@@ -5,8 +5,8 @@ using UnityEngine;
 namespace CALNEVEL
 {
 	/// <summary>
-	/// Shows the screenshot UI.ShowSocialScreenSharePopup just took (the UI settings' screenshot texture); once
-	/// closed, closeCallback runs.
+	/// Shown once UI.ShowSocialScreenSharePopup has taken a screenshot (into the UI settings' screenshot texture, for
+	/// the "Screenshot" UITexture); once closed, closeCallback runs.
 	/// </summary>
 	public class PopupSocialScreenShare : UIBase
 	{
@@ -27,7 +27,6 @@ namespace CALNEVEL
 		{
 			base.SetContent(request);
 			_closeCallback = (request as UISocialScreenShareRequest).closeCallback;
-			//TEMP_S2 Screenshot_UITexture.mainTexture = Game.Def.uiSettings.screenshotTexture;
 		}
 
 		public override void Cleanup()

@@ -4,11 +4,8 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-	/// <summary>
-	/// The credits, one after another, alternately on the right and the left, each fading in and out as
-	/// Game.Def.creditsData says. When the last is done, or on Skip, the game goes back to the game screen.
-	/// Children: "Credits" (the credits' parent), "SkipButton" (TinyButton).
-	/// </summary>
+	// The credits, one after another, alternately on the right and the left, each fading in and out as
+	// Game.Def.creditsData says. When the last is done, or on Skip, the game goes back to the game screen.
 	public class ScreenCreditRoll : UIBase
 	{
 		public CreditDef[] credits;

@@ -6,13 +6,9 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-	/// <summary>
-	/// The screen after a dungeon is cleared: the run's time, kills, gold and xp and the loot found (Game.EndGame's
-	/// ScreenBattleOver.contents), which goes to the player as it shows. Continue goes back to the dungeons of the game
-	/// screen; gear that found no room goes to the item transfer screen.
-	/// Children: "BGDim" (UISprite), "Main" (UIWidget) with "TimeVal", "KillsVal", "GoldVal", "XpVal", "Loot" (UILabel),
-	/// "ContinueButton" (TinyButton).
-	/// </summary>
+	// The screen after a dungeon is cleared: the run's time, kills, gold and xp and the loot found (Game.EndGame's
+	// ScreenBattleOver.contents), which goes to the player as it shows. Continue goes back to the dungeons of the game
+	// screen; gear that found no room goes to the item transfer screen.
 	public class ScreenDungeonComplete : UIBase
 	{
 		[NonSerialized] public UISprite BGDim_UISprite;

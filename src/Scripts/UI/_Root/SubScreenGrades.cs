@@ -4,12 +4,8 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-	/// <summary>
-	/// The grade of the area just crossed: its name, the monsters killed, the time taken, the rank in stars and the
-	/// bonus gold the rank earned, which the player gets when it shows.
-	/// Children: "BGDim" (UISprite), "Main" (UIWidget) with "AreaName", "KillsVal", "TimeVal", "BonusGold" (UILabel),
-	/// "Star1", "Star2", "Star3" (UISprite), "ContinueButton" (TinyButton).
-	/// </summary>
+	// The grade of the area just crossed: its name, the monsters killed, the time taken, the rank in stars and the
+	// bonus gold the rank earned, which the player gets when it shows.
 	public class SubScreenGrades : UIBase
 	{
 		[NonSerialized] public UISprite BGDim_UISprite;

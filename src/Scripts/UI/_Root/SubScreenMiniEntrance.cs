@@ -4,14 +4,9 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-	/// <summary>
-	/// The entrance of the minigame the player stands at (Game.currentStats.currentMiniGameDef): its name, description
-	/// and best score, the free plays left or when the next one comes. Play starts the minigame with a free play; out
-	/// of free plays, Pay buys one with gems first. Rules and Prizes show the minigame's popups; Leave walks on.
-	/// Children: "BGDim" (UISprite), "Main" (UIWidget) with "Name", "Description", "BestScore", "Plays", "PayAmount"
-	/// (UILabel), "Icon" (UISprite), "Play", "Pay" (objects holding "PlayButton", "PayButton"), "RulesButton",
-	/// "PrizesButton", "LeaveButton" (TinyButton).
-	/// </summary>
+	// The entrance of the minigame the player stands at (Game.currentStats.currentMiniGameDef): its name, description
+	// and best score, the free plays left or when the next one comes. Play starts the minigame with a free play; out
+	// of free plays, Pay buys one with gems first. Rules and Prizes show the minigame's popups; Leave walks on.
 	public class SubScreenMiniEntrance : UIBase
 	{
 		[NonSerialized] public UISprite BGDim_UISprite;

@@ -6,13 +6,9 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-	/// <summary>
-	/// A mystery chest the player found: its picture, the gold it is sure to hold and its rewards. Open asks the server
-	/// to open it; the gold comes as the server's new balance, the other rewards as the chest lists them, all shown by
-	/// Game.HandleRewards, after which the request's onComplete runs (at once if the chest is left closed).
-	/// Children: "BGDim" (UISprite), "Main" (UIWidget) with "Icon" (UISprite), "GuaranteedGold", "Rewards" (UILabel),
-	/// "OpenButton", "CloseButton" (TinyButton), "Spinner" (TinyUIAnim).
-	/// </summary>
+	// A mystery chest the player found: its picture, the gold it is sure to hold and its rewards. Open asks the server
+	// to open it; the gold comes as the server's new balance, the other rewards as the chest lists them, all shown by
+	// Game.HandleRewards, after which the request's onComplete runs (at once if the chest is left closed).
 	public class SubScreenMysteryChestBonus : UIBase
 	{
 		[NonSerialized] public UISprite BGDim_UISprite;
@@ -20,8 +16,8 @@ namespace CALNEVEL
 		[NonSerialized] public UISprite Icon_UISprite;
 		[NonSerialized] public UILabel GuaranteedGold_UILabel;
 		[NonSerialized] public UILabel Rewards_UILabel;
-		[NonSerialized] public TinyButton OpenButton_TinyButton;
-		[NonSerialized] public TinyButton CloseButton_TinyButton;
+		[NonSerialized] public TinyButton OpenChestButton_TinyButton;
+		[NonSerialized] public TinyButton CloseChestButton_TinyButton;
 		[NonSerialized] public TinyUIAnim Spinner_TinyUIAnim;
 
 		MysteryChestInst _chest;
@@ -34,8 +30,8 @@ namespace CALNEVEL
 			InstaFindFields();
 			transInPos = UIPosition.BottomCenter;
 			transOutPos = UIPosition.BottomCenter;
-			OpenButton_TinyButton.clickCallback = Open;
-			CloseButton_TinyButton.clickCallback = TryClose;
+			OpenChestButton_TinyButton.clickCallback = Open;
+			CloseChestButton_TinyButton.clickCallback = TryClose;
 		}
 
 		public override void SetContent(UIRequest request)

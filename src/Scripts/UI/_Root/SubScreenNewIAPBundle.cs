@@ -5,14 +5,9 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-	/// <summary>
-	/// A new bundle of the IAP shop, offered once on the game screen: its name, description, picture and store price,
-	/// the gold, gems and other rewards it holds. Buy goes through the store like the shop's own bundles and closes
-	/// on a successful purchase.
-	/// Children: "BGDim" (UISprite), "Main" (UIWidget) with "Name", "Description", "Price" (UILabel), "Image" (UISprite),
-	/// "GoldContainer", "GemContainer" (each with a "…_LBL" UILabel), "ItemGrid" (UIGrid), "BuyButton", "CloseButton"
-	/// (TinyButton).
-	/// </summary>
+	// A new bundle of the IAP shop, offered once on the game screen: its name, description, picture and store price,
+	// the gold, gems and other rewards it holds. Buy goes through the store like the shop's own bundles and closes
+	// on a successful purchase.
 	public class SubScreenNewIAPBundle : UIBase
 	{
 		[NonSerialized] public UISprite BGDim_UISprite;
@@ -27,8 +22,8 @@ namespace CALNEVEL
 		[NonSerialized] public UILabel GemContainer_LBL_UILabel;
 		[NonSerialized] public Transform ItemGrid_T;
 		[NonSerialized] public UIGrid ItemGrid_UIGrid;
-		[NonSerialized] public TinyButton BuyButton_TinyButton;
-		[NonSerialized] public TinyButton CloseButton_TinyButton;
+		[NonSerialized] public TinyButton BuyBundleButton_TinyButton;
+		[NonSerialized] public TinyButton CloseBundleButton_TinyButton;
 
 		IAPShopBundleDef _bundle;
 		List<CmpRewardSlot> _rewards = new List<CmpRewardSlot>();
@@ -38,8 +33,8 @@ namespace CALNEVEL
 			InstaFindFields();
 			transInPos = UIPosition.BottomCenter;
 			transOutPos = UIPosition.BottomCenter;
-			BuyButton_TinyButton.clickCallback = Buy;
-			CloseButton_TinyButton.clickCallback = Close;
+			BuyBundleButton_TinyButton.clickCallback = Buy;
+			CloseBundleButton_TinyButton.clickCallback = Close;
 		}
 
 		public override void SetContent(UIRequest request)

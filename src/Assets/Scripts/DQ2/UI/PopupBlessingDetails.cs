@@ -42,6 +42,7 @@ namespace CALNEVEL
 			Icon_UISprite.spriteName = _def.GetIAPShopSpriteName();
 			Description_UILabel.text = _def.blessingDef.LocalizedDesc;
 			Duration_UILabel.text = _def.GetIAPItemDuration();
+			_inServerRequest = false;
 			UIComponents.HideSpinner(Spinner_TinyUIAnim);
 			Refresh();
 		}
@@ -92,7 +93,11 @@ namespace CALNEVEL
 				salesDef = _def.salesDef,
 				freeUse = free
 			};
-			ServerManager.SendRequest(request, OnActivated, error => { _inServerRequest = false; UIComponents.HideSpinner(Spinner_TinyUIAnim); });
+			ServerManager.SendRequest(request, OnActivated, error =>
+			{
+				_inServerRequest = false;
+				UIComponents.HideSpinner(Spinner_TinyUIAnim);
+			});
 		}
 
 		void OnActivated(string json)

@@ -18,6 +18,11 @@ namespace CALNEVEL
 		[NonSerialized] public UISprite Frame_UISprite;
 		[NonSerialized] public UILabel DescLineOne_UILabel;
 		[NonSerialized] public UILabel DescLineTwo_UILabel;
+		[NonSerialized] public UILabel AtkLabel_UILabel;
+		[NonSerialized] public UILabel AtkAmount_UILabel;
+		[NonSerialized] public UILabel DpsLabel_UILabel;
+		[NonSerialized] public UILabel DpsAmount_UILabel;
+		[NonSerialized] public UISprite AttackTypeIcon_UISprite;
 		[NonSerialized] public UILabel Gold_UILabel;
 		[NonSerialized] public TinyButton RecycleButton_TinyButton;
 		[NonSerialized] public TinyButton CancelButton_TinyButton;
@@ -34,7 +39,9 @@ namespace CALNEVEL
 			_refs = new UIDetailsRefs
 			{
 				nameLabel = Name_UILabel, nameTinyLabel = Name_TinyLabel, icon = Icon_UISprite, frame = Frame_UISprite,
-				descLineOne = DescLineOne_UILabel, descLineTwo = DescLineTwo_UILabel
+				descLineOne = DescLineOne_UILabel, descLineTwo = DescLineTwo_UILabel, atkLabel = AtkLabel_UILabel,
+				atkAmount = AtkAmount_UILabel, attackTypeIcon = AttackTypeIcon_UISprite, dpsLabel = DpsLabel_UILabel,
+				dpsAmount = DpsAmount_UILabel
 			};
 		}
 

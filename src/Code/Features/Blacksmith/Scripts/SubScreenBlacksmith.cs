@@ -6,16 +6,9 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-    /// <summary>
-    /// A blacksmith (BlacksmithDefs): the forges it offers at the player's level, each trading in items and gold or
-    /// gems for gear of its reward rarity after a while. While a forge burns, its time left and the gems to speed it up;
-    /// once done, Collect gives its reward.
-    /// Children: "BGDim" (UISprite), "Main" (UIWidget) with "Forges" (holding "ForgeName" (UILabel, TinyLabel),
-    /// "ForgeIcon", "ForgeFrame", "CostIcon" (UISprite), "Requirements", "RequiredLevel", "TimeVal", "CostVal" (UILabel),
-    /// "ForgeButton", "PrevButton", "NextButton" (TinyButton)), "Forging" (holding "ForgingName", "ForgingTime",
-    /// "SpeedUpCost" (UILabel), "SpeedUp" with "SpeedUpButton", "CollectButton" (TinyButton)), "CloseButton"
-    /// (TinyButton), "Spinner" (TinyUIAnim).
-    /// </summary>
+    // A blacksmith (BlacksmithDefs): the forges it offers at the player's level, each trading in items and gold or
+    // gems for gear of its reward rarity after a while. While a forge burns, its time left and the gems to speed it up;
+    // once done, Collect gives its reward.
     public class SubScreenBlacksmith : UIBase
     {
         [NonSerialized] public UISprite BGDim_UISprite;
@@ -40,7 +33,7 @@ namespace CALNEVEL
         [NonSerialized] public TinyButton SpeedUpButton_TinyButton;
         [NonSerialized] public UILabel SpeedUpCost_UILabel;
         [NonSerialized] public TinyButton CollectButton_TinyButton;
-        [NonSerialized] public TinyButton CloseButton_TinyButton;
+        [NonSerialized] public TinyButton CloseBlacksmithButton_TinyButton;
         [NonSerialized] public TinyUIAnim Spinner_TinyUIAnim;
 
         BlacksmithDef _def;
@@ -63,7 +56,7 @@ namespace CALNEVEL
             NextButton_TinyButton.clickCallback = () => Select(_selected + 1);
             SpeedUpButton_TinyButton.clickCallback = SpeedUp;
             CollectButton_TinyButton.clickCallback = Collect;
-            CloseButton_TinyButton.clickCallback = TryClose;
+            CloseBlacksmithButton_TinyButton.clickCallback = TryClose;
         }
 
         public override void SetContent(UIRequest request)

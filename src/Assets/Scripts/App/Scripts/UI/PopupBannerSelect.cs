@@ -8,7 +8,7 @@ namespace CALNEVEL
 	/// <summary>
 	/// The banners a guild member can show behind their name: a tap sets the player's banner on the server. Once
 	/// closed, the popup it was opened from (returnRequest) comes back. Children: "BannersGrid" (UIGrid) holding
-	/// "BannerTemplate" (UISprite, TinyButton), a button copied per banner.
+	/// "BannerTemplate" (UISprite, TinyButton), a button copied per banner (named "Banner").
 	/// </summary>
 	public class PopupBannerSelect : UIBase
 	{
@@ -36,6 +36,7 @@ namespace CALNEVEL
 			base.SetContent(request);
 			_returnRequest = (request as UIBannerSelectRequest).returnRequest;
 			Selected_UISprite.spriteName = PlayerManager.GuildMemberData != null ? PlayerManager.GuildMemberData.bannerSpriteName : string.Empty;
+			_inServerRequest = false;
 			UIComponents.HideSpinner(Spinner_TinyUIAnim);
 			if (_rows.Count > 0)
 			{
@@ -46,6 +47,7 @@ namespace CALNEVEL
 			{
 				int bannerId = banners[i].id;
 				GameObject row = Instantiate(BannerTemplate_T.gameObject, BannersGrid_UIGrid.transform);
+				row.name = "Banner";
 				row.SetActive(true);
 				row.GetComponent<UISprite>().spriteName = banners[i].bannerSpriteName;
 				row.GetComponent<TinyButton>().clickCallback = () => SelectBanner(bannerId);
@@ -68,7 +70,11 @@ namespace CALNEVEL
 				guildId = PlayerManager.GuildData.id,
 				bannerId = bannerId
 			};
-			ServerManager.SendRequest(request, OnBannerChanged, error => { _inServerRequest = false; UIComponents.HideSpinner(Spinner_TinyUIAnim); });
+			ServerManager.SendRequest(request, OnBannerChanged, error =>
+			{
+				_inServerRequest = false;
+				UIComponents.HideSpinner(Spinner_TinyUIAnim);
+			});
 		}
 
 		void OnBannerChanged(string json)

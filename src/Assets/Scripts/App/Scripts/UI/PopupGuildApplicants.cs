@@ -8,7 +8,7 @@ namespace CALNEVEL
 	/// <summary>
 	/// The players who applied to a guild, from the server; the guild's leader or commander accepts (the player joins
 	/// the guild) or rejects each one. Children: "ApplicantsGrid" (UIGrid) holding "ApplicantTemplate" (UILabel), a row
-	/// copied per applicant, with its "AcceptButton" and "RejectButton" (TinyButton).
+	/// copied per applicant (named "Applicant"), with its "AcceptButton" and "RejectButton" (TinyButton).
 	/// </summary>
 	public class PopupGuildApplicants : UIBase
 	{
@@ -42,7 +42,11 @@ namespace CALNEVEL
 		{
 			_inServerRequest = true;
 			UIComponents.ShowSpinner(Spinner_TinyUIAnim);
-			ServerManager.SendRequest(request, OnResponse, error => { _inServerRequest = false; UIComponents.HideSpinner(Spinner_TinyUIAnim); });
+			ServerManager.SendRequest(request, OnResponse, error =>
+			{
+				_inServerRequest = false;
+				UIComponents.HideSpinner(Spinner_TinyUIAnim);
+			});
 		}
 
 		void OnResponse(string json)
@@ -79,6 +83,7 @@ namespace CALNEVEL
 			{
 				GuildMemberData applicant = applicants[i];
 				GameObject row = Instantiate(ApplicantTemplate_T.gameObject, ApplicantsGrid_UIGrid.transform);
+				row.name = "Applicant";
 				row.SetActive(true);
 				row.GetComponent<UILabel>().text = applicant.displayData.name + "  "
 					+ LocalizationManager.GetLevelAndClassString(applicant.displayData.level, applicant.displayData.classDefId);
@@ -96,7 +101,10 @@ namespace CALNEVEL
 			{
 				if (!_inServerRequest)
 				{
-					Send(new GuildApplicantsRequest { function = "GuildService.RespondToApplicant", guildId = _guildId, applicantId = applicantId, accept = accept });
+					Send(new GuildApplicantsRequest
+					{
+						function = "GuildService.RespondToApplicant", guildId = _guildId, applicantId = applicantId, accept = accept
+					});
 				}
 			};
 		}

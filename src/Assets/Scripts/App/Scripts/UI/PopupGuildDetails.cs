@@ -8,7 +8,8 @@ namespace CALNEVEL
 	/// <summary>
 	/// A guild the game knows (the player's own, or the one the player applied to): its members with their rank,
 	/// level and class. A tap on a member shows their details, and this popup again after.
-	/// Children: "MembersGrid" (UIGrid) holding "MemberTemplate" (UILabel, TinyButton), a row copied per member.
+	/// Children: "MembersGrid" (UIGrid) holding "MemberTemplate" (UILabel, TinyButton), a row copied per member
+	/// (named "Member").
 	/// </summary>
 	public class PopupGuildDetails : UIBase
 	{
@@ -32,9 +33,9 @@ namespace CALNEVEL
 		{
 			base.SetContent(request);
 			int guildId = (request as UIGuildDetailsPopupRequest).guildId;
+			GuildData pending = PlayerManager.PendingApplicationGuildData;
 			GuildData guild = PlayerManager.IsInGuild() && PlayerManager.GuildData.id == guildId ? PlayerManager.GuildData
-				: PlayerManager.PendingApplicationGuildData != null && PlayerManager.PendingApplicationGuildData.id == guildId ? PlayerManager.PendingApplicationGuildData
-				: null;
+				: pending != null && pending.id == guildId ? pending : null;
 			for (int i = 0; i < _rows.Count; i++)
 			{
 				Destroy(_rows[i]);
@@ -46,6 +47,7 @@ namespace CALNEVEL
 			{
 				GuildMemberData member = members[i];
 				GameObject row = Instantiate(MemberTemplate_T.gameObject, MembersGrid_UIGrid.transform);
+				row.name = "Member";
 				row.SetActive(true);
 				row.GetComponent<UILabel>().text = member.displayData.name + "  " + member.rank.Localized() + "  "
 					+ LocalizationManager.GetLevelAndClassString(member.displayData.level, member.displayData.classDefId);

@@ -8,7 +8,7 @@ namespace CALNEVEL
 	/// <summary>
 	/// The guild icons and what unlocks each one; a tap shows an icon's requirement. Once closed, the popup it was
 	/// opened from (returnRequest) comes back. Children: "IconsGrid" (UIGrid) holding "IconTemplate" (UISprite,
-	/// TinyButton), a button copied per icon.
+	/// TinyButton), a button copied per icon (named "GuildIcon").
 	/// </summary>
 	public class PopupGuildIconSelector : UIBase
 	{
@@ -41,6 +41,7 @@ namespace CALNEVEL
 				{
 					GuildIconDef icon = icons[i];
 					GameObject row = Instantiate(IconTemplate_T.gameObject, IconsGrid_UIGrid.transform);
+					row.name = "GuildIcon";
 					row.SetActive(true);
 					row.GetComponent<UISprite>().spriteName = icon.IconName;
 					row.GetComponent<TinyButton>().clickCallback = () => ShowIcon(icon);

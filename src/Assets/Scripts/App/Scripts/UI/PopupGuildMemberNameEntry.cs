@@ -31,6 +31,7 @@ namespace CALNEVEL
 		{
 			base.SetContent(request);
 			NameInput_UIInput.value = PlayerManager.DisplayName;
+			_inServerRequest = false;
 			SaveButton_TinyButton.SetActive(true);
 			UIComponents.HideSpinner(Spinner_TinyUIAnim);
 		}

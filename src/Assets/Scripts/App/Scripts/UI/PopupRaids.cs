@@ -7,7 +7,8 @@ namespace CALNEVEL
 {
 	/// <summary>
 	/// The guild raids: a tap on one shows its name, description, difficulty, the members and guild level it needs and
-	/// its key. Children: "RaidsGrid" (UIGrid) holding "RaidTemplate" (UISprite, TinyButton), a button copied per raid.
+	/// its key. Children: "RaidsGrid" (UIGrid) holding "RaidTemplate" (UISprite, TinyButton), a button copied per raid
+	/// (named "Raid").
 	/// </summary>
 	public class PopupRaids : UIBase
 	{
@@ -43,6 +44,7 @@ namespace CALNEVEL
 				{
 					RaidDef raid = raids[i];
 					GameObject row = Instantiate(RaidTemplate_T.gameObject, RaidsGrid_UIGrid.transform);
+					row.name = "Raid";
 					row.SetActive(true);
 					row.GetComponent<UISprite>().spriteName = raid.GetIcon();
 					row.GetComponent<TinyButton>().clickCallback = () => ShowRaid(raid);
