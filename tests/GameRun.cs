@@ -6,7 +6,9 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using CALNEVEL;
 using UnityEngine;
+using Xunit;
 
 namespace Tests
 {
@@ -69,7 +71,22 @@ namespace Tests
 			EngineLoop.Reset();
 			EngineLoop.dataPath = Path.Combine(RepoFolder(), "src");
 			EngineLoop.persistentDataPath = Path.Combine(folder, device);
-			new GameObject("Game").AddComponent<CALNEVEL.Game>();
+			Rules.ClearStatics();
+			new GameObject("Game").AddComponent<Game>();
+		}
+
+		// A new player on a new device, from the first start to the game screen: English, the character created, the
+		// intro walked out of Dash Town, then the run left from the options.
+		public static void ToGameScreen()
+		{
+			Launch("device-" + Guid.NewGuid().ToString("N"));
+			Assert.True(Until(() => UI.activeScreen is ScreenLoad && Tap("BG", 1)));
+			Assert.True(Until(() => UI.activeScreen is ScreenCreateChar && Tap("Create")));
+			Assert.True(Until(() => Game.inTutorial && Game.state == GameState.Playing));
+			Assert.True(Until(() => !Game.inTutorial, 120f));
+			Assert.True(Until(() => Tap("Options")));
+			Assert.True(Until(() => Tap("QuitButton")));
+			Assert.True(Until(() => UI.activeScreen is ScreenGame));
 		}
 
 		// Runs frames until done answers true; false if it hasn't within the seconds of real time given.

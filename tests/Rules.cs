@@ -119,7 +119,7 @@ namespace Tests
 		}
 
 		// The statics an app start finds clear, that a game stopped mid-way may have left set.
-		static void ClearStatics()
+		public static void ClearStatics()
 		{
 			// a request in flight when its game's objects were destroyed would hold the queue forever
 			CurrentRequest.SetValue(null, null);
