@@ -75,6 +75,9 @@ namespace CALNEVEL
 		{
 			instance = this;
 			InstaFindFields();
+			AutorunToggle_TinyButton.clickCallback = () => Game.autoModeEnabled = !Game.autoModeEnabled;
+			NookLeaderBoardButt_TinyButton.clickCallback = FishingManager.ShowLeaderBoard;
+			NookInfoLeaderBoardButton_TinyButton.clickCallback = FishingManager.ShowLeaderBoard;
 			AddElement(HUDElementType.AbilityButtons, AbilityGrid_T);
 			AddElement(HUDElementType.ItemButtons, ItemGrid_T);
 			AddElement(HUDElementType.HpContainer, HealthContainer_T);
@@ -89,9 +92,9 @@ namespace CALNEVEL
 			AddElement(HUDElementType.DungeonTimer, DungeonTimer_T);
 			AddElement(HUDElementType.FishingRodControls, Rod_T);
 			AddElement(HUDElementType.FishingRodControls, RodDurabilityContainer_T);
+			AddElement(HUDElementType.FishingRodControls, Lure_T);
 			AddElement(HUDElementType.FishingNookInfo, NookContainer_T);
 			AddElement(HUDElementType.FishingControl, FishingControlButton_T);
-			AddElement(HUDElementType.FishingHUDButtons, Lure_T);
 			AddElement(HUDElementType.FishingHUDButtons, FishingLeaderBoardContainer_T);
 			AddElement(HUDElementType.FishingHUDButtons, FishingRefreshContainer_T);
 			AddElement(HUDElementType.OutpostContainer, OutpostContainer_T);
@@ -133,7 +136,8 @@ namespace CALNEVEL
 		public override void Init()
 		{
 			_player = Game.player;
-			if (topInfoBar == null)
+			// the bar goes back to its pool when the HUD is put away (CmpTopInfo.OnDisable)
+			if (topInfoBar == null || !topInfoBar.gameObject.activeSelf)
 			{
 				topInfoBar = CmpTopInfo.Spawn(ScreenHUD_T.gameObject);
 			}
@@ -147,6 +151,9 @@ namespace CALNEVEL
 				lureButton = SpawnButton(Lure_T, () => UI.ShowPopup(UISubType.PopupLureInventory));
 				rodButton = SpawnButton(Rod_T, null);
 			}
+			// the battle items and abilities of the equip slots, for the buttons
+			PlayerManager.CreateBattleItems();
+			PlayerManager.CurrentClassInst.CreateBattleAbilities();
 			InitItemButtons();
 			InitAbilityButtons();
 			InitToolButton();

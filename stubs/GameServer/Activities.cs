@@ -27,7 +27,11 @@ namespace GameServer
 			Server.authenticated["MinigameService.EndMinigame"] = EndMinigame;
 			Server.authenticated["MinigameService.SpeedUpUnlocking"] = SpeedUpMinigame;
 			Server.authenticated["FishingService.UpdateVisitedNook"] = VisitNook;
-			Server.authenticated["FishingService.FishingDataUpdate"] = (request, player) => FishingUpdate(request, player, Play.Result(true));
+			Server.authenticated["FishingService.FishingDataUpdate"] = (request, player) =>
+			{
+				RodWear(request, Loot.Data(player));
+				return FishingUpdate(request, player, Play.Result(true));
+			};
 			Server.authenticated["FishingService.RestockNookRequest"] = RestockNook;
 			Server.authenticated["FishingService.RepairRod"] = RepairRod;
 			Server.authenticated["RushService.PayToStartRush"] = PayToStartRush;
@@ -227,8 +231,7 @@ namespace GameServer
 		}
 
 		// AnglerData: a new angler starts with a whole rod and the default lure; the rod mends by durabilityReplenish each
-		// durabilityReplenishIntervalSeconds. The rod's wear from casting is the game's (GameDef's castDamage): no call
-		// sends it.
+		// durabilityReplenishIntervalSeconds.
 		static JObject Angler(JObject data)
 		{
 			JObject file = FishingFile();
@@ -250,6 +253,15 @@ namespace GameServer
 				angler["lastRodRepairTickUnixTimestamp"] = (int)angler["lastRodRepairTickUnixTimestamp"] + ticks * interval;
 			}
 			return angler;
+		}
+
+		// The rod's wear from casting and broken lines is counted by the game (FishingBehaviorData's castDamage) and sent
+		// with each fishing update; it can only lower the durability the rod has mended to here.
+		static void RodWear(JObject request, JObject data)
+		{
+			JObject angler = Angler(data);
+			float sent = (float?)request["rodDurability"] ?? (float)angler["rodDurability"];
+			angler["rodDurability"] = Math.Max(0f, Math.Min((float)angler["rodDurability"], sent));
 		}
 
 		// The nook's fish: FISH_PER_NOOK of FishingDefs' fish, each of a size between half and one and a half.
@@ -350,6 +362,7 @@ namespace GameServer
 			{
 				return Play.Result(false);
 			}
+			RodWear(request, data);
 			paidFor(nook);
 			JObject response = Play.Result(true);
 			response["forGems"] = true;
@@ -370,6 +383,7 @@ namespace GameServer
 		{
 			JObject data = Loot.Data(player);
 			JObject file = FishingFile();
+			RodWear(request, data);
 			JObject angler = Angler(data);
 			float missing = MaxDurability(data) - (float)angler["rodDurability"];
 			float perTick = Math.Max(0.001f, (float?)file["durabilityReplenish"] ?? 0f);
@@ -496,6 +510,8 @@ namespace GameServer
 			trade["remaining"] = (int)trade["remaining"] - 1;
 			JObject rewardData = Loot.NewRewardData();
 			Loot.Grant(player, def["reward"] as JObject ?? new JObject(), rewardData);
+			// the game applies only the reward to its balances, so the reward carries the price paid as a negative amount
+			Loot.AddTo(rewardData, ((int?)def["currencyType"] ?? 0) == 1 ? "gems" : "gold", -((int?)def["cost"] ?? 0));
 			response["success"] = true;
 			response["trade"] = trade;
 			response["reward"] = rewardData;

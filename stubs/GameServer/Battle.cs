@@ -32,6 +32,7 @@ namespace GameServer
 			Server.authenticated["BattleService.CheckForRandomTierItemDrop"] = CheckForRandomTierItemDrop;
 			Server.authenticated["BattleService.CheckForSpecificDrop"] = CheckForSpecificDrop;
 			Server.authenticated["BattleService.CheckForMysteryChestDrop"] = CheckForMysteryChestDrop;
+			Server.authenticated["BattleService.OpenMysteryChest"] = OpenMysteryChest;
 			Server.authenticated["BattleService.OutpostSyncRequest"] = OutpostSync;
 			Server.authenticated["BattleService.SaveClaimedLoot"] = SaveClaimedLoot;
 			Server.authenticated["BattleService.SyncBattleState"] = SyncBattleState;
@@ -152,6 +153,25 @@ namespace GameServer
 			Play.Array(data, "mysteryChests").Add(chest);
 			JObject response = Play.Result(true);
 			response["mysteryChest"] = chest;
+			return response;
+		}
+
+		// A mystery chest the player holds gives its guaranteed gold and its rewards; the answer carries the gold balance,
+		// the game knows the rest from the chest.
+		static JObject OpenMysteryChest(JObject request, JObject player)
+		{
+			JObject data = Loot.Data(player);
+			JObject chest = Play.FindIn(Play.Array(data, "mysteryChests"), "id", (long?)request["id"] ?? -1);
+			if (chest == null)
+			{
+				return Play.Result(false);
+			}
+			chest.Remove();
+			JObject rewardData = Loot.NewRewardData();
+			Loot.Grant(player, new JObject { ["rewardType"] = Loot.REWARD_GOLD, ["amount"] = chest["guaranteedGold"] }, rewardData);
+			Loot.GrantAll(player, chest["rewards"], rewardData);
+			JObject response = Play.Result(true);
+			response["newGoldBalance"] = data["gold"];
 			return response;
 		}
 

@@ -37,6 +37,9 @@ namespace GameServer
 			Server.authenticated["MerchantService.RefreshRequest"] = (request, player) => OpenMerchant(request, player, true);
 			Server.authenticated["MerchantService.BuyRequest"] = Buy;
 			Server.authenticated["MerchantService.SellRequest"] = Sell;
+			Server.authenticated["BlacksmithService.StartForge"] = StartForge;
+			Server.authenticated["BlacksmithService.SpeedUpForge"] = SpeedUpForge;
+			Server.authenticated["BlacksmithService.CollectForge"] = CollectForge;
 			Server.authenticated["DungeonService.DiscoveredDungeon"] = DiscoveredDungeon;
 			Server.authenticated["DungeonService.StartDungeon"] = StartDungeon;
 			Server.authenticated["DungeonService.EndDungeon"] = EndDungeon;
@@ -77,9 +80,11 @@ namespace GameServer
 
 		#region Player
 
+		// A class starts with the nodes of its skill tree open at level 1 without skill points spent in the tree, and with the
+		// abilities they grant.
 		public static JObject NewClass(int classId)
 		{
-			return new JObject
+			JObject inst = new JObject
 			{
 				["classDefId"] = classId,
 				["level"] = 1,
@@ -90,6 +95,18 @@ namespace GameServer
 				["abilities"] = new JArray(),
 				["equipSlots"] = new JArray()
 			};
+			foreach (JObject node in Loot.Each(Server.defs.Find("SkillTreeDefs", "skillTreeDefs", "classDefId", classId)?["nodes"]))
+			{
+				if (((int?)node["totalSkillPoints"] ?? 0) == 0 && ((int?)node["requiredLevel"] ?? 0) <= 1)
+				{
+					Array(inst, "skills").Add(new JObject { ["skillDefId"] = node["skillDefId"], ["level"] = 1 });
+					if (((int?)node["grantAbilityDefId"] ?? -1) != -1)
+					{
+						Array(inst, "abilities").Add(new JObject { ["abilityDefId"] = node["grantAbilityDefId"], ["level"] = 1, ["xp"] = 0 });
+					}
+				}
+			}
+			return inst;
 		}
 
 		// Gear of a def, at the level clamped to the def's range, of the def's rarity unless another is given, its perks
@@ -579,6 +596,99 @@ namespace GameServer
 			JObject first = Server.defs.List("KeyItemDefs", "defs").Where(d => ((int?)d["category"] ?? 0) == KEY_ITEM_CATEGORY_WALLET)
 				.OrderBy(d => (int?)d["categoryPosition"] ?? 0).FirstOrDefault();
 			return first == null ? null : new JObject { ["keyItemId"] = (int)first["id"], ["status"] = KEY_ITEM_ACTIVE, ["createdAtUnixTime"] = Server.Now };
+		}
+
+		#endregion
+
+		#region Blacksmith
+
+		static JObject ForgeAt(JObject data, int blacksmithId)
+		{
+			return Array(data, "forges").Children<JObject>().FirstOrDefault(f => (int)f["blacksmithDefId"] == blacksmithId);
+		}
+
+		// The forge the player has at the request's blacksmith making the request's forge def, and that forge def.
+		static JObject Forge(JObject request, JObject player, out JObject forgeDef)
+		{
+			JObject forge = ForgeAt((JObject)player["playerData"], (int?)request["blacksmithDefId"] ?? -1);
+			JObject def = Server.defs.Find("BlacksmithDefs", "defs", "id", (int?)request["blacksmithDefId"] ?? -1);
+			forgeDef = forge == null || def == null || (int)forge["forgeDefId"] != ((int?)request["forgeDefId"] ?? -1) ? null
+				: Loot.Each(def["forgeDefs"]).FirstOrDefault(f => (int)f["id"] == (int)forge["forgeDefId"]);
+			return forgeDef != null ? forge : null;
+		}
+
+		static JObject ForgeResponse(JObject data, JObject forge)
+		{
+			JObject response = Result(true);
+			response["goldBalance"] = data["gold"];
+			response["gemBalance"] = data["gems"];
+			response["forge"] = forge;
+			return response;
+		}
+
+		// BlacksmithForgeDef at the player's level: one forge a blacksmith, of its enabled forge defs, for the trade-in
+		// items (GetItemAmount) and the price (GetCost), done after GetTradeTimeSeconds.
+		static JObject StartForge(JObject request, JObject player)
+		{
+			JObject data = (JObject)player["playerData"];
+			JObject def = Server.defs.Find("BlacksmithDefs", "defs", "id", (int?)request["blacksmithDefId"] ?? -1);
+			int forgeDefId = (int?)request["forgeDefId"] ?? -1;
+			JObject forgeDef = def == null || ((bool?)def["disabled"] ?? false) || !(def["enabledForgeDefIds"] as JArray ?? new JArray()).Any(id => (int)id == forgeDefId)
+				? null : Loot.Each(def["forgeDefs"]).FirstOrDefault(f => (int)f["id"] == forgeDefId);
+			int level = Level(data);
+			JArray items = new JArray();
+			foreach (JObject item in Loot.Each(forgeDef?["tradeInItems"]))
+			{
+				items.Add(new JObject { ["itemDefId"] = item["itemDefId"], ["count"] = Math.Max(1, (int)Math.Ceiling(((int?)item["baseAmount"] ?? 0) + (level - 1) * ((float?)item["growthAmount"] ?? 0f))) });
+			}
+			if (forgeDef == null || ForgeAt(data, (int)def["id"]) != null || level < ((int?)forgeDef["requiredLevel"] ?? -1) || !Loot.HasItems(data, items)
+				|| !Pay(data, Math.Max(1, (int)Math.Ceiling(((int?)forgeDef["baseCost"] ?? 0) + (level - 1) * ((float?)forgeDef["growthCost"] ?? 0f))), ((int?)forgeDef["currencyType"] ?? 0) == 1))
+			{
+				return Result(false);
+			}
+			Loot.RemoveItems(data, items);
+			int seconds = Math.Max(1, (int)Math.Ceiling(((int?)forgeDef["baseTimeSeconds"] ?? 0) + (level - 1) * ((float?)forgeDef["growthTimeSeconds"] ?? 0f)));
+			JObject forge = new JObject { ["blacksmithDefId"] = def["id"], ["forgeDefId"] = forgeDefId, ["level"] = level, ["completeUnixTimestamp"] = Server.Now + seconds };
+			Array(data, "forges").Add(forge);
+			return ForgeResponse(data, forge);
+		}
+
+		// BlacksmithDataFile.GetSpeedUpGemCost: gemCostPerSecond for each second left, at least 1 gem.
+		static JObject SpeedUpForge(JObject request, JObject player)
+		{
+			JObject data = (JObject)player["playerData"];
+			JObject forgeDef;
+			JObject forge = Forge(request, player, out forgeDef);
+			int secondsLeft = forge == null ? 0 : (int)forge["completeUnixTimestamp"] - Server.Now;
+			float perSecond = (float?)Server.defs.File("BlacksmithDefs")["gemCostPerSecond"] ?? 1f / 600;
+			if (secondsLeft <= 0 || !Pay(data, Math.Max(1, (int)Math.Ceiling(perSecond * secondsLeft)), true))
+			{
+				return Result(false);
+			}
+			forge["completeUnixTimestamp"] = Server.Now;
+			return ForgeResponse(data, forge);
+		}
+
+		// A finished forge gives gear of its ForgingRewardType's rarity (Basic is 1, Rarity.Basic 0) at the level it was
+		// started at.
+		static JObject CollectForge(JObject request, JObject player)
+		{
+			JObject forgeDef;
+			JObject forge = Forge(request, player, out forgeDef);
+			if (forge == null || Server.Now < (int)forge["completeUnixTimestamp"])
+			{
+				return Result(false);
+			}
+			forge.Remove();
+			JObject rewardData = Loot.NewRewardData();
+			JObject gear = Loot.GearOfRarity(Math.Max(0, ((int?)forgeDef["rewardType"] ?? 1) - 1), (int)forge["level"]);
+			if (gear != null)
+			{
+				Loot.StoreRewardGear(player, gear, rewardData);
+			}
+			JObject response = ForgeResponse((JObject)player["playerData"], null);
+			response["rewardData"] = rewardData;
+			return response;
 		}
 
 		#endregion

@@ -29,6 +29,8 @@ namespace GameServer
 			Server.authenticated["PlayerService.UseReviveGems"] = UseReviveGems;
 			Server.authenticated["PlayerService.UseReviveItem"] = UseReviveItem;
 			Server.authenticated["PlayerService.PurchaseGearInventoryRow"] = PurchaseGearInventoryRow;
+			Server.authenticated["PlayerService.PurchaseMissingGold"] = PurchaseMissingGold;
+			Server.authenticated["PlayerService.ChangeDisplayName"] = ChangeDisplayName;
 		}
 
 		static bool PayIn(JObject data, int currencyType, long cost)
@@ -250,6 +252,59 @@ namespace GameServer
 			data["gearInventoryRows"] = rowIndex + 1;
 			JObject response = Balances(Play.Result(true), data, "gold", "gems");
 			response["gearInventoryRows"] = rowIndex + 1;
+			return response;
+		}
+
+		// DefManager.GetGemCostForGoldAmount: IAPShopDefs' goldToGemRatio gems a gold, rounded, at least 1.
+		static int GemsForGold(long gold)
+		{
+			return Math.Max(1, (int)Math.Round(gold * ((float?)Server.defs.File("IAPShopDefs")["goldToGemRatio"] ?? 0f)));
+		}
+
+		// The gold and the items a purchase lacks, paid in gems as PopupNotEnoughGold prices them: the gold at the gold to gem
+		// ratio, each item at its def's cost (in gems, or its gold turned into gems).
+		static JObject PurchaseMissingGold(JObject request, JObject player)
+		{
+			JObject data = Loot.Data(player);
+			long gold = (long?)request["goldAmount"] ?? 0;
+			long gems = gold > 0 ? GemsForGold(gold) : 0;
+			foreach (JObject pair in Loot.Each(request["items"]))
+			{
+				JObject def = Server.defs.Find("ItemDefs", "itemDefs", "id", (int?)pair["itemDefId"] ?? -1);
+				int count = (int?)pair["count"] ?? 0;
+				if (def == null || count <= 0)
+				{
+					return Play.Result(false);
+				}
+				long cost = (long)((int?)def["cost"] ?? 0) * count;
+				gems += ((int?)def["currencyType"] ?? CURRENCY_GOLD) == CURRENCY_GEM ? cost : GemsForGold(cost);
+			}
+			if (gold < 0 || gems <= 0 || !Play.Pay(data, gems, true))
+			{
+				return Play.Result(false);
+			}
+			Loot.AddTo(data, "gold", gold);
+			JArray items = new JArray();
+			foreach (JObject pair in Loot.Each(request["items"]))
+			{
+				items.Add(Loot.AddItem(data, (int)pair["itemDefId"], (int)pair["count"]));
+			}
+			JObject response = Balances(Play.Result(true), data, "newGoldBalance", "newGemBalance");
+			response["items"] = items;
+			return response;
+		}
+
+		// The name others see: trimmed, at most GuildData's maxPlayerNameLength characters.
+		static JObject ChangeDisplayName(JObject request, JObject player)
+		{
+			string name = ((string)request["name"] ?? string.Empty).Trim();
+			if (name.Length == 0 || name.Length > ((int?)Server.defs.File("GuildData")["maxPlayerNameLength"] ?? int.MaxValue))
+			{
+				return Play.Result(false);
+			}
+			Play.Object(Loot.Data(player), "displayData")["name"] = name;
+			JObject response = Play.Result(true);
+			response["name"] = name;
 			return response;
 		}
 	}

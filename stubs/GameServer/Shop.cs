@@ -33,6 +33,7 @@ namespace GameServer
 			Server.authenticated["IAPShopService.PurchaseGoldItem"] = PurchaseGoldItem;
 			Server.authenticated["IAPShopService.PurchaseKeyItem"] = PurchaseKeyItem;
 			Server.authenticated["IAPShopService.FollowedOnSocialMedia"] = FollowedOnSocialMedia;
+			Server.authenticated["IAPShopService.ActivateBlessing"] = ActivateBlessing;
 			Server.authenticated["IAPShopService.AdWatchedForBonus"] = (request, player) =>
 			{
 				JObject response = Play.Result(false);
@@ -327,6 +328,41 @@ namespace GameServer
 			response["newKeyItemInst"] = Loot.AddKeyItem(data, keyItemId);
 			response["newGoldBalance"] = data["gold"];
 			response["newGemBalance"] = data["gems"];
+			return response;
+		}
+
+		// A blessing the shop sells (IAPShopDefs' blessings): BlessingDefs' price at the entry's sale, or nothing when its free
+		// use is due (allowFreeUse, every freeUseIntervalHours); it lasts durationMinutes more than any time it has left.
+		static JObject ActivateBlessing(JObject request, JObject player)
+		{
+			JObject data = Loot.Data(player);
+			int blessingId = (int?)request["blessingId"] ?? -1;
+			JObject entry = Loot.Each(File()["blessings"]).FirstOrDefault(d => (int?)d["blessingId"] == blessingId && ((bool?)d["enabled"] ?? false));
+			JObject def = Server.defs.Find("BlessingDefs", "blessings", "id", blessingId);
+			JArray blessings = Play.Array(data, "blessingData");
+			JObject inst = Play.FindIn(blessings, "blessingDefId", blessingId);
+			bool free = def != null && ((bool?)def["allowFreeUse"] ?? false) && (inst == null || Server.Now >= ((int?)inst["freeUseExpireUnixTimestamp"] ?? 0));
+			if (entry == null || def == null || ((bool?)def["disabled"] ?? false) || Play.Level(data) < ((int?)def["requiredLevel"] ?? -1)
+				|| ((bool?)request["freeUse"] ?? false) != free
+				|| (!free && !PayIn(data, (int?)def["currencyType"] ?? CURRENCY_GEM, Loot.SalePrice(entry["salesDef"], (int?)def["cost"] ?? 0))))
+			{
+				return Play.Result(false);
+			}
+			if (inst == null)
+			{
+				inst = new JObject { ["blessingDefId"] = blessingId, ["expirationUnixTimestamp"] = 0, ["freeUseExpireUnixTimestamp"] = 0 };
+				blessings.Add(inst);
+			}
+			inst["expirationUnixTimestamp"] = Math.Max(Server.Now, (int)inst["expirationUnixTimestamp"]) + ((int?)def["durationMinutes"] ?? 0) * 60;
+			if (free)
+			{
+				inst["freeUseExpireUnixTimestamp"] = Server.Now + ((int?)def["freeUseIntervalHours"] ?? 0) * 3600;
+			}
+			JObject response = Play.Result(true);
+			response["goldBalance"] = data["gold"];
+			response["gemBalance"] = data["gems"];
+			response["blessingId"] = blessingId;
+			response["activeBlessings"] = blessings;
 			return response;
 		}
 

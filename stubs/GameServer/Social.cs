@@ -1,6 +1,6 @@
 // Stands in for the game's server: what players share. Mail (MailDefs' templates delivered to every player, their
-// rewards retrieved once), guilds (kept beside the players; joined by accepting a guild invite mail) and the
-// leaderboards, ranked over every stored player's records.
+// rewards retrieved once), guilds (kept beside the players; a player out of any guild is invited at sign-in to the
+// first guild with room, one opening when none has) and the leaderboards, ranked over every stored player's records.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,10 +10,13 @@ namespace GameServer
 {
 	public static class Social
 	{
-		// MailType.GuildInvite; GuildRank Leader, Commander
+		// MailType.GuildInvite; GuildRank Leader, Commander, Member
 		const int MAIL_GUILD_INVITE = 2;
 		const int RANK_LEADER = 0;
 		const int RANK_COMMANDER = 1;
+		const int RANK_MEMBER = 3;
+		// GuildBannerUnlockSubTypes.Default: a banner every member has
+		const int BANNER_DEFAULT = 0;
 		// LeaderboardType, and LeaderboardTimeframe.Overall
 		const int BOARD_MINIGAME = 0;
 		const int BOARD_DUNGEON = 1;
@@ -29,13 +32,17 @@ namespace GameServer
 			Server.authenticated["GuildService.RSVPToInvite"] = RSVPToInvite;
 			Server.authenticated["GuildService.ChangeMembersRank"] = ChangeMembersRank;
 			Server.authenticated["GuildService.RemoveMember"] = RemoveMember;
+			Server.authenticated["GuildService.GetApplicants"] = GetApplicants;
+			Server.authenticated["GuildService.RespondToApplicant"] = RespondToApplicant;
+			Server.authenticated["GuildService.ChangeMemberBanner"] = ChangeMemberBanner;
 			Server.authenticated["LeaderboardService.GetLeaderboard"] = GetLeaderboard;
 		}
 
 		#region Mail
 
 		// At sign-in: each mail template (but guild invites, which a guild sends) the player has not had yet arrives once;
-		// mail older than mailRetentionDays is gone.
+		// a player out of any guild is invited to the first guild with room, once a guild; mail older than
+		// mailRetentionDays is gone.
 		public static void DeliverMail(JObject player)
 		{
 			JObject data = Loot.Data(player);
@@ -53,13 +60,43 @@ namespace GameServer
 				if (((int?)def["type"] ?? 0) != MAIL_GUILD_INVITE && !delivered.Any(id => (int)id == defId))
 				{
 					delivered.Add(defId);
-					mail.Add(new JObject
-					{
-						["id"] = Server.store.Next("lastMailId"), ["defId"] = defId, ["mailType"] = (int?)def["type"] ?? 0,
-						["createdAtUnixTimestamp"] = Server.Now, ["rawJSONAttachmentData"] = string.Empty, ["dataManaged"] = false
-					});
+					mail.Add(NewMail(def, string.Empty));
 				}
 			}
+			JObject invite = Server.defs.List("MailDefs", "mailTemplates").FirstOrDefault(m => ((int?)m["type"] ?? 0) == MAIL_GUILD_INVITE);
+			JArray invitedTo = Play.Array(player, "invitedGuildIds");
+			if (invite != null && !((bool?)data["inGuild"] ?? false))
+			{
+				JObject guild = GuildWithRoom();
+				if (!invitedTo.Any(id => (int)id == (int)guild["id"]))
+				{
+					invitedTo.Add(guild["id"]);
+					mail.Add(NewMail(invite, InviteData(guild).ToString(Newtonsoft.Json.Formatting.None)));
+				}
+			}
+		}
+
+		static JObject NewMail(JObject def, string attachment)
+		{
+			return new JObject
+			{
+				["id"] = Server.store.Next("lastMailId"), ["defId"] = def["id"], ["mailType"] = (int?)def["type"] ?? 0,
+				["createdAtUnixTimestamp"] = Server.Now, ["rawJSONAttachmentData"] = attachment, ["dataManaged"] = false
+			};
+		}
+
+		// GuildInviteData, and beside it the guild's id: from its leader (none while the guild has no members), offering the
+		// rank the player would join at.
+		static JObject InviteData(JObject guild)
+		{
+			JObject leader = Play.Array(guild, "members").Children<JObject>().FirstOrDefault(m => (int)m["rank"] == RANK_LEADER);
+			JObject leaderPlayer = leader != null ? Server.store.FindPlayer("playerId", (string)leader["playerId"]) : null;
+			return new JObject
+			{
+				["guildId"] = guild["id"], ["guildName"] = guild["name"],
+				["memberOriginName"] = leaderPlayer != null ? (string)Loot.Data(leaderPlayer)["displayData"]["name"] : string.Empty,
+				["memberRank"] = JoiningRank(guild)
+			};
 		}
 
 		static JObject Mail(JObject player, JObject request)
@@ -95,21 +132,56 @@ namespace GameServer
 			return Play.FindIn(Server.store.Guilds, "id", guildId);
 		}
 
-		// GuildData as the game reads it: each member's GuildMemberData with their PlayerDisplayData.
+		static int MaxMembers(JObject guild)
+		{
+			JObject level = Server.defs.List("GuildData", "levels").FirstOrDefault(l => (int)l["level"] == ((int?)guild["level"] ?? 1));
+			return level != null ? (int)level["maxMembers"] : 0;
+		}
+
+		// The first guild with room; when every guild is full (or there is none yet), a new level 1 guild opens, named by
+		// its number.
+		static JObject GuildWithRoom()
+		{
+			JObject guild = Server.store.Guilds.Children<JObject>().FirstOrDefault(g => Play.Array(g, "members").Count < MaxMembers(g));
+			if (guild == null)
+			{
+				long id = Server.store.Next("lastGuildId");
+				guild = new JObject { ["id"] = id, ["name"] = "Guild " + id, ["level"] = 1, ["members"] = new JArray(), ["activePowerups"] = new JArray() };
+				Server.store.Guilds.Add(guild);
+			}
+			return guild;
+		}
+
+		// A guild's first member leads it; the others join as members.
+		static int JoiningRank(JObject guild)
+		{
+			return Play.Array(guild, "members").Count == 0 ? RANK_LEADER : RANK_MEMBER;
+		}
+
+		static JObject Join(JObject guild, JObject player)
+		{
+			JObject member = new JObject { ["playerId"] = player["playerId"], ["rank"] = JoiningRank(guild), ["joinedUnixTime"] = Server.Now, ["bannerId"] = 0 };
+			Play.Array(guild, "members").Add(member);
+			return member;
+		}
+
+		// GuildMemberData as the game reads it, with the member's PlayerDisplayData.
+		static JObject MemberView(JObject member, int rank)
+		{
+			JObject memberPlayer = Server.store.FindPlayer("playerId", (string)member["playerId"]);
+			return new JObject
+			{
+				["playerId"] = member["playerId"], ["rank"] = rank,
+				["displayData"] = memberPlayer != null ? Loot.Data(memberPlayer)["displayData"] : new JObject(),
+				["membershipLengthInSeconds"] = member["joinedUnixTime"] != null ? Server.Now - (int)member["joinedUnixTime"] : 0,
+				["trophies"] = 0, ["goldContributed"] = 0, ["raidsStarted"] = 0, ["powerupsBought"] = 0, ["bannerId"] = (int?)member["bannerId"] ?? 0
+			};
+		}
+
+		// GuildData as the game reads it: each member's GuildMemberData.
 		static JObject GuildView(JObject guild)
 		{
-			JArray members = new JArray();
-			foreach (JObject member in Play.Array(guild, "members"))
-			{
-				JObject memberPlayer = Server.store.FindPlayer("playerId", (string)member["playerId"]);
-				members.Add(new JObject
-				{
-					["playerId"] = member["playerId"], ["rank"] = member["rank"],
-					["displayData"] = memberPlayer != null ? Loot.Data(memberPlayer)["displayData"] : new JObject(),
-					["membershipLengthInSeconds"] = Server.Now - (int)member["joinedUnixTime"], ["trophies"] = 0, ["goldContributed"] = 0,
-					["raidsStarted"] = 0, ["powerupsBought"] = 0, ["bannerId"] = 0
-				});
-			}
+			JArray members = new JArray(Play.Array(guild, "members").Children<JObject>().Select(m => MemberView(m, (int)m["rank"])));
 			return new JObject { ["id"] = guild["id"], ["members"] = members, ["activePowerups"] = Play.Array(guild, "activePowerups") };
 		}
 
@@ -137,14 +209,14 @@ namespace GameServer
 			}
 		}
 
-		// A guild invite mail carries its guild's id beside the GuildInviteData; accepting joins at the rank it names.
+		// A guild invite mail carries its guild's id beside the GuildInviteData; accepting joins the guild if it has room.
 		static JObject RSVPToInvite(JObject request, JObject player)
 		{
 			JObject mail = Mail(player, request);
 			JObject invite = mail == null || (int)mail["mailType"] != MAIL_GUILD_INVITE ? null : JObject.Parse((string)mail["rawJSONAttachmentData"] ?? "{}");
 			JObject guild = invite == null ? null : Guild((int?)invite["guildId"] ?? -1);
 			bool accept = (bool?)request["accept"] ?? false;
-			if (invite == null || (accept && (guild == null || ((bool?)Loot.Data(player)["inGuild"] ?? false))))
+			if (invite == null || (accept && (guild == null || ((bool?)Loot.Data(player)["inGuild"] ?? false) || Play.Array(guild, "members").Count >= MaxMembers(guild))))
 			{
 				return Play.Result(false);
 			}
@@ -153,7 +225,7 @@ namespace GameServer
 			response["mailId"] = mail["id"];
 			if (accept)
 			{
-				Play.Array(guild, "members").Add(new JObject { ["playerId"] = player["playerId"], ["rank"] = (int?)invite["memberRank"] ?? 3, ["joinedUnixTime"] = Server.Now });
+				Join(guild, player);
 				Publish(guild);
 				response["guildData"] = Loot.Data(player)["guildData"];
 				response["guildMemberData"] = Loot.Data(player)["guildMemberData"];
@@ -161,59 +233,74 @@ namespace GameServer
 			return response;
 		}
 
-		// The one asking must be in the guild (else notInGuild) and above the member's rank.
-		static JObject Member(JObject guild, JObject player, int memberId, out JObject asking)
+		// The one asking, in the guild named (else null: notInGuild).
+		static JObject Asking(JObject guild, JObject player)
 		{
-			asking = guild == null ? null : Play.FindIn(Play.Array(guild, "members"), "playerId", (int)player["playerId"]);
-			JObject member = guild == null ? null : Play.FindIn(Play.Array(guild, "members"), "playerId", memberId);
-			return asking != null && member != null && (int)asking["rank"] < (int)member["rank"] ? member : null;
+			return guild == null ? null : Play.FindIn(Play.Array(guild, "members"), "playerId", (int)player["playerId"]);
 		}
 
-		// Members are moved to ranks no higher than the asker's; a leader making another the leader steps down to commander.
+		static bool IsAdmin(JObject member)
+		{
+			return (int)member["rank"] <= RANK_COMMANDER;
+		}
+
+		static JObject NotInGuild()
+		{
+			return new JObject { ["notInGuild"] = true };
+		}
+
+		// A leader or commander moves members below them to ranks no higher than their own, and may step down themselves
+		// (handing their rank on); afterwards the guild has one leader and at most one commander.
 		static JObject ChangeMembersRank(JObject request, JObject player)
 		{
 			JObject guild = Guild((int?)request["guildId"] ?? -1);
-			JObject asking;
-			Member(guild, player, -1, out asking);
+			JObject asking = Asking(guild, player);
 			if (asking == null)
 			{
-				return new JObject { ["notInGuild"] = true };
+				return NotInGuild();
 			}
-			JArray changed = new JArray();
-			foreach (JObject change in Loot.Each(request["changedMembers"]))
+			int askingRank = (int)asking["rank"];
+			Dictionary<JObject, int> ranks = Play.Array(guild, "members").Children<JObject>().ToDictionary(m => m, m => (int)m["rank"]);
+			List<JObject> changes = Loot.Each(request["changedMembers"]).ToList();
+			foreach (JObject change in changes)
 			{
-				JObject member = Member(guild, player, (int?)change["memberId"] ?? -1, out asking);
+				JObject member = Play.FindIn(Play.Array(guild, "members"), "playerId", (int?)change["memberId"] ?? -1);
 				int rank = (int?)change["newMemberRank"] ?? -1;
-				if (member == null || rank < (int)asking["rank"] || rank > 3)
+				bool allowed = member == asking ? rank > askingRank && rank <= RANK_MEMBER
+					: member != null && (int)member["rank"] > askingRank && rank >= askingRank && rank <= RANK_MEMBER;
+				if (!IsAdmin(asking) || !allowed)
 				{
 					return Play.Result(false);
 				}
-				member["rank"] = rank;
-				changed.Add(change);
-				if (rank == RANK_LEADER)
-				{
-					asking["rank"] = RANK_COMMANDER;
-					changed.Add(new JObject { ["memberId"] = asking["playerId"], ["newMemberRank"] = RANK_COMMANDER });
-				}
+				ranks[member] = rank;
+			}
+			if (ranks.Values.Count(r => r == RANK_LEADER) != 1 || ranks.Values.Count(r => r == RANK_COMMANDER) > 1)
+			{
+				return Play.Result(false);
+			}
+			foreach (KeyValuePair<JObject, int> rank in ranks)
+			{
+				rank.Key["rank"] = rank.Value;
 			}
 			Publish(guild);
 			JObject response = Play.Result(true);
-			response["changedMembers"] = changed;
+			response["changedMembers"] = new JArray(changes);
 			response["wasWarned"] = (bool?)request["wasWarned"] ?? false;
 			return response;
 		}
 
+		// A leader or commander removes a member of a lower rank.
 		static JObject RemoveMember(JObject request, JObject player)
 		{
 			JObject guild = Guild((int?)request["guildId"] ?? -1);
 			int memberId = (int?)request["memberId"] ?? -1;
-			JObject asking;
-			JObject member = Member(guild, player, memberId, out asking);
+			JObject asking = Asking(guild, player);
 			if (asking == null)
 			{
-				return new JObject { ["notInGuild"] = true };
+				return NotInGuild();
 			}
-			if (member == null)
+			JObject member = Play.FindIn(Play.Array(guild, "members"), "playerId", memberId);
+			if (member == null || !IsAdmin(asking) || (int)member["rank"] <= (int)asking["rank"])
 			{
 				return Play.Result(false);
 			}
@@ -222,6 +309,77 @@ namespace GameServer
 			Publish(guild, removed != null ? new[] { removed } : new JObject[0]);
 			JObject response = Play.Result(true);
 			response["memberId"] = memberId;
+			return response;
+		}
+
+		// The players out of any guild whose pending application (GuildApplicantData) names this guild.
+		static List<JObject> Applicants(JObject guild)
+		{
+			return Server.store.Players.Children<JObject>().Where(p => !((bool?)Loot.Data(p)["inGuild"] ?? false)
+				&& ((int?)Loot.Data(p)["pendingApplication"]?["guildId"] ?? -1) == (int)guild["id"]).ToList();
+		}
+
+		// The guild's applicants (as members would be, at the rank they would join) and its members as they now are.
+		static JObject ApplicantsAnswer(JObject guild)
+		{
+			JObject response = Play.Result(true);
+			response["applicants"] = new JArray(Applicants(guild).Select(p => MemberView(new JObject { ["playerId"] = p["playerId"] }, JoiningRank(guild))));
+			response["members"] = GuildView(guild)["members"];
+			return response;
+		}
+
+		static JObject GetApplicants(JObject request, JObject player)
+		{
+			JObject guild = Guild((int?)request["guildId"] ?? -1);
+			return Asking(guild, player) == null ? NotInGuild() : ApplicantsAnswer(guild);
+		}
+
+		// A leader or commander lets an applicant in (while the guild has room) or turns them away; either way the
+		// application is done with.
+		static JObject RespondToApplicant(JObject request, JObject player)
+		{
+			JObject guild = Guild((int?)request["guildId"] ?? -1);
+			JObject asking = Asking(guild, player);
+			if (asking == null)
+			{
+				return NotInGuild();
+			}
+			JObject applicant = Applicants(guild).FirstOrDefault(p => (int)p["playerId"] == ((int?)request["applicantId"] ?? -1));
+			bool accept = (bool?)request["accept"] ?? false;
+			if (applicant == null || !IsAdmin(asking) || (accept && Play.Array(guild, "members").Count >= MaxMembers(guild)))
+			{
+				return Play.Result(false);
+			}
+			JObject data = Loot.Data(applicant);
+			data["pendingApplication"] = null;
+			data["pendingApplicationGuildData"] = null;
+			if (accept)
+			{
+				Join(guild, applicant);
+				Publish(guild);
+			}
+			return ApplicantsAnswer(guild);
+		}
+
+		// A member shows a banner they have: a default one, or one of their unlocked banners (PlayerData.bannerData).
+		static JObject ChangeMemberBanner(JObject request, JObject player)
+		{
+			JObject guild = Guild((int?)request["guildId"] ?? -1);
+			JObject asking = Asking(guild, player);
+			if (asking == null)
+			{
+				return NotInGuild();
+			}
+			int bannerId = (int?)request["bannerId"] ?? -1;
+			JObject banner = Server.defs.Find("GuildData", "banners", "id", bannerId);
+			if (banner == null || (((int?)banner["unlockType"] ?? 0) != BANNER_DEFAULT && !((Loot.Data(player)["bannerData"] as JArray) ?? new JArray()).Any(id => (int)id == bannerId)))
+			{
+				return Play.Result(false);
+			}
+			asking["bannerId"] = bannerId;
+			Publish(guild);
+			JObject response = Play.Result(true);
+			response["bannerId"] = bannerId;
 			return response;
 		}
 

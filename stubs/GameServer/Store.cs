@@ -35,7 +35,7 @@ namespace GameServer
 			get { return (JArray)_root["players"]; }
 		}
 
-		// The guilds: { id, members: [{ playerId, rank, joinedUnixTime }], activePowerups }.
+		// The guilds: { id, name, level, members: [{ playerId, rank, joinedUnixTime, bannerId }], activePowerups }.
 		public JArray Guilds
 		{
 			get { return (JArray)_root["guilds"]; }

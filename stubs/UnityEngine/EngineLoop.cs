@@ -82,8 +82,8 @@ namespace UnityEngine
 			return sceneObjects.FindAll(go => !go._destroyed).ToArray();
 		}
 
-		// Destroys every scene object (OnDisable/OnDestroy run) and resets the clock, the random seed, the quit flag
-		// and the Resources cache, for a clean start.
+		// Destroys every scene object (OnDisable/OnDestroy run) and resets the clock, the random seed, the mouse, the quit
+		// flag and the Resources cache, for a clean start.
 		public static void Reset()
 		{
 			foreach (GameObject go in sceneObjects.ToArray())
@@ -100,6 +100,7 @@ namespace UnityEngine
 			Physics2D.colliders.Clear();
 			Time.Reset();
 			Random.Seed(0);
+			Input.Reset();
 			quitRequested = false;
 			Resources.ClearCache();
 		}

@@ -1,4 +1,5 @@
-// Part of the stand-in for the Unity engine: Input and Touch; there is no input device, so nothing is ever pressed or touched.
+// Part of the stand-in for the Unity engine: Input and Touch. There is no input device: nothing is pressed or touched
+// unless the host or a test moves the mouse with SetMouse (not Unity API), as a finger on the screen would.
 namespace UnityEngine
 {
 	public struct Touch
@@ -10,7 +11,11 @@ namespace UnityEngine
 
 	public class Input
 	{
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		private static bool _held;
+		private static int _changedFrame = -1;
+		private static Vector3 _position;
+
+		public static Vector3 mousePosition { get { return _position; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static int touchCount { get { return 0; } }
 
@@ -26,17 +31,36 @@ namespace UnityEngine
 
 		public static bool GetMouseButton(int button)
 		{
-			return false;
+			return button == 0 && _held;
 		}
 
 		public static bool GetMouseButtonDown(int button)
 		{
-			return false;
+			return button == 0 && _held && _changedFrame == Time._frameCount;
 		}
 
 		public static bool GetMouseButtonUp(int button)
 		{
-			return false;
+			return button == 0 && !_held && _changedFrame == Time._frameCount;
+		}
+
+		// Not Unity API: the left button pressed (held) or lifted at a screen position (pixels); a press or a lift is seen
+		// by GetMouseButtonDown/Up during the next frame only.
+		public static void SetMouse(bool held, Vector3 position)
+		{
+			if (held != _held)
+			{
+				_held = held;
+				_changedFrame = Time._frameCount + 1;
+			}
+			_position = position;
+		}
+
+		internal static void Reset()
+		{
+			_held = false;
+			_changedFrame = -1;
+			_position = Vector3.zero;
 		}
 	}
 }

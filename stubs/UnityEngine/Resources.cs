@@ -16,7 +16,9 @@
 //  * ScriptableObject, "<path>.asset.json": the values of its fields, same rules; its type is the "type" key
 //    ("Namespace.TypeName") or else the requested type.
 //  * TextAsset, "<path>.txt": its text.
-// Anything else (sprites, textures) is not there: Load returns null, as the engine does for a missing asset.
+//  * Texture, "<path>.texture.json": {"width": 512, "height": 128}, a Texture2D of that size; the art itself is not
+//    here, its pixels are blank.
+// Anything else (sprites) is not there: Load returns null, as the engine does for a missing asset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,6 +51,7 @@ namespace UnityEngine
 		private const string PrefabExtension = ".prefab.json";
 		private const string AssetExtension = ".asset.json";
 		private const string TextExtension = ".txt";
+		private const string TextureExtension = ".texture.json";
 
 		private static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
 		private static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
@@ -182,6 +185,10 @@ namespace UnityEngine
 					asset = new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
 				}
 			}
+			if (asset == null && (anyType || typeof(Texture).IsAssignableFrom(type)))
+			{
+				asset = LoadTexture(path);
+			}
 			GameObject go = asset as GameObject;
 			if (go != null && !anyType && type != typeof(GameObject))
 			{
@@ -293,6 +300,24 @@ namespace UnityEngine
 			WithResolver(null, () => JsonUtility.Populate(data, so));
 			so.OnCreated();
 			return so;
+		}
+
+		private static Object LoadTexture(string path)
+		{
+			Object cached;
+			if (_cache.TryGetValue(path + TextureExtension, out cached))
+			{
+				return cached;
+			}
+			string file = FindFile(path, TextureExtension);
+			if (file == null)
+			{
+				return null;
+			}
+			JObject data = (JObject)JsonUtility.Parse(File.ReadAllText(file));
+			Texture2D texture = new Texture2D((int)data["width"], (int)data["height"]) { name = Path.GetFileName(path) };
+			_cache[path + TextureExtension] = texture;
+			return texture;
 		}
 
 		private static void WithResolver(GameObject root, Action action)

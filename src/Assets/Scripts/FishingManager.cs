@@ -731,7 +731,7 @@ namespace CALNEVEL
 			{
 				anglerData.UpdateAnglerData(fr.anglerData);
 				fr.AddNewFishItemInsts();
-				QuestManager.AddQuestProgress(TaskType.FishingScore, defId: -1, count: anglerData.FishScore(), increment: true);
+				QuestManager.AddQuestProgress(TaskType.FishingScore, defId: -1, count: anglerData.FishScore(), increment: false);
 			}
 		}
 

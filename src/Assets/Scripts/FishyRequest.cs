@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace CALNEVEL
 {
 	// What happened at a fishing nook since the last update: the fish caught and the ones that got away, the lures
-	// whose counts changed, and when the rod last mended by itself.
+	// whose counts changed, the rod's durability worn down by casting and when it last mended by itself.
 	[Serializable]
 	public class FishyRequest : AuthenticatedServerRequest
 	{
@@ -15,6 +15,7 @@ namespace CALNEVEL
 		public FishInstance[] fledFish;
 		public LureInstance[] lures;
 		public int lastRodRepairTickUnixTimestamp;
+		public float rodDurability;
 
 		public void SetFishyRequestData(int nookId, List<FishInstance> caught, List<FishInstance> fled, List<LureInstance> changedLures, int lastRodRepairTick)
 		{
@@ -23,6 +24,7 @@ namespace CALNEVEL
 			fledFish = fled.ToArray();
 			lures = changedLures.ToArray();
 			lastRodRepairTickUnixTimestamp = lastRodRepairTick;
+			rodDurability = FishingManager.anglerData.rodDurability;
 		}
 	}
 }

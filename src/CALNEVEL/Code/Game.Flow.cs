@@ -95,6 +95,10 @@ namespace CALNEVEL
 						{
 							Rushes.playerRushInstance.currentRunTime += dt;
 						}
+						if (InDungeon)
+						{
+							currentDungeon.currentDungeonTime += dt;
+						}
 					}
 				}
 				UpdateBars();
@@ -257,7 +261,8 @@ namespace CALNEVEL
 				earnedGold = currentStats.goldEarned,
 				earnedGems = currentStats.gemsEarned,
 				xpEarned = currentStats.xpEarned,
-				loot = loot,
+				// items went into the inventory when picked up; the gear and chests go in when the screen shows
+				loot = loot.FindAll(l => !(l is ItemInst)),
 				newLoot = loot,
 				unclaimedLoot = endType == BattleSessionEndType.Death ? currentStats.unsecuredLoot.ToArray() : new ILootDrop[0]
 			};
@@ -444,7 +449,11 @@ namespace CALNEVEL
 				{
 					currentMinigame = miniGame;
 					playerCanUseInput = false;
-					StartCR(miniGame.Init(miniGameDef, player.onSection, player, instantStart), miniGame.ShowUI);
+					StartCR(miniGame.Init(miniGameDef, player.onSection, player, instantStart), () =>
+					{
+						miniGame.ShowUI();
+						DelayedFunction(miniGame.CurtainsHaveOpened, CURTAIN_OPEN_TIME);
+					});
 				}
 				else
 				{

@@ -25,6 +25,7 @@ namespace CALNEVEL
 		public List<BreakableNC> breakables = new List<BreakableNC>();
 		public List<SwitchNC> switches = new List<SwitchNC>();
 		public List<TrunkNC> trunks = new List<TrunkNC>();
+		public List<PickupNC> pickups = new List<PickupNC>();
 		public List<EmberprintNC> emberprints = new List<EmberprintNC>();
 		public List<SplitAreaChoiceNC> pathTriggers = new List<SplitAreaChoiceNC>();
 		public List<PlayerControlNC> playerControls = new List<PlayerControlNC>();
@@ -63,6 +64,7 @@ namespace CALNEVEL
 					_components.AddRange(breakables);
 					_components.AddRange(switches);
 					_components.AddRange(trunks);
+					_components.AddRange(pickups);
 					_components.AddRange(emberprints);
 					_components.AddRange(pathTriggers);
 					_components.AddRange(playerControls);

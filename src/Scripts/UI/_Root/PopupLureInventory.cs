@@ -75,7 +75,7 @@ namespace CALNEVEL
 				return;
 			}
 			FishingManager.anglerData.EquipLure(_selectedDef.id);
-			FishingManager.RecheckLurePreference();
+			FishingManager.CheckLures();
 			Close();
 		}
 

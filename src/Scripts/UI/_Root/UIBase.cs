@@ -116,7 +116,7 @@ namespace CALNEVEL
 			}
 		}
 
-		// a screen goes back to the screen before it behind a transition; a sub screen or popup just closes
+		// a screen closes behind a transition (its TransOutCR shows the screen before it); a sub screen or popup just closes
 		public void FancyClose()
 		{
 			if (type != UIType.Screen || UI.previousScreen == null || UI.previousScreen == this)
@@ -124,13 +124,14 @@ namespace CALNEVEL
 				Close();
 				return;
 			}
-			UISubType back = UI.previousScreen.subType;
-			CmpTransition.Spawn(0, UI.MousePosWorld, () => UI.ShowScreen(back), () => UI.IsScreenActive(back));
+			CmpTransition.Spawn(0, UI.MousePosWorld, Close, () => state == State.NotActive);
 		}
 
+		// done a frame later at the soonest, as UI still holds the closing screen when it shows the next one
 		IEnumerator TransitionOutCR()
 		{
 			CloseSound();
+			yield return null;
 			yield return StartCoroutine(TransOutCR());
 			Closed();
 		}

@@ -4,12 +4,10 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-	/// <summary>
-	/// The guild inner screen: the members of the player's guild, each a button that opens their details; a notice
-	/// when the player has no guild. Prefab Resources/UI/InnerScreens/InnerScreenGuild: a UIWidget on the root;
-	/// children "MembersGrid" (UIGrid) holding copies of its inactive child "MemberTemplate" (UILabel, TinyButton,
-	/// BoxCollider2D), and "NoGuild" (shown without a guild).
-	/// </summary>
+	// The guild screen, held by the game screen: the members of the player's guild, each a button that opens their
+	// details; a notice when the player has no guild. It follows the player's guild as it is joined (an invite accepted)
+	// or left. Children: "MembersGrid" (UIGrid) holding copies (named "Member") of its inactive child "MemberTemplate"
+	// (UILabel, TinyButton, BoxCollider2D), and "NoGuild" (shown without a guild).
 	public class InnerScreenGuild : UIInnerScreen
 	{
 		public static InnerScreenGuild instance;
@@ -19,6 +17,7 @@ namespace CALNEVEL
 		[NonSerialized] public Transform NoGuild_T;
 
 		List<GameObject> _memberEntries = new List<GameObject>();
+		GuildData _shownGuild;
 
 		void Awake()
 		{
@@ -29,6 +28,15 @@ namespace CALNEVEL
 			MemberTemplate_T = InstaFinderUtils.SetField<Transform>("InnerScreenGuild", "MemberTemplate_T", d);
 			NoGuild_T = InstaFinderUtils.SetField<Transform>("InnerScreenGuild", "NoGuild_T", d);
 			MemberTemplate_T.gameObject.SetActive(false);
+			RefreshMainContent();
+		}
+
+		void Update()
+		{
+			if (PlayerManager.GuildData != _shownGuild)
+			{
+				RefreshMainContent();
+			}
 		}
 
 		public override void Init()
@@ -45,6 +53,7 @@ namespace CALNEVEL
 			}
 			_memberEntries.Clear();
 			GuildData guild = PlayerManager.GuildData;
+			_shownGuild = guild;
 			bool hasGuild = guild != null && guild.members != null;
 			NoGuild_T.gameObject.SetActive(!hasGuild);
 			if (!hasGuild)
@@ -55,8 +64,9 @@ namespace CALNEVEL
 			{
 				GuildMemberData member = guild.members[i];
 				GameObject entry = Instantiate(MemberTemplate_T.gameObject, MembersGrid_UIGrid.transform);
+				entry.name = "Member";
 				entry.SetActive(true);
-				entry.GetComponent<UILabel>().text = member.displayData.name;
+				entry.GetComponent<UILabel>().text = member.displayData.name + "  " + member.rank.Localized();
 				entry.GetComponent<TinyButton>().clickCallback = () => UI.ShowMemberDetailsPopup(member, null);
 				_memberEntries.Add(entry);
 			}
