@@ -41,8 +41,7 @@ namespace Tests
 		[Fact]
 		public void PowerLevelEffectCapsTheLevelGearStatsCountFrom()
 		{
-			Player player = Rules.NewFighter(Rules.DefFilesWith("StatusEffectDefs", json => ((JArray)json["statusEffectDefs"]).Add(JObject.Parse(
-				"{ 'id': 47, 'type': 47, 'isPositive': true, 'duration': 10, 'attributes': [] }"))));
+			Player player = Rules.NewFighter();
 			float atLevel2 = Gear(3, Rarity.Basic, 2, 100).attributes.GetAttributeValue(Attrib.Damage);
 			Assert.True(player.AddStatusEffect(new StatusEffect(StatusEffectType.PowerLevel, player, 2)));
 			Assert.Equal(atLevel2, Gear(3, Rarity.Basic, 9, 100).attributes.GetAttributeValue(Attrib.Damage));
