@@ -75,11 +75,11 @@ namespace Tests
 			new GameObject("Game").AddComponent<Game>();
 		}
 
-		// A new player on a new device, from the first start to the game screen: English, the character created, the
-		// intro walked out of Dash Town, then the run left from the options.
-		public static void ToGameScreen()
+		// A new player on a new device (or on the one named), from the first start to the game screen: English, the
+		// character created, the intro walked out of Dash Town, then the run left from the options.
+		public static void ToGameScreen(string device = null)
 		{
-			Launch("device-" + Guid.NewGuid().ToString("N"));
+			Launch(device ?? "device-" + Guid.NewGuid().ToString("N"));
 			Assert.True(Until(() => UI.activeScreen is ScreenLoad && Tap("BG", 1)));
 			Assert.True(Until(() => UI.activeScreen is ScreenCreateChar && Tap("Create")));
 			Assert.True(Until(() => Game.inTutorial && Game.state == GameState.Playing));
@@ -131,10 +131,16 @@ namespace Tests
 			{
 				return false;
 			}
+			Tap(target);
+			return true;
+		}
+
+		// A touch on that object.
+		public static void Tap(GameObject target)
+		{
 			UICamera.Notify(target, "OnPress", true);
 			UICamera.Notify(target, "OnPress", false);
 			UICamera.Notify(target, "OnClick", null);
-			return true;
 		}
 	}
 }

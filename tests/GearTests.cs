@@ -1,6 +1,5 @@
 using System;
 using CALNEVEL;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Tests

@@ -131,6 +131,16 @@ namespace Tests
 			CmpQuestComplete.onClose = null;
 			UnityServices.StoreController = null;
 			UnityServices.ExtensionProvider = null;
+			// the boot waits for its own sign-in, not the last game's
+			Game.playerDataNotFound = false;
+			typeof(Game).GetField("_loginProcessed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			// a new process ends its first run on the screen of UISubType 0 (ScreenGame), the field's default
+			Game.alternateGameOverScreenToShow = default(UISubType);
+			// the pools hold objects of the scene the last game left, destroyed since
+			foreach (string pool in new string[] { "componentPools", "gameObjectPools", "tinyCmpPools" })
+			{
+				((System.Collections.IDictionary)typeof(ObjectPooling).GetField(pool, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			}
 		}
 
 		static FieldInfo CurrentRequest

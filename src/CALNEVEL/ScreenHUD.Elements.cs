@@ -78,6 +78,9 @@ namespace CALNEVEL
 			AutorunToggle_TinyButton.clickCallback = () => Game.autoModeEnabled = !Game.autoModeEnabled;
 			NookLeaderBoardButt_TinyButton.clickCallback = FishingManager.ShowLeaderBoard;
 			NookInfoLeaderBoardButton_TinyButton.clickCallback = FishingManager.ShowLeaderBoard;
+			OutpostContinue_TinyButton.clickCallback = OnOutpostContinueClick;
+			OutpostSkipSave_TinyButton.clickCallback = OnOutpostContinueClick;
+			OutpostQuit_TinyButton.clickCallback = SaveAndQuitOutpost;
 			AddElement(HUDElementType.AbilityButtons, AbilityGrid_T);
 			AddElement(HUDElementType.ItemButtons, ItemGrid_T);
 			AddElement(HUDElementType.HpContainer, HealthContainer_T);
@@ -136,6 +139,15 @@ namespace CALNEVEL
 		public override void Init()
 		{
 			_player = Game.player;
+			if (_player != null)
+			{
+				_player.OnOutpostArrival -= OnOutpostArrival;
+				_player.OnOutpostArrival += OnOutpostArrival;
+				_player.OnOutpostAtCenter -= OnOutpostCentered;
+				_player.OnOutpostAtCenter += OnOutpostCentered;
+				_player.OnOutpostLeave -= OnOutpostLeave;
+				_player.OnOutpostLeave += OnOutpostLeave;
+			}
 			// the bar goes back to its pool when the HUD is put away (CmpTopInfo.OnDisable)
 			if (topInfoBar == null || !topInfoBar.gameObject.activeSelf)
 			{

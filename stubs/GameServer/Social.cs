@@ -316,7 +316,7 @@ namespace GameServer
 		static List<JObject> Applicants(JObject guild)
 		{
 			return Server.store.Players.Children<JObject>().Where(p => !((bool?)Loot.Data(p)["inGuild"] ?? false)
-				&& ((int?)Loot.Data(p)["pendingApplication"]?["guildId"] ?? -1) == (int)guild["id"]).ToList();
+				&& ((int?)(Loot.Data(p)["pendingApplication"] as JObject)?["guildId"] ?? -1) == (int)guild["id"]).ToList();
 		}
 
 		// The guild's applicants (as members would be, at the rank they would join) and its members as they now are.

@@ -7,8 +7,9 @@ namespace CALNEVEL
 {
 	/// <summary>
 	/// The popup where a character speaks: its portrait talks while the text types out, a tap shows the whole text,
-	/// the next tap ends the line (the line's callbacks run; a one-shot line closes the popup). A chain request shows
-	/// its messages one after another, then closes.
+	/// the next tap ends the line (the line's callbacks run; a one-shot line closes the popup). A line with choices shows
+	/// a button per choice once its text is out, and ends when one is picked. A chain request shows its messages one
+	/// after another, then closes.
 	/// </summary>
 	public class PopupDialog : UIBase
 	{
@@ -24,11 +25,13 @@ namespace CALNEVEL
 		[NonSerialized] public UILabel Text_UILabel;
 		[NonSerialized] public Transform ContinueArrow_T;
 		[NonSerialized] public TinyButton TapArea_TinyButton;
+		[NonSerialized] public UIGrid ChoiceGrid_UIGrid;
 
 		DialogueData _data;
 		CharDef _charDef;
 		bool _typing;
 		Coroutine _lineRoutine;
+		List<CmpDialogButton> _choiceButtons = new List<CmpDialogButton>();
 
 		void Awake()
 		{
@@ -44,6 +47,7 @@ namespace CALNEVEL
 			Text_UILabel = InstaFinderUtils.SetField<UILabel>("PopupDialog", "Text_UILabel", d);
 			ContinueArrow_T = InstaFinderUtils.SetField<Transform>("PopupDialog", "ContinueArrow_T", d);
 			TapArea_TinyButton = InstaFinderUtils.SetField<TinyButton>("PopupDialog", "TapArea_TinyButton", d);
+			ChoiceGrid_UIGrid = InstaFinderUtils.SetField<UIGrid>("PopupDialog", "ChoiceGrid_UIGrid", d);
 			TapArea_TinyButton.clickCallback = Tapped;
 		}
 
@@ -96,6 +100,7 @@ namespace CALNEVEL
 		IEnumerator LineCR(DialogueData data)
 		{
 			ContinueArrow_T.gameObject.SetActive(false);
+			ClearChoices();
 			Text_UILabel.text = string.Empty;
 			if (data.startDelay > 0f)
 			{
@@ -133,7 +138,18 @@ namespace CALNEVEL
 		{
 			_typing = false;
 			Text_UILabel.text = text;
-			ContinueArrow_T.gameObject.SetActive(true);
+			bool hasChoices = _data != null && _data.choices != null && _data.choices.Count > 0;
+			ContinueArrow_T.gameObject.SetActive(!hasChoices);
+			if (hasChoices)
+			{
+				for (int i = 0; i < _data.choices.Count; i++)
+				{
+					CmpDialogButton button = CmpDialogButton.Spawn(ChoiceGrid_UIGrid.transform);
+					button.SetContent(_data.choices[i].buttonColor, _data.choices[i].localizationToken, i);
+					_choiceButtons.Add(button);
+				}
+				ChoiceGrid_UIGrid.Reposition();
+			}
 			if (_charDef != null && _data != null)
 			{
 				_charDef.PlayIdleAnim(Portrait_UITinyAnimator, _data.mood);
@@ -151,7 +167,10 @@ namespace CALNEVEL
 				_typing = false;
 				return;
 			}
-			EndLine();
+			if (_choiceButtons.Count == 0)
+			{
+				EndLine();
+			}
 		}
 
 		void EndLine()
@@ -181,10 +200,20 @@ namespace CALNEVEL
 		{
 			DialogueData data = _data;
 			_data = null;
+			ClearChoices();
 			if (data != null && data.choiceCallback != null)
 			{
 				data.choiceCallback(choiceId);
 			}
+		}
+
+		void ClearChoices()
+		{
+			for (int i = 0; i < _choiceButtons.Count; i++)
+			{
+				_choiceButtons[i].Destroy();
+			}
+			_choiceButtons.Clear();
 		}
 
 		public override IEnumerator TransInCR()
@@ -204,6 +233,7 @@ namespace CALNEVEL
 			base.Cleanup();
 			_data = null;
 			_typing = false;
+			ClearChoices();
 		}
 	}
 }
