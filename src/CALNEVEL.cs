@@ -107,7 +107,7 @@ namespace CALNEVEL
 							{
 								Game.player.superAbility.DeactivateSuper();
 							}
-							PlayerManager.EndDungeon(Game.currentDungeon.def.dungeonId);
+							PlayerManager.EndDungeon(Game.currentDungeon.def.dungeonId, true);
 						}
 						break;
 					case PlayerControlType.RushEnding:

@@ -75,6 +75,13 @@ namespace Tests
 			new GameObject("Game").AddComponent<Game>();
 		}
 
+		// The app started again on the device it ran on, until the player's sign-in has brought them to the game screen.
+		public static void Relaunch()
+		{
+			Launch(Path.GetFileName(EngineLoop.persistentDataPath));
+			Assert.True(Until(() => UI.activeScreen is ScreenGame));
+		}
+
 		// A new player on a new device (or on the one named), from the first start to the game screen: English, the
 		// character created, the intro walked out of Dash Town, then the run left from the options.
 		public static void ToGameScreen(string device = null)

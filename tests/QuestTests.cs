@@ -1,5 +1,6 @@
 using System;
 using CALNEVEL;
+using GameServer;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -136,6 +137,55 @@ namespace Tests
 			Assert.Equal(3, Quest(2).currentStepTasks[0].progress);
 			adventurer.AddXp(220 + 300, Vector3.zero, 0, false, false);
 			Assert.Equal(2, Quest(2).currentStepId);
+		}
+
+		// The quest as it is played: the goblins of the road (monster 1, at nodes 501 and 503) fall to the player's hits,
+		// then the letters go to Mixy, the merchant of the outpost, through her chat.
+		[Fact]
+		public void QuestOneIsDoneByKillsOnTheRoadAndTheLettersTurnedInToMixy()
+		{
+			ProgressRun.ToGameScreenClear();
+			long gold = PlayerManager.Gold;
+			ProgressRun.StartAdventure();
+			// the nodes with goblins, and their spawn events
+			int[,] goblins = { { 501, 1 }, { 503, 5 }, { 501, 1 } };
+			for (int i = 0; i < goblins.GetLength(0) && Quest(1).currentStepId == 1; i++)
+			{
+				MapNodeDef node = Map.CurrentMap.GetMapNode(goblins[i, 0]);
+				Game.WarpToNode(node);
+				Game.JumpToComponentOnNode(node, goblins[i, 1]);
+				int kills = Game.currentStats.kills;
+				Assert.True(GameRun.Until(() =>
+				{
+					ProgressRun.HitMonsters(m => m.monsterDef.id == 1);
+					return Game.currentStats.kills >= kills + 2;
+				}));
+			}
+			Assert.Equal(2, Quest(1).currentStepId);
+			Rules.Settle();
+			Assert.Equal(gold + 100 + Game.currentStats.goldEarned, PlayerManager.Gold);
+			ProgressRun.GiveItems(90, 3);
+			ProgressRun.QuitRun();
+
+			float xp = PlayerManager.CurrentClassInst.currentXp;
+			ItemInst potions = PlayerManager.GetItemInstance(0);
+			int potionCount = potions != null ? potions.count : 0;
+			UI.ShowMerchant(1);
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenShop && UI.activeScreen.state == UIBase.State.Active && GameRun.Tap("Chat")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("CmpDialogButton", 1)));
+			Assert.True(GameRun.Until(() => PopupDialog.Instance.ContinueArrow_T.gameObject.activeSelf));
+			Assert.Equal(LocalizationManager.GetText("dlg_mixy_thanks"), PopupDialog.Instance.Text_UILabel.text);
+			Assert.True(GameRun.Tap("TapArea"));
+			// the rewards come once the quest-complete banner has gone
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupBonusCollected));
+
+			Assert.True(QuestManager.IsQuestComplete(1));
+			Assert.Null(PlayerManager.GetItemInstance(90));
+			Assert.Equal(potionCount + 2, PlayerManager.GetItemInstance(0).count);
+			Assert.True(PlayerManager.CurrentClassInst.currentXp > xp || PlayerManager.CurrentClassInst.level > 1);
+			JObject server = ProgressRun.ServerData();
+			Assert.Null(Play.FindIn(Play.Array(server, "itemData"), "itemDefId", 90));
+			Assert.Equal(PlayerManager.Gold, (long)server["gold"]);
 		}
 	}
 }

@@ -118,28 +118,50 @@ namespace Tests
 			Assert.True(GameRun.Until(done, 10f), "timed out");
 		}
 
-		// The statics an app start finds clear, that a game stopped mid-way may have left set.
+		// The game's statics as a new process finds them: each static field's value before any game ran, and which of the
+		// collections they hold were empty.
+		static Dictionary<FieldInfo, object> _startValues;
+		static List<object> _emptyAtStart;
+
+		public static void TakeStartValues()
+		{
+			_startValues = new Dictionary<FieldInfo, object>();
+			_emptyAtStart = new List<object>();
+			foreach (Type type in typeof(Game).Assembly.GetTypes())
+			{
+				if (type.ContainsGenericParameters)
+				{
+					continue;
+				}
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (field.IsLiteral)
+					{
+						continue;
+					}
+					object value = field.GetValue(null);
+					_startValues[field] = value;
+					if (value is System.Collections.ICollection collection && collection.Count == 0)
+					{
+						_emptyAtStart.Add(value);
+					}
+				}
+			}
+		}
+
+		// The statics back as an app start finds them, whatever the last game (stopped mid-way, maybe) left in them.
 		public static void ClearStatics()
 		{
-			// a request in flight when its game's objects were destroyed would hold the queue forever
-			CurrentRequest.SetValue(null, null);
-			Game.player = null;
-			Game.currentStats = null;
-			ScreenHUD.instance = null;
-			QuestManager.sendingInStepComplete = QuestManager.turningInQuestItems = CmpQuestComplete.showingCmp = false;
-			CmpQuestComplete.instance = null;
-			CmpQuestComplete.onClose = null;
-			UnityServices.StoreController = null;
-			UnityServices.ExtensionProvider = null;
-			// the boot waits for its own sign-in, not the last game's
-			Game.playerDataNotFound = false;
-			typeof(Game).GetField("_loginProcessed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-			// a new process ends its first run on the screen of UISubType 0 (ScreenGame), the field's default
-			Game.alternateGameOverScreenToShow = default(UISubType);
-			// the pools hold objects of the scene the last game left, destroyed since
-			foreach (string pool in new string[] { "componentPools", "gameObjectPools", "tinyCmpPools" })
+			foreach (KeyValuePair<FieldInfo, object> start in _startValues)
 			{
-				((System.Collections.IDictionary)typeof(ObjectPooling).GetField(pool, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+				if (!start.Key.IsInitOnly && !ReferenceEquals(start.Key.GetValue(null), start.Value))
+				{
+					start.Key.SetValue(null, start.Value);
+				}
+			}
+			foreach (object collection in _emptyAtStart)
+			{
+				collection.GetType().GetMethod("Clear", Type.EmptyTypes).Invoke(collection, null);
 			}
 		}
 

@@ -4,8 +4,17 @@ using Xunit;
 namespace Tests
 {
 	[CollectionDefinition("Game", DisableParallelization = true)]
-	public class GameCollection
+	public class GameCollection : ICollectionFixture<StartValues>
 	{
+	}
+
+	// Taken before the first test of the collection: the statics each test starts from, as a new process.
+	public class StartValues
+	{
+		public StartValues()
+		{
+			Rules.TakeStartValues();
+		}
 	}
 
 	[Collection("Game")]

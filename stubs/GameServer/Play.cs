@@ -602,6 +602,13 @@ namespace GameServer
 
 		#region Blacksmith
 
+		// BlacksmithData's amounts, prices and times at a level: the base and the growth for each level past the first,
+		// rounded up, at least 1.
+		static int AtLevel(JToken def, string baseField, string growthField, int level)
+		{
+			return Math.Max(1, (int)Math.Ceiling(((int?)def[baseField] ?? 0) + (level - 1) * ((float?)def[growthField] ?? 0f)));
+		}
+
 		static JObject ForgeAt(JObject data, int blacksmithId)
 		{
 			return Array(data, "forges").Children<JObject>().FirstOrDefault(f => (int)f["blacksmithDefId"] == blacksmithId);
@@ -626,8 +633,8 @@ namespace GameServer
 			return response;
 		}
 
-		// BlacksmithForgeDef at the player's level: one forge a blacksmith, of its enabled forge defs, for the trade-in
-		// items (GetItemAmount) and the price (GetCost), done after GetTradeTimeSeconds.
+		// A BlacksmithForgeDef at the player's level: one forge a blacksmith, of its enabled forge defs, for the trade-in
+		// items and the price, done after its trade time.
 		static JObject StartForge(JObject request, JObject player)
 		{
 			JObject data = (JObject)player["playerData"];
@@ -639,16 +646,19 @@ namespace GameServer
 			JArray items = new JArray();
 			foreach (JObject item in Loot.Each(forgeDef?["tradeInItems"]))
 			{
-				items.Add(new JObject { ["itemDefId"] = item["itemDefId"], ["count"] = Math.Max(1, (int)Math.Ceiling(((int?)item["baseAmount"] ?? 0) + (level - 1) * ((float?)item["growthAmount"] ?? 0f))) });
+				items.Add(new JObject { ["itemDefId"] = item["itemDefId"], ["count"] = AtLevel(item, "baseAmount", "growthAmount", level) });
 			}
 			if (forgeDef == null || ForgeAt(data, (int)def["id"]) != null || level < ((int?)forgeDef["requiredLevel"] ?? -1) || !Loot.HasItems(data, items)
-				|| !Pay(data, Math.Max(1, (int)Math.Ceiling(((int?)forgeDef["baseCost"] ?? 0) + (level - 1) * ((float?)forgeDef["growthCost"] ?? 0f))), ((int?)forgeDef["currencyType"] ?? 0) == 1))
+				|| !Pay(data, AtLevel(forgeDef, "baseCost", "growthCost", level), ((int?)forgeDef["currencyType"] ?? 0) == 1))
 			{
 				return Result(false);
 			}
 			Loot.RemoveItems(data, items);
-			int seconds = Math.Max(1, (int)Math.Ceiling(((int?)forgeDef["baseTimeSeconds"] ?? 0) + (level - 1) * ((float?)forgeDef["growthTimeSeconds"] ?? 0f)));
-			JObject forge = new JObject { ["blacksmithDefId"] = def["id"], ["forgeDefId"] = forgeDefId, ["level"] = level, ["completeUnixTimestamp"] = Server.Now + seconds };
+			JObject forge = new JObject
+			{
+				["blacksmithDefId"] = def["id"], ["forgeDefId"] = forgeDefId, ["level"] = level,
+				["completeUnixTimestamp"] = Server.Now + AtLevel(forgeDef, "baseTimeSeconds", "growthTimeSeconds", level)
+			};
 			Array(data, "forges").Add(forge);
 			return ForgeResponse(data, forge);
 		}

@@ -17,8 +17,9 @@
 //    ("Namespace.TypeName") or else the requested type.
 //  * TextAsset, "<path>.txt": its text.
 //  * Texture, "<path>.texture.json": {"width": 512, "height": 128}, a Texture2D of that size; the art itself is not
-//    here, its pixels are blank.
-// Anything else (sprites) is not there: Load returns null, as the engine does for a missing asset.
+//    here, its pixels are blank. Loaded as a Sprite it is a texture imported as a single sprite: the whole texture,
+//    pivot at its center, "pixelsPerUnit" of the file (100 if not given).
+// Anything else is not there: Load returns null, as the engine does for a missing asset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -189,6 +190,10 @@ namespace UnityEngine
 			{
 				asset = LoadTexture(path);
 			}
+			if (asset == null && type == typeof(Sprite))
+			{
+				asset = LoadSprite(path);
+			}
 			GameObject go = asset as GameObject;
 			if (go != null && !anyType && type != typeof(GameObject))
 			{
@@ -318,6 +323,24 @@ namespace UnityEngine
 			Texture2D texture = new Texture2D((int)data["width"], (int)data["height"]) { name = Path.GetFileName(path) };
 			_cache[path + TextureExtension] = texture;
 			return texture;
+		}
+
+		private static Object LoadSprite(string path)
+		{
+			Object cached;
+			if (_cache.TryGetValue(path + ".sprite", out cached))
+			{
+				return cached;
+			}
+			Texture2D texture = LoadTexture(path) as Texture2D;
+			if (texture == null)
+			{
+				return null;
+			}
+			JObject data = (JObject)JsonUtility.Parse(File.ReadAllText(FindFile(path, TextureExtension)));
+			Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f), (float?)data["pixelsPerUnit"] ?? 100f);
+			_cache[path + ".sprite"] = sprite;
+			return sprite;
 		}
 
 		private static void WithResolver(GameObject root, Action action)

@@ -4,12 +4,10 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-	/// <summary>
-	/// A mail of the mailbox list: subject in its colours, item icon, a new mark, an action mark while it has an
-	/// action to take, and the selected frame. Prefab Resources/UI/Components/CmpMailItem: children "BG" (TinyButton,
-	/// UISprite, BoxCollider2D), "Subject" (UILabel, TinyLabel), "ItemIcon" (UISprite), "NewIcon", "ActionIcon",
-	/// "MailSelectedFG".
-	/// </summary>
+	// A mail of the mailbox list: subject in its colours, item icon, a new mark, an action mark while it has an
+	// action to take, and the selected frame. Prefab Resources/UI/Components/CmpMailItem: children "BG" (TinyButton,
+	// UISprite, BoxCollider2D), "Subject" (UILabel, TinyLabel), "ItemIcon" (UISprite), "NewIcon", "ActionIcon",
+	// "MailSelectedFG".
 	public class CmpMailItem : TinyCmp
 	{
 		const string CMP_NAME = "CmpMailItem";

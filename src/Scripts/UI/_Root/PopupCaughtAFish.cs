@@ -4,7 +4,8 @@ using System.Collections;
 namespace CALNEVEL
 {
 	/// <summary>
-	/// The popup celebrating a caught fish; the player admires the catch until it closes, then fishing goes on.
+	/// The popup celebrating a caught fish; the player admires the catch until it closes, then fishing goes on (the
+	/// bobber came back while the player admired it, so leaving is offered now).
 	/// Children: "BGDim" (UISprite), "OkButton" (TinyButton).
 	/// </summary>
 	public class PopupCaughtAFish : UIBase
@@ -43,6 +44,7 @@ namespace CALNEVEL
 		{
 			base.Cleanup();
 			admiringCatch = false;
+			ScreenHUD.instance.SetFishControl(FishControlState.Leave);
 			FishingManager.CaughtFishPopupCallback();
 		}
 	}

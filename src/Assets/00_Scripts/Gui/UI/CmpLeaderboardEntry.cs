@@ -4,11 +4,9 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-	/// <summary>
-	/// A line of a leaderboard: rank, name and score of a player, the player's own line highlighted.
-	/// Prefab Resources/UI/Components/CmpLeaderboardEntry: a UIWidget on the root (its height is the line's);
-	/// children "Rank", "Name", "Score" (UILabel), "Highlight" (shown on the player's own line).
-	/// </summary>
+	// A line of a leaderboard: rank, name and score of a player, the player's own line highlighted.
+	// Prefab Resources/UI/Components/CmpLeaderboardEntry: a UIWidget on the root (its height is the line's);
+	// children "Rank", "Name", "Score" (UILabel), "Highlight" (shown on the player's own line).
 	public class CmpLeaderboardEntry : TinyCmp
 	{
 		const string CMP_NAME = "CmpLeaderboardEntry";

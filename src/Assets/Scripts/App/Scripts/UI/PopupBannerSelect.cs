@@ -5,11 +5,9 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-	/// <summary>
-	/// The banners a guild member can show behind their name: a tap sets the player's banner on the server. Once
-	/// closed, the popup it was opened from (returnRequest) comes back. Children: "BannersGrid" (UIGrid) holding
-	/// "BannerTemplate" (UISprite, TinyButton), a button copied per banner (named "Banner").
-	/// </summary>
+	// The banners a guild member can show behind their name: a tap sets the player's banner on the server. Once
+	// closed, the popup it was opened from (returnRequest) comes back. Children: "BannersGrid" (UIGrid) holding
+	// "BannerTemplate" (UISprite, TinyButton), a button copied per banner (named "Banner").
 	public class PopupBannerSelect : UIBase
 	{
 		[NonSerialized] public UISprite BGDim_UISprite;

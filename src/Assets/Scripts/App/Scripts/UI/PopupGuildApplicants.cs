@@ -5,11 +5,9 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-	/// <summary>
-	/// The players who applied to a guild, from the server; the guild's leader or commander accepts (the player joins
-	/// the guild) or rejects each one. Children: "ApplicantsGrid" (UIGrid) holding "ApplicantTemplate" (UILabel), a row
-	/// copied per applicant (named "Applicant"), with its "AcceptButton" and "RejectButton" (TinyButton).
-	/// </summary>
+	// The players who applied to a guild, from the server; the guild's leader or commander accepts (the player joins
+	// the guild) or rejects each one. Children: "ApplicantsGrid" (UIGrid) holding "ApplicantTemplate" (UILabel), a row
+	// copied per applicant (named "Applicant"), with its "AcceptButton" and "RejectButton" (TinyButton).
 	public class PopupGuildApplicants : UIBase
 	{
 		[NonSerialized] public UISprite BGDim_UISprite;

@@ -5,12 +5,10 @@ using UnityEngine;
 
 namespace CALNEVEL
 {
-	/// <summary>
-	/// A guild the game knows (the player's own, or the one the player applied to): its members with their rank,
-	/// level and class. A tap on a member shows their details, and this popup again after.
-	/// Children: "MembersGrid" (UIGrid) holding "MemberTemplate" (UILabel, TinyButton), a row copied per member
-	/// (named "Member").
-	/// </summary>
+	// A guild the game knows (the player's own, or the one the player applied to): its members with their rank,
+	// level and class. A tap on a member shows their details, and this popup again after.
+	// Children: "MembersGrid" (UIGrid) holding "MemberTemplate" (UILabel, TinyButton), a row copied per member
+	// (named "Member").
 	public class PopupGuildDetails : UIBase
 	{
 		[NonSerialized] public UISprite BGDim_UISprite;

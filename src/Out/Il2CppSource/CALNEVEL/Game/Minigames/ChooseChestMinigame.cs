@@ -144,7 +144,6 @@ namespace CALNEVEL
 			hud.ChooseChestBestContainer_T.SetActive(true);
 			hud.ChooseChestHeartContainer_T.SetActive(true);
 			hud.UpdateChooseChestUI(info);
-			CurtainsHaveOpened();
 		}
 
 		public void CurtainsHaveOpened()
@@ -328,7 +327,11 @@ namespace CALNEVEL
 		public void Restart()
 		{
 			Cleanup();
-			Game.StartCR(Init(miniGameDef, currentSection, player, true), ShowUI);
+			Game.StartCR(Init(miniGameDef, currentSection, player, true), () =>
+			{
+				ShowUI();
+				CurtainsHaveOpened();
+			});
 		}
 
 		public void Cleanup()

@@ -1,0 +1,361 @@
+using System;
+using System.Linq;
+using CALNEVEL;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	// A run from the game screen: the adventure the HUD's auto mode fights through, the heart boss of area 7, an equipped
+	// ability and potion used in battle, gear equipped and sold from the inventory, death with its revive offer; and the
+	// rules those rest on (droplets, the run's sync with the server, revive costs, potion capacity, ability AP, auto mode).
+	[Collection("Game")]
+	public class AdventureTests : IDisposable
+	{
+		// real seconds for what takes a minute of the game's time (the frames run slower on a busy machine)
+		const float LONG = 120f;
+
+		public void Dispose()
+		{
+			// a new process starts with auto mode off
+			Game.autoModeEnabled = false;
+			Rules.Finish();
+		}
+
+		// A touch on that object, as GameRun.Tap gives one (for one of several objects of the same name).
+		static void TapObject(GameObject target)
+		{
+			Assert.True(target.activeInHierarchy);
+			UICamera.Notify(target, "OnPress", true);
+			UICamera.Notify(target, "OnPress", false);
+			UICamera.Notify(target, "OnClick", null);
+		}
+
+		static int ServerItemCount(int itemDefId)
+		{
+			JObject item = Play.FindIn(Play.Array(ProgressRun.ServerData(), "itemData"), "itemDefId", itemDefId);
+			return item != null ? (int)item["count"] : 0;
+		}
+
+		static long ServerSlot(EquipSlotType type, int index)
+		{
+			JObject slot = Play.Array(Loot.CurrentClass(ProgressRun.ServerData()), "equipSlots").Children<JObject>()
+				.FirstOrDefault(s => (int)s["slotType"] == (int)type && (int)s["slotIndex"] == index);
+			return slot != null ? (long)slot["instanceId"] : -1;
+		}
+
+		static GearInstance GiveGear(int gearDefId, int rarity)
+		{
+			GearInstance gear = null;
+			ServerManager.SendRequest(new DEBUG_GiveGearRequest { function = "DebugService.GiveGear", gearDefId = gearDefId, rarity = rarity, level = 1 }, json =>
+			{
+				DEBUG_GiveGearResponse response = JsonUtility.FromJson<DEBUG_GiveGearResponse>(json);
+				response.gearInst.Initialize();
+				PlayerManager.AddGearInstance(response.gearInst);
+				gear = response.gearInst;
+			});
+			Rules.Wait(() => gear != null);
+			return gear;
+		}
+
+		// Nothing swung: the monsters of the road wear the player down to the outpost, those at the start of area 7 finish them.
+		static ScreenHUD WalkToDeath()
+		{
+			ProgressRun.StartAdventure();
+			Assert.True(GameRun.Until(() => ScreenHUD.instance.showingReviveUI || Game.player.InOutpost && Game.player.reachedOutpostCenter, LONG));
+			if (!ScreenHUD.instance.showingReviveUI)
+			{
+				Game.WarpToNode(Map.CurrentMap.GetMapNode(701));
+			}
+			Assert.True(GameRun.Until(() => ScreenHUD.instance.showingReviveUI, LONG));
+			Assert.False(Game.player.IsAlive());
+			return ScreenHUD.instance;
+		}
+
+		[Fact]
+		public void AutoModeFightsThroughTheRoadAndTheRunsXpGoldAndItemsReachTheServer()
+		{
+			ProgressRun.ToGameScreenClear();
+			ProgressRun.StartAdventure();
+			Assert.True(GameRun.Tap("AutorunToggle"));
+			Assert.True(Game.autoModeEnabled);
+
+			Assert.True(GameRun.Until(() => Game.currentStats.kills >= 3, LONG));
+			GameStats stats = Game.currentStats;
+			Assert.True(stats.xpEarned > 0);
+			ProgressRun.QuitRun();
+			Rules.Settle();
+
+			Assert.Equal(stats.kills, ScreenBattleOver.contents.kills);
+			Assert.Equal(100 + stats.goldEarned, PlayerManager.Gold);
+			JObject data = ProgressRun.ServerData();
+			JObject classInst = Loot.CurrentClass(data);
+			Assert.Equal(PlayerManager.Gold, (long)data["gold"]);
+			Assert.Equal(PlayerManager.CurrentClassInst.level, (int)classInst["level"]);
+			Assert.Equal(PlayerManager.CurrentClassInst.currentXp, (float)classInst["currentXp"], 3);
+			// the items picked up went into the inventory once, as the server has them
+			foreach (ItemInst item in PlayerManager.GetAllItemInstances())
+			{
+				Assert.Equal(ServerItemCount(item.itemDefId), item.count);
+			}
+		}
+
+		[Fact]
+		public void HeartBossFallsToTheHitsOnItsRootsAndLeavesItsReward()
+		{
+			ProgressRun.ToGameScreenClear();
+			ProgressRun.StartAdventure();
+			Assert.True(GameRun.Tap("AutorunToggle"));
+			Game.WarpToNode(Map.CurrentMap.GetMapNode(702));
+			HeartBoss boss = null;
+			Assert.True(GameRun.Until(() => (boss = Game.currentBoss as HeartBoss) != null && boss.playedIntro));
+			Monster monster = boss.monster;
+			Assert.Equal(3, monster.monsterDef.id);
+			int kills = Game.currentStats.kills;
+			float xp = Game.currentStats.xpEarned;
+			int loot = Game.currentStats.collectedLoot.Count;
+
+			Assert.True(GameRun.Until(() => boss.died, LONG));
+			Assert.Equal(0f, monster.CurHP);
+			Assert.True(boss.root1.curHeath < boss.root1.curDef.health);
+			Assert.Equal(kills + 1, Game.currentStats.kills);
+			Assert.True(Game.currentStats.xpEarned > xp);
+			// the boss tables always drop something; it flies to the player, and the ending plays out
+			Assert.True(GameRun.Until(() => Game.currentStats.collectedLoot.Count > loot && Game.currentBoss == null, LONG));
+		}
+
+		[Fact]
+		public void EquippedAbilityCostsItsApCoolsDownAndHitsTheMonstersInFront()
+		{
+			ProgressRun.ToGameScreenClear();
+			// the class starts with the ability of its skill tree's first node; the player equips it on the player screen
+			Assert.True(GameRun.Until(() => GameRun.Tap("PlayerTab")));
+			CmpInventoryItem item = null;
+			Assert.True(GameRun.Until(() => InnerScreenPlayer.instance != null
+				&& (item = InnerScreenPlayer.instance.cmpInventoryItems.Find(c => c.ability != null && c.ability.def.id == 0)) != null));
+			TapObject(item.EquipButton_T.gameObject);
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupEquipSlots && GameRun.Tap("Slot0")));
+			Rules.Settle();
+			Assert.Equal(0, ServerSlot(EquipSlotType.Ability, 0));
+			Assert.True(GameRun.Until(() => UI.activePopup == null && GameRun.Tap("BattleTab")));
+			ProgressRun.StartAdventure();
+
+			CmpHudButton button = ScreenHUD.instance.abilityButtons[0];
+			BattleAbility ability = button.ability;
+			Assert.Equal(0, ability.AbilityDef.id);
+			Assert.True(GameRun.Until(() => ActorFactory.HasMonstersInRadius(Game.player.ColliderCenter, 0.8f), LONG));
+			float ap = Game.player.GetCurrentAP();
+			float dealt = Game.currentStats.damageDealt;
+			TapObject(button.button.gameObject);
+			Assert.Equal(ap - ability.AbilityDef.abilityPoints, Game.player.GetCurrentAP(), 3);
+			Assert.False(ability.CanUse());
+			Assert.True(GameRun.Until(() => Game.currentStats.damageDealt > dealt, 5f));
+
+			// touched again while it cools down, it does nothing
+			Assert.True(ability.currentCooldownTime > 0);
+			ap = Game.player.GetCurrentAP();
+			TapObject(button.button.gameObject);
+			Assert.Equal(ap, Game.player.GetCurrentAP());
+		}
+
+		[Fact]
+		public void PotionOfTheItemSlotHealsAndTheOneUsedIsTakenOffOnTheServer()
+		{
+			ProgressRun.ToGameScreenClear();
+			ItemInst potions = ProgressRun.GiveItems(0, 3);
+			Assert.True(GameRun.Until(() => GameRun.Tap("CharTab")));
+			Assert.True(GameRun.Until(() => InnerScreenInventory.instance != null && GameRun.Tap("ItemTab")));
+			CmpInventoryItem item = null;
+			Assert.True(GameRun.Until(() => (item = InnerScreenInventory.instance.GetComponentForInventoryItem(potions)) != null));
+			TapObject(item.EquipButton_T.gameObject);
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupEquipSlots && GameRun.Tap("Slot0")));
+			Assert.True(GameRun.Until(() => UI.activePopup == null && GameRun.Tap("BattleTab")));
+			ProgressRun.StartAdventure();
+
+			CmpHudButton button = ScreenHUD.instance.itemButtons[0];
+			Assert.Equal("x3", button.label.text);
+			Assert.True(GameRun.Until(() => Game.player.GetCurrentHP() < 50, LONG));
+			float hp = Game.player.GetCurrentHP();
+			TapObject(button.button.gameObject);
+			// potion 0 heals 50
+			Assert.Equal(hp + 50, Game.player.GetCurrentHP(), 3);
+			Assert.Equal(2, potions.count);
+			GameRun.Frames(0.1f);
+			Assert.Equal("x2", button.label.text);
+			// on its cooldown the next touch uses none
+			TapObject(button.button.gameObject);
+			Assert.Equal(2, potions.count);
+
+			ProgressRun.QuitRun();
+			Rules.Settle();
+			Assert.Equal(2, ServerItemCount(0));
+		}
+
+		[Fact]
+		public void EquippedGearRaisesTheStatsAndSoldGearPaysItsPrice()
+		{
+			ProgressRun.ToGameScreenClear();
+			GearInstance oldSword = Game.player.WeaponInst;
+			GearInstance sword = GiveGear(2, (int)Rarity.Magical);
+			float damage = Game.player.GetCurrentPlayerAttributes().GetAttributeValue(Attrib.Damage);
+			Assert.True(GameRun.Until(() => GameRun.Tap("CharTab")));
+			Assert.True(GameRun.Until(() => InnerScreenInventory.instance != null && InnerScreenInventory.instance.GetComponentForInventoryItem(sword) != null));
+			TapObject(InnerScreenInventory.instance.GetComponentForInventoryItem(sword).EquipButton_T.gameObject);
+			Rules.Settle();
+			Assert.Same(sword, Game.player.WeaponInst);
+			Assert.True(Game.player.GetCurrentPlayerAttributes().GetAttributeValue(Attrib.Damage) > damage);
+			Assert.Equal(sword.id, ServerSlot(EquipSlotType.Weapon, 0));
+
+			long gold = PlayerManager.Gold;
+			int price = oldSword.GetGoldSellCost();
+			TapObject(InnerScreenInventory.instance.GetComponentForInventoryItem(oldSword).GearSellButton_TinyButton.gameObject);
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupConfirm && GameRun.Tap("YesButton")));
+			Rules.Settle();
+			Assert.Equal(gold + price, PlayerManager.Gold);
+			Assert.Null(PlayerManager.GetGearById(oldSword.id));
+			JObject data = ProgressRun.ServerData();
+			Assert.Equal(gold + price, (long)data["gold"]);
+			Assert.Null(Play.FindIn(Play.Array(data, "gear"), "id", oldSword.id));
+		}
+
+		[Fact]
+		public void GemsBringTheFallenPlayerBackToFullHealth()
+		{
+			ProgressRun.ToGameScreenClear();
+			ScreenHUD hud = WalkToDeath();
+			long gems = PlayerManager.Gems;
+			int cost = Game.GetCurrentGemReviveCost();
+			// the revive buttons take their callbacks a moment after the offer shows
+			Assert.True(GameRun.Until(() => hud.revived || GameRun.Tap("GemCostButton") && false));
+			Assert.True(GameRun.Until(() => Game.player.IsAlive() && Game.player.GetCurrentHP() == Game.player.GetMaxHP()));
+			Assert.Equal(GameState.Playing, Game.state);
+			Assert.Equal(gems - cost, PlayerManager.Gems);
+			Assert.Equal(gems - cost, (long)ProgressRun.ServerData()["gems"]);
+			Assert.Equal(cost + DefManager.globalPlayerDataFile.reviveGemGrowth, Game.GetCurrentGemReviveCost());
+		}
+
+		[Fact]
+		public void WithNoAdEverReadyLeavingAfterDeathEndsTheRun()
+		{
+			ProgressRun.ToGameScreenClear();
+			ScreenHUD hud = WalkToDeath();
+			GameRun.Frames(1f);
+			// no ad to watch: its button isn't offered
+			Assert.False(GameRun.Tap("WatchAdButton"));
+			GameRun.Frames(0.5f);
+			Assert.True(hud.showingReviveUI);
+			Assert.False(hud.revived);
+
+			Assert.True(GameRun.Tap("SkipButton"));
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenBattleOver));
+			Assert.Equal(20, PlayerManager.Gems);
+			Rules.Settle();
+			Assert.Equal(PlayerManager.CurrentClassInst.currentXp, (float)Loot.CurrentClass(ProgressRun.ServerData())["currentXp"], 3);
+			ProgressRun.ContinueToGameScreen();
+		}
+
+		[Fact]
+		public void GoldDropletPaysItsGoldAndHealsNothing()
+		{
+			Player player = Rules.NewFighter();
+			player.GetAttributes().SetBaseValue(Attrib.CurrentHealth, 50f);
+			Game.CreateDroplet(player.CenterPos, LootItemTypes.goldDroplet, -1).HandlePlayerGotDroplet(player);
+			Assert.Equal(105, PlayerManager.Gold);
+			Assert.Equal(5, Game.currentStats.goldEarned);
+			Assert.Equal(50f, player.GetCurrentHP());
+		}
+
+		[Fact]
+		public void RunSyncKeepsTheHigherXpTheGoldCarriedAndTakesOffTheItemsUsed()
+		{
+			Player player = Rules.NewFighter();
+			ProgressRun.GiveItems(0, 3);
+			CharacterClassInst classInst = PlayerManager.CurrentClassInst;
+			classInst.currentXp = 40f;
+			PlayerManager.ModifyGold(7);
+			player.UseItem(0);
+			Game.SyncCurrrentBattleState(null);
+			Rules.Settle();
+			Assert.Equal(40f, (float)Loot.CurrentClass(ProgressRun.ServerData())["currentXp"]);
+			Assert.Equal(107, (long)ProgressRun.ServerData()["gold"]);
+			Assert.Equal(2, ServerItemCount(0));
+
+			// a sync telling of less xp than the server has does not take it back; the items used were told once
+			classInst.currentXp = 10f;
+			Game.SyncCurrrentBattleState(null);
+			Rules.Settle();
+			Assert.Equal(40f, (float)Loot.CurrentClass(ProgressRun.ServerData())["currentXp"]);
+			Assert.Equal(2, ServerItemCount(0));
+		}
+
+		static UseReviveGemsResponse ReviveWithGems(int gemCost)
+		{
+			UseReviveGemsResponse response = null;
+			ServerManager.SendRequest(new UseReviveGemsRequest { function = "PlayerService.UseReviveGems", gemCost = gemCost },
+				json => response = JsonUtility.FromJson<UseReviveGemsResponse>(json));
+			Rules.Wait(() => response != null);
+			return response;
+		}
+
+		[Fact]
+		public void GemReviveTakesOnlyACostOfTheReviveSeriesThatThePlayerCanPay()
+		{
+			Rules.NewPlayer();
+			// 10 gems, 5 more for each revive paid; a new player has 20
+			Assert.False(ReviveWithGems(12).success);
+			Assert.Equal(20, (long)ProgressRun.ServerData()["gems"]);
+			UseReviveGemsResponse paid = ReviveWithGems(10);
+			Assert.True(paid.success);
+			Assert.Equal(10, paid.newGemBalance);
+			Assert.False(ReviveWithGems(15).success);
+			Assert.Equal(10, (long)ProgressRun.ServerData()["gems"]);
+		}
+
+		[Fact]
+		public void PotionsTakenIntoBattleAreThoseOfAnItemSlotUpToThePotionCapacity()
+		{
+			Rules.NewPlayer();
+			CharacterClassInst classInst = PlayerManager.CurrentClassInst;
+			PlayerManager.AddItems(new ItemInst { itemDefId = 0, count = 8 });
+			ItemInst potions = PlayerManager.GetItemInstance(0);
+			potions.RefreshEquipCount(classInst);
+			Assert.Equal(0, potions.equippedCount);
+			classInst.Equip(EquipSlotType.Item, 0, 0);
+			potions.RefreshEquipCount(classInst);
+			Assert.Equal(Game.def.potionCapacity, potions.equippedCount);
+			Assert.True(Game.def.potionCapacity < 8);
+		}
+
+		[Fact]
+		public void AbilityCannotBeUsedWithLessApThanItCosts()
+		{
+			Player player = Rules.NewFighter();
+			CharacterClassInst classInst = PlayerManager.CurrentClassInst;
+			Assert.NotNull(classInst.GetAbilityInstance(0));
+			classInst.Equip(EquipSlotType.Ability, 0, 0);
+			classInst.CreateBattleAbilities();
+			BattleAbility ability = player.GetBattleAbility(0);
+			Assert.True(ability.CanUse());
+			player.GetAttributes().SetBaseValue(Attrib.CurrentAP, ability.AbilityDef.abilityPoints - 1);
+			Assert.False(ability.CanUse());
+		}
+
+		[Fact]
+		public void AutoModeSwingsOnlyWithAMonsterInReach()
+		{
+			Player player = Rules.NewFighter();
+			Game.autoModeEnabled = true;
+			// the first look at it loads the auto mode and sets it on the player
+			Assert.True(Game.autoModeEnabled);
+			int swing = player.weaponSwingId;
+			Game.autoMode.Tick(0.5f);
+			Assert.Equal(swing, player.weaponSwingId);
+			ActorFactory.CreateMonster(Game.Def.MonsterDefs.GetDefOfId(1), 1, 0, player.CenterPos, null, true);
+			ActorFactory.UpdateActiveMonstersOnScreen();
+			Game.autoMode.Tick(0.5f);
+			Assert.Equal(swing + 1, player.weaponSwingId);
+		}
+	}
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Linq;
+using CALNEVEL;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	// Archery (minigame 0, area 16): the sign at node 1601 discovers it, node 1602 starts it; arrows are shot by touches.
+	[Collection("Game")]
+	public class ArcheryTests : IDisposable
+	{
+		public void Dispose()
+		{
+			Rules.Finish();
+		}
+
+		[Fact]
+		public void RoundOfArrowsShotAtTheTargetsIsScoredAndItsEndKeptByTheServerWithThePrizes()
+		{
+			string device = "archery-" + Guid.NewGuid().ToString("N");
+			GameRun.ToGameScreen(device);
+			Minigames.ToNode(1601);
+			long gold = PlayerManager.Gold;
+
+			// the clock stands still until the curtains have opened
+			Assert.True(GameRun.Until(() => Game.currentMinigame is Archery && Archery.info != null));
+			Assert.False(Archery.info.initialized);
+			Assert.True(GameRun.Until(() => Archery.info.initialized));
+			Assert.Equal(Archery.info.totalTimeLeft, Archery.info.timeLeft);
+			Assert.Equal(2, PlayerManager.minigameData.freePlayCharges);
+
+			// a touch below the top bar draws the bow, its release shoots; the round ends when the arrows run out
+			Vector3 below = new Vector3(Screen.width / 2, Screen.height / 4, 0f);
+			Assert.True(GameRun.Until(() =>
+			{
+				Minigames.Touch(below, 0.1f);
+				GameRun.Frames(0.4f);
+				return Archery.info.gameOver;
+			}, 60f));
+			Assert.Empty(Archery.arrowStack);
+			int score = (int)Archery.info.currentScore;
+			Assert.True(score > 0);
+
+			// the end is sent; the prizes the score reached are paid and shown
+			Assert.True(GameRun.Until(() => Game.currentMinigame == null && UI.activePopup == null || GameRun.Tap("OkButton") && false));
+			MinigameDef def = DefManager.GetMiniGameDef(0);
+			int[] reached = def.prizes.Where(p => p.score <= score).Select(p => p.id).ToArray();
+			Assert.NotEmpty(reached);
+			Assert.Equal(reached, PlayerManager.minigameData.GetInst(0).claimedPrizeIds);
+			Assert.Equal(gold + def.prizes.Where(p => p.score <= score && p.reward.rewardType == RewardType.Gold).Sum(p => p.reward.amount), PlayerManager.Gold);
+
+			// the server keeps the best score
+			GameRun.Launch(device);
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame));
+			Assert.Equal(score, PlayerManager.minigameData.GetInst(0).highestScore);
+		}
+
+		static bool Started(int miniGameId)
+		{
+			bool? started = null;
+			PlayerManager.StartMinigame(miniGameId, success => started = success);
+			Rules.Wait(() => started.HasValue);
+			return started.Value;
+		}
+
+		[Fact]
+		public void DiscoveredMinigameStartsOncePerFreePlayThenTheServerRefuses()
+		{
+			Rules.NewPlayer();
+			Assert.False(Started(0));
+			bool discovered = false;
+			PlayerManager.DiscoverMinigame(0, success => discovered = success);
+			Rules.Wait(() => discovered);
+			int plays = PlayerManager.minigameData.freePlayCharges;
+			Assert.Equal(DefManager.miniGameDataFile.maxFreeCharges, plays);
+			for (int i = 0; i < plays; i++)
+			{
+				Assert.True(Started(0));
+			}
+			Assert.Equal(0, PlayerManager.minigameData.freePlayCharges);
+			Assert.True(PlayerManager.minigameData.freePlayTimestampUnix > ServerManager.CurrentUnixTime);
+			Assert.False(Started(0));
+		}
+	}
+}

@@ -1,0 +1,104 @@
+using System;
+using CALNEVEL;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	// Dungeon 7, the Goblin Fortress (area 7: nodes 701, 702 with the heart boss and the dungeon's end; DungeonDefs: level
+	// 3 needed, 30 minutes between plays not found on the road).
+	[Collection("Game")]
+	public class DungeonTests : IDisposable
+	{
+		public void Dispose()
+		{
+			Game.autoModeEnabled = false;
+			Rules.Finish();
+		}
+
+		static JObject ServerDungeon()
+		{
+			return Play.FindIn(Play.Array((JObject)ProgressRun.ServerData()["dungeonData"], "dungeonInsts"), "dungeonDefId", 7);
+		}
+
+		[Fact]
+		public void DungeonFoundOnTheRoadIsPlayedFromTheDungeonsScreenToItsEndAndTimed()
+		{
+			ProgressRun.ToGameScreenClear();
+			// found on the road by a new player, who is too weak to take it on
+			ProgressRun.StartAdventure();
+			Game.WarpToNode(Map.CurrentMap.GetMapNode(701));
+			Rules.Settle();
+			Assert.True(PlayerManager.dungeonData.HasDiscoveredDungeon(DungeonId.GoblinFortress));
+			Assert.False(Game.InDungeon);
+			ProgressRun.QuitRun();
+
+			ProgressRun.GiveXp(100 + 150);
+			Assert.Equal(3, PlayerManager.PlayerLevel);
+			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeons")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeon")));
+			Assert.True(GameRun.Until(() => Game.InDungeon && Game.state == GameState.Playing));
+			Assert.Equal(StartGameEntryPoint.DungeonScreen, Game.currentStartGameParams.entryPoint);
+			Assert.Equal(701, Game.player.onSection.currentNode.id);
+			Assert.True(Game.player.HasStatusEffect(StatusEffectType.PowerLevel));
+			Assert.Equal(1, (int)ServerDungeon()["attempts"]);
+
+			// the road to the boss and past it to the end, the run's clock going: the monsters of the road brought down, the
+			// heart boss fought in auto mode, as it falls only to hits on its roots
+			Game.JumpToComponentOnNode(Game.player.onSection.currentNode, 17);
+			Assert.True(GameRun.Tap("AutorunToggle"));
+			bool done = GameRun.Until(() =>
+			{
+				ProgressRun.HitMonsters(m => Game.currentBoss == null);
+				return UI.activeScreen is ScreenDungeonComplete;
+			}, 120f);
+			Assert.True(done);
+			Rules.Settle();
+			DungeonInst inst = PlayerManager.dungeonData.GetInst(7);
+			Assert.Equal(1, inst.completedTimes);
+			Assert.InRange(inst.fastestTimeMiliseconds, 10000, 600000);
+			Assert.Equal(inst.fastestTimeMiliseconds, (long)ServerDungeon()["fastestTimeMiliseconds"]);
+			Assert.Equal(1, (int)ServerDungeon()["completedTimes"]);
+			Assert.Null(Game.currentDungeon);
+			Assert.False(Game.player.HasStatusEffect(StatusEffectType.PowerLevel));
+		}
+
+		[Fact]
+		public void DungeonStartsOnlyAtItsLevelAndOnceAWaitUnlessFoundOnTheRoad()
+		{
+			Rules.NewPlayer();
+			bool? discovered = null;
+			PlayerManager.DiscoverDungeon(DungeonId.GoblinFortress, ok => discovered = ok);
+			Rules.Wait(() => discovered != null);
+			Assert.True(discovered);
+
+			bool? started = null;
+			Action<bool> answer = ok => started = ok;
+			PlayerManager.StartDungeon(DungeonId.GoblinFortress, false, answer);
+			Rules.Wait(() => started != null);
+			Assert.False(started);
+			Assert.Equal(0, PlayerManager.dungeonData.freePlayTimestampUnix);
+
+			ProgressRun.GiveXp(100 + 150);
+			started = null;
+			PlayerManager.StartDungeon(DungeonId.GoblinFortress, false, answer);
+			Rules.Wait(() => started != null);
+			Assert.True(started);
+			int waitEnds = ServerManager.CurrentUnixTime + 30 * 60;
+			Assert.InRange(PlayerManager.dungeonData.freePlayTimestampUnix, waitEnds - 60, waitEnds);
+
+			started = null;
+			PlayerManager.StartDungeon(DungeonId.GoblinFortress, false, answer);
+			Rules.Wait(() => started != null);
+			Assert.False(started);
+
+			started = null;
+			PlayerManager.StartDungeon(DungeonId.GoblinFortress, true, answer);
+			Rules.Wait(() => started != null);
+			Assert.True(started);
+			Assert.Equal(2, (int)ServerDungeon()["attempts"]);
+		}
+	}
+}

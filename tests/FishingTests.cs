@@ -1,0 +1,138 @@
+using System;
+using System.Collections;
+using System.Reflection;
+using CALNEVEL;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	// Fishing at nook 0 (area 18): node 1801 readies the nook as the player walks in and stops the player at the shore.
+	[Collection("Game")]
+	public class FishingTests : IDisposable
+	{
+		public void Dispose()
+		{
+			Input.SetMouse(false, Vector3.zero);
+			Rules.Finish();
+		}
+
+		static object Field(string name)
+		{
+			return typeof(FishingManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		}
+
+		static void Send(AuthenticatedServerRequest request)
+		{
+			bool answered = false;
+			ServerManager.SendRequest(request, json => answered = true);
+			Assert.True(GameRun.Until(() => answered));
+		}
+
+		// Casts, twitches the lure now and then until a fish comes, lets it nibble, and reels the hooked fish in while the
+		// line holds; until a fish is caught.
+		static bool FishUntilACatch(float seconds)
+		{
+			Vector3 shore = Minigames.ScreenPoint(Game.player.transform.position);
+			float time = 0f;
+			while (((IList)Field("_caughtFish")).Count == 0)
+			{
+				if (time > seconds)
+				{
+					return false;
+				}
+				if (!(bool)Field("_lineCast") && FishingManager.IsIdle())
+				{
+					// dragged back from the shore and let go: the cast goes out over the water
+					Input.SetMouse(true, shore);
+					GameRun.Frames(0.1f);
+					Input.SetMouse(true, shore + new Vector3(0f, -200f, 0f));
+					GameRun.Frames(0.2f);
+					Input.SetMouse(false, shore + new Vector3(0f, -200f, 0f));
+					GameRun.Frames(1.5f);
+					time += 1.8f;
+				}
+				else if (FishingManager.bobber.bite)
+				{
+					Input.SetMouse(FishingManager.bobber.TensionPercent() < 0.7f, shore);
+					GameRun.Frames(0.1f);
+					time += 0.1f;
+				}
+				else if (FishingManager.fishies.Exists(f => f.state == FishBehavior.Nibbling || f.state == FishBehavior.BackingOff))
+				{
+					Input.SetMouse(false, shore);
+					GameRun.Frames(0.5f);
+					time += 0.5f;
+				}
+				else
+				{
+					Minigames.Touch(shore, 0.1f);
+					GameRun.Frames(0.9f);
+					time += 1f;
+				}
+			}
+			Input.SetMouse(false, shore);
+			return true;
+		}
+
+		[Fact]
+		public void FishCaughtWithAGoldenLureIsRecordedByTheServerWithTheLureUsedUpAndTheRodWorn()
+		{
+			// an angler with a rod and two golden lures
+			string device = "fishing-" + Guid.NewGuid().ToString("N");
+			GameRun.ToGameScreen(device);
+			Send(new DEBUG_BasicRequest { function = "DebugService.BecomeAnAngler" });
+			Send(new DEBUG_GiveItemRequest { function = "DebugService.GiveItem", itemDefId = 81, count = 2 });
+			GameRun.Launch(device);
+			Minigames.ToNode(1801);
+
+			// the first visit explains fishing; then the golden lure is picked from the lures
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupFishingInstructions && GameRun.Tap("OkButton")));
+			Assert.True(GameRun.Until(() => (bool)Field("_castingEnabled")));
+			GameRun.Tap(ScreenHUD.instance.lureButton.button.gameObject);
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupLureInventory && GameRun.Tap("CmpLureInventorySlot", 2)));
+			Assert.True(GameRun.Tap("EquipButton"));
+			Assert.Equal(1, FishingManager.GetCurrentLureInst().defId);
+
+			Assert.True(FishUntilACatch(150f));
+			FishInstance fish = ((IList)Field("_caughtFish"))[0] as FishInstance;
+			Assert.Equal(1, FishingManager.GetCurrentLureInst().lureCount);
+			float durability = FishingManager.anglerData.rodDurability;
+			Assert.True(durability < FishingManager.maxRodDurability);
+
+			// the catch is admired, then the player leaves the nook: what happened there is sent
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupCaughtAFish && GameRun.Tap("OkButton")));
+			Assert.True(GameRun.Until(() => UI.activePopup == null && GameRun.Tap("FishingControlButton")));
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame && !FishyRequest.inRequest));
+
+			GameRun.Launch(device);
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame));
+			Assert.Equal(1, PlayerManager.GetItemInstance(fish.Def.itemDefId).count);
+			Assert.Equal(1, PlayerManager.GetItemInstance(81).count);
+			Assert.Equal(fish.CalculateScore(), FishingManager.anglerData.GetNookInstance(0).score);
+			Assert.Equal(durability, FishingManager.anglerData.rodDurability, 3);
+		}
+
+		// FishingDefs' fishing score task (quest 1's first task made one, of 100): each update sets it to the nooks' best
+		// scores, however many updates come.
+		[Fact]
+		public void FishingUpdatesSetTheFishingScoreTaskToTheNooksBestScoresWithoutAddingThemUp()
+		{
+			Rules.NewPlayer(Rules.DefFilesWith("QuestDefs", quests =>
+			{
+				JObject task = (JObject)quests["quests"][0]["allSteps"][0]["tasks"][0];
+				task["type"] = (int)TaskType.FishingScore;
+				task["defId"] = -1;
+				task["count"] = 100;
+			}));
+			Rules.Settle();
+			TaskInstance task = QuestManager.GetQuestInstanceById(1).currentStepTasks[0];
+			string update = "{\"success\": true, \"anglerData\": {\"rodDurability\": 90, \"nookInstances\": [{\"id\": 0, \"score\": 25}]}}";
+			FishingManager.ReceiveFishyResponse(update);
+			Assert.Equal(25, task.progress);
+			FishingManager.ReceiveFishyResponse(update);
+			Assert.Equal(25, task.progress);
+		}
+	}
+}

@@ -1,0 +1,83 @@
+using System;
+using System.Linq;
+using CALNEVEL;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	// PopupLeaderboard, filled from LeaderboardService.GetLeaderboard: the stored players ranked on the board the game asks
+	// for (the fishing nook's from its HUD, the distance board from the options), the player's own line apart.
+	[Collection("Game")]
+	public class LeaderboardTests : IDisposable
+	{
+		public void Dispose()
+		{
+			Rules.Finish();
+		}
+
+		static PopupLeaderboard Shown()
+		{
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupLeaderboard && !((PopupLeaderboard)UI.activePopup).Spinner_T.gameObject.activeSelf));
+			return (PopupLeaderboard)UI.activePopup;
+		}
+
+		static bool Listed(string score)
+		{
+			return EngineLoop.SceneObjects().Any(go => go.name == "Score" && go.activeInHierarchy && go.transform.parent.name == "CmpLeaderboardEntry"
+				&& go.GetComponent<UILabel>().text == score);
+		}
+
+		[Fact]
+		public void NooksBoardFromTheFishingHUDRanksThePlayerAmongTheNooksAnglers()
+		{
+			// another angler's best at nook 0, as their catches would have recorded it
+			OtherPlayer angler = OtherPlayer.SignUp();
+			angler.Call("FishingService.UpdateVisitedNook", new JObject { ["nookId"] = 0 });
+			angler.Stored["playerData"]["anglerData"]["nookInstances"][0]["score"] = 987654;
+
+			GameRun.ToGameScreen();
+			Assert.True(GameRun.Until(() => GameRun.Tap("Adventure")));
+			Assert.True(GameRun.Until(() => Game.state == GameState.Playing && Map.currentSection != null));
+			Game.WarpToNode(Map.CurrentMap.GetMapNode(1801));
+			Assert.True(GameRun.Until(() => FishingManager.currentNookInstance != null));
+			Assert.True(GameRun.Until(() => GameRun.Tap("NookLeaderBoardButt")));
+			PopupLeaderboard board = Shown();
+
+			Assert.Equal(DefManager.GetFishingNookDefById(0).NookName, board.Name_UILabel.text);
+			Assert.True(Listed("987,654") || Listed("987654"));
+			int rank = int.Parse(board.YourRank_UILabel.text);
+			Assert.True(rank >= 2);
+			// the nook's rank is kept as the server gave it
+			Assert.Equal(rank, FishingManager.currentNookInstance.rank);
+			Assert.Equal(GameState.Paused, Game.state);
+			Assert.True(GameRun.Tap("Close"));
+			Assert.True(GameRun.Until(() => Game.state == GameState.Playing));
+		}
+
+		[Fact]
+		public void DistanceBoardFromTheOptionsShowsEachTimeframeAndKeepsWhatItFetched()
+		{
+			GameRun.ToGameScreen();
+			Assert.True(GameRun.Until(() => GameRun.Tap("Options")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("LeaderBoardButton")));
+			PopupLeaderboard board = Shown();
+			Assert.Equal(LocalizationManager.GetText("ui_leaderboard_distance_title"), board.Name_UILabel.text);
+			Assert.Equal("Top 100", board.TopLabel_UILabel.text);
+			// no distance of the player's on the board; without the Renowned Stone their line is replaced by the notice
+			Assert.Equal("---", board.YourRank_UILabel.text);
+			Assert.False(board.YourInfoContainer_T.gameObject.activeSelf);
+			Assert.True(board.RequiresRenownedStone_T.gameObject.activeSelf);
+
+			Assert.True(GameRun.Tap("TabWeekly"));
+			Assert.True(board.Spinner_T.gameObject.activeSelf);
+			board = Shown();
+			Assert.Equal("Top 100 This Week", board.TopLabel_UILabel.text);
+			// the overall board fetched a moment ago comes back without asking the server
+			Assert.True(GameRun.Tap("TabOverall"));
+			Assert.False(board.Spinner_T.gameObject.activeSelf);
+			Assert.Equal("Top 100", board.TopLabel_UILabel.text);
+		}
+	}
+}

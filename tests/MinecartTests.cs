@@ -1,0 +1,55 @@
+using System;
+using CALNEVEL;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	// Minecart Madness (minigame 1, area 19): the sign at node 1901 discovers it, node 1902 puts the player in the cart,
+	// the track loops 1903 -> 1904 with emeralds in the right lane of 1903.
+	[Collection("Game")]
+	public class MinecartTests : IDisposable
+	{
+		public void Dispose()
+		{
+			Rules.Finish();
+		}
+
+		[Fact]
+		public void RunWithALaneChangeAndAJumpScoresTheEmeraldsAndItsEndIsKeptByTheServer()
+		{
+			string device = "minecart-" + Guid.NewGuid().ToString("N");
+			GameRun.ToGameScreen(device);
+			Minigames.ToNode(1901);
+			Assert.True(GameRun.Until(() => Game.currentMinigame is MinecartMadness && MinecartMadness.info.initialized));
+			MinecartMadness.Minecart cart = MinecartMadness.minecart;
+
+			// past the entrance a swipe right (as the touch input calls it) takes the cart to the emeralds' lane
+			Assert.False(Game.player.MoveRightOneLane());
+			Assert.True(GameRun.Until(() => MinecartMadness.info.canSwapLane));
+			Assert.True(Game.player.MoveRightOneLane());
+			Assert.True(GameRun.Until(() => cart.currentLane == LanePosition.RightLane));
+			Assert.True(GameRun.Until(() => MinecartMadness.info.comboTick == 3));
+			Assert.True(MinecartMadness.info.currentScore > 3 * MinecartMadness.mmDef.pointsPerEmerald);
+
+			// a held touch charges the jump, its release jumps, and the cart lands again
+			Input.SetMouse(true, new Vector3(Screen.width / 2, Screen.height / 2, 0f));
+			GameRun.Frames(0.4f);
+			Assert.True(MinecartMadness.info.jumpHoldPercent > 0f);
+			Input.SetMouse(false, new Vector3(Screen.width / 2, Screen.height / 2, 0f));
+			Assert.True(GameRun.Until(() => cart.airborne));
+			Assert.True(GameRun.Until(() => !cart.airborne));
+
+			// quitting from the options wrecks the cart and ends the run
+			Assert.True(GameRun.Until(() => GameRun.Tap("Options")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("QuitButton")));
+			Assert.True(GameRun.Until(() => Game.currentMinigame == null && UI.activePopup == null || GameRun.Tap("OkButton") && false));
+			Assert.Equal(MinecartMadness.Minecart.CartState.Dead, cart.state);
+			int score = (int)MinecartMadness.info.currentScore;
+
+			GameRun.Launch(device);
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame));
+			Assert.Equal(score, PlayerManager.minigameData.GetInst(1).highestScore);
+		}
+	}
+}
