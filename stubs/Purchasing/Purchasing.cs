@@ -1,5 +1,5 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): the store initializes with the products the code configured,
-// and every purchase answers unpaid (OnPurchaseFailed), unless a test marks a product as paid.
+// and every purchase answers unpaid (OnPurchaseFailed).
 using System;
 using System.Collections.Generic;
 
@@ -118,11 +118,6 @@ namespace UnityEngine.Purchasing
 	public class PurchaseEventArgs
 	{
 		public Product purchasedProduct;
-
-		public PurchaseEventArgs(Product purchasedProduct)
-		{
-			this.purchasedProduct = purchasedProduct;
-		}
 	}
 
 	public class StandardPurchasingModule : IPurchasingModule
@@ -174,21 +169,6 @@ namespace UnityEngine.Purchasing
 
 	public static class UnityPurchasing
 	{
-		private static readonly HashSet<string> _paidProductIds = new HashSet<string>();
-
-		// For tests only: makes the purchases of a product answer paid (the game never calls this).
-		public static void SetProductPaidForTests(string productId, bool paid)
-		{
-			if (paid)
-			{
-				_paidProductIds.Add(productId);
-			}
-			else
-			{
-				_paidProductIds.Remove(productId);
-			}
-		}
-
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
 			Product[] products = builder.products.ConvertAll(d => new Product(d)).ToArray();
@@ -199,7 +179,6 @@ namespace UnityEngine.Purchasing
 		private class StoreController : IStoreController, IExtensionProvider, IAppleExtensions
 		{
 			private readonly IStoreListener _listener;
-			private int _transactionCount;
 
 			public ProductCollection products { get; private set; }
 
@@ -209,17 +188,10 @@ namespace UnityEngine.Purchasing
 				this.products = products;
 			}
 
+			// Nothing is ever paid: every purchase is declined.
 			public void InitiatePurchase(Product product)
 			{
-				if (!_paidProductIds.Contains(product.definition.id))
-				{
-					_listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-					return;
-				}
-				_transactionCount++;
-				product.transactionID = "test-" + product.definition.id + "-" + _transactionCount;
-				product.receipt = "{\"Store\":\"test\",\"TransactionID\":\"" + product.transactionID + "\"}";
-				_listener.ProcessPurchase(new PurchaseEventArgs(product));
+				_listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
 			}
 
 			public T GetExtension<T>()
