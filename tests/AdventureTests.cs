@@ -24,15 +24,6 @@ namespace Tests
 			Rules.Finish();
 		}
 
-		// A touch on that object, as GameRun.Tap gives one (for one of several objects of the same name).
-		static void TapObject(GameObject target)
-		{
-			Assert.True(target.activeInHierarchy);
-			UICamera.Notify(target, "OnPress", true);
-			UICamera.Notify(target, "OnPress", false);
-			UICamera.Notify(target, "OnClick", null);
-		}
-
 		static int ServerItemCount(int itemDefId)
 		{
 			JObject item = Play.FindIn(Play.Array(ProgressRun.ServerData(), "itemData"), "itemDefId", itemDefId);
@@ -135,7 +126,7 @@ namespace Tests
 			CmpInventoryItem item = null;
 			Assert.True(GameRun.Until(() => InnerScreenPlayer.instance != null
 				&& (item = InnerScreenPlayer.instance.cmpInventoryItems.Find(c => c.ability != null && c.ability.def.id == 0)) != null));
-			TapObject(item.EquipButton_T.gameObject);
+			GameRun.Tap(item.EquipButton_T.gameObject);
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupEquipSlots && GameRun.Tap("Slot0")));
 			Rules.Settle();
 			Assert.Equal(0, ServerSlot(EquipSlotType.Ability, 0));
@@ -148,7 +139,7 @@ namespace Tests
 			Assert.True(GameRun.Until(() => ActorFactory.HasMonstersInRadius(Game.player.ColliderCenter, 0.8f), LONG));
 			float ap = Game.player.GetCurrentAP();
 			float dealt = Game.currentStats.damageDealt;
-			TapObject(button.button.gameObject);
+			GameRun.Tap(button.button.gameObject);
 			Assert.Equal(ap - ability.AbilityDef.abilityPoints, Game.player.GetCurrentAP(), 3);
 			Assert.False(ability.CanUse());
 			Assert.True(GameRun.Until(() => Game.currentStats.damageDealt > dealt, 5f));
@@ -156,7 +147,7 @@ namespace Tests
 			// touched again while it cools down, it does nothing
 			Assert.True(ability.currentCooldownTime > 0);
 			ap = Game.player.GetCurrentAP();
-			TapObject(button.button.gameObject);
+			GameRun.Tap(button.button.gameObject);
 			Assert.Equal(ap, Game.player.GetCurrentAP());
 		}
 
@@ -169,7 +160,7 @@ namespace Tests
 			Assert.True(GameRun.Until(() => InnerScreenInventory.instance != null && GameRun.Tap("ItemTab")));
 			CmpInventoryItem item = null;
 			Assert.True(GameRun.Until(() => (item = InnerScreenInventory.instance.GetComponentForInventoryItem(potions)) != null));
-			TapObject(item.EquipButton_T.gameObject);
+			GameRun.Tap(item.EquipButton_T.gameObject);
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupEquipSlots && GameRun.Tap("Slot0")));
 			Assert.True(GameRun.Until(() => UI.activePopup == null && GameRun.Tap("BattleTab")));
 			ProgressRun.StartAdventure();
@@ -178,14 +169,14 @@ namespace Tests
 			Assert.Equal("x3", button.label.text);
 			Assert.True(GameRun.Until(() => Game.player.GetCurrentHP() < 50, LONG));
 			float hp = Game.player.GetCurrentHP();
-			TapObject(button.button.gameObject);
+			GameRun.Tap(button.button.gameObject);
 			// potion 0 heals 50
 			Assert.Equal(hp + 50, Game.player.GetCurrentHP(), 3);
 			Assert.Equal(2, potions.count);
 			GameRun.Frames(0.1f);
 			Assert.Equal("x2", button.label.text);
 			// on its cooldown the next touch uses none
-			TapObject(button.button.gameObject);
+			GameRun.Tap(button.button.gameObject);
 			Assert.Equal(2, potions.count);
 
 			ProgressRun.QuitRun();
@@ -202,7 +193,7 @@ namespace Tests
 			float damage = Game.player.GetCurrentPlayerAttributes().GetAttributeValue(Attrib.Damage);
 			Assert.True(GameRun.Until(() => GameRun.Tap("CharTab")));
 			Assert.True(GameRun.Until(() => InnerScreenInventory.instance != null && InnerScreenInventory.instance.GetComponentForInventoryItem(sword) != null));
-			TapObject(InnerScreenInventory.instance.GetComponentForInventoryItem(sword).EquipButton_T.gameObject);
+			GameRun.Tap(InnerScreenInventory.instance.GetComponentForInventoryItem(sword).EquipButton_T.gameObject);
 			Rules.Settle();
 			Assert.Same(sword, Game.player.WeaponInst);
 			Assert.True(Game.player.GetCurrentPlayerAttributes().GetAttributeValue(Attrib.Damage) > damage);
@@ -210,7 +201,7 @@ namespace Tests
 
 			long gold = PlayerManager.Gold;
 			int price = oldSword.GetGoldSellCost();
-			TapObject(InnerScreenInventory.instance.GetComponentForInventoryItem(oldSword).GearSellButton_TinyButton.gameObject);
+			GameRun.Tap(InnerScreenInventory.instance.GetComponentForInventoryItem(oldSword).GearSellButton_TinyButton.gameObject);
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupConfirm && GameRun.Tap("YesButton")));
 			Rules.Settle();
 			Assert.Equal(gold + price, PlayerManager.Gold);

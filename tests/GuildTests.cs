@@ -24,11 +24,6 @@ namespace Tests
 			GameServer.Server.store.Guilds.Clear();
 		}
 
-		static JObject StoredSelf()
-		{
-			return GameServer.Server.store.FindPlayer("playerId", PlayerManager.PlayerId.ToString());
-		}
-
 		static JObject StoredMember(int playerId)
 		{
 			return GameServer.Server.store.Guilds.Children<JObject>().SelectMany(g => g["members"].Children<JObject>())
@@ -73,7 +68,7 @@ namespace Tests
 
 			Assert.Equal(GuildRank.Leader, PlayerManager.GuildMemberData.rank);
 			Assert.Equal(PlayerManager.PlayerId, Assert.Single(PlayerManager.GuildData.members).playerId);
-			Assert.True((bool)StoredSelf()["playerData"]["inGuild"]);
+			Assert.True((bool)ProgressRun.ServerPlayer()["playerData"]["inGuild"]);
 			// the invite is answered: its buttons no longer act, and the guild screen lists the member
 			Assert.True(GameRun.Until(() => InnerScreenGuild.instance.NoGuild_T.gameObject.activeSelf == false));
 			Assert.Null(InnerScreenBook.instance.Action1Button_TinyButton.clickCallback);
@@ -206,7 +201,7 @@ namespace Tests
 			Assert.True(GameRun.Tap("Banner", 2));
 			Rules.Settle();
 			Assert.Equal(0, PlayerManager.GuildMemberData.bannerId);
-			StoredSelf()["playerData"]["bannerData"] = new JArray(1);
+			ProgressRun.ServerPlayer()["playerData"]["bannerData"] = new JArray(1);
 			Assert.True(GameRun.Tap("Banner", 2));
 			Assert.True(GameRun.Until(() => PlayerManager.GuildMemberData.bannerId == 1));
 			Assert.Equal(1, (int)StoredMember(PlayerManager.PlayerId)["bannerId"]);

@@ -72,7 +72,7 @@ namespace Tests
 			Assert.Single(PlayerManager.MailBox, m => m.defId == 1);
 
 			// MailDefs keeps mail 30 days
-			JObject stored = GameServer.Server.store.FindPlayer("playerId", PlayerManager.PlayerId.ToString());
+			JObject stored = ProgressRun.ServerPlayer();
 			JObject welcome = stored["playerData"]["mailData"].Children<JObject>().Single(m => (int)m["defId"] == 1);
 			welcome["createdAtUnixTimestamp"] = (int)welcome["createdAtUnixTimestamp"] - 31 * 86400;
 			GameRun.Relaunch();

@@ -16,16 +16,6 @@ namespace Tests
 			Rules.Finish();
 		}
 
-		// The game screen once the news and the new bundle shown to a new player are closed.
-		static void ToGameScreen()
-		{
-			GameRun.ToGameScreen();
-			Assert.True(GameRun.Until(() => UI.activePopup is PopupNews && UI.activePopup.state == UIBase.State.Active && GameRun.Tap("CloseButton")));
-			Assert.True(GameRun.Until(() => UI.activeSubscreen is SubScreenNewIAPBundle && UI.activeSubscreen.state == UIBase.State.Active
-				&& GameRun.Tap("CloseBundleButton")));
-			Assert.True(GameRun.Until(() => !Shown(UI.activeSubscreen) && !Shown(UI.activePopup)));
-		}
-
 		static void Send(AuthenticatedServerRequest request, Action<string> onAnswer)
 		{
 			bool answered = false;
@@ -37,23 +27,7 @@ namespace Tests
 			Rules.Wait(() => answered);
 		}
 
-		// As ScreenDebug gives items, xp and gold.
-		static void Give(int itemDefId, int count)
-		{
-			Send(new DEBUG_GiveItemRequest { function = "DebugService.GiveItem", itemDefId = itemDefId, count = count },
-				json => PlayerManager.AddItems(JsonUtility.FromJson<DEBUG_GiveItemResponse>(json).itemInst));
-		}
-
-		static void GiveXp(int xp)
-		{
-			Send(new DEBUG_GiveXpRequest { function = "DebugService.GiveXp", xp = xp }, json =>
-			{
-				DEBUG_GiveXpResponse response = JsonUtility.FromJson<DEBUG_GiveXpResponse>(json);
-				PlayerManager.AddXp(response.xp, Vector3.zero, Game.Def.AdventureMap.startingAreaId);
-				PlayerManager.CurrentClassInst.AddPossibleLevelUpData(response.levelUpData);
-			});
-		}
-
+		// As ScreenDebug gives gold.
 		static void GiveGold(int gold)
 		{
 			Send(new DEBUG_ModifyCurrencyRequest { function = "DebugService.ModifyCurrency", goldToAdd = gold }, json =>
@@ -119,7 +93,7 @@ namespace Tests
 		[Fact]
 		public void MerchantSellsAPotionAndBuysItBackForItsSellRate()
 		{
-			ToGameScreen();
+			ProgressRun.ToGameScreenClear();
 			ScreenShop shop = OpenMerchant();
 			long purse = MerchantGold;
 
@@ -145,7 +119,7 @@ namespace Tests
 		public void MerchantTakesOnlyWhatThePlayerHasAndPaysWithinTheWallet()
 		{
 			Rules.NewPlayer();
-			Give(0, 1);
+			ProgressRun.GiveItems(0, 1);
 			SyncMerchantResponse response = null;
 			Action<string> read = json => response = JsonUtility.FromJson<SyncMerchantResponse>(json);
 			Send(new OpenMerchantRequest { function = "MerchantService.OpenMerchantRequest", merchantId = 1 }, read);
@@ -166,8 +140,8 @@ namespace Tests
 		[Fact]
 		public void BlacksmithForgesGearFromItemsAndGoldAndSpeedsItUpForGems()
 		{
-			ToGameScreen();
-			Give(50, 5);
+			ProgressRun.ToGameScreenClear();
+			ProgressRun.GiveItems(50, 5);
 			UI.ShowBlacksmith(1);
 			Assert.True(GameRun.Until(() => Shown(UI.activeSubscreen as SubScreenBlacksmith)));
 			int gear = PlayerManager.GetGearCount();
@@ -193,7 +167,7 @@ namespace Tests
 		public void BlacksmithForgesOneAtATimeAndGivesNothingBeforeItIsDone()
 		{
 			Rules.NewPlayer();
-			Give(50, 10);
+			ProgressRun.GiveItems(50, 10);
 			BlacksmithForgeResponse response = null;
 			Action<string> read = json => response = JsonUtility.FromJson<BlacksmithForgeResponse>(json);
 			Send(new BlacksmithForgeRequest { function = "BlacksmithService.StartForge", blacksmithDefId = 1, forgeDefId = 2 }, read);
@@ -211,7 +185,7 @@ namespace Tests
 		[Fact]
 		public void ShopTabSellsGoldABlessingAndAChestForGems()
 		{
-			ToGameScreen();
+			ProgressRun.ToGameScreenClear();
 			Assert.True(GameRun.Tap("ShopTab"));
 			int gear = PlayerManager.GetGearCount();
 
@@ -238,7 +212,7 @@ namespace Tests
 		[Fact]
 		public void GemBundleStaysUnpaidAndAReceiptTheServerCannotVerifyGivesNothing()
 		{
-			ToGameScreen();
+			ProgressRun.ToGameScreenClear();
 			Assert.True(GameRun.Tap("ShopTab"));
 			IAPShopGemBundleDef bundle = DefManager.iapShopData.gemBundles[0];
 			Assert.True(GameRun.Until(() => TapShopItem(bundle.GetIAPShopName())));
@@ -283,7 +257,7 @@ namespace Tests
 		[Fact]
 		public void MysteryChestOpensIntoItsGoldAndRewardsOnce()
 		{
-			ToGameScreen();
+			ProgressRun.ToGameScreenClear();
 			Game.CheckServerForMysteryChestDrop(MysteryChestType.Mystery, Vector3.zero);
 			Assert.True(GameRun.Until(() => PlayerManager.GetAllMysteryChests().Count == 1));
 			MysteryChestInst chest = PlayerManager.GetAllMysteryChests()[0];
@@ -311,12 +285,12 @@ namespace Tests
 		[Fact]
 		public void ToolUpgradeTakesTheGoldAndMaterialsOfItsLevel()
 		{
-			ToGameScreen();
+			ProgressRun.ToGameScreenClear();
 			ToolInst tool = FindTool(0);
 			// the boomerang's first upgrade: player level 2, 150 gold and 3 scraps
-			GiveXp(100);
+			ProgressRun.GiveXp(100);
 			GiveGold(50);
-			Give(50, 3);
+			ProgressRun.GiveItems(50, 3);
 			UI.ShowUpgradeSubscreen(new UpgradeSubScreenRequest(DefManager.GetToolDef(0), tool));
 			// its materials shown, Buy takes
 			Assert.True(GameRun.Until(() => Shown(UI.activeSubscreen as SubScreenUpgrade) && !SubScreenUpgrade.inAnimation && GameRun.Tap("Buy")));
@@ -331,13 +305,13 @@ namespace Tests
 			Rules.NewPlayer();
 			FindTool(0);
 			GiveGold(1000);
-			Give(50, 8);
+			ProgressRun.GiveItems(50, 8);
 			UpgradeResponse response = null;
 			Action<string> read = json => response = JsonUtility.FromJson<UpgradeResponse>(json);
 			UpgradeRequest upgrade = new UpgradeRequest { function = "PlayerService.UpgradeRequest", upgradeType = UpgradeType.Tool, defId = 0 };
 			Send(upgrade, read);
 			Assert.False(response.success);
-			GiveXp(100);
+			ProgressRun.GiveXp(100);
 			Send(upgrade, read);
 			Assert.True(response.success);
 			Assert.Equal(1100 - 150, response.goldBalance);
@@ -349,8 +323,8 @@ namespace Tests
 		[Fact]
 		public void RydianTradesScrapsAndGoldForAPotion()
 		{
-			ToGameScreen();
-			Give(90, 5);
+			ProgressRun.ToGameScreenClear();
+			ProgressRun.GiveItems(90, 5);
 			UI.ShowSubScreen(UISubType.SubScreenRydian);
 			Assert.True(GameRun.Until(() => Shown(UI.activeSubscreen as SubScreenRydian) && GameRun.Tap("TradeButton")));
 			Assert.True(GameRun.Until(() => PlayerManager.HasItemCount(2, 1)));
@@ -362,7 +336,7 @@ namespace Tests
 		[Fact]
 		public void GoldMissingForAPurchaseIsBoughtWithGemsAndThePurchaseGoesThrough()
 		{
-			ToGameScreen();
+			ProgressRun.ToGameScreenClear();
 			ScreenShop shop = OpenMerchant();
 			// a big health potion costs 120 gold: the 20 missing cost 1 gem at IAPShopDefs' goldToGemRatio
 			SelectItem(shop, 2);
@@ -392,7 +366,7 @@ namespace Tests
 		[Fact]
 		public void DisplayNameIsSavedFromTheNameEntry()
 		{
-			ToGameScreen();
+			ProgressRun.ToGameScreenClear();
 			UI.ShowPopup(UISubType.PopupGuildMemberNameEntry);
 			Assert.True(GameRun.Until(() => Shown(UI.activePopup as PopupGuildMemberNameEntry)));
 			((PopupGuildMemberNameEntry)UI.activePopup).NameInput_UIInput.value = "Ember Knight";

@@ -19,7 +19,6 @@ namespace CALNEVEL
 		private const int TAR_BLOCK_SIZE = 512;
 		private const int SORT_ORDER_PER_PIXEL = 10;
 		private const int MAX_DEBUG_MESSAGES = 10;
-		private const float TIME_SYNC_INTERVAL = 60f;
 
 		#endregion
 

@@ -5,14 +5,13 @@ using UnityEngine;
 namespace CALNEVEL
 {
 	/// <summary>
-	/// Shown once UI.ShowSocialScreenSharePopup has taken a screenshot (into the UI settings' screenshot texture, for
-	/// the "Screenshot" UITexture); once closed, closeCallback runs.
+	/// Shown once UI.ShowSocialScreenSharePopup has taken a screenshot (into the UI settings' screenshot texture, which
+	/// the popup's texture shows); once closed, closeCallback runs.
 	/// </summary>
 	public class PopupSocialScreenShare : UIBase
 	{
 		[NonSerialized] public UISprite BGDim_UISprite;
 		[NonSerialized] public Transform Window_T;
-		[NonSerialized] public UITexture Screenshot_UITexture;
 		[NonSerialized] public TinyButton CloseButton_TinyButton;
 
 		Action _closeCallback;
