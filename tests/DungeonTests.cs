@@ -23,6 +23,14 @@ namespace Tests
 			return Play.FindIn(Play.Array((JObject)ProgressRun.ServerData()["dungeonData"], "dungeonInsts"), "dungeonDefId", 7);
 		}
 
+		static void TapRoot(Obstacle root)
+		{
+			if (root != null && !root.dead && !root.hiding && root.curHeath > 0)
+			{
+				Minigames.Touch(Minigames.ScreenPoint(root.transform.position), 0.05f);
+			}
+		}
+
 		[Fact]
 		public void DungeonFoundOnTheRoadIsPlayedFromTheDungeonsScreenToItsEndAndTimed()
 		{
@@ -45,13 +53,18 @@ namespace Tests
 			Assert.True(Game.player.HasStatusEffect(StatusEffectType.PowerLevel));
 			Assert.Equal(1, (int)ServerDungeon()["attempts"]);
 
-			// the road to the boss and past it to the end, the run's clock going: the monsters of the road brought down, the
-			// heart boss fought in auto mode, as it falls only to hits on its roots
+			// the road to the boss and past it to the end, the run's clock going: the monsters of the road and the boss's
+			// waves brought down, the heart boss's roots tapped as they come up (it falls only to hits on its roots)
 			Game.JumpToComponentOnNode(Game.player.onSection.currentNode, 17);
-			Assert.True(GameRun.Tap("AutorunToggle"));
 			bool done = GameRun.Until(() =>
 			{
-				ProgressRun.HitMonsters(m => Game.currentBoss == null);
+				HeartBoss boss = Game.currentBoss as HeartBoss;
+				ProgressRun.HitMonsters(m => boss == null || m != boss.monster);
+				if (boss != null && boss.playedIntro)
+				{
+					TapRoot(boss.root1);
+					TapRoot(boss.root2);
+				}
 				return UI.activeScreen is ScreenDungeonComplete;
 			}, 120f);
 			Assert.True(done);
