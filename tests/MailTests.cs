@@ -51,6 +51,9 @@ namespace Tests
 
 			Mailbox.Open(Welcome());
 			Assert.False(Welcome().isNew);
+			// the mail's text is shown in the book's message label
+			Assert.Equal(Welcome().Body, InnerScreenBook.instance.MessageBodyLabel_UILabel.text);
+			Assert.NotEmpty(Welcome().Body);
 			Assert.True(GameRun.Tap("Action1Button"));
 			Assert.True(GameRun.Until(() => Welcome().dataManaged));
 

@@ -1,9 +1,11 @@
-// Part of the stand-in for NGUI (a paid Unity UI asset no registry serves): UITextList, a list of paragraphs shown in the label on its object.
+// Part of the stand-in for NGUI (a paid Unity UI asset no registry serves): UITextList, a list of paragraphs shown in its text label.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UITextList : MonoBehaviour
 {
+	public UILabel textLabel;
+
 	List<string> _paragraphs = new List<string>();
 
 	public void Add(string text)
@@ -20,10 +22,9 @@ public class UITextList : MonoBehaviour
 
 	void UpdateLabel()
 	{
-		UILabel label = GetComponent<UILabel>();
-		if (label != null)
+		if (textLabel != null)
 		{
-			label.text = string.Join("\n", _paragraphs);
+			textLabel.text = string.Join("\n", _paragraphs);
 		}
 	}
 }
