@@ -1,4 +1,5 @@
-// Part of the stand-in for NGUI (a paid Unity UI asset no registry serves): UICenterOnChild, which springs the scroll view above it until a child is in the middle of its panel.
+// Part of the stand-in for NGUI (a paid Unity UI asset no registry serves): UICenterOnChild, which springs the scroll view above it until a child is in the middle of its panel;
+// as NGUI's, it centres on the child nearest the middle when it starts and whenever it is enabled again.
 using System;
 using UnityEngine;
 
@@ -9,20 +10,74 @@ public class UICenterOnChild : MonoBehaviour
 	public Action<GameObject> onCenter;
 	public SpringPanel.OnFinished onFinished;
 
-	public void CenterOn(Transform target)
+	bool _started;
+
+	void Start()
 	{
-		UIPanel panel = null;
-		for (Transform t = transform; t != null && panel == null; t = t.parent)
+		_started = true;
+		Recenter();
+	}
+
+	void OnEnable()
+	{
+		if (_started)
+		{
+			Recenter();
+		}
+	}
+
+	// Centres on the active child nearest the middle of the panel.
+	public void Recenter()
+	{
+		UIPanel panel = Panel();
+		if (panel == null)
+		{
+			return;
+		}
+		Vector3 center = Center(panel);
+		Transform closest = null;
+		float min = float.MaxValue;
+		for (int i = 0; i < transform.childCount; i++)
+		{
+			Transform t = transform.GetChild(i);
+			float sqrDist = (t.position - center).sqrMagnitude;
+			if (t.gameObject.activeInHierarchy && sqrDist < min)
+			{
+				min = sqrDist;
+				closest = t;
+			}
+		}
+		if (closest != null)
+		{
+			CenterOn(closest);
+		}
+	}
+
+	// The panel of the scroll view above.
+	UIPanel Panel()
+	{
+		for (Transform t = transform; t != null; t = t.parent)
 		{
 			if (t.GetComponent<UIScrollView>() != null)
 			{
-				panel = t.GetComponent<UIPanel>();
+				return t.GetComponent<UIPanel>();
 			}
 		}
+		return null;
+	}
+
+	static Vector3 Center(UIPanel panel)
+	{
+		Vector3[] corners = panel.worldCorners;
+		return (corners[0] + corners[2]) * 0.5f;
+	}
+
+	public void CenterOn(Transform target)
+	{
+		UIPanel panel = Panel();
 		if (panel != null && target != null)
 		{
-			Vector3[] corners = panel.worldCorners;
-			Vector3 center = (corners[0] + corners[2]) * 0.5f;
+			Vector3 center = Center(panel);
 			Transform pt = panel.transform;
 			Vector3 offset = pt.InverseTransformPoint(target.position) - pt.InverseTransformPoint(center);
 			offset.z = 0f;
