@@ -266,7 +266,7 @@ namespace GameServer
 		}
 
 		// Where the run stands, as the game tells it: the class's level and xp (never back), the gold carried (within
-		// the wallet) and the items used up.
+		// the wallet) and the items used up; the monsters' kills, given back at sign-in, and the furthest distance run.
 		static JObject SyncBattleState(JObject request, JObject player)
 		{
 			JObject data = Loot.Data(player);
@@ -284,6 +284,15 @@ namespace GameServer
 			if (request["visitedAreaIds"] is JArray visited)
 			{
 				data["areaData"] = new JObject { ["visitedAreaIds"] = visited };
+			}
+			if (request["monsterStats"] is JArray monsterStats)
+			{
+				data["monsterStats"] = monsterStats;
+			}
+			int distance = (int?)request["distance"] ?? 0;
+			if (distance > ((int?)data["furthestDistance"] ?? 0))
+			{
+				data["furthestDistance"] = distance;
 			}
 			return Play.Result(true);
 		}

@@ -58,6 +58,12 @@ namespace CALNEVEL
 			GetOrCreateStats(monsterId).killedBy++;
 		}
 
+		// what the battle sync sends the server, which gives it back at sign-in
+		public MonsterStatInst[] GetMonsterStats()
+		{
+			return new List<MonsterStatInst>(_stats.Values).ToArray();
+		}
+
 		public long GetKillCount(int monsterId)
 		{
 			MonsterStatInst stats;

@@ -594,7 +594,9 @@ namespace CALNEVEL
 				xp = classInst.currentXp,
 				gold = PlayerManager.Gold,
 				usedItems = player != null ? player.GetAndClearUsedItems() : new ItemIdCountPair[0],
-				visitedAreaIds = PlayerManager.areaData.visitedAreaIds
+				visitedAreaIds = PlayerManager.areaData.visitedAreaIds,
+				monsterStats = PlayerManager.monsterMastery.GetMonsterStats(),
+				distance = currentStats != null ? (int)currentStats.distance : 0
 			};
 			ServerManager.SendRequest(request, (json) => onSynced.SafeInvoke());
 		}

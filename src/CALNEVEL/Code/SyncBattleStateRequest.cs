@@ -13,5 +13,7 @@ namespace CALNEVEL
 		public long gold;
 		public ItemIdCountPair[] usedItems;
 		public List<int> visitedAreaIds;
+		public MonsterStatInst[] monsterStats;
+		public int distance;
 	}
 }
