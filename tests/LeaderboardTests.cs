@@ -57,16 +57,28 @@ namespace Tests
 		}
 
 		[Fact]
-		public void DistanceBoardFromTheOptionsShowsEachTimeframeAndKeepsWhatItFetched()
+		public void DistanceBoardFromTheOptionsRanksThePlayersByTheirFurthestRunInEachTimeframe()
 		{
 			GameRun.ToGameScreen();
+			// the run's sync carried the distance the battle-over screen shows; the server keeps the furthest
+			int distance = ScreenBattleOver.contents.distance;
+			Assert.True(distance > 0);
+			Assert.Equal(distance, (int)ProgressRun.ServerData()["furthestDistance"]);
+			// another player's runs, as their game's sync would have told them
+			OtherPlayer runner = OtherPlayer.SignUp();
+			runner.Call("BattleService.SyncBattleState", new JObject { ["distance"] = distance + 1000 });
+			runner.Call("BattleService.SyncBattleState", new JObject { ["distance"] = 1 });
+			// the player ranks after the runner and any player stored before them who ran as far
+			int rank = GameServer.Server.store.Players.Count(p => ((int?)p["playerData"]["furthestDistance"] ?? 0) >= distance);
+
 			Assert.True(GameRun.Until(() => GameRun.Tap("Options")));
 			Assert.True(GameRun.Until(() => GameRun.Tap("LeaderBoardButton")));
 			PopupLeaderboard board = Shown();
 			Assert.Equal(LocalizationManager.GetText("ui_leaderboard_distance_title"), board.Name_UILabel.text);
 			Assert.Equal("Top 100", board.TopLabel_UILabel.text);
-			// no distance of the player's on the board; without the Renowned Stone their line is replaced by the notice
-			Assert.Equal("---", board.YourRank_UILabel.text);
+			Assert.True(Listed((distance + 1000).ToString("N0")));
+			Assert.Equal(rank.ToString(), board.YourRank_UILabel.text);
+			// without the Renowned Stone the player's line is replaced by the notice
 			Assert.False(board.YourInfoContainer_T.gameObject.activeSelf);
 			Assert.True(board.RequiresRenownedStone_T.gameObject.activeSelf);
 
