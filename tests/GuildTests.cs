@@ -189,11 +189,22 @@ namespace Tests
 		public void MemberShowsABannerTheyHaveAndLosesTheGuildOnceRemoved()
 		{
 			NoGuilds();
+			GameRun.ToGameScreen();
+			Assert.Contains("as Leader", Invite().Body);
+			// another player invited to the same guild accepts first: the next sign-in's invite offers what accepting gives
 			OtherPlayer leader = OtherPlayer.SignUp();
 			leader.AnswerInvite();
-			JoinFromMailbox();
+			GameRun.Relaunch();
+			Assert.Contains("as Member", Invite().Body);
+			Mailbox.Open(Invite());
+			Assert.True(GameRun.Tap("Action1Button"));
+			Assert.True(GameRun.Until(PlayerManager.IsInGuild));
 			Assert.Equal(GuildRank.Member, PlayerManager.GuildMemberData.rank);
+			// three days on, the details say how long the player has been a member
+			StoredMember(PlayerManager.PlayerId)["joinedUnixTime"] = (int)StoredMember(PlayerManager.PlayerId)["joinedUnixTime"] - 3 * 86400;
+			GameRun.Relaunch();
 			OpenMember(PlayerManager.PlayerId);
+			Assert.Equal("3 days", ((PopupMemberDetails)UI.activePopup).MembershipLengthLabel_UILabel.text);
 			Assert.True(GameRun.Tap("CustomizeButton"));
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupBannerSelect && UI.activePopup.state == UIBase.State.Active));
 

@@ -42,7 +42,8 @@ namespace GameServer
 
 		// At sign-in: each mail template (but guild invites, which a guild sends) the player has not had yet arrives once;
 		// a player out of any guild is invited to the first guild with room, once a guild; mail older than
-		// mailRetentionDays is gone.
+		// mailRetentionDays is gone. An invite not yet answered offers the rank accepting it now gives, and a member is
+		// given their guild as it now is (how long each member has been in it).
 		public static void DeliverMail(JObject player)
 		{
 			JObject data = Loot.Data(player);
@@ -52,6 +53,19 @@ namespace GameServer
 			foreach (JObject old in mail.Children<JObject>().Where(m => retention > 0 && Server.Now - (int)m["createdAtUnixTimestamp"] > retention * 86400).ToList())
 			{
 				old.Remove();
+			}
+			foreach (JObject open in mail.Children<JObject>().Where(m => (int)m["mailType"] == MAIL_GUILD_INVITE && !((bool?)m["dataManaged"] ?? false)))
+			{
+				JObject invited = Guild((int?)JObject.Parse((string)open["rawJSONAttachmentData"] ?? "{}")["guildId"] ?? -1);
+				if (invited != null)
+				{
+					open["rawJSONAttachmentData"] = InviteData(invited).ToString(Newtonsoft.Json.Formatting.None);
+				}
+			}
+			JObject memberOf = Server.store.Guilds.Children<JObject>().FirstOrDefault(g => Asking(g, player) != null);
+			if (memberOf != null)
+			{
+				Publish(memberOf);
 			}
 			JArray delivered = Play.Array(player, "deliveredMailDefIds");
 			foreach (JObject def in Server.defs.List("MailDefs", "mailTemplates"))
