@@ -54,8 +54,10 @@ namespace Tests
 			Assert.Equal(1, (int)ServerDungeon()["attempts"]);
 
 			// the road to the boss and past it to the end, the run's clock going: the monsters of the road and the boss's
-			// waves brought down, the heart boss's roots tapped as they come up (it falls only to hits on its roots)
+			// waves brought down, the heart boss's roots tapped as they come up (it falls only to hits on its roots, after its
+			// mandora and treant waves, in its last phase)
 			Game.JumpToComponentOnNode(Game.player.onSection.currentNode, 17);
+			HeartBoss.LifeCycle reached = HeartBoss.LifeCycle.START;
 			bool done = GameRun.Until(() =>
 			{
 				HeartBoss boss = Game.currentBoss as HeartBoss;
@@ -64,10 +66,12 @@ namespace Tests
 				{
 					TapRoot(boss.root1);
 					TapRoot(boss.root2);
+					reached = boss.lifeCycle;
 				}
 				return UI.activeScreen is ScreenDungeonComplete;
 			}, 120f);
 			Assert.True(done);
+			Assert.Equal(HeartBoss.LifeCycle.PHASE_3, reached);
 			Rules.Settle();
 			DungeonInst inst = PlayerManager.dungeonData.GetInst(7);
 			Assert.Equal(1, inst.completedTimes);
