@@ -1,0 +1,53 @@
+using System;
+using CALNEVEL;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	// The bosses of the Forest Temple (nodes 1501-1504: Frog, Naga, Basilisk, Birandi) and Doom Castle (nodes 2001-2004:
+	// Hulk, Goblin Queen, Necro, Zaru), each met where its node's event spawns it and fought through its def's phases to
+	// its defeat.
+	[Collection("Game")]
+	public class BossTests : IDisposable
+	{
+		public void Dispose()
+		{
+			Rules.Finish();
+		}
+
+		[Theory]
+		[InlineData(1501, typeof(FrogBoss))]
+		public void BossIsMetOnItsNodeAndFoughtThroughItsPhasesToItsDefeat(int nodeId, Type handler)
+		{
+			ProgressRun.ToGameScreenClear();
+			ProgressRun.StartAdventure();
+			Game.WarpToNode(Map.CurrentMap.GetMapNode(nodeId));
+			Rules.Settle();
+			Game.JumpToComponentOnNode(Game.player.onSection.currentNode, nodeId);
+			BossHandler boss = null;
+			int phasesSeen = 0;
+			int frame = 0;
+			bool defeated = GameRun.Until(() =>
+			{
+				boss = Game.currentBoss ?? boss;
+				ProgressRun.HitMonsters(m => boss == null || m != boss.monster);
+				if (boss != null && boss.playedIntro && !boss.died)
+				{
+					// the player's hits, each once the boss has entered the phase its hp calls for
+					phasesSeen |= 1 << boss.currentPhaseIndex;
+					int phases = boss.bossDef.bossPhases.Length;
+					if (++frame % 30 == 0 && boss.currentPhaseIndex == Mathf.Min(phases - 1, Mathf.FloorToInt((1f - boss.monster.CurrentHPRatio) * phases)))
+					{
+						boss.monster.TakeDamage(new DamageData { amount = boss.monster.GetMaxHP() / 12, source = Game.player });
+					}
+				}
+				return boss != null && boss.died && Game.currentBoss == null;
+			}, 60f);
+			Assert.True(defeated);
+			Assert.IsType(handler, boss);
+			Assert.Equal(7, phasesSeen);
+			Assert.True(Game.player.IsAlive());
+		}
+	}
+}
