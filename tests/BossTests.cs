@@ -18,6 +18,10 @@ namespace Tests
 
 		[Theory]
 		[InlineData(1501, typeof(FrogBoss))]
+		[InlineData(1502, typeof(NagaBoss))]
+		[InlineData(1503, typeof(BasiliskBoss))]
+		[InlineData(1504, typeof(BirandiBoss))]
+		[InlineData(2004, typeof(ZaruBoss))]
 		public void BossIsMetOnItsNodeAndFoughtThroughItsPhasesToItsDefeat(int nodeId, Type handler)
 		{
 			ProgressRun.ToGameScreenClear();
