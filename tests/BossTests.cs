@@ -21,6 +21,7 @@ namespace Tests
 		[InlineData(1502, typeof(NagaBoss))]
 		[InlineData(1503, typeof(BasiliskBoss))]
 		[InlineData(1504, typeof(BirandiBoss))]
+		[InlineData(2001, typeof(HulkBoss))]
 		[InlineData(2004, typeof(ZaruBoss))]
 		public void BossIsMetOnItsNodeAndFoughtThroughItsPhasesToItsDefeat(int nodeId, Type handler)
 		{
