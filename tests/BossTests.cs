@@ -22,6 +22,7 @@ namespace Tests
 		[InlineData(1503, typeof(BasiliskBoss))]
 		[InlineData(1504, typeof(BirandiBoss))]
 		[InlineData(2001, typeof(HulkBoss))]
+		[InlineData(2002, typeof(GoblinQueenBoss))]
 		[InlineData(2003, typeof(NecroBoss))]
 		[InlineData(2004, typeof(ZaruBoss))]
 		public void BossIsMetOnItsNodeAndFoughtThroughItsPhasesToItsDefeat(int nodeId, Type handler)
