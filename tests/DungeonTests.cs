@@ -46,7 +46,7 @@ namespace Tests
 			ProgressRun.GiveXp(100 + 150);
 			Assert.Equal(3, PlayerManager.PlayerLevel);
 			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeons")));
-			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeon")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeon", 1)));
 			Assert.True(GameRun.Until(() => Game.InDungeon && Game.state == GameState.Playing));
 			Assert.Equal(StartGameEntryPoint.DungeonScreen, Game.currentStartGameParams.entryPoint);
 			Assert.Equal(701, Game.player.onSection.currentNode.id);
