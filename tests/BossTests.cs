@@ -1,6 +1,5 @@
 using System;
 using CALNEVEL;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -13,6 +12,7 @@ namespace Tests
 	{
 		public void Dispose()
 		{
+			Game.autoModeEnabled = false;
 			Rules.Finish();
 		}
 
@@ -28,26 +28,21 @@ namespace Tests
 		public void BossIsMetOnItsNodeAndFoughtThroughItsPhasesToItsDefeat(int nodeId, Type handler)
 		{
 			ProgressRun.ToGameScreenClear();
+			ProgressRun.GiveXp(3000);
 			ProgressRun.StartAdventure();
 			Game.WarpToNode(Map.CurrentMap.GetMapNode(nodeId));
 			Rules.Settle();
 			Game.JumpToComponentOnNode(Game.player.onSection.currentNode, nodeId);
+			// the player's hits are the autorun's, as the HUD's AutorunToggle sets it
+			Game.autoModeEnabled = true;
 			BossHandler boss = null;
 			int phasesSeen = 0;
-			int frame = 0;
 			bool defeated = GameRun.Until(() =>
 			{
 				boss = Game.currentBoss ?? boss;
-				ProgressRun.HitMonsters(m => boss == null || m != boss.monster);
 				if (boss != null && boss.playedIntro && !boss.died)
 				{
-					// the player's hits, each once the boss has entered the phase its hp calls for
 					phasesSeen |= 1 << boss.currentPhaseIndex;
-					int phases = boss.bossDef.bossPhases.Length;
-					if (++frame % 30 == 0 && boss.currentPhaseIndex == Mathf.Min(phases - 1, Mathf.FloorToInt((1f - boss.monster.CurrentHPRatio) * phases)))
-					{
-						boss.monster.TakeDamage(new DamageData { amount = boss.monster.GetMaxHP() / 12, source = Game.player });
-					}
 				}
 				return boss != null && boss.died && Game.currentBoss == null;
 			}, 60f);
@@ -55,6 +50,7 @@ namespace Tests
 			Assert.IsType(handler, boss);
 			Assert.Equal(7, phasesSeen);
 			Assert.True(Game.player.IsAlive());
+			Assert.True(PlayerManager.monsterMastery.HasKilledMonster(boss.monsterDef.id));
 		}
 	}
 }
