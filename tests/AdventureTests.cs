@@ -111,7 +111,9 @@ namespace Tests
 			Assert.True(GameRun.Until(() => boss.died, LONG));
 			Assert.Equal(0f, monster.CurHP);
 			Assert.True(boss.root1.curHeath < boss.root1.curDef.health);
-			Assert.Equal(kills + 1, Game.currentStats.kills);
+			// the boss and the waves it calls before its last phase: two mandoras and a treant
+			Assert.Equal(HeartBoss.LifeCycle.PHASE_3, boss.lifeCycle);
+			Assert.True(Game.currentStats.kills >= kills + 1 + 2 + 1);
 			Assert.True(Game.currentStats.xpEarned > xp);
 			// the boss tables always drop something; it flies to the player, and the ending plays out
 			Assert.True(GameRun.Until(() => Game.currentStats.collectedLoot.Count > loot && Game.currentBoss == null, LONG));
