@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	// The bosses of the Forest Temple (nodes 1501-1504: Frog, Naga, Basilisk, Birandi) and Doom Castle (nodes 2001-2004:
+	// The bosses of the Forest Temple (nodes 1502-1505: Frog, Naga, Basilisk, Birandi) and Doom Castle (nodes 2002-2005:
 	// Hulk, Goblin Queen, Necro, Zaru), each met where its node's event spawns it and fought through its def's phases to
 	// its defeat.
 	[Collection("Game")]
@@ -17,14 +17,14 @@ namespace Tests
 		}
 
 		[Theory]
-		[InlineData(1501, typeof(FrogBoss))]
-		[InlineData(1502, typeof(NagaBoss))]
-		[InlineData(1503, typeof(BasiliskBoss))]
-		[InlineData(1504, typeof(BirandiBoss))]
-		[InlineData(2001, typeof(HulkBoss))]
-		[InlineData(2002, typeof(GoblinQueenBoss))]
-		[InlineData(2003, typeof(NecroBoss))]
-		[InlineData(2004, typeof(ZaruBoss))]
+		[InlineData(1502, typeof(FrogBoss))]
+		[InlineData(1503, typeof(NagaBoss))]
+		[InlineData(1504, typeof(BasiliskBoss))]
+		[InlineData(1505, typeof(BirandiBoss))]
+		[InlineData(2002, typeof(HulkBoss))]
+		[InlineData(2003, typeof(GoblinQueenBoss))]
+		[InlineData(2004, typeof(NecroBoss))]
+		[InlineData(2005, typeof(ZaruBoss))]
 		public void BossIsMetOnItsNodeAndFoughtThroughItsPhasesToItsDefeat(int nodeId, Type handler)
 		{
 			ProgressRun.ToGameScreenClear();
