@@ -83,14 +83,15 @@ namespace Tests
 		}
 
 		// A new player on a new device (or on the one named), from the first start to the game screen: English, the
-		// character created, the intro walked out of Dash Town, then the run left from the options.
+		// character created, the intro walked out of Dash Town (the lines of Ember and Mona tapped on), then the run left
+		// from the options.
 		public static void ToGameScreen(string device = null)
 		{
 			Launch(device ?? "device-" + Guid.NewGuid().ToString("N"));
 			Assert.True(Until(() => UI.activeScreen is ScreenLoad && Tap("BG", 1)));
 			Assert.True(Until(() => UI.activeScreen is ScreenCreateChar && Tap("Create")));
 			Assert.True(Until(() => Game.inTutorial && Game.state == GameState.Playing));
-			Assert.True(Until(() => !Game.inTutorial, 120f));
+			Assert.True(Until(() => !Game.inTutorial || Tap("TapArea") && false, 120f));
 			Assert.True(Until(() => Tap("Options")));
 			Assert.True(Until(() => Tap("QuitButton")));
 			Assert.True(Until(() => UI.activeScreen is ScreenGame));
