@@ -4,7 +4,14 @@
 //   tap NAME    a touch on the active object of that name, delivered as NGUI's UICamera delivers one
 //   tap NAME N  the same on the Nth (from 1, in the order `list` prints) of several objects of that name
 //   keys TEXT   TEXT typed into the selected input field
-//   list        the names of the active objects that take clicks
+//   list        the names of the active objects that take clicks, then (after "world:") the names of the world's
+//               objects drawn on the screen (not their parts) and where (X Y)
+//   touch X Y [SECONDS]            a finger down on that screen point (pixels from the bottom left of 1080x1920),
+//                                  held for the seconds given (0.1 if none), then lifted
+//   touch NAME [SECONDS]           the same on the point where the active world object of that name is drawn
+//   swipe X1 Y1 X2 Y2 [SECONDS]    a finger down on the first point, moved to the second over the seconds given (0.5 if
+//                                  none), then lifted
+// While the finger is down, the lines after it wait.
 // CALNEVEL_DEVICE_DATA, if set, is the device's storage folder (Application.persistentDataPath).
 using System;
 using System.Collections.Concurrent;
@@ -20,6 +27,12 @@ public static class Host
 	const float FRAME_TIME = 1f / 60f;
 
 	static readonly ConcurrentQueue<string> _lines = new ConcurrentQueue<string>();
+
+	// The finger on the screen: where it went down, where it is lifted, the frames it stays down and those gone by.
+	static Vector3 _fingerFrom;
+	static Vector3 _fingerTo;
+	static int _fingerFrames;
+	static int _fingerFrame = -1;
 
 	public static void Main(string[] args)
 	{
@@ -41,7 +54,11 @@ public static class Host
 		while (!EngineLoop.quitRequested && frames * (double)FRAME_TIME < seconds)
 		{
 			string line;
-			while (_lines.TryDequeue(out line))
+			if (_fingerFrame >= 0)
+			{
+				MoveFinger();
+			}
+			while (_fingerFrame < 0 && _lines.TryDequeue(out line))
 			{
 				Handle(line.Trim());
 			}
@@ -102,11 +119,106 @@ public static class Host
 					Console.WriteLine(go.name);
 				}
 			}
+			Console.WriteLine("world:");
+			foreach (GameObject go in EngineLoop.SceneObjects())
+			{
+				Vector3 point;
+				if (go.transform.parent == null && DrawnAt(go, out point))
+				{
+					Console.WriteLine(go.name + " " + (int)point.x + " " + (int)point.y);
+				}
+			}
+		}
+		else if (command == "touch" || command == "swipe")
+		{
+			Touch(command, argument);
 		}
 		else if (command.Length > 0)
 		{
-			Console.WriteLine("commands: tap NAME, keys TEXT, list");
+			Console.WriteLine("commands: tap NAME, keys TEXT, list, touch X Y [SECONDS], touch NAME [SECONDS], swipe X1 Y1 X2 Y2 [SECONDS]");
 		}
+	}
+
+	// The finger goes down on the first point; MoveFinger moves it on, frame by frame, and lifts it.
+	static void Touch(string command, string argument)
+	{
+		string[] words = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		int points = command == "swipe" ? 4 : 2;
+		float[] numbers = new float[points + 1];
+		int count = 0;
+		while (count < words.Length && count <= points && float.TryParse(words[count], NumberStyles.Float, CultureInfo.InvariantCulture, out numbers[count]))
+		{
+			count++;
+		}
+		if (command == "touch" && count == 0 && words.Length > 0)
+		{
+			// a name, and maybe the seconds after it; the last such object to come into the scene, the one drawn on top
+			string name = argument;
+			int last = argument.LastIndexOf(' ');
+			count = 2;
+			if (last > 0 && float.TryParse(argument.Substring(last + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out numbers[2]))
+			{
+				name = argument.Substring(0, last);
+				count = 3;
+			}
+			bool found = false;
+			foreach (GameObject go in EngineLoop.SceneObjects())
+			{
+				Vector3 point;
+				if (go.name == name && DrawnAt(go, out point))
+				{
+					numbers[0] = point.x;
+					numbers[1] = point.y;
+					found = true;
+				}
+			}
+			if (!found)
+			{
+				Console.WriteLine("touch: no active world object " + name + " is drawn on the screen");
+				return;
+			}
+		}
+		else if (count < points || count != words.Length)
+		{
+			Console.WriteLine("usage: touch X Y [SECONDS], touch NAME [SECONDS], swipe X1 Y1 X2 Y2 [SECONDS]");
+			return;
+		}
+		_fingerFrom = new Vector3(numbers[0], numbers[1], 0f);
+		_fingerTo = points == 4 ? new Vector3(numbers[2], numbers[3], 0f) : _fingerFrom;
+		float seconds = count > points ? numbers[points] : points == 4 ? 0.5f : 0.1f;
+		_fingerFrames = Math.Max(1, (int)Math.Round(seconds / FRAME_TIME));
+		_fingerFrame = 0;
+		Input.SetMouse(true, _fingerFrom);
+	}
+
+	static void MoveFinger()
+	{
+		_fingerFrame++;
+		if (_fingerFrame < _fingerFrames)
+		{
+			Input.SetMouse(true, Vector3.Lerp(_fingerFrom, _fingerTo, (float)_fingerFrame / (_fingerFrames - 1)));
+		}
+		else
+		{
+			Input.SetMouse(false, _fingerTo);
+			_fingerFrame = -1;
+		}
+	}
+
+	// Where an active world object (not of the UI) is drawn on the screen, if it is: the middle of its sprite, or of its
+	// children's.
+	static bool DrawnAt(GameObject go, out Vector3 point)
+	{
+		point = Vector3.zero;
+		Camera camera = CameraController.mainCam;
+		SpriteRenderer sprite = go.transform.GetComponentInChildren<SpriteRenderer>();
+		if (camera == null || !go.activeInHierarchy || go.layer == LayerMask.NameToLayer("UI") || sprite == null)
+		{
+			return false;
+		}
+		Vector3 viewport = camera.WorldToViewportPoint(sprite.bounds.center);
+		point = new Vector3(viewport.x * Screen.width, viewport.y * Screen.height, 0f);
+		return viewport.x > 0f && viewport.x < 1f && viewport.y > 0f && viewport.y < 1f;
 	}
 
 	// The touch lands on the Nth such object, or (n = 0) on the last to come into the scene, the one drawn on top.

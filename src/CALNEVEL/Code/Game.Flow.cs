@@ -72,6 +72,7 @@ namespace CALNEVEL
 
 				if (!IsPaused())
 				{
+					FingerAction.ProcessTouches(dt);
 					player.Tick(dt);
 					UpdateMonsters(dt);
 					ProjectileManager.Tick(dt);
@@ -218,6 +219,7 @@ namespace CALNEVEL
 			player.EnterNewArea(Map.CurrentArea);
 			Map.currentSection.SpawnAll();
 			CameraController.SnapToPlayer();
+			FingerAction.StaticInitialize();
 
 			playerCanUseInput = true;
 			SetGameState(GameState.Playing);
