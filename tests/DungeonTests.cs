@@ -41,6 +41,14 @@ namespace Tests
 			Rules.Settle();
 			Assert.True(PlayerManager.dungeonData.HasDiscoveredDungeon(DungeonId.GoblinFortress));
 			Assert.False(Game.InDungeon);
+			// past its end the road goes on
+			Game.WarpToNode(Map.CurrentMap.GetMapNode(702));
+			Game.JumpToComponentOnNode(Game.player.onSection.currentNode, 19);
+			Assert.True(GameRun.Until(() =>
+			{
+				ProgressRun.HitMonsters(m => true);
+				return Game.player.onSection.currentNode.id == 506;
+			}));
 			ProgressRun.QuitRun();
 
 			ProgressRun.GiveXp(100 + 150);
@@ -76,6 +84,20 @@ namespace Tests
 			Assert.Equal(1, (int)ServerDungeon()["completedTimes"]);
 			Assert.Null(Game.currentDungeon);
 			Assert.False(Game.player.HasStatusEffect(StatusEffectType.PowerLevel));
+
+			// on its wait the dungeon is refused, and the wait shown with its gems to play now
+			ProgressRun.ContinueToGameScreen();
+			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeons")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeon")));
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupConfirm && UI.activePopup.state == UIBase.State.Active));
+			int cost = DefManager.dungeonsDefFile.GemCost;
+			Assert.InRange(cost, 17, 18);
+			ProgressRun.ServerData()["gems"] = 20;
+			PlayerManager.SetGemsFromServer(20);
+			Assert.True(GameRun.Tap("YesButton"));
+			Assert.True(GameRun.Until(() => Game.InDungeon && Game.state == GameState.Playing));
+			Assert.Equal(20 - cost, (long)ProgressRun.ServerData()["gems"]);
+			Assert.Equal(2, (int)ServerDungeon()["attempts"]);
 		}
 
 		[Fact]

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using CALNEVEL;
 using GameServer;
 using Newtonsoft.Json.Linq;
@@ -30,10 +32,22 @@ namespace Tests
 			return (JObject)ProgressRun.ServerPlayer()["rushes"]["13"];
 		}
 
+		// The gear of the rush's rushRewardGear among the gear def ids given.
+		static int RewardGearCount(IEnumerable<int> gearDefIds)
+		{
+			return gearDefIds.Count(id => id == 21 || id == 31 || id == 2);
+		}
+
+		static IEnumerable<int> ServerGear()
+		{
+			return Play.Array(ProgressRun.ServerData(), "gear").Select(g => (int)g["gearDefId"]);
+		}
+
 		[Fact]
 		public void RushRunsFromItsSubScreenToItsEndAndItsWaitBegins()
 		{
 			ProgressRun.ToGameScreenClear();
+			int rewardGear = RewardGearCount(ServerGear());
 			OpenRush();
 			Assert.True(GameRun.Tap("Play"));
 			Assert.True(GameRun.Until(() => Game.InRush && Game.state == GameState.Playing));
@@ -54,9 +68,13 @@ namespace Tests
 			Assert.Equal(rush.freePlayTimeStampUnix, (int)server["freePlayTimeStampUnix"]);
 			// the time on the road, as the frames ran it
 			Assert.InRange((int)server["fastestTimeMiliseconds"], 15000, (int)(rush.currentRunTime * 1000f));
+			// one of its reward gear, on the server and with the player
+			Assert.Equal(rewardGear + 1, RewardGearCount(ServerGear()));
+			Assert.Equal(rewardGear + 1, RewardGearCount(PlayerManager.GetAllGear().Select(g => g.gearDefId)));
 
-			// back on the sub screen, the rush waits: it can only be paid for
-			ProgressRun.ContinueToGameScreen();
+			// after a restart, the rush still waits: it can only be paid for
+			GameRun.Relaunch();
+			ProgressRun.BackOnGameScreen();
 			SubScreenRush screen = OpenRush();
 			Assert.False(screen.Play_T.gameObject.activeSelf);
 			Assert.True(screen.Pay_T.gameObject.activeSelf);
@@ -75,6 +93,11 @@ namespace Tests
 
 			ProgressRun.ServerData()["gems"] = cost - 1;
 			PlayerManager.SetGemsFromServer(cost - 1);
+			// a run begun on the wait is refused at its end
+			EndRushResponse refused = null;
+			ServerManager.SendRequest(new EndRushRequest { function = "RushService.EndRush", rushId = 13, completed = true }, json => refused = JsonUtility.FromJson<EndRushResponse>(json));
+			Rules.Wait(() => refused != null);
+			Assert.False(refused.success);
 			OpenRush();
 			Assert.True(GameRun.Tap("Pay"));
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupConfirm));

@@ -325,7 +325,25 @@ namespace Tests
 		{
 			ProgressRun.ToGameScreenClear();
 			ProgressRun.GiveItems(90, 5);
-			UI.ShowSubScreen(UISubType.SubScreenRydian);
+			// his nodes come with the sign-in; on node 502 he shows by his chance, here made certain, and is touched
+			Assert.Equal(new[] { 1 }, PlayerManager.availableRydianNodeDefIds);
+			DefManager.rydianDefFile.GetNodeDef(1).spawnChance = 100;
+			Minigames.ToNode(502);
+			Clickable rydian = null;
+			Assert.True(GameRun.Until(() =>
+			{
+				foreach (GameObject go in EngineLoop.SceneObjects())
+				{
+					Clickable c = go.GetComponent<Clickable>();
+					rydian = c != null && c.currentNodeCmp.clickType == ClickableNC.ClickableType.Rydian ? c : rydian;
+				}
+				return rydian != null;
+			}));
+			Assert.True(GameRun.Until(() =>
+			{
+				Minigames.Touch(Minigames.ScreenPoint(rydian.Renderer_SpriteRenderer.bounds.center), 0.05f);
+				return UI.activeSubscreen is SubScreenRydian;
+			}));
 			Assert.True(GameRun.Until(() => Shown(UI.activeSubscreen as SubScreenRydian) && GameRun.Tap("TradeButton")));
 			Assert.True(GameRun.Until(() => PlayerManager.HasItemCount(2, 1)));
 			Assert.Null(PlayerManager.GetItemInstance(90));

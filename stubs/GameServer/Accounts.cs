@@ -173,6 +173,7 @@ namespace GameServer
 			string token = Guid.NewGuid().ToString("N");
 			player["authToken"] = token;
 			Social.DeliverMail(player);
+			Activities.SignIn(player);
 			response["newAuthToken"] = token;
 			response["playerData"] = player["playerData"];
 			return response;

@@ -438,27 +438,48 @@ namespace GameServer
 			return response;
 		}
 
-		// A rush ended starts the RushDef's minuteCooldown; its record (completions, best time) is kept with it.
+		// A rush ended starts the RushDef's minuteCooldown; its record (completions, best time) is kept with it. The game
+		// asks no leave to start one, so a run that began while the rush was on its wait is refused at its end. A completed
+		// rush gives one of the def's rushRewardGear, picked by weight, at the player's level.
 		static JObject EndRush(JObject request, JObject player)
 		{
 			JObject def;
 			JObject inst = RushInst(player, request, out def);
-			if (inst == null)
+			int time = (int?)request["runTimeInMiliseconds"] ?? 0;
+			if (inst == null || Server.Now - time / 1000 < (int)inst["freePlayTimeStampUnix"])
 			{
 				return Play.Result(false);
 			}
 			inst["freePlayTimeStampUnix"] = Server.Now + ((int?)def["minuteCooldown"] ?? 30) * 60;
-			int time = (int?)request["runTimeInMiliseconds"] ?? 0;
+			JObject response = Play.Result(true);
 			if ((bool?)request["completed"] ?? false)
 			{
 				Loot.AddTo(inst, "completedTimes", 1);
 				inst["fastestTimeMiliseconds"] = Math.Min((int?)inst["fastestTimeMiliseconds"] ?? int.MaxValue, time);
+				List<JObject> rewards = (def["rushRewardGear"] as JArray ?? new JArray()).OfType<JObject>().ToList();
+				int roll = Play.random.Next(Math.Max(1, rewards.Sum(r => (int?)r["weight"] ?? 0)));
+				JObject reward = rewards.FirstOrDefault(r => (roll -= (int?)r["weight"] ?? 0) < 0);
+				JObject rewardData = Loot.NewRewardData();
+				if (reward != null)
+				{
+					Loot.StoreRewardGear(player, Play.NewGear((int)reward["gearDefId"], Play.Level(Loot.Data(player))), rewardData);
+				}
+				response["rewardData"] = rewardData;
 			}
 			Loot.AddTo(inst, "monsterKills", (int?)request["monsterKills"] ?? 0);
 			Loot.AddTo(inst, "bossKills", (int?)request["bossKills"] ?? 0);
-			JObject response = Play.Result(true);
 			response["freePlayTimestampUnix"] = inst["freePlayTimeStampUnix"];
 			return response;
+		}
+
+		// What the player's data carries at sign-in beside what is stored in it: their wait on the rush that is on, and the
+		// Rydian nodes (all of RydianDefs') where he may show up.
+		public static void SignIn(JObject player)
+		{
+			JObject data = Loot.Data(player);
+			JObject active = Server.defs.List("RushDefs", "rushDefs").FirstOrDefault(d => { int end; return Loot.SpanActive(d["timeSpan"] as JObject, out end); });
+			data["rushData"] = active == null ? null : Play.Object(player, "rushes")[((int)active["rushId"]).ToString()];
+			data["availableRydianNodeDefIds"] = new JArray(Server.defs.List("RydianDefs", "nodes").Select(n => (int)n["id"]));
 		}
 
 		#endregion

@@ -58,6 +58,9 @@ namespace CALNEVEL
 		public MysteryChestInst[] mysteryChests;
 		public MysteryChestsDropData mysteryChestDropData;
 
+		public PlayerRushInst rushData;
+		public int[] availableRydianNodeDefIds;
+
 		public RewardData returnRewardData;
 	}
 }

@@ -250,6 +250,9 @@ namespace CALNEVEL
 
 			mysteryChestDropData = playerData.mysteryChestDropData;
 
+			Rushes.playerRushInstance = playerData.rushData;
+			availableRydianNodeDefIds = playerData.availableRydianNodeDefIds;
+
 			// Return Rewards
 			if (playerData.returnRewardData != null && playerData.returnRewardData.valid)
 			{

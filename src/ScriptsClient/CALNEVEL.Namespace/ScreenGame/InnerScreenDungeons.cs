@@ -8,6 +8,7 @@ namespace CALNEVEL
 	/// The dungeons side screen of ScreenGame: a row per dungeon (its name once discovered, else its hint; the level it
 	/// needs or the player's best time). A tap on a discovered dungeon the player has the level for starts it (the
 	/// server holds the wait between plays) and the run begins at the dungeon's area. startingDungeon is set meanwhile.
+	/// A start refused on the wait offers to pay its gems and play now.
 	/// While a rush is on, "Rush" opens its sub screen.
 	/// Prefab Resources/UI/InnerScreens/InnerScreenDungeons: a UIWidget on the root; children "Back", "Rush"
 	/// (TinyButton), "ReadyIn" (UILabel), "DungeonGrid" (UIGrid) holding "DungeonTemplate" (UISprite, TinyButton;
@@ -89,11 +90,45 @@ namespace CALNEVEL
 				if (!success)
 				{
 					startingDungeon = false;
+					OfferSpeedUp(def);
 					return;
 				}
 				Game.currentDungeon = new Dungeon(def, inst);
 				MapNodesDef map = Game.Def.AdventureMap;
 				Game.InitiateGameLaunchSequence(new StartGameParams(StartGameType.Adventure, map.GetMapArea((int)def.dungeonId).startingNodeId, 0, StartGameEntryPoint.DungeonScreen));
+			});
+		}
+
+		// A start refused on the wait between plays: the wait, and its gem cost to play now (DungeonDefsFile.GemCost).
+		static void OfferSpeedUp(DungeonDef def)
+		{
+			int readyAt = PlayerManager.dungeonData.freePlayTimestampUnix;
+			if (ServerManager.GetSecondsUntil(readyAt) <= 0)
+			{
+				return;
+			}
+			int gemCost = DefManager.dungeonsDefFile.GemCost;
+			UI.ShowConfirmation(new ConfirmRequest
+			{
+				title = Game.TEXT("ui_common_readyin").Replace("{TIME}", ServerManager.GetTimeLeftString(readyAt)),
+				body = Game.TEXT("ui_dungeon_speed_up_body").Replace("{AMOUNT}", gemCost.ToString()),
+				yesText = Game.TEXT("ui_blacksmith_speed_up"),
+				noText = Game.TEXT("ui_confirmation_no"),
+				confirmCallBack = () =>
+				{
+					if (PlayerManager.Gems < gemCost)
+					{
+						UI.ShowNotEnoughGems();
+						return;
+					}
+					PlayerManager.SpeedUpDungeonCooldown(paid =>
+					{
+						if (paid)
+						{
+							TryStartDungeon(def);
+						}
+					});
+				}
 			});
 		}
 	}

@@ -7,5 +7,6 @@ namespace CALNEVEL
 	{
 		public bool success;
 		public int freePlayTimestampUnix;
+		public RewardData rewardData;
 	}
 }

@@ -80,6 +80,7 @@ namespace CALNEVEL
 				if (response.success)
 				{
 					rushInst.freePlayTimeStampUnix = response.freePlayTimestampUnix;
+					Game.HandleRewards(response.rewardData);
 				}
 				endingRush = false;
 			});
