@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-	// A run from the game screen: the adventure the HUD's auto mode fights through, the heart boss of area 7, an equipped
+	// A run from the game screen: the adventure the HUD's auto mode fights through and the switch at its end, the heart boss of area 7, an equipped
 	// ability and potion used in battle, gear equipped and sold from the inventory, death with its revive offer; and the
 	// rules those rest on (droplets, the run's sync with the server, revive costs, potion capacity, ability AP, auto mode).
 	[Collection("Game")]
@@ -74,6 +74,24 @@ namespace Tests
 			Assert.True(Game.autoModeEnabled);
 
 			Assert.True(GameRun.Until(() => Game.currentStats.kills >= 3, LONG));
+
+			// the switch at the road's end (node 506): stepped on in the middle lane it is the wrong one and pays nothing;
+			// from the right lane, taken with a swipe on node 505, it is the right one and pays gold
+			MapNodeDef end = Map.CurrentMap.GetMapNode(506);
+			Game.WarpToNode(end);
+			int gold = Game.currentStats.goldEarned;
+			Assert.True(GameRun.Until(() => end.switches[0].wrongChoice));
+			GameRun.Frames(2f);
+			Assert.Equal(gold, Game.currentStats.goldEarned);
+			Game.WarpToNode(Map.CurrentMap.GetMapNode(505));
+			Vector3 middle = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
+			Input.SetMouse(true, middle);
+			GameRun.Frames(0.1f);
+			Input.SetMouse(true, middle + new Vector3(300f, 0f, 0f));
+			GameRun.Frames(0.1f);
+			Input.SetMouse(false, middle + new Vector3(300f, 0f, 0f));
+			Assert.True(GameRun.Until(() => end.switches[0].correctChoice, LONG));
+			Assert.True(GameRun.Until(() => Game.currentStats.goldEarned > gold));
 			GameStats stats = Game.currentStats;
 			Assert.True(stats.xpEarned > 0);
 			ProgressRun.QuitRun();
