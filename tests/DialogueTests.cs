@@ -6,8 +6,8 @@ using Xunit;
 namespace Tests
 {
 	// The talk of the game: the chat tree of Mixy, the merchant of the outpost (Defs/Dialogue/MixyChat: a greeting with two
-	// choices), played in the dialog popup; and the cutscene of node 1802 (Defs/CutScenes/BackToTheHills), which stops the
-	// player for a line of its NPC, once.
+	// choices), played in the dialog popup; and the cutscene of node 1802 (Defs/CutScenes/BackToTheHills), reached from the
+	// fishing nook the outpost's click-warp leads to, which stops the player for a line of its NPC, once.
 	[Collection("Game")]
 	public class DialogueTests : IDisposable
 	{
@@ -67,11 +67,31 @@ namespace Tests
 		[Fact]
 		public void CutsceneAtTheHillsEndStopsThePlayerForItsLineOnce()
 		{
-			ProgressRun.ToGameScreenClear();
+			// an angler touches the outpost's click-warp to the fishing nook of area 18; leaving the nook leads on to its exit
+			string device = "hills-" + Guid.NewGuid().ToString("N");
+			GameRun.ToGameScreen(device);
+			bool angler = false;
+			ServerManager.SendRequest(new DEBUG_BasicRequest { function = "DebugService.BecomeAnAngler" }, json => angler = true);
+			Assert.True(GameRun.Until(() => angler));
+			GameRun.Launch(device);
+			ProgressRun.BackOnGameScreen();
 			ProgressRun.StartAdventure();
+			Game.WarpToNode(Map.CurrentMap.GetMapNode(503));
+			Assert.True(GameRun.Until(() =>
+			{
+				ProgressRun.HitMonsters(m => true);
+				return Game.player.InOutpost && Game.player.reachedOutpostCenter;
+			}));
+			Assert.True(GameRun.Until(() => UI.activeSubscreen is SubScreenEmberprint && UI.activeSubscreen.state == UIBase.State.Active && GameRun.Tap("ContinueButton")));
+			Assert.True(GameRun.Until(() => UI.activeSubscreen == null));
+			Minigames.Touch(Minigames.ScreenPoint(UnityEngine.Object.FindObjectOfType<ClickWarp>().Renderer_SpriteRenderer.bounds.center), 0.1f);
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupFishingInstructions && GameRun.Tap("OkButton")));
+			Assert.Equal(1801, Game.player.onSection.currentNode.id);
+			Assert.True(GameRun.Until(() => ScreenHUD.instance.FishingButton_LBL_UILabel.text == LocalizationManager.GetText("ui_fishing_leave")));
+			Assert.True(GameRun.Tap("FishingControlButton"));
 			MapNodeDef node = Map.CurrentMap.GetMapNode(1802);
-			Game.WarpToNode(node);
 			Assert.True(GameRun.Until(() => CutSceneManager.cutSceneActiveOrSuspended));
+			Assert.Same(node, Game.player.onSection.currentNode);
 			Assert.Equal(GameState.Cutscene, Game.state);
 
 			// the player's stand-in takes the stage while the NPC speaks
@@ -82,9 +102,10 @@ namespace Tests
 			Assert.Equal(GameState.Playing, Game.state);
 			Assert.True(Game.player.gameObject.activeSelf);
 			Assert.True(Game.localDataInstance.HasCutSceneBeenSeen(CutSceneId.BackToTheHills));
-			float distance = Game.player.distanceOnSection;
-			GameRun.Frames(0.5f);
-			Assert.True(Game.player.distanceOnSection > distance);
+
+			// at the sign past it the right way leads into area 19
+			Assert.True(GameRun.Until(() => GameRun.Tap("RightButton")));
+			Assert.True(GameRun.Until(() => Game.player.currentArea.id == 19));
 
 			// seen, it doesn't stop the player again
 			Game.WarpToNode(node);
