@@ -103,7 +103,7 @@ namespace Tests
 			Assert.True(Game.player.gameObject.activeSelf);
 			Assert.True(Game.localDataInstance.HasCutSceneBeenSeen(CutSceneId.BackToTheHills));
 
-			// at the sign past it the right way leads into area 19
+			// at the sign of the next node the right way leads into area 19
 			Assert.True(GameRun.Until(() => GameRun.Tap("RightButton")));
 			Assert.True(GameRun.Until(() => Game.player.currentArea.id == 19));
 

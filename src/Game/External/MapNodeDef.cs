@@ -111,7 +111,8 @@ namespace CALNEVEL
 			});
 		}
 
-		// active components tick; waiting ones count their spawn delay, then the section spawns the ready ones
+		// active components tick; waiting ones count their spawn delay, then the section spawns the ready ones once it
+		// comes on screen (a next section swapped out before then leaves nothing behind)
 		public void Tick(float dt)
 		{
 			MapSection section = null;
@@ -127,7 +128,8 @@ namespace CALNEVEL
 				}
 				section = cmp.visualMapSection;
 			});
-			if (section != null && section.currentNode == this && Game.player.currentArea != null)
+			if (section != null && section.currentNode == this && Game.player.currentArea != null
+				&& section.TilemapWorldBounds.min.y < CameraController.worldBounds.max.y)
 			{
 				section.SpawnAll();
 			}
