@@ -972,7 +972,7 @@ namespace CALNEVEL
 
 		#region Alternate Game Over Screens
 		
-		public static UISubType alternateGameOverScreenToShow;
+		public static UISubType alternateGameOverScreenToShow = UISubType.None;
 
 		#endregion
 
