@@ -69,14 +69,27 @@ namespace Tests
 		public void AutoModeFightsThroughTheRoadAndTheRunsXpGoldAndItemsReachTheServer()
 		{
 			ProgressRun.ToGameScreenClear();
+			// the first run of a start (the intro's was that of the last start)
+			GameRun.Relaunch();
+			ProgressRun.BackOnGameScreen();
 			ProgressRun.StartAdventure();
+			// a Goblin Archer ahead shoots the player from afar
+			float hp = Game.player.GetCurrentHP();
+			ActorFactory.CreateMonster(Game.Def.MonsterDefs.GetDefOfId(2), 1, 0, Game.player.transform.position + Vector3.up * 4f);
+			Assert.True(GameRun.Until(() => EnemyProjectileManager.currentProjectiles.Count > 0, LONG));
+			Assert.True(GameRun.Until(() => Game.player.GetCurrentHP() < hp, 10f));
 			Assert.True(GameRun.Tap("AutorunToggle"));
 			Assert.True(Game.autoModeEnabled);
 
 			Assert.True(GameRun.Until(() => Game.currentStats.kills >= 3, LONG));
 			GameStats stats = Game.currentStats;
 			Assert.True(stats.xpEarned > 0);
-			ProgressRun.QuitRun();
+			// the kills count towards the achievements of the monsters' kind
+			Assert.True(PlayerManager.playerAchievements.GetAchieve(Achieve.FamiliarFaces).progress > 0);
+			Assert.True(GameRun.Until(() => GameRun.Tap("Options")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("QuitButton")));
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenBattleOver));
+			ProgressRun.ContinueToGameScreen();
 			Rules.Settle();
 
 			Assert.Equal(stats.kills, ScreenBattleOver.contents.kills);
@@ -115,12 +128,24 @@ namespace Tests
 			Assert.True(Game.currentStats.xpEarned > xp);
 			// the boss tables always drop something; it flies to the player, and the ending plays out
 			Assert.True(GameRun.Until(() => Game.currentStats.collectedLoot.Count > loot && Game.currentBoss == null, LONG));
+			Assert.True(PlayerManager.playerAchievements.GetAchieve(Achieve.Hero).progress > 0);
+			// a gear drop lands with its look of the gear's kind and flies to the player
+			GearInstance gear = GiveGear(2, (int)Rarity.Magical);
+			Game.CreateGearDroplet(Game.player.CenterPos + Vector2.up, gear, Game.player.currentArea.id);
+			Assert.True(GameRun.Until(() => Game.currentStats.collectedLoot.Contains(gear), LONG));
 		}
 
 		[Fact]
 		public void EquippedAbilityCostsItsApCoolsDownAndHitsTheMonstersInFront()
 		{
 			ProgressRun.ToGameScreenClear();
+			// a save given the super's skill and Enchant (3) in the second ability slot
+			JObject classInst = Loot.CurrentClass(ProgressRun.ServerData());
+			Play.Array(classInst, "skills").Add(new JObject { ["skillDefId"] = 3, ["level"] = 1 });
+			Play.Array(classInst, "abilities").Add(new JObject { ["abilityDefId"] = 3, ["level"] = 1, ["xp"] = 0 });
+			Play.Array(classInst, "equipSlots").Add(new JObject { ["slotType"] = (int)EquipSlotType.Ability, ["slotIndex"] = 1, ["instanceId"] = 3 });
+			GameRun.Relaunch();
+			ProgressRun.BackOnGameScreen();
 			// the class starts with the ability of its skill tree's first node; the player equips it on the player screen
 			Assert.True(GameRun.Until(() => GameRun.Tap("PlayerTab")));
 			CmpInventoryItem item = null;
@@ -149,6 +174,22 @@ namespace Tests
 			ap = Game.player.GetCurrentAP();
 			GameRun.Tap(button.button.gameObject);
 			Assert.Equal(ap, Game.player.GetCurrentAP());
+
+			// Enchant ends as its clip plays out, and is used again once cooled down
+			CmpHudButton enchant = ScreenHUD.instance.abilityButtons[1];
+			Assert.Equal(3, enchant.ability.AbilityDef.id);
+			for (int i = 0; i < 2; i++)
+			{
+				Assert.True(GameRun.Until(() => enchant.ability.CanUse() && !Game.player.IsUsingAbility() && Game.player.CanCancelAnimation("ability"), LONG));
+				GameRun.Tap(enchant.button.gameObject);
+				Assert.True(Game.player.HasStatusEffect(StatusEffectType.Enchant));
+				Assert.True(enchant.ability.currentCooldownTime > 0);
+			}
+			Assert.True(GameRun.Until(() => !Game.player.IsUsingAbility(), 5f));
+
+			// the super's skill unlocks the super, which charges to be used
+			Game.player.ModSuper(Game.Def.superAbilityDefs.maxCharge);
+			Assert.True(Game.player.CanUseSuper());
 		}
 
 		[Fact]

@@ -83,7 +83,7 @@ namespace Tests
 		}
 
 		// A new player on a new device (or on the one named), from the first start to the game screen: English, the
-		// character created, the intro walked out of Dash Town, then the run left from the options.
+		// character created, the intro walked out of Dash Town, then the run left from the options and its battle-over screen.
 		public static void ToGameScreen(string device = null)
 		{
 			Launch(device ?? "device-" + Guid.NewGuid().ToString("N"));
@@ -93,7 +93,7 @@ namespace Tests
 			Assert.True(Until(() => !Game.inTutorial, 120f));
 			Assert.True(Until(() => Tap("Options")));
 			Assert.True(Until(() => Tap("QuitButton")));
-			Assert.True(Until(() => UI.activeScreen is ScreenGame));
+			Assert.True(Until(() => UI.activeScreen is ScreenGame || Tap("ContinueButton") && false));
 		}
 
 		// Runs frames until done answers true; false if it hasn't within the seconds of real time given.

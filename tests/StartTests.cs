@@ -33,7 +33,8 @@ namespace Tests
 			Assert.True(GameRun.Until(() => !Game.inTutorial, 120f));
 			Assert.True(GameRun.Until(() => GameRun.Tap("Options")));
 			Assert.True(GameRun.Until(() => GameRun.Tap("QuitButton")));
-			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame));
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenBattleOver));
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame || GameRun.Tap("ContinueButton") && false));
 
 			GameRun.Launch("start");
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame));
