@@ -104,7 +104,7 @@ namespace Tests
 			// the catch is admired, then the player leaves the nook: what happened there is sent
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupCaughtAFish && GameRun.Tap("OkButton")));
 			Assert.True(GameRun.Until(() => UI.activePopup == null && GameRun.Tap("FishingControlButton")));
-			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame && !FishyRequest.inRequest));
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame && !FishyRequest.inRequest || GameRun.Tap("ContinueButton") && false));
 
 			GameRun.Launch(device);
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame));
