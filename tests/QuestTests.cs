@@ -140,7 +140,7 @@ namespace Tests
 		}
 
 		// The quest as it is played: the goblins of the road (monster 1, at nodes 501 and 503) fall to the player's hits,
-		// then the letters go to Mixy, the merchant of the outpost, through her chat.
+		// swung by touch, then the letters go to Mixy, the merchant of the outpost, through her chat.
 		[Fact]
 		public void QuestOneIsDoneByKillsOnTheRoadAndTheLettersTurnedInToMixy()
 		{
@@ -157,7 +157,8 @@ namespace Tests
 				int kills = Game.currentStats.kills;
 				Assert.True(GameRun.Until(() =>
 				{
-					ProgressRun.HitMonsters(m => m.monsterDef.id == 1);
+					// a finger on the right half of the screen swings at the goblins in front
+					Minigames.Touch(new Vector3(Screen.width * 0.75f, Screen.height * 0.5f, 0f), 0.1f);
 					return Game.currentStats.kills >= kills + 2;
 				}));
 			}
