@@ -199,6 +199,15 @@ namespace Tests
 			Assert.True(Game.player.GetCurrentPlayerAttributes().GetAttributeValue(Attrib.Damage) > damage);
 			Assert.Equal(sword.id, ServerSlot(EquipSlotType.Weapon, 0));
 
+			// upgraded, the gear and the player have the stats a new login computes
+			float swordDamage = sword.attributes.GetAttributeValue(Attrib.Damage);
+			GameRun.Tap(InnerScreenInventory.instance.GetComponentForInventoryItem(sword).UpgradeButton_T.gameObject);
+			Rules.Settle();
+			Assert.Equal(1, sword.upgradeLevel);
+			Assert.Equal(1, (int)Play.FindIn(Play.Array(ProgressRun.ServerData(), "gear"), "id", sword.id)["upgradeLevel"]);
+			Assert.True(sword.attributes.GetAttributeValue(Attrib.Damage) > swordDamage);
+			Assert.Equal(Game.player.GetCurrentPlayerAttributes().GetAttributeValue(Attrib.Damage), Game.player.GetAttributeValue(Attrib.Damage), 3);
+
 			long gold = PlayerManager.Gold;
 			int price = oldSword.GetGoldSellCost();
 			GameRun.Tap(InnerScreenInventory.instance.GetComponentForInventoryItem(oldSword).GearSellButton_TinyButton.gameObject);
@@ -209,6 +218,15 @@ namespace Tests
 			JObject data = ProgressRun.ServerData();
 			Assert.Equal(gold + price, (long)data["gold"]);
 			Assert.Null(Play.FindIn(Play.Array(data, "gear"), "id", oldSword.id));
+
+			// an accessory's DEX adds to the player's own
+			GearInstance ring = GiveGear(40, (int)Rarity.Basic);
+			float dexterity = Game.player.GetCurrentPlayerAttributes().GetAttributeValue(Attrib.Dexterity);
+			Assert.True(GameRun.Until(() => GameRun.Tap("AccessoryTab") && InnerScreenInventory.instance.GetComponentForInventoryItem(ring) != null));
+			GameRun.Tap(InnerScreenInventory.instance.GetComponentForInventoryItem(ring).EquipButton_T.gameObject);
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupEquipSlots && GameRun.Tap("Slot0")));
+			Rules.Settle();
+			Assert.Equal(dexterity + ring.attributes.GetAttributeValue(Attrib.Dexterity), Game.player.GetCurrentPlayerAttributes().GetAttributeValue(Attrib.Dexterity), 3);
 		}
 
 		[Fact]

@@ -72,7 +72,9 @@ namespace CALNEVEL
 				{
 					PlayerManager.SetGoldAndGemsFromServer(response.goldBalance, response.gemBalance, true);
 					gear.level = response.newLevel;
-					gear.Initialize();
+					gear.upgradeLevel++;
+					gear.RefreshAttribs();
+					Game.player.RefreshAttributes();
 				}
 				if (onComplete != null)
 				{
