@@ -189,7 +189,8 @@ namespace Tests
 		{
 			ProgressRun.ToGameScreenClear();
 			GearInstance oldSword = Game.player.WeaponInst;
-			GearInstance sword = GiveGear(2, (int)Rarity.Magical);
+			// rare: stronger than the basic starting sword whatever the rolls
+			GearInstance sword = GiveGear(2, (int)Rarity.Rare);
 			float damage = Game.player.GetCurrentPlayerAttributes().GetAttributeValue(Attrib.Damage);
 			Assert.True(GameRun.Until(() => GameRun.Tap("CharTab")));
 			Assert.True(GameRun.Until(() => InnerScreenInventory.instance != null && InnerScreenInventory.instance.GetComponentForInventoryItem(sword) != null));
@@ -227,6 +228,51 @@ namespace Tests
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupEquipSlots && GameRun.Tap("Slot0")));
 			Rules.Settle();
 			Assert.Equal(dexterity + ring.attributes.GetAttributeValue(Attrib.Dexterity), Game.player.GetCurrentPlayerAttributes().GetAttributeValue(Attrib.Dexterity), 3);
+		}
+
+		[Fact]
+		public void GearFoundWithAFullInventoryWaitsForTheLootTransfer()
+		{
+			ProgressRun.ToGameScreenClear();
+			// the shop looked at: its new bundle doesn't show again on the way back (it would close the transfer)
+			Assert.True(GameRun.Tap("ShopTab"));
+			while (PlayerManager.HasEnoughRoomForNewGear(1))
+			{
+				GiveGear(2, (int)Rarity.Basic);
+			}
+			ProgressRun.StartAdventure();
+			// a monster's table dropping axe 3, picked up at once
+			Game.CheckServerForSpecificDrop(Game.player.CenterPos, new Item { useSpecificType = true, specificType = LootItemSpecificType.Gear, specificId = 3 }, true);
+			Rules.Settle();
+			GearInstance found = Assert.Single(Game.currentStats.collectedLoot.OfType<GearInstance>());
+			Assert.True(GameRun.Until(() => GameRun.Tap("Options")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("QuitButton")));
+			SubScreenItemTransfer transfer = null;
+			Assert.True(GameRun.Until(() => (transfer = UI.activeSubscreen as SubScreenItemTransfer) != null || GameRun.Tap("ContinueButton") && false));
+			Assert.Same(found, Assert.Single(transfer.unclaimedLoot));
+			// the game screen behind it opens with the news
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame && UI.activePopup == null && UI.PopupRequests.Count == 0
+				|| UI.activePopup is PopupNews && GameRun.Tap("CloseButton") && false));
+
+			// into the full inventory it is refused; a sword sold from the inventory makes room for it
+			GameRun.Tap(transfer.foundSlotData.totalInvSlots[0].gameObject);
+			Assert.True(GameRun.Tap("Take"));
+			Assert.Empty(transfer.claimedGear);
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupConfirm && GameRun.Tap("YesButton")));
+			Assert.True(GameRun.Until(() => UI.activePopup == null));
+			GameRun.Tap(transfer.invSlotData.totalInvSlots.Find(slot => slot.data is GearInstance gear && gear.gearDefId == 2).gameObject);
+			// the sell button takes the selection on the next frame
+			GameRun.Frames(0.1f);
+			Assert.True(GameRun.Tap("InvSell"));
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupConfirm && GameRun.Tap("YesButton")));
+			Assert.True(GameRun.Until(() => !PlayerManager.HasEnoughRoomForNewGear(2) && PlayerManager.HasEnoughRoomForNewGear(1)));
+			GameRun.Tap(transfer.foundSlotData.totalInvSlots[0].gameObject);
+			Assert.True(GameRun.Tap("Take"));
+			Assert.True(GameRun.Until(() => UI.activeSubscreen == null));
+			Rules.Settle();
+			Assert.NotNull(PlayerManager.GetGearById(found.id));
+			Assert.NotNull(Play.FindIn(Play.Array(ProgressRun.ServerData(), "gear"), "id", found.id));
+			Assert.Empty(Play.Array(ProgressRun.ServerPlayer(), Loot.BATTLE_GEAR));
 		}
 
 		[Fact]

@@ -244,17 +244,11 @@ namespace CALNEVEL
 				// what wasn't secured is lost
 				loot.RemoveAll(l => currentStats.unsecuredLoot.Contains(l));
 			}
-			int newGear = 0;
-			for (int i = 0; i < loot.Count; i++)
-			{
-				if (loot[i] is GearInstance || loot[i] is ChestInst)
-				{
-					newGear++;
-				}
-			}
+			// the gear the server kept in the inventory is there since it was picked up; the rest waits for the loot transfer
+			List<ILootDrop> unclaimed = loot.FindAll(l => l is GearInstance && !(l as GearInstance).savedToInventory || l is ChestInst);
 			ScreenBattleOver.contents = new ScreenBattleOver.Content
 			{
-				notEnoughInvSpace = !PlayerManager.HasEnoughRoomForNewGear(newGear),
+				notEnoughInvSpace = !PlayerManager.HasEnoughRoomForNewGear(unclaimed.Count),
 				distance = (int)currentStats.distance,
 				timeSpan = TimeSpan.FromSeconds((int)_battleTime),
 				kills = currentStats.kills,
@@ -264,7 +258,7 @@ namespace CALNEVEL
 				// items went into the inventory when picked up; the gear and chests go in when the screen shows
 				loot = loot.FindAll(l => !(l is ItemInst)),
 				newLoot = loot,
-				unclaimedLoot = endType == BattleSessionEndType.Death ? currentStats.unsecuredLoot.ToArray() : new ILootDrop[0]
+				unclaimedLoot = unclaimed.ToArray()
 			};
 
 			SyncCurrrentBattleState(null);
