@@ -115,6 +115,19 @@ namespace Tests
 			Assert.True(Game.currentStats.xpEarned > xp);
 			// the boss tables always drop something; it flies to the player, and the ending plays out
 			Assert.True(GameRun.Until(() => Game.currentStats.collectedLoot.Count > loot && Game.currentBoss == null, LONG));
+
+			// and a super mystery chest, which the chests icon of the game screen opens
+			MysteryChestInst chest = Assert.Single(PlayerManager.GetAllMysteryChests());
+			ProgressRun.QuitRun();
+			long gold = PlayerManager.Gold;
+			Assert.True(GameRun.Tap("ButtonChestsIcon"));
+			Assert.True(GameRun.Until(() => UI.activeSubscreen is SubScreenMysteryChestBonus && GameRun.Tap("OpenChestButton")));
+			Assert.True(GameRun.Until(() => PlayerManager.Gold >= gold + chest.guaranteedGold));
+			Rules.Settle();
+			Assert.Empty(PlayerManager.GetAllMysteryChests());
+			JObject data = ProgressRun.ServerData();
+			Assert.Empty(Play.Array(data, "mysteryChests"));
+			Assert.Equal(PlayerManager.Gold, (long)data["gold"]);
 		}
 
 		[Fact]

@@ -521,6 +521,12 @@ public class CmpTopInfo : MonoBehaviour
 		IAPShortcuts_T.SetLocalY(IAP_SHORTCUTS_HIDING_Y);
 		
 		ButtonChestsIcon_TinyButton.clickCallback = delegate() {
+			// a mystery chest the player found opens first
+			List<MysteryChestInst> mysteryChests = PlayerManager.GetAllMysteryChests();
+			if (mysteryChests.Count > 0) {
+				UI.ShowMysteryChestPopup(mysteryChests[0], null);
+				return;
+			}
 			InnerScreenShop.instance.ScrollToChests();
 		};
 		ButtonItemsIcon_TinyButton.clickCallback = delegate() {
