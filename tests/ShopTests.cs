@@ -94,13 +94,16 @@ namespace Tests
 		public void MerchantSellsAPotionAndBuysItBackForItsSellRate()
 		{
 			ProgressRun.ToGameScreenClear();
+			// gold picked up on the road, which reaches the server with the run's next sync
+			PlayerManager.ModifyGold(25);
 			ScreenShop shop = OpenMerchant();
 			long purse = MerchantGold;
 
 			SelectItem(shop, 0);
 			Assert.True(GameRun.Tap("BuySell"));
 			Assert.True(GameRun.Until(() => PlayerManager.HasItemCount(0, 1)));
-			Assert.Equal(100 - 25, PlayerManager.Gold);
+			Assert.Equal(125 - 25, PlayerManager.Gold);
+			Assert.Equal(PlayerManager.Gold, (long)ProgressRun.ServerData()["gold"]);
 			Assert.Equal(purse + 25, MerchantGold);
 
 			// GlobalGearValues' sellRate: 25% of the potion's 25 gold
@@ -108,7 +111,7 @@ namespace Tests
 			SelectItem(shop, 0);
 			Assert.True(GameRun.Until(() => GameRun.Tap("BuySell")));
 			Assert.True(GameRun.Until(() => PlayerManager.GetItemInstance(0) == null));
-			Assert.Equal(75 + 6, PlayerManager.Gold);
+			Assert.Equal(100 + 6, PlayerManager.Gold);
 			Assert.Equal(purse + 25 - 6, MerchantGold);
 
 			Assert.True(GameRun.Until(() => GameRun.Tap("Exit")));

@@ -999,6 +999,8 @@ namespace CALNEVEL
         /// </summary>
         public static void ShowMerchant(int defId, bool transition = true, Action callback = null)
         {
+            // the gold of a run reaches the server first, so that the merchant's balance counts it
+            Game.SyncCurrrentBattleState(null);
             OpenMerchantRequest req = new OpenMerchantRequest
             {
                 function = "MerchantService.OpenMerchantRequest",
