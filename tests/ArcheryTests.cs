@@ -50,6 +50,22 @@ namespace Tests
 			Assert.Equal(reached, PlayerManager.minigameData.GetInst(0).claimedPrizeIds);
 			Assert.Equal(gold + def.prizes.Where(p => p.score <= score && p.reward.rewardType == RewardType.Gold).Sum(p => p.reward.amount), PlayerManager.Gold);
 
+			// back at its sign the player enters again for the next free play, and quits it to the game screen
+			Assert.True(GameRun.Until(() => GameRun.Tap("EnterButton")));
+			Assert.True(GameRun.Until(() => Game.currentMinigame is Archery && Archery.info.initialized));
+			Assert.Equal(1, PlayerManager.minigameData.freePlayCharges);
+			ProgressRun.QuitRun();
+
+			// out of free plays, the minigames screen leads to the sign again; the refused start shows when the next play
+			// comes, and the player walks on
+			ProgressRun.ServerData()["minigameData"]["freePlayCharges"] = 0;
+			Assert.True(GameRun.Until(() => GameRun.Tap("MiniGames")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("MiniGame")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("EnterButton")));
+			Assert.True(GameRun.Until(() => UI.activeSubscreen is SubScreenMiniEntrance && GameRun.Tap("LeaveButton")));
+			Assert.True(GameRun.Until(() => Game.player.onSection.currentNode.id == 505 && Game.playerCanUseInput));
+			Assert.Null(Game.currentMinigame);
+
 			// the server keeps the best score
 			GameRun.Launch(device);
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame));

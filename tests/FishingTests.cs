@@ -95,6 +95,19 @@ namespace Tests
 			Assert.True(GameRun.Tap("EquipButton"));
 			Assert.Equal(1, FishingManager.GetCurrentLureInst().defId);
 
+			// a line cast and held in comes back to the shore
+			Assert.True(GameRun.Until(() => FishingManager.IsIdle()));
+			Vector3 shore = Minigames.ScreenPoint(Game.player.transform.position);
+			Input.SetMouse(true, shore);
+			GameRun.Frames(0.1f);
+			Input.SetMouse(true, shore + new Vector3(0f, -200f, 0f));
+			GameRun.Frames(0.2f);
+			Input.SetMouse(false, shore + new Vector3(0f, -200f, 0f));
+			Assert.True(GameRun.Until(() => FishingManager.bobber.inWater));
+			Input.SetMouse(true, shore);
+			Assert.True(GameRun.Until(() => !(bool)Field("_lineCast"), 10f));
+			Input.SetMouse(false, shore);
+
 			Assert.True(FishUntilACatch(150f));
 			FishInstance fish = ((IList)Field("_caughtFish"))[0] as FishInstance;
 			Assert.Equal(1, FishingManager.GetCurrentLureInst().lureCount);

@@ -40,12 +40,17 @@ namespace Tests
 			Assert.True(GameRun.Until(() => cart.airborne));
 			Assert.True(GameRun.Until(() => !cart.airborne));
 
-			// quitting from the options wrecks the cart and ends the run
-			Assert.True(GameRun.Until(() => GameRun.Tap("Options")));
-			Assert.True(GameRun.Until(() => GameRun.Tap("QuitButton")));
-			Assert.True(GameRun.Until(() => Game.currentMinigame == null && UI.activePopup == null || GameRun.Tap("OkButton") && false));
+			// quitting from the options wrecks the cart and ends the run, back to the game screen
+			ProgressRun.QuitRun();
 			Assert.Equal(MinecartMadness.Minecart.CartState.Dead, cart.state);
 			int score = (int)MinecartMadness.info.currentScore;
+
+			// the minigames screen leads to its sign, where the player enters it again for the next free play
+			Assert.True(GameRun.Until(() => GameRun.Tap("MiniGames")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("MiniGame")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("EnterButton")));
+			Assert.True(GameRun.Until(() => Game.currentMinigame is MinecartMadness && MinecartMadness.info.initialized));
+			Assert.Equal(1, PlayerManager.minigameData.freePlayCharges);
 
 			GameRun.Launch(device);
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame));

@@ -548,6 +548,7 @@ namespace CALNEVEL
 		void ChoosePath(MapPathType path)
 		{
 			Game.player.onSection.SetCurrentPath(path);
+			Map.SwapInNodeSectionOfType(path);
 			Game.player.ContinueWalking();
 		}
 	}

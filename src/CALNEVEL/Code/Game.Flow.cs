@@ -457,7 +457,9 @@ namespace CALNEVEL
 				}
 				else
 				{
-					player.ContinueWalking();
+					// refused: the entrance tells the player when the next free play comes; they may pay or walk on
+					playerCanUseInput = true;
+					UI.ShowMiniEntrance(new UIMiniEntranceRequest());
 				}
 			});
 		}
@@ -471,9 +473,10 @@ namespace CALNEVEL
 					currentMinigame.Cleanup();
 					currentMinigame = null;
 				}
+				player.state = PlayerState.Alive;
 				StartCR(ScreenHUD.instance.CircleWipeFullCR(() =>
 				{
-					if (nodeToWarpBackTo != null)
+					if (nodeToWarpBackTo != null && state != GameState.Quitting)
 					{
 						WarpToNode(nodeToWarpBackTo);
 						nodeToWarpBackTo = null;
@@ -481,7 +484,7 @@ namespace CALNEVEL
 					}
 					else
 					{
-						EndGame(BattleSessionEndType.Unknown);
+						EndGame(state == GameState.Quitting ? BattleSessionEndType.Quit : BattleSessionEndType.Unknown);
 					}
 				}));
 			});
