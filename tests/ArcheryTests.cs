@@ -52,7 +52,7 @@ namespace Tests
 
 			// back at its sign the player enters again for the next free play, and quits it to the game screen
 			Assert.True(GameRun.Until(() => GameRun.Tap("EnterButton")));
-			Assert.True(GameRun.Until(() => Game.currentMinigame is Archery && Archery.info.initialized));
+			Assert.True(GameRun.Until(() => Game.currentMinigame is Archery && !Archery.info.gameOver && Archery.info.timeLeft < Archery.info.totalTimeLeft));
 			Assert.Equal(1, PlayerManager.minigameData.freePlayCharges);
 			ProgressRun.QuitRun();
 

@@ -49,7 +49,7 @@ namespace Tests
 			Assert.True(GameRun.Until(() => GameRun.Tap("MiniGames")));
 			Assert.True(GameRun.Until(() => GameRun.Tap("MiniGame")));
 			Assert.True(GameRun.Until(() => GameRun.Tap("EnterButton")));
-			Assert.True(GameRun.Until(() => Game.currentMinigame is MinecartMadness && MinecartMadness.info.initialized));
+			Assert.True(GameRun.Until(() => MinecartMadness.minecart != cart && MinecartMadness.info.initialized));
 			Assert.Equal(1, PlayerManager.minigameData.freePlayCharges);
 
 			GameRun.Launch(device);
