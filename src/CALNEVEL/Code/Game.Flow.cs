@@ -453,7 +453,9 @@ namespace CALNEVEL
 				}
 				else
 				{
-					player.ContinueWalking();
+					// refused: the entrance tells the player when the next free play comes; they may pay or walk on
+					playerCanUseInput = true;
+					UI.ShowMiniEntrance(new UIMiniEntranceRequest());
 				}
 			});
 		}
@@ -467,9 +469,10 @@ namespace CALNEVEL
 					currentMinigame.Cleanup();
 					currentMinigame = null;
 				}
+				player.state = PlayerState.Alive;
 				StartCR(ScreenHUD.instance.CircleWipeFullCR(() =>
 				{
-					if (nodeToWarpBackTo != null)
+					if (nodeToWarpBackTo != null && state != GameState.Quitting)
 					{
 						WarpToNode(nodeToWarpBackTo);
 						nodeToWarpBackTo = null;
@@ -477,7 +480,7 @@ namespace CALNEVEL
 					}
 					else
 					{
-						EndGame(BattleSessionEndType.Unknown);
+						EndGame(state == GameState.Quitting ? BattleSessionEndType.Quit : BattleSessionEndType.Unknown);
 					}
 				}));
 			});
