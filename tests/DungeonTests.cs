@@ -92,7 +92,7 @@ namespace Tests
 			// on its wait the dungeon is refused, and the wait shown with its gems to play now
 			ProgressRun.ContinueToGameScreen();
 			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeons")));
-			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeon")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeon", 1)));
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupConfirm && UI.activePopup.state == UIBase.State.Active));
 			int cost = DefManager.dungeonsDefFile.GemCost;
 			Assert.InRange(cost, 17, 18);
