@@ -9,7 +9,7 @@ namespace CALNEVEL
 		public List<long> notifications = new List<long>();
 		public int lastMailCheckInUnixTimestamp;
 
-		public List<TipState> playerTips = new List<TipState>(new TipState[Enum.GetValues(typeof(TipType)).Length]);
+		public List<TipState> playerTips = new List<TipState>(new TipState[(int)TipType.GearUpgradingLight + 1]);
 		public List<long> seenNodeEventIds = new List<long>();
 		public List<CutSceneId> seenCutScenes = new List<CutSceneId>();
 		public List<long> seenDialogues = new List<long>();

@@ -5,6 +5,8 @@ namespace CALNEVEL {
     public class NewsDef {
         public int id;
         public SerializableDateTime showTime;
+        public string titleToken;
+        public string bodyToken;
 
         public bool Available() {
             return showTime.ToDateTime <= ServerManager.CurrentDateTime;
