@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using CALNEVEL;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -23,6 +25,15 @@ namespace Tests
 		[Fact]
 		public void NewPlayerCreatesACharacterAndTheNextLaunchLogsInToTheGameScreen()
 		{
+			List<string> exceptions = new List<string>();
+			Application.LogCallback log = (text, stackTrace, type) =>
+			{
+				if (type == LogType.Exception)
+				{
+					exceptions.Add(text);
+				}
+			};
+			Application.logMessageReceived += log;
 			GameRun.Launch("start");
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenLoad && GameRun.Tap("BG", 1)));
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenCreateChar && GameRun.Tap("Create")));
@@ -35,9 +46,39 @@ namespace Tests
 			Assert.True(GameRun.Until(() => GameRun.Tap("QuitButton")));
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame));
 
+			// the news shows with its text; the shop's bundles are seen; a tip shows its text
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupNews && UI.activePopup.state == UIBase.State.Active));
+			Assert.Equal("Welcome, hero!", ((PopupNews)UI.activePopup).NewsText_UILabel.text.Split('\n')[0]);
+			Assert.True(GameRun.Tap("CloseButton"));
+			Assert.True(GameRun.Until(() => UI.activeSubscreen is SubScreenNewIAPBundle && GameRun.Tap("CloseBundleButton")));
+			Assert.True(GameRun.Until(() => UI.activeSubscreen == null && GameRun.Tap("ShopTab")));
+			Assert.True(GameRun.Tap("HandbookTab"));
+			Assert.True(GameRun.Until(() => GameRun.Tap("TabPerks")));
+			Assert.True(GameRun.Until(() => PopupDialog.Instance != null && PopupDialog.Instance.Text_UILabel.text == "These are your perks."));
+			Assert.True(GameRun.Until(() => UI.activePopup == null || GameRun.Tap("TapArea") && false));
+
+			// the options show their texts and open the language list only on its button
+			Assert.True(GameRun.Tap("Options"));
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupOptions && UI.activePopup.state == UIBase.State.Active));
+			Assert.Equal("Language", ((PopupOptions)UI.activePopup).LanguageLabel_UILabel.text);
+			Assert.False(GameRun.Tap("BG", 2));
+			Assert.True(GameRun.Tap("CurrentLanguageButton"));
+			Assert.True(GameRun.Until(() => GameRun.Tap("BG", 2)));
+			Assert.True(GameRun.Tap("CancelButton"));
+			Assert.True(GameRun.Until(() => UI.activePopup == null));
+			Assert.Equal("Aventure", InnerScreenBattle.instance.Adventure_T.Find("AdventureLBL").GetComponent<UILabel>().text);
+
+			// the next start: French still, no news again, and the tip on the gear the player can upgrade shows its text
 			GameRun.Launch("start");
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame));
 			Assert.Equal(playerId, PlayerManager.PlayerId);
+			Assert.Equal("Aventure", InnerScreenBattle.instance.Adventure_T.Find("AdventureLBL").GetComponent<UILabel>().text);
+			Assert.True(GameRun.Until(() => PopupDialog.Instance != null && PopupDialog.Instance.Text_UILabel.text == LocalizationManager.GetText("tip_25_body_0")));
+			Assert.NotEqual("tip_25_body_0", PopupDialog.Instance.Text_UILabel.text);
+			Assert.False(DefManager.NewNews());
+
+			Application.logMessageReceived -= log;
+			Assert.Empty(exceptions);
 		}
 	}
 }
