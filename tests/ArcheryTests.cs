@@ -57,12 +57,13 @@ namespace Tests
 			ProgressRun.QuitRun();
 
 			// out of free plays, the minigames screen leads to the sign again; the refused start shows when the next play
-			// comes, and the player walks on
+			// comes, and the player leaves back to the sign and walks on
 			ProgressRun.ServerData()["minigameData"]["freePlayCharges"] = 0;
 			Assert.True(GameRun.Until(() => GameRun.Tap("MiniGames")));
 			Assert.True(GameRun.Until(() => GameRun.Tap("MiniGame")));
 			Assert.True(GameRun.Until(() => GameRun.Tap("EnterButton")));
 			Assert.True(GameRun.Until(() => UI.activeSubscreen is SubScreenMiniEntrance && GameRun.Tap("LeaveButton")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("ContinueButton")));
 			Assert.True(GameRun.Until(() => Game.player.onSection.currentNode.id == 505 && Game.playerCanUseInput));
 			Assert.Null(Game.currentMinigame);
 

@@ -6,7 +6,8 @@ namespace CALNEVEL
 {
 	// The entrance of the minigame the player stands at (Game.currentStats.currentMiniGameDef): its name, description
 	// and best score, the free plays left or when the next one comes. Play starts the minigame with a free play; out
-	// of free plays, Pay buys one with gems first. Rules and Prizes show the minigame's popups; Leave walks on.
+	// of free plays, Pay buys one with gems first. Rules and Prizes show the minigame's popups; Leave goes back to the
+	// minigame's sign or walks on.
 	public class SubScreenMiniEntrance : UIBase
 	{
 		[NonSerialized] public UISprite BGDim_UISprite;
@@ -112,7 +113,16 @@ namespace CALNEVEL
 				return;
 			}
 			Close();
-			Game.player.ContinueWalking();
+			// back where a played minigame leaves the player (its sign), else on along the road
+			if (Game.nodeToWarpBackTo != null)
+			{
+				Game.WarpToNode(Game.nodeToWarpBackTo);
+				Game.nodeToWarpBackTo = null;
+			}
+			else
+			{
+				Game.player.ContinueWalking();
+			}
 		}
 
 		public override IEnumerator TransInCR()
