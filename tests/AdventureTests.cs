@@ -190,6 +190,13 @@ namespace Tests
 			// the super's skill unlocks the super, which charges to be used
 			Game.player.ModSuper(Game.Def.superAbilityDefs.maxCharge);
 			Assert.True(Game.player.CanUseSuper());
+			// touched on the HUD it turns the player into the super, which a touch on the screen uses, and it runs out
+			Assert.True(GameRun.Until(() => Game.player.CanCancelAnimation("super")));
+			GameRun.Tap(ScreenHUD.instance.superButton.button.gameObject);
+			Assert.True(GameRun.Until(() => Game.player.IsSuperActive(), 10f));
+			Minigames.Touch(new Vector3(800f, 1000f, 0f), 0.1f);
+			Assert.True(GameRun.Until(() => ProjectileManager.currentProjectiles.Count > 0, 5f));
+			Assert.True(GameRun.Until(() => Game.player.IsSuperNotActive(), LONG));
 		}
 
 		[Fact]
