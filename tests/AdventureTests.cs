@@ -139,9 +139,8 @@ namespace Tests
 		public void EquippedAbilityCostsItsApCoolsDownAndHitsTheMonstersInFront()
 		{
 			ProgressRun.ToGameScreenClear();
-			// a save given the super's skill and Enchant (3) in the second ability slot
+			// a save given Enchant (3) in the second ability slot
 			JObject classInst = Loot.CurrentClass(ProgressRun.ServerData());
-			Play.Array(classInst, "skills").Add(new JObject { ["skillDefId"] = 3, ["level"] = 1 });
 			Play.Array(classInst, "abilities").Add(new JObject { ["abilityDefId"] = 3, ["level"] = 1, ["xp"] = 0 });
 			Play.Array(classInst, "equipSlots").Add(new JObject { ["slotType"] = (int)EquipSlotType.Ability, ["slotIndex"] = 1, ["instanceId"] = 3 });
 			GameRun.Relaunch();
@@ -187,9 +186,13 @@ namespace Tests
 			}
 			Assert.True(GameRun.Until(() => !Game.player.IsUsingAbility(), 5f));
 
-			// the super's skill unlocks the super, which charges to be used
-			Game.player.ModSuper(Game.Def.superAbilityDefs.maxCharge);
-			Assert.True(Game.player.CanUseSuper());
+			// the super's skill comes with level 3 from the skill tree and unlocks the super, nearly charged
+			Assert.Null(Game.player.superAbility);
+			ProgressRun.GiveXp(100 + 150);
+			Assert.NotNull(Play.FindIn(Play.Array(Loot.CurrentClass(ProgressRun.ServerData()), "skills"), "skillDefId", 3));
+			// a super droplet tops it up
+			Game.CreateDroplet(Game.player.CenterPos + Vector2.up, LootItemTypes.smDropletSuper, Game.player.currentArea.id);
+			Assert.True(GameRun.Until(() => Game.player.CanUseSuper(), LONG));
 			// touched on the HUD it turns the player into the super, which a touch on the screen uses, and it runs out
 			Assert.True(GameRun.Until(() => Game.player.CanCancelAnimation("super")));
 			GameRun.Tap(ScreenHUD.instance.superButton.button.gameObject);

@@ -265,8 +265,8 @@ namespace GameServer
 			return claimed;
 		}
 
-		// Where the run stands, as the game tells it: the class's level and xp (never back), the gold carried (within
-		// the wallet) and the items used up.
+		// Where the run stands, as the game tells it: the class's level and xp (never back) with the skill tree's nodes the
+		// level opens (the game has them with the next login), the gold carried (within the wallet) and the items used up.
 		static JObject SyncBattleState(JObject request, JObject player)
 		{
 			JObject data = Loot.Data(player);
@@ -277,6 +277,7 @@ namespace GameServer
 			{
 				inst["level"] = level;
 				inst["currentXp"] = xp;
+				Loot.OpenSkillNodes(inst, new JArray(), new JArray());
 				Play.RefreshDisplayData(data);
 			}
 			data["gold"] = Math.Clamp((long?)request["gold"] ?? (long)data["gold"], 0, Play.WalletLimit(data));

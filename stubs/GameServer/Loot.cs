@@ -234,7 +234,13 @@ namespace GameServer
 			inst["level"] = level;
 			inst["currentXp"] = current;
 			inst["skillPoints"] = ((int?)inst["skillPoints"] ?? 0) + skillPoints;
-			// Abilities and skills come from ability books and the skill tree, not with levels. A class whose
+			JArray newSkills = new JArray();
+			JArray newAbilities = new JArray();
+			if (levels > 0)
+			{
+				OpenSkillNodes(inst, newSkills, newAbilities);
+			}
+			// Other abilities come from ability books, not with levels. A class whose
 			// CharacterClassDef asks for a level (CanEquip checks its own instance's level) joins at that level once a
 			// class reaches it, with its required key item.
 			JArray newClasses = new JArray();
@@ -254,9 +260,34 @@ namespace GameServer
 			Play.RefreshDisplayData(data);
 			return new JObject
 			{
-				["skillPoints"] = skillPoints, ["newSkills"] = new JArray(), ["newAbilities"] = new JArray(), ["newEquipSlots"] = new JArray(),
+				["skillPoints"] = skillPoints, ["newSkills"] = newSkills, ["newAbilities"] = newAbilities, ["newEquipSlots"] = new JArray(),
 				["specialGearData"] = new JArray(), ["newCharacters"] = newClasses
 			};
+		}
+
+		// The class's skill tree opens the nodes that need no skill points spent once the class's level reaches them (their
+		// parent taken to its level), with the abilities they grant; what opened goes into the arrays given.
+		public static void OpenSkillNodes(JObject inst, JArray newSkills, JArray newAbilities)
+		{
+			foreach (JObject node in Each(Server.defs.Find("SkillTreeDefs", "skillTreeDefs", "classDefId", (int)inst["classDefId"])?["nodes"]))
+			{
+				int parentId = (int?)node["parentSkillDefId"] ?? -1;
+				JObject parent = parentId == -1 ? null : Play.FindIn(Play.Array(inst, "skills"), "skillDefId", parentId);
+				if (((int?)node["totalSkillPoints"] ?? 0) == 0 && ((int?)node["requiredLevel"] ?? 0) <= (int)inst["level"]
+					&& Play.FindIn(Play.Array(inst, "skills"), "skillDefId", (int)node["skillDefId"]) == null
+					&& (parentId == -1 || parent != null && (int)parent["level"] >= ((int?)node["parentSkillRequiredLevel"] ?? 0)))
+				{
+					JObject skill = new JObject { ["skillDefId"] = node["skillDefId"], ["level"] = 1 };
+					Play.Array(inst, "skills").Add(skill);
+					newSkills.Add(skill.DeepClone());
+					if (((int?)node["grantAbilityDefId"] ?? -1) != -1)
+					{
+						JObject ability = new JObject { ["abilityDefId"] = node["grantAbilityDefId"], ["level"] = 1, ["xp"] = 0 };
+						Play.Array(inst, "abilities").Add(ability);
+						newAbilities.Add(ability.DeepClone());
+					}
+				}
+			}
 		}
 
 		// What a RewardDef gives, to the player and into the RewardData. Key items, tools and chests have no place in a
