@@ -73,11 +73,22 @@ namespace Tests
 			GameRun.Relaunch();
 			ProgressRun.BackOnGameScreen();
 			ProgressRun.StartAdventure();
-			// a Goblin Archer ahead shoots the player from afar
-			float hp = Game.player.GetCurrentHP();
+			// a Goblin Archer ahead shoots the player from afar: a dart hits, the next, met by a touch on the left half of
+			// the screen, is blocked by the guard
 			ActorFactory.CreateMonster(Game.Def.MonsterDefs.GetDefOfId(2), 1, 0, Game.player.transform.position + Vector3.up * 4f);
-			Assert.True(GameRun.Until(() => EnemyProjectileManager.currentProjectiles.Count > 0, LONG));
-			Assert.True(GameRun.Until(() => Game.player.GetCurrentHP() < hp, 10f));
+			foreach (bool guard in new[] { false, true })
+			{
+				EnemyProjectile dart = null;
+				Assert.True(GameRun.Until(() => (dart = EnemyProjectileManager.currentProjectiles.Find(p => !p.dead
+					&& Vector2.Distance(p.transform.position, Game.player.CenterPos) is > 0.8f and < 1.6f)) != null, LONG));
+				float hp = Game.player.GetCurrentHP();
+				if (guard)
+				{
+					Minigames.Touch(new Vector3(300f, 1000f, 0f), 0.05f);
+				}
+				Assert.True(GameRun.Until(() => dart.dead, 5f));
+				Assert.Equal(guard, Game.player.GetCurrentHP() == hp);
+			}
 			Assert.True(GameRun.Tap("AutorunToggle"));
 			Assert.True(Game.autoModeEnabled);
 
@@ -129,10 +140,13 @@ namespace Tests
 			// the boss tables always drop something; it flies to the player, and the ending plays out
 			Assert.True(GameRun.Until(() => Game.currentStats.collectedLoot.Count > loot && Game.currentBoss == null, LONG));
 			Assert.True(PlayerManager.playerAchievements.GetAchieve(Achieve.Hero).progress > 0);
-			// a gear drop lands with its look of the gear's kind and flies to the player
-			GearInstance gear = GiveGear(2, (int)Rarity.Magical);
-			Game.CreateGearDroplet(Game.player.CenterPos + Vector2.up, gear, Game.player.currentArea.id);
-			Assert.True(GameRun.Until(() => Game.currentStats.collectedLoot.Contains(gear), LONG));
+			// a gear drop (a sword, helmets) lands with its look of the gear's kind and flies to the player
+			foreach (int gearDefId in new[] { 2, 30, 31 })
+			{
+				GearInstance gear = GiveGear(gearDefId, (int)Rarity.Magical);
+				Game.CreateGearDroplet(Game.player.CenterPos + Vector2.up, gear, Game.player.currentArea.id);
+				Assert.True(GameRun.Until(() => Game.currentStats.collectedLoot.Contains(gear), LONG));
+			}
 		}
 
 		[Fact]
