@@ -73,11 +73,22 @@ namespace Tests
 			GameRun.Relaunch();
 			ProgressRun.BackOnGameScreen();
 			ProgressRun.StartAdventure();
-			// a Goblin Archer ahead shoots the player from afar
-			float hp = Game.player.GetCurrentHP();
+			// a Goblin Archer ahead shoots the player from afar: a dart hits, the next, met by a touch on the left half of
+			// the screen, is blocked by the guard
 			ActorFactory.CreateMonster(Game.Def.MonsterDefs.GetDefOfId(2), 1, 0, Game.player.transform.position + Vector3.up * 4f);
-			Assert.True(GameRun.Until(() => EnemyProjectileManager.currentProjectiles.Count > 0, LONG));
-			Assert.True(GameRun.Until(() => Game.player.GetCurrentHP() < hp, 10f));
+			foreach (bool guard in new[] { false, true })
+			{
+				EnemyProjectile dart = null;
+				Assert.True(GameRun.Until(() => (dart = EnemyProjectileManager.currentProjectiles.Find(p => !p.dead
+					&& Vector2.Distance(p.transform.position, Game.player.CenterPos) is > 0.8f and < 1.6f)) != null, LONG));
+				float hp = Game.player.GetCurrentHP();
+				if (guard)
+				{
+					Minigames.Touch(new Vector3(300f, 1000f, 0f), 0.05f);
+				}
+				Assert.True(GameRun.Until(() => dart.dead, 5f));
+				Assert.Equal(guard, Game.player.GetCurrentHP() == hp);
+			}
 			Assert.True(GameRun.Tap("AutorunToggle"));
 			Assert.True(Game.autoModeEnabled);
 
@@ -149,10 +160,13 @@ namespace Tests
 			// the boss tables always drop something; it flies to the player, and the ending plays out
 			Assert.True(GameRun.Until(() => Game.currentStats.collectedLoot.Count > loot && Game.currentBoss == null, LONG));
 			Assert.True(PlayerManager.playerAchievements.GetAchieve(Achieve.Hero).progress > 0);
-			// a gear drop lands with its look of the gear's kind and flies to the player
-			GearInstance gear = GiveGear(2, (int)Rarity.Magical);
-			Game.CreateGearDroplet(Game.player.CenterPos + Vector2.up, gear, Game.player.currentArea.id);
-			Assert.True(GameRun.Until(() => Game.currentStats.collectedLoot.Contains(gear), LONG));
+			// a gear drop (a sword, helmets) lands with its look of the gear's kind and flies to the player
+			foreach (int gearDefId in new[] { 2, 30, 31 })
+			{
+				GearInstance gear = GiveGear(gearDefId, (int)Rarity.Magical);
+				Game.CreateGearDroplet(Game.player.CenterPos + Vector2.up, gear, Game.player.currentArea.id);
+				Assert.True(GameRun.Until(() => Game.currentStats.collectedLoot.Contains(gear), LONG));
+			}
 
 			// and a super mystery chest, which the chests icon of the game screen opens
 			MysteryChestInst chest = Assert.Single(PlayerManager.GetAllMysteryChests());
@@ -172,9 +186,8 @@ namespace Tests
 		public void EquippedAbilityCostsItsApCoolsDownAndHitsTheMonstersInFront()
 		{
 			ProgressRun.ToGameScreenClear();
-			// a save given the super's skill and Enchant (3) in the second ability slot
+			// a save given Enchant (3) in the second ability slot
 			JObject classInst = Loot.CurrentClass(ProgressRun.ServerData());
-			Play.Array(classInst, "skills").Add(new JObject { ["skillDefId"] = 3, ["level"] = 1 });
 			Play.Array(classInst, "abilities").Add(new JObject { ["abilityDefId"] = 3, ["level"] = 1, ["xp"] = 0 });
 			Play.Array(classInst, "equipSlots").Add(new JObject { ["slotType"] = (int)EquipSlotType.Ability, ["slotIndex"] = 1, ["instanceId"] = 3 });
 			GameRun.Relaunch();
@@ -220,9 +233,20 @@ namespace Tests
 			}
 			Assert.True(GameRun.Until(() => !Game.player.IsUsingAbility(), 5f));
 
-			// the super's skill unlocks the super, which charges to be used
-			Game.player.ModSuper(Game.Def.superAbilityDefs.maxCharge);
-			Assert.True(Game.player.CanUseSuper());
+			// the super's skill comes with level 3 from the skill tree and unlocks the super, nearly charged
+			Assert.Null(Game.player.superAbility);
+			ProgressRun.GiveXp(100 + 150);
+			Assert.NotNull(Play.FindIn(Play.Array(Loot.CurrentClass(ProgressRun.ServerData()), "skills"), "skillDefId", 3));
+			// a super droplet tops it up
+			Game.CreateDroplet(Game.player.CenterPos + Vector2.up, LootItemTypes.smDropletSuper, Game.player.currentArea.id);
+			Assert.True(GameRun.Until(() => Game.player.CanUseSuper(), LONG));
+			// touched on the HUD it turns the player into the super, which a touch on the screen uses, and it runs out
+			Assert.True(GameRun.Until(() => Game.player.CanCancelAnimation("super")));
+			GameRun.Tap(ScreenHUD.instance.superButton.button.gameObject);
+			Assert.True(GameRun.Until(() => Game.player.IsSuperActive(), 10f));
+			Minigames.Touch(new Vector3(800f, 1000f, 0f), 0.1f);
+			Assert.True(GameRun.Until(() => ProjectileManager.currentProjectiles.Count > 0, 5f));
+			Assert.True(GameRun.Until(() => Game.player.IsSuperNotActive(), LONG));
 		}
 
 		[Fact]
