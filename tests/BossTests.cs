@@ -1,0 +1,56 @@
+using System;
+using CALNEVEL;
+using Xunit;
+
+namespace Tests
+{
+	// The bosses of the Forest Temple (nodes 1501-1504: Frog, Naga, Basilisk, Birandi) and Doom Castle (nodes 2001-2004:
+	// Hulk, Goblin Queen, Necro, Zaru), each met where its node's event spawns it and fought through its def's phases to
+	// its defeat.
+	[Collection("Game")]
+	public class BossTests : IDisposable
+	{
+		public void Dispose()
+		{
+			Game.autoModeEnabled = false;
+			Rules.Finish();
+		}
+
+		[Theory]
+		[InlineData(1501, typeof(FrogBoss))]
+		[InlineData(1502, typeof(NagaBoss))]
+		[InlineData(1503, typeof(BasiliskBoss))]
+		[InlineData(1504, typeof(BirandiBoss))]
+		[InlineData(2001, typeof(HulkBoss))]
+		[InlineData(2002, typeof(GoblinQueenBoss))]
+		[InlineData(2003, typeof(NecroBoss))]
+		[InlineData(2004, typeof(ZaruBoss))]
+		public void BossIsMetOnItsNodeAndFoughtThroughItsPhasesToItsDefeat(int nodeId, Type handler)
+		{
+			ProgressRun.ToGameScreenClear();
+			ProgressRun.GiveXp(3000);
+			ProgressRun.StartAdventure();
+			Game.WarpToNode(Map.CurrentMap.GetMapNode(nodeId));
+			Rules.Settle();
+			Game.JumpToComponentOnNode(Game.player.onSection.currentNode, nodeId);
+			// the player's hits are the autorun's, as the HUD's AutorunToggle sets it
+			Game.autoModeEnabled = true;
+			BossHandler boss = null;
+			int phasesSeen = 0;
+			bool defeated = GameRun.Until(() =>
+			{
+				boss = Game.currentBoss ?? boss;
+				if (boss != null && boss.playedIntro && !boss.died)
+				{
+					phasesSeen |= 1 << boss.currentPhaseIndex;
+				}
+				return boss != null && boss.died && Game.currentBoss == null;
+			}, 60f);
+			Assert.True(defeated);
+			Assert.IsType(handler, boss);
+			Assert.Equal(7, phasesSeen);
+			Assert.True(Game.player.IsAlive());
+			Assert.True(PlayerManager.monsterMastery.HasKilledMonster(boss.monsterDef.id));
+		}
+	}
+}
