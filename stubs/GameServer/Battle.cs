@@ -265,8 +265,9 @@ namespace GameServer
 			return claimed;
 		}
 
-		// Where the run stands, as the game tells it: the class's level and xp (never back), the gold carried (within
-		// the wallet) and the items used up.
+		// Where the run stands, as the game tells it: the class's level and xp (never back) with the skill tree's nodes the
+		// level opens (the game has them with the next login), the gold carried (within the wallet) and the items used up;
+		// the monsters' kills, given back at sign-in, and the furthest distance run.
 		static JObject SyncBattleState(JObject request, JObject player)
 		{
 			JObject data = Loot.Data(player);
@@ -277,6 +278,7 @@ namespace GameServer
 			{
 				inst["level"] = level;
 				inst["currentXp"] = xp;
+				Loot.OpenSkillNodes(inst, new JArray(), new JArray());
 				Play.RefreshDisplayData(data);
 			}
 			data["gold"] = Math.Clamp((long?)request["gold"] ?? (long)data["gold"], 0, Play.WalletLimit(data));
@@ -284,6 +286,15 @@ namespace GameServer
 			if (request["visitedAreaIds"] is JArray visited)
 			{
 				data["areaData"] = new JObject { ["visitedAreaIds"] = visited };
+			}
+			if (request["monsterStats"] is JArray monsterStats)
+			{
+				data["monsterStats"] = monsterStats;
+			}
+			int distance = (int?)request["distance"] ?? 0;
+			if (distance > ((int?)data["furthestDistance"] ?? 0))
+			{
+				data["furthestDistance"] = distance;
 			}
 			return Play.Result(true);
 		}
