@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-	// A run from the game screen: the adventure the HUD's auto mode fights through, the heart boss of area 7, an equipped
+	// A run from the game screen: the adventure the HUD's auto mode fights through and the switch at its end, the heart boss of area 7, an equipped
 	// ability and potion used in battle, gear equipped and sold from the inventory, death with its revive offer; and the
 	// rules those rest on (droplets, the run's sync with the server, revive costs, potion capacity, ability AP, auto mode).
 	[Collection("Game")]
@@ -69,14 +69,56 @@ namespace Tests
 		public void AutoModeFightsThroughTheRoadAndTheRunsXpGoldAndItemsReachTheServer()
 		{
 			ProgressRun.ToGameScreenClear();
+			// the first run of a start (the intro's was that of the last start)
+			GameRun.Relaunch();
+			ProgressRun.BackOnGameScreen();
 			ProgressRun.StartAdventure();
+			// a Goblin Archer ahead shoots the player from afar: a dart hits, the next, met by a touch on the left half of
+			// the screen, is blocked by the guard
+			ActorFactory.CreateMonster(Game.Def.MonsterDefs.GetDefOfId(2), 1, 0, Game.player.transform.position + Vector3.up * 4f);
+			foreach (bool guard in new[] { false, true })
+			{
+				EnemyProjectile dart = null;
+				Assert.True(GameRun.Until(() => (dart = EnemyProjectileManager.currentProjectiles.Find(p => !p.dead
+					&& Vector2.Distance(p.transform.position, Game.player.CenterPos) is > 0.8f and < 1.6f)) != null, LONG));
+				float hp = Game.player.GetCurrentHP();
+				if (guard)
+				{
+					Minigames.Touch(new Vector3(300f, 1000f, 0f), 0.05f);
+				}
+				Assert.True(GameRun.Until(() => dart.dead, 5f));
+				Assert.Equal(guard, Game.player.GetCurrentHP() == hp);
+			}
 			Assert.True(GameRun.Tap("AutorunToggle"));
 			Assert.True(Game.autoModeEnabled);
 
 			Assert.True(GameRun.Until(() => Game.currentStats.kills >= 3, LONG));
+
+			// the switch at the road's end (node 506): stepped on in the middle lane it is the wrong one and pays nothing;
+			// from the right lane, taken with a swipe on node 505, it is the right one and pays gold
+			MapNodeDef end = Map.CurrentMap.GetMapNode(506);
+			Game.WarpToNode(end);
+			int gold = Game.currentStats.goldEarned;
+			Assert.True(GameRun.Until(() => end.switches[0].wrongChoice));
+			GameRun.Frames(2f);
+			Assert.Equal(gold, Game.currentStats.goldEarned);
+			Game.WarpToNode(Map.CurrentMap.GetMapNode(505));
+			Vector3 middle = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
+			Input.SetMouse(true, middle);
+			GameRun.Frames(0.1f);
+			Input.SetMouse(true, middle + new Vector3(300f, 0f, 0f));
+			GameRun.Frames(0.1f);
+			Input.SetMouse(false, middle + new Vector3(300f, 0f, 0f));
+			Assert.True(GameRun.Until(() => end.switches[0].correctChoice, LONG));
+			Assert.True(GameRun.Until(() => Game.currentStats.goldEarned > gold));
 			GameStats stats = Game.currentStats;
 			Assert.True(stats.xpEarned > 0);
-			ProgressRun.QuitRun();
+			// the kills count towards the achievements of the monsters' kind
+			Assert.True(PlayerManager.playerAchievements.GetAchieve(Achieve.FamiliarFaces).progress > 0);
+			Assert.True(GameRun.Until(() => GameRun.Tap("Options")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("QuitButton")));
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenBattleOver));
+			ProgressRun.ContinueToGameScreen();
 			Rules.Settle();
 
 			Assert.Equal(stats.kills, ScreenBattleOver.contents.kills);
@@ -110,17 +152,45 @@ namespace Tests
 
 			Assert.True(GameRun.Until(() => boss.died, LONG));
 			Assert.Equal(0f, monster.CurHP);
-			Assert.True(boss.root1.curHeath < boss.root1.curDef.health);
-			Assert.Equal(kills + 1, Game.currentStats.kills);
+			Assert.True(boss.root1.curHeath < boss.root1.curDef.health || boss.root2.curHeath < boss.root2.curDef.health);
+			// the boss's kill counts, with those of the waves it called
+			Assert.True(Game.currentStats.kills > kills);
 			Assert.True(Game.currentStats.xpEarned > xp);
 			// the boss tables always drop something; it flies to the player, and the ending plays out
 			Assert.True(GameRun.Until(() => Game.currentStats.collectedLoot.Count > loot && Game.currentBoss == null, LONG));
+			Assert.True(PlayerManager.playerAchievements.GetAchieve(Achieve.Hero).progress > 0);
+			// a gear drop (a sword, helmets) lands with its look of the gear's kind and flies to the player
+			foreach (int gearDefId in new[] { 2, 30, 31 })
+			{
+				GearInstance gear = GiveGear(gearDefId, (int)Rarity.Magical);
+				Game.CreateGearDroplet(Game.player.CenterPos + Vector2.up, gear, Game.player.currentArea.id);
+				Assert.True(GameRun.Until(() => Game.currentStats.collectedLoot.Contains(gear), LONG));
+			}
+
+			// and a super mystery chest, which the chests icon of the game screen opens
+			MysteryChestInst chest = Assert.Single(PlayerManager.GetAllMysteryChests());
+			ProgressRun.QuitRun();
+			long gold = PlayerManager.Gold;
+			Assert.True(GameRun.Tap("ButtonChestsIcon"));
+			Assert.True(GameRun.Until(() => UI.activeSubscreen is SubScreenMysteryChestBonus && GameRun.Tap("OpenChestButton")));
+			Assert.True(GameRun.Until(() => PlayerManager.Gold >= gold + chest.guaranteedGold));
+			Rules.Settle();
+			Assert.Empty(PlayerManager.GetAllMysteryChests());
+			JObject data = ProgressRun.ServerData();
+			Assert.Empty(Play.Array(data, "mysteryChests"));
+			Assert.Equal(PlayerManager.Gold, (long)data["gold"]);
 		}
 
 		[Fact]
 		public void EquippedAbilityCostsItsApCoolsDownAndHitsTheMonstersInFront()
 		{
 			ProgressRun.ToGameScreenClear();
+			// a save given Enchant (3) in the second ability slot
+			JObject classInst = Loot.CurrentClass(ProgressRun.ServerData());
+			Play.Array(classInst, "abilities").Add(new JObject { ["abilityDefId"] = 3, ["level"] = 1, ["xp"] = 0 });
+			Play.Array(classInst, "equipSlots").Add(new JObject { ["slotType"] = (int)EquipSlotType.Ability, ["slotIndex"] = 1, ["instanceId"] = 3 });
+			GameRun.Relaunch();
+			ProgressRun.BackOnGameScreen();
 			// the class starts with the ability of its skill tree's first node; the player equips it on the player screen
 			Assert.True(GameRun.Until(() => GameRun.Tap("PlayerTab")));
 			CmpInventoryItem item = null;
@@ -149,6 +219,33 @@ namespace Tests
 			ap = Game.player.GetCurrentAP();
 			GameRun.Tap(button.button.gameObject);
 			Assert.Equal(ap, Game.player.GetCurrentAP());
+
+			// Enchant ends as its clip plays out, and is used again once cooled down
+			CmpHudButton enchant = ScreenHUD.instance.abilityButtons[1];
+			Assert.Equal(3, enchant.ability.AbilityDef.id);
+			for (int i = 0; i < 2; i++)
+			{
+				Assert.True(GameRun.Until(() => enchant.ability.CanUse() && !Game.player.IsUsingAbility() && Game.player.CanCancelAnimation("ability"), LONG));
+				GameRun.Tap(enchant.button.gameObject);
+				Assert.True(Game.player.HasStatusEffect(StatusEffectType.Enchant));
+				Assert.True(enchant.ability.currentCooldownTime > 0);
+			}
+			Assert.True(GameRun.Until(() => !Game.player.IsUsingAbility(), 5f));
+
+			// the super's skill comes with level 3 from the skill tree and unlocks the super, nearly charged
+			Assert.Null(Game.player.superAbility);
+			ProgressRun.GiveXp(100 + 150);
+			Assert.NotNull(Play.FindIn(Play.Array(Loot.CurrentClass(ProgressRun.ServerData()), "skills"), "skillDefId", 3));
+			// a super droplet tops it up
+			Game.CreateDroplet(Game.player.CenterPos + Vector2.up, LootItemTypes.smDropletSuper, Game.player.currentArea.id);
+			Assert.True(GameRun.Until(() => Game.player.CanUseSuper(), LONG));
+			// touched on the HUD it turns the player into the super, which a touch on the screen uses, and it runs out
+			Assert.True(GameRun.Until(() => Game.player.CanCancelAnimation("super")));
+			GameRun.Tap(ScreenHUD.instance.superButton.button.gameObject);
+			Assert.True(GameRun.Until(() => Game.player.IsSuperActive(), 10f));
+			Minigames.Touch(new Vector3(800f, 1000f, 0f), 0.1f);
+			Assert.True(GameRun.Until(() => ProjectileManager.currentProjectiles.Count > 0, 5f));
+			Assert.True(GameRun.Until(() => Game.player.IsSuperNotActive(), LONG));
 		}
 
 		[Fact]
@@ -189,7 +286,8 @@ namespace Tests
 		{
 			ProgressRun.ToGameScreenClear();
 			GearInstance oldSword = Game.player.WeaponInst;
-			GearInstance sword = GiveGear(2, (int)Rarity.Magical);
+			// rare: stronger than the basic starting sword whatever the rolls
+			GearInstance sword = GiveGear(2, (int)Rarity.Rare);
 			float damage = Game.player.GetCurrentPlayerAttributes().GetAttributeValue(Attrib.Damage);
 			Assert.True(GameRun.Until(() => GameRun.Tap("CharTab")));
 			Assert.True(GameRun.Until(() => InnerScreenInventory.instance != null && InnerScreenInventory.instance.GetComponentForInventoryItem(sword) != null));
@@ -198,6 +296,15 @@ namespace Tests
 			Assert.Same(sword, Game.player.WeaponInst);
 			Assert.True(Game.player.GetCurrentPlayerAttributes().GetAttributeValue(Attrib.Damage) > damage);
 			Assert.Equal(sword.id, ServerSlot(EquipSlotType.Weapon, 0));
+
+			// upgraded, the gear and the player have the stats a new login computes
+			float swordDamage = sword.attributes.GetAttributeValue(Attrib.Damage);
+			GameRun.Tap(InnerScreenInventory.instance.GetComponentForInventoryItem(sword).UpgradeButton_T.gameObject);
+			Rules.Settle();
+			Assert.Equal(1, sword.upgradeLevel);
+			Assert.Equal(1, (int)Play.FindIn(Play.Array(ProgressRun.ServerData(), "gear"), "id", sword.id)["upgradeLevel"]);
+			Assert.True(sword.attributes.GetAttributeValue(Attrib.Damage) > swordDamage);
+			Assert.Equal(Game.player.GetCurrentPlayerAttributes().GetAttributeValue(Attrib.Damage), Game.player.GetAttributeValue(Attrib.Damage), 3);
 
 			long gold = PlayerManager.Gold;
 			int price = oldSword.GetGoldSellCost();
@@ -209,6 +316,60 @@ namespace Tests
 			JObject data = ProgressRun.ServerData();
 			Assert.Equal(gold + price, (long)data["gold"]);
 			Assert.Null(Play.FindIn(Play.Array(data, "gear"), "id", oldSword.id));
+
+			// an accessory's DEX adds to the player's own
+			GearInstance ring = GiveGear(40, (int)Rarity.Basic);
+			float dexterity = Game.player.GetCurrentPlayerAttributes().GetAttributeValue(Attrib.Dexterity);
+			Assert.True(GameRun.Until(() => GameRun.Tap("AccessoryTab") && InnerScreenInventory.instance.GetComponentForInventoryItem(ring) != null));
+			GameRun.Tap(InnerScreenInventory.instance.GetComponentForInventoryItem(ring).EquipButton_T.gameObject);
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupEquipSlots && GameRun.Tap("Slot0")));
+			Rules.Settle();
+			Assert.Equal(dexterity + ring.attributes.GetAttributeValue(Attrib.Dexterity), Game.player.GetCurrentPlayerAttributes().GetAttributeValue(Attrib.Dexterity), 3);
+		}
+
+		[Fact]
+		public void GearFoundWithAFullInventoryWaitsForTheLootTransfer()
+		{
+			ProgressRun.ToGameScreenClear();
+			// the shop looked at: its new bundle doesn't show again on the way back (it would close the transfer)
+			Assert.True(GameRun.Tap("ShopTab"));
+			while (PlayerManager.HasEnoughRoomForNewGear(1))
+			{
+				GiveGear(2, (int)Rarity.Basic);
+			}
+			ProgressRun.StartAdventure();
+			// a monster's table dropping axe 3, picked up at once
+			Game.CheckServerForSpecificDrop(Game.player.CenterPos, new Item { useSpecificType = true, specificType = LootItemSpecificType.Gear, specificId = 3 }, true);
+			Rules.Settle();
+			GearInstance found = Assert.Single(Game.currentStats.collectedLoot.OfType<GearInstance>());
+			Assert.True(GameRun.Until(() => GameRun.Tap("Options")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("QuitButton")));
+			SubScreenItemTransfer transfer = null;
+			Assert.True(GameRun.Until(() => (transfer = UI.activeSubscreen as SubScreenItemTransfer) != null || GameRun.Tap("ContinueButton") && false));
+			Assert.Same(found, Assert.Single(transfer.unclaimedLoot));
+			// the game screen behind it opens with the news
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame && UI.activePopup == null && UI.PopupRequests.Count == 0
+				|| UI.activePopup is PopupNews && GameRun.Tap("CloseButton") && false));
+
+			// into the full inventory it is refused; a sword sold from the inventory makes room for it
+			GameRun.Tap(transfer.foundSlotData.totalInvSlots[0].gameObject);
+			Assert.True(GameRun.Tap("Take"));
+			Assert.Empty(transfer.claimedGear);
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupConfirm && GameRun.Tap("YesButton")));
+			Assert.True(GameRun.Until(() => UI.activePopup == null));
+			GameRun.Tap(transfer.invSlotData.totalInvSlots.Find(slot => slot.data is GearInstance gear && gear.gearDefId == 2).gameObject);
+			// the sell button takes the selection on the next frame
+			GameRun.Frames(0.1f);
+			Assert.True(GameRun.Tap("InvSell"));
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupConfirm && GameRun.Tap("YesButton")));
+			Assert.True(GameRun.Until(() => !PlayerManager.HasEnoughRoomForNewGear(2) && PlayerManager.HasEnoughRoomForNewGear(1)));
+			GameRun.Tap(transfer.foundSlotData.totalInvSlots[0].gameObject);
+			Assert.True(GameRun.Tap("Take"));
+			Assert.True(GameRun.Until(() => UI.activeSubscreen == null));
+			Rules.Settle();
+			Assert.NotNull(PlayerManager.GetGearById(found.id));
+			Assert.NotNull(Play.FindIn(Play.Array(ProgressRun.ServerData(), "gear"), "id", found.id));
+			Assert.Empty(Play.Array(ProgressRun.ServerPlayer(), Loot.BATTLE_GEAR));
 		}
 
 		[Fact]

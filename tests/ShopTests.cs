@@ -94,13 +94,16 @@ namespace Tests
 		public void MerchantSellsAPotionAndBuysItBackForItsSellRate()
 		{
 			ProgressRun.ToGameScreenClear();
+			// gold picked up on the road, which reaches the server with the run's next sync
+			PlayerManager.ModifyGold(25);
 			ScreenShop shop = OpenMerchant();
 			long purse = MerchantGold;
 
 			SelectItem(shop, 0);
 			Assert.True(GameRun.Tap("BuySell"));
 			Assert.True(GameRun.Until(() => PlayerManager.HasItemCount(0, 1)));
-			Assert.Equal(100 - 25, PlayerManager.Gold);
+			Assert.Equal(125 - 25, PlayerManager.Gold);
+			Assert.Equal(PlayerManager.Gold, (long)ProgressRun.ServerData()["gold"]);
 			Assert.Equal(purse + 25, MerchantGold);
 
 			// GlobalGearValues' sellRate: 25% of the potion's 25 gold
@@ -108,7 +111,7 @@ namespace Tests
 			SelectItem(shop, 0);
 			Assert.True(GameRun.Until(() => GameRun.Tap("BuySell")));
 			Assert.True(GameRun.Until(() => PlayerManager.GetItemInstance(0) == null));
-			Assert.Equal(75 + 6, PlayerManager.Gold);
+			Assert.Equal(100 + 6, PlayerManager.Gold);
 			Assert.Equal(purse + 25 - 6, MerchantGold);
 
 			Assert.True(GameRun.Until(() => GameRun.Tap("Exit")));
@@ -325,7 +328,25 @@ namespace Tests
 		{
 			ProgressRun.ToGameScreenClear();
 			ProgressRun.GiveItems(90, 5);
-			UI.ShowSubScreen(UISubType.SubScreenRydian);
+			// his nodes come with the sign-in; on node 502 he shows by his chance, here made certain, and is touched
+			Assert.Equal(new[] { 1 }, PlayerManager.availableRydianNodeDefIds);
+			DefManager.rydianDefFile.GetNodeDef(1).spawnChance = 100;
+			Minigames.ToNode(502);
+			Clickable rydian = null;
+			Assert.True(GameRun.Until(() =>
+			{
+				foreach (GameObject go in EngineLoop.SceneObjects())
+				{
+					Clickable c = go.GetComponent<Clickable>();
+					rydian = c != null && c.currentNodeCmp.clickType == ClickableNC.ClickableType.Rydian ? c : rydian;
+				}
+				return rydian != null;
+			}));
+			Assert.True(GameRun.Until(() =>
+			{
+				Minigames.Touch(Minigames.ScreenPoint(rydian.Renderer_SpriteRenderer.bounds.center), 0.05f);
+				return UI.activeSubscreen is SubScreenRydian;
+			}));
 			Assert.True(GameRun.Until(() => Shown(UI.activeSubscreen as SubScreenRydian) && GameRun.Tap("TradeButton")));
 			Assert.True(GameRun.Until(() => PlayerManager.HasItemCount(2, 1)));
 			Assert.Null(PlayerManager.GetItemInstance(90));

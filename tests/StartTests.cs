@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using CALNEVEL;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -23,21 +25,73 @@ namespace Tests
 		[Fact]
 		public void NewPlayerCreatesACharacterAndTheNextLaunchLogsInToTheGameScreen()
 		{
+			List<string> exceptions = new List<string>();
+			Application.LogCallback log = (text, stackTrace, type) =>
+			{
+				if (type == LogType.Exception)
+				{
+					exceptions.Add(text);
+				}
+			};
+			Application.logMessageReceived += log;
 			GameRun.Launch("start");
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenLoad && GameRun.Tap("BG", 1)));
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenCreateChar && GameRun.Tap("Create")));
 			Assert.True(GameRun.Until(() => Game.inTutorial && Game.state == GameState.Playing));
 			long playerId = PlayerManager.PlayerId;
 
+			// in Dash Town Ember stops the player with her lines and joins them; the tutorial's strikes are three touches on
+			// the right of the screen; Mona stops the player with hers
+			Assert.True(GameRun.Until(() => PopupDialog.Instance != null && PopupDialog.Instance.Text_UILabel.text == LocalizationManager.GetText("tutorial_ember_0")));
+			Assert.True(GameRun.Until(() => Game.playerCanUseInput || GameRun.Tap("TapArea") && false));
+			Assert.True(ScreenHUD.instance.ScreenFlashRight_T.gameObject.activeSelf);
+			for (int i = 0; i < 3; i++)
+			{
+				Minigames.Touch(new Vector3(Screen.width * 0.75f, Screen.height / 2, 0f), 0.1f);
+			}
+			Assert.True(GameRun.Until(() => !ScreenHUD.instance.ScreenFlashRight_T.gameObject.activeSelf));
+			Assert.True(GameRun.Until(() => PopupDialog.Instance.Text_UILabel.text == LocalizationManager.GetText("tutorial_mona_0")));
+
 			// leaving Dash Town ends the tutorial; the player then leaves the run from the options
-			Assert.True(GameRun.Until(() => !Game.inTutorial, 120f));
+			Assert.True(GameRun.Until(() => !Game.inTutorial || GameRun.Tap("TapArea") && false, 120f));
 			Assert.True(GameRun.Until(() => GameRun.Tap("Options")));
 			Assert.True(GameRun.Until(() => GameRun.Tap("QuitButton")));
-			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame));
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenBattleOver));
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame || GameRun.Tap("ContinueButton") && false));
 
+			// the news shows with its text; the shop's bundles are seen; a tip shows its text
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupNews && UI.activePopup.state == UIBase.State.Active));
+			Assert.Equal("Welcome, hero!", ((PopupNews)UI.activePopup).NewsText_UILabel.text.Split('\n')[0]);
+			Assert.True(GameRun.Tap("CloseButton"));
+			Assert.True(GameRun.Until(() => UI.activeSubscreen is SubScreenNewIAPBundle && GameRun.Tap("CloseBundleButton")));
+			Assert.True(GameRun.Until(() => UI.activeSubscreen == null && GameRun.Tap("ShopTab")));
+			Assert.True(GameRun.Tap("HandbookTab"));
+			Assert.True(GameRun.Until(() => GameRun.Tap("TabPerks")));
+			Assert.True(GameRun.Until(() => PopupDialog.Instance != null && PopupDialog.Instance.Text_UILabel.text == "These are your perks."));
+			Assert.True(GameRun.Until(() => UI.activePopup == null || GameRun.Tap("TapArea") && false));
+
+			// the options show their texts and open the language list only on its button
+			Assert.True(GameRun.Tap("Options"));
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupOptions && UI.activePopup.state == UIBase.State.Active));
+			Assert.Equal("Language", ((PopupOptions)UI.activePopup).LanguageLabel_UILabel.text);
+			Assert.False(GameRun.Tap("BG", 2));
+			Assert.True(GameRun.Tap("CurrentLanguageButton"));
+			Assert.True(GameRun.Until(() => GameRun.Tap("BG", 2)));
+			Assert.True(GameRun.Tap("CancelButton"));
+			Assert.True(GameRun.Until(() => UI.activePopup == null));
+			Assert.Equal("Aventure", InnerScreenBattle.instance.Adventure_T.Find("AdventureLBL").GetComponent<UILabel>().text);
+
+			// the next start: French still, no news again, and the tip on the gear the player can upgrade shows its text
 			GameRun.Launch("start");
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame));
 			Assert.Equal(playerId, PlayerManager.PlayerId);
+			Assert.Equal("Aventure", InnerScreenBattle.instance.Adventure_T.Find("AdventureLBL").GetComponent<UILabel>().text);
+			Assert.True(GameRun.Until(() => PopupDialog.Instance != null && PopupDialog.Instance.Text_UILabel.text == LocalizationManager.GetText("tip_25_body_0")));
+			Assert.NotEqual("tip_25_body_0", PopupDialog.Instance.Text_UILabel.text);
+			Assert.False(DefManager.NewNews());
+
+			Application.logMessageReceived -= log;
+			Assert.Empty(exceptions);
 		}
 	}
 }

@@ -72,6 +72,7 @@ namespace CALNEVEL
 
 				if (!IsPaused())
 				{
+					FingerAction.ProcessTouches(dt);
 					player.Tick(dt);
 					UpdateMonsters(dt);
 					ProjectileManager.Tick(dt);
@@ -218,6 +219,7 @@ namespace CALNEVEL
 			player.EnterNewArea(Map.CurrentArea);
 			Map.currentSection.SpawnAll();
 			CameraController.SnapToPlayer();
+			FingerAction.StaticInitialize();
 
 			playerCanUseInput = true;
 			SetGameState(GameState.Playing);
@@ -244,17 +246,11 @@ namespace CALNEVEL
 				// what wasn't secured is lost
 				loot.RemoveAll(l => currentStats.unsecuredLoot.Contains(l));
 			}
-			int newGear = 0;
-			for (int i = 0; i < loot.Count; i++)
-			{
-				if (loot[i] is GearInstance || loot[i] is ChestInst)
-				{
-					newGear++;
-				}
-			}
+			// the gear the server kept in the inventory is there since it was picked up; the rest waits for the loot transfer
+			List<ILootDrop> unclaimed = loot.FindAll(l => l is GearInstance && !(l as GearInstance).savedToInventory || l is ChestInst);
 			ScreenBattleOver.contents = new ScreenBattleOver.Content
 			{
-				notEnoughInvSpace = !PlayerManager.HasEnoughRoomForNewGear(newGear),
+				notEnoughInvSpace = !PlayerManager.HasEnoughRoomForNewGear(unclaimed.Count),
 				distance = (int)currentStats.distance,
 				timeSpan = TimeSpan.FromSeconds((int)_battleTime),
 				kills = currentStats.kills,
@@ -264,7 +260,7 @@ namespace CALNEVEL
 				// items went into the inventory when picked up; the gear and chests go in when the screen shows
 				loot = loot.FindAll(l => !(l is ItemInst)),
 				newLoot = loot,
-				unclaimedLoot = endType == BattleSessionEndType.Death ? currentStats.unsecuredLoot.ToArray() : new ILootDrop[0]
+				unclaimedLoot = unclaimed.ToArray()
 			};
 
 			SyncCurrrentBattleState(null);
@@ -457,7 +453,9 @@ namespace CALNEVEL
 				}
 				else
 				{
-					player.ContinueWalking();
+					// refused: the entrance tells the player when the next free play comes; they may pay or walk on
+					playerCanUseInput = true;
+					UI.ShowMiniEntrance(new UIMiniEntranceRequest());
 				}
 			});
 		}
@@ -471,9 +469,10 @@ namespace CALNEVEL
 					currentMinigame.Cleanup();
 					currentMinigame = null;
 				}
+				player.state = PlayerState.Alive;
 				StartCR(ScreenHUD.instance.CircleWipeFullCR(() =>
 				{
-					if (nodeToWarpBackTo != null)
+					if (nodeToWarpBackTo != null && state != GameState.Quitting)
 					{
 						WarpToNode(nodeToWarpBackTo);
 						nodeToWarpBackTo = null;
@@ -481,7 +480,7 @@ namespace CALNEVEL
 					}
 					else
 					{
-						EndGame(BattleSessionEndType.Unknown);
+						EndGame(state == GameState.Quitting ? BattleSessionEndType.Quit : BattleSessionEndType.Unknown);
 					}
 				}));
 			});
