@@ -90,6 +90,9 @@ namespace Tests
 			// the first visit explains fishing; then the golden lure is picked from the lures
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupFishingInstructions && GameRun.Tap("OkButton")));
 			Assert.True(GameRun.Until(() => (bool)Field("_castingEnabled")));
+			// the rod mends itself on the clock (FishingManager's next mending falls anywhere in 600 s): put past the test,
+			// so that the wear is there to be seen
+			typeof(FishingManager).GetField("_nextRepair", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, int.MaxValue);
 			GameRun.Tap(ScreenHUD.instance.lureButton.button.gameObject);
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupLureInventory && GameRun.Tap("CmpLureInventorySlot", 2)));
 			Assert.True(GameRun.Tap("EquipButton"));
