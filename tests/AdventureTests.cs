@@ -150,7 +150,12 @@ namespace Tests
 			float xp = Game.currentStats.xpEarned;
 			int loot = Game.currentStats.collectedLoot.Count;
 
-			Assert.True(GameRun.Until(() => boss.died, LONG));
+			// the autorun strikes the roots; the waves the boss calls are brought down by the player's hits
+			Assert.True(GameRun.Until(() =>
+			{
+				ProgressRun.HitMonsters(m => m != monster);
+				return boss.died;
+			}, LONG));
 			Assert.Equal(0f, monster.CurHP);
 			Assert.True(boss.root1.curHeath < boss.root1.curDef.health || boss.root2.curHeath < boss.root2.curDef.health);
 			// the boss's kill counts, with those of the waves it called
