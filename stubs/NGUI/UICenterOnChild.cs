@@ -27,7 +27,7 @@ public class UICenterOnChild : MonoBehaviour
 	}
 
 	// Centres on the active child nearest the middle of the panel.
-	public void Recenter()
+	void Recenter()
 	{
 		UIPanel panel = Panel();
 		if (panel == null)
