@@ -467,7 +467,7 @@ namespace CALNEVEL
 	{
 		public enum ClickableType
 		{ 
-			None = 0, Rydian,Dialog,Mixy,Moxie,Halmon
+			None = 0, Rydian,Dialog,Mixy,Moxie,Halmon,Blacksmith
 		}
 		public ClickableType clickType;
 		public TinyAnimationClip idleClip;

@@ -145,8 +145,20 @@ namespace Tests
 		{
 			ProgressRun.ToGameScreenClear();
 			ProgressRun.GiveItems(50, 5);
-			UI.ShowBlacksmith(1);
-			Assert.True(GameRun.Until(() => Shown(UI.activeSubscreen as SubScreenBlacksmith)));
+			// Dash Town's blacksmith stands on the road where each run begins, and is touched
+			ProgressRun.StartAdventure();
+			Assert.True(GameRun.Until(() =>
+			{
+				foreach (GameObject go in EngineLoop.SceneObjects())
+				{
+					Clickable c = go.GetComponent<Clickable>();
+					if (c != null && c.currentNodeCmp.clickType == ClickableNC.ClickableType.Blacksmith)
+					{
+						Minigames.Touch(Minigames.ScreenPoint(c.Renderer_SpriteRenderer.bounds.center), 0.05f);
+					}
+				}
+				return Shown(UI.activeSubscreen as SubScreenBlacksmith);
+			}));
 			int gear = PlayerManager.GetGearCount();
 
 			// forge 1 at level 1: 5 scraps and 100 gold, for 300 seconds

@@ -118,6 +118,10 @@ namespace CALNEVEL {
 				case ClickableNC.ClickableType.Halmon:
 					DialogueTreeManager.BeginNewDialogueTree(currentNodeCmp.onClickDialog, () => { UI.ShowMerchant(3); });
 					break;
+
+				case ClickableNC.ClickableType.Blacksmith:
+					UI.ShowBlacksmith(1);
+					break;
 			}
 
 			Game.SetSortOrderDepending(Renderer_SpriteRenderer, Clickable_T, currentNodeCmp.sortingLayerOffset);
