@@ -6,6 +6,7 @@
 //   keys TEXT   TEXT typed into the selected input field
 //   list        the names of the active objects that take clicks, then (after "world:") the names of the world's
 //               objects drawn on the screen (not their parts) and where (X Y)
+//   text [PART] the texts the screen shows: each active label (whose name holds PART, if given) and its text
 //   touch X Y [SECONDS]            a finger down on that screen point (pixels from the bottom left of 1080x1920),
 //                                  held for the seconds given (0.1 if none), then lifted
 //   touch NAME [SECONDS]           the same on the point where the active world object of that name is drawn
@@ -129,13 +130,24 @@ public static class Host
 				}
 			}
 		}
+		else if (command == "text")
+		{
+			foreach (GameObject go in EngineLoop.SceneObjects())
+			{
+				UILabel l = go.GetComponent<UILabel>();
+				if (l != null && go.activeInHierarchy && !string.IsNullOrEmpty(l.text) && (argument.Length == 0 || go.name.Contains(argument)))
+				{
+					Console.WriteLine("  " + go.name + ": " + l.text.Replace("\n", " | "));
+				}
+			}
+		}
 		else if (command == "touch" || command == "swipe")
 		{
 			Touch(command, argument);
 		}
 		else if (command.Length > 0)
 		{
-			Console.WriteLine("commands: tap NAME, keys TEXT, list, touch X Y [SECONDS], touch NAME [SECONDS], swipe X1 Y1 X2 Y2 [SECONDS]");
+			Console.WriteLine("commands: tap NAME, keys TEXT, list, text [PART], touch X Y [SECONDS], touch NAME [SECONDS], swipe X1 Y1 X2 Y2 [SECONDS]");
 		}
 	}
 

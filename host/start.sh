@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Starts the game: the game server stand-in (stubs/GameServer) in the background on a free port of 127.0.0.1, then the
 # host pointed at it, for the given seconds or until the game quits. The player's touches are lines on standard input
-# (tap NAME, keys TEXT, list, touch X Y, touch NAME, swipe X1 Y1 X2 Y2). The player stays in host/bin/run (the server's
+# (tap NAME, keys TEXT, list, text, touch X Y, touch NAME, swipe X1 Y1 X2 Y2). The player stays in host/bin/run (the server's
 # players.json and the device's storage): delete that folder to start over as a new player.
 #
 #   bash host/start.sh [seconds]

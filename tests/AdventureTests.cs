@@ -335,9 +335,8 @@ namespace Tests
 		[Fact]
 		public void GearFoundWithAFullInventoryWaitsForTheLootTransfer()
 		{
+			// the new bundle shown and closed at the start is not offered again on the way back (it would close the transfer)
 			ProgressRun.ToGameScreenClear();
-			// the shop looked at: its new bundle doesn't show again on the way back (it would close the transfer)
-			Assert.True(GameRun.Tap("ShopTab"));
 			while (PlayerManager.HasEnoughRoomForNewGear(1))
 			{
 				GiveGear(2, (int)Rarity.Basic);

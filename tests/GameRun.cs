@@ -84,7 +84,8 @@ namespace Tests
 
 		// A new player on a new device (or on the one named), from the first start to the game screen: English, the
 		// character created, the intro walked out of Dash Town (the lines of Ember and Mona tapped on), then the run left
-		// from the options and its battle-over screen.
+		// from the options and its battle-over screen. The game's tips count as seen on the device (the start test
+		// follows one), so that none leads the player away on the way back from a run.
 		public static void ToGameScreen(string device = null)
 		{
 			Launch(device ?? "device-" + Guid.NewGuid().ToString("N"));
@@ -95,6 +96,11 @@ namespace Tests
 			Assert.True(Until(() => Tap("Options")));
 			Assert.True(Until(() => Tap("QuitButton")));
 			Assert.True(Until(() => UI.activeScreen is ScreenGame || Tap("ContinueButton") && false));
+			for (int i = 0; i < Game.localDataInstance.playerTips.Count; i++)
+			{
+				Game.localDataInstance.playerTips[i] = TipState.Seen;
+			}
+			Game.SaveLocalDataToDisk();
 		}
 
 		// Runs frames until done answers true; false if it hasn't within the seconds of real time given.

@@ -41,6 +41,9 @@ namespace CALNEVEL
 		{
 			base.SetContent(request);
 			_bundle = (request as UIShowNewBundlesRequest).newBundle;
+			// offered once: from here on the bundle is seen, on this device too
+			Game.localDataInstance.seenBundleIds.Add(_bundle.id);
+			Game.SaveLocalDataToDisk();
 			Name_UILabel.text = _bundle.LocalizedName;
 			Description_UILabel.text = _bundle.LocalizedDesc;
 			Image_UISprite.spriteName = _bundle.iconImage;
