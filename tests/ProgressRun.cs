@@ -22,7 +22,8 @@ namespace Tests
 		// The game screen once the popups it starts with (and the ask for a rating) are closed.
 		public static void BackOnGameScreen()
 		{
-			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame && UI.activeScreen.state == UIBase.State.Active && !Game.inStartGameLaunchSequence && UI.activePopup == null
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame && UI.activeScreen.state == UIBase.State.Active
+				&& !Game.inStartGameLaunchSequence && UI.activePopup == null
 				&& UI.activeSubscreen == null && UI.PopupRequests.Count == 0 && UI.SubScreenRequests.Count == 0
 				|| Close(UI.activePopup is PopupNews, "CloseButton") || Close(UI.activeSubscreen is SubScreenNewIAPBundle, "CloseBundleButton")
 				|| Close(UI.activePopup is PopupRateUs, "LaterButton")));
