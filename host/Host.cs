@@ -1,12 +1,14 @@
 // The start: what the engine, the device and the first scene do. It creates the GameObject holding Game (as Unity
 // loading the first scene would) and runs the engine stand-in's frames, 60 a second, until Application.Quit or for
 // the seconds given on the command line. The player's touches come as lines on standard input, handled between frames:
-//   tap NAME    a touch on the active object of that name, delivered as NGUI's UICamera delivers one
+//   tap NAME    a finger down on the middle of the active object of that name on the screen, lifted a frame later;
+//               the touch is delivered as NGUI's UICamera delivers one
 //   tap NAME N  the same on the Nth (from 1, in the order `list` prints) of several objects of that name
 //   keys TEXT   TEXT typed into the selected input field
-//   list        the names of the active objects that take clicks, then (after "world:") the names of the world's
-//               objects drawn on the screen (not their parts) and where (X Y)
-//   text [PART] the texts the screen shows: each active label (whose name holds PART, if given) and its text
+//   list        the names of the active objects on the screen that take clicks, then (after "world:") the names of
+//               the world's objects drawn on the screen (not their parts) and where (X Y)
+//   text [PART] the texts the screen shows: each active, visible label on the screen (whose name holds PART, if given)
+//               and its text
 //   touch X Y [SECONDS]            a finger down on that screen point (pixels from the bottom left of 1080x1920),
 //                                  held for the seconds given (0.1 if none), then lifted
 //   touch NAME [SECONDS]           the same on the point where the active world object of that name is drawn
@@ -34,6 +36,8 @@ public static class Host
 	static Vector3 _fingerTo;
 	static int _fingerFrames;
 	static int _fingerFrame = -1;
+	// The object a tap went down on, touched when the finger is lifted.
+	static GameObject _tapped;
 
 	public static void Main(string[] args)
 	{
@@ -135,7 +139,8 @@ public static class Host
 			foreach (GameObject go in EngineLoop.SceneObjects())
 			{
 				UILabel l = go.GetComponent<UILabel>();
-				if (l != null && go.activeInHierarchy && !string.IsNullOrEmpty(l.text) && (argument.Length == 0 || go.name.Contains(argument)))
+				if (l != null && go.activeInHierarchy && l.alpha > 0f && !string.IsNullOrEmpty(l.text) && ScreensShown(go)
+					&& (argument.Length == 0 || go.name.Contains(argument)))
 				{
 					Console.WriteLine("  " + go.name + ": " + l.text.Replace("\n", " | "));
 				}
@@ -214,6 +219,12 @@ public static class Host
 		{
 			Input.SetMouse(false, _fingerTo);
 			_fingerFrame = -1;
+			if (_tapped != null)
+			{
+				UICamera.Notify(_tapped, "OnPress", false);
+				UICamera.Notify(_tapped, "OnClick", null);
+				_tapped = null;
+			}
 		}
 	}
 
@@ -228,12 +239,12 @@ public static class Host
 		{
 			return false;
 		}
-		Vector3 viewport = camera.WorldToViewportPoint(sprite.bounds.center);
-		point = new Vector3(viewport.x * Screen.width, viewport.y * Screen.height, 0f);
-		return viewport.x > 0f && viewport.x < 1f && viewport.y > 0f && viewport.y < 1f;
+		point = ScreenPoint(camera, sprite.bounds.center);
+		return OnScreen(point);
 	}
 
-	// The touch lands on the Nth such object, or (n = 0) on the last to come into the scene, the one drawn on top.
+	// The finger goes down on the middle of the Nth such object on the screen, or (n = 0) of the last to come into the
+	// scene, the one drawn on top; lifted in the next frame, it delivers the touch as NGUI's UICamera would.
 	static void Tap(string name, int n)
 	{
 		GameObject target = null;
@@ -249,21 +260,73 @@ public static class Host
 				}
 			}
 		}
-		if (target == null)
+		Vector3 point;
+		if (target == null || !ShownAt(target, out point))
 		{
-			Console.WriteLine("tap: no active object " + name + " takes clicks");
+			Console.WriteLine("tap: no active object " + name + " on the screen takes clicks");
 			return;
 		}
+		_fingerFrom = point;
+		_fingerTo = point;
+		_fingerFrames = 1;
+		_fingerFrame = 0;
+		_tapped = target;
+		Input.SetMouse(true, point);
 		UICamera.Notify(target, "OnPress", true);
-		UICamera.Notify(target, "OnPress", false);
-		UICamera.Notify(target, "OnClick", null);
 	}
 
-	// An active object with an enabled collider and a script that handles OnClick.
+	// Where an object is on the screen, if it is: the middle of its collider. One of the UI is on the screen when the
+	// screens holding it are.
+	static bool ShownAt(GameObject go, out Vector3 point)
+	{
+		Transform root = go.transform;
+		while (root.parent != null)
+		{
+			root = root.parent;
+		}
+		bool ui = UI.uiRoot != null && root == UI.uiRoot.transform;
+		Camera camera = ui ? UI.camera : CameraController.mainCam;
+		point = Vector3.zero;
+		if (camera == null)
+		{
+			return false;
+		}
+		point = ScreenPoint(camera, go.GetComponent<Collider2D>().bounds.center);
+		return ui ? ScreensShown(go) : OnScreen(point);
+	}
+
+	// Whether the screens holding an object of the UI (ScreenGame's inner screens among them) have their middles on
+	// the screen, not moved off or hidden away. Their parts are laid out without the art's sizes, so a part's own middle
+	// may fall outside.
+	static bool ScreensShown(GameObject go)
+	{
+		for (Transform t = go.transform; t != null && UI.camera != null; t = t.parent)
+		{
+			if ((t.GetComponent<UIBase>() != null || t.GetComponent<UIInnerScreen>() != null) && !OnScreen(ScreenPoint(UI.camera, t.position)))
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	static Vector3 ScreenPoint(Camera camera, Vector3 position)
+	{
+		Vector3 viewport = camera.WorldToViewportPoint(position);
+		return new Vector3(viewport.x * Screen.width, viewport.y * Screen.height, 0f);
+	}
+
+	static bool OnScreen(Vector3 point)
+	{
+		return point.x >= 0f && point.x <= Screen.width && point.y >= 0f && point.y <= Screen.height;
+	}
+
+	// An active object on the screen with an enabled collider and a script that handles OnClick.
 	static bool TakesClicks(GameObject go)
 	{
 		Collider2D collider = go.GetComponent<Collider2D>();
-		if (!go.activeInHierarchy || collider == null || !collider.enabled)
+		Vector3 point;
+		if (!go.activeInHierarchy || collider == null || !collider.enabled || !ShownAt(go, out point))
 		{
 			return false;
 		}
