@@ -39,6 +39,7 @@ namespace Tests
 
 			// the greeting waits for a choice: a tap elsewhere doesn't end it
 			PopupDialog popup = LineShown("dlg_mixy_greet");
+			Assert.Equal("Mixy", popup.SpeakerName_UILabel.text);
 			Assert.True(GameRun.Until(() => ChoiceLabels(popup).Length > 0));
 			Assert.Equal(new[] { "dlg_mixy_choice_letters", "dlg_mixy_choice_bye" }, Array.ConvertAll(ChoiceLabels(popup), l => l.Token));
 			Assert.False(popup.ContinueArrow_T.gameObject.activeSelf);
@@ -96,6 +97,7 @@ namespace Tests
 
 			// the player's stand-in takes the stage while the NPC speaks
 			PopupDialog popup = LineShown("cut_back_to_the_hills_1");
+			Assert.Equal("Ludvig", popup.SpeakerName_UILabel.text);
 			Assert.False(Game.player.gameObject.activeSelf);
 			Assert.True(GameRun.Until(() => popup.ContinueArrow_T.gameObject.activeSelf && GameRun.Tap("TapArea")));
 			Assert.True(GameRun.Until(() => !CutSceneManager.cutSceneActiveOrSuspended && UI.activePopup == null));

@@ -37,6 +37,9 @@ namespace Tests
 			GameRun.Tap(InnerScreenBook.instance.beastSlots.First(s => s.monsterDef.id == monsterId).Bg_TinyButton.gameObject);
 			Assert.Equal(kills.ToString(), InnerScreenBook.instance.Beastiary_MonsterKillsVal_UILabel.text);
 			Assert.Equal(monster.monsterDef.FoundIn, InnerScreenBook.instance.Beastiary_FoundInVal_UILabel.text);
+			// another tab hides the beastiary's texts
+			Assert.True(GameRun.Tap("TabKeyItems"));
+			Assert.False(InnerScreenBook.instance.Beastiary_MonsterKillsVal_T.gameObject.activeInHierarchy);
 		}
 	}
 }

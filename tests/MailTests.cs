@@ -60,9 +60,10 @@ namespace Tests
 			// MailDefs' mail 1: 10 gems and 3 of item 0
 			Assert.Equal(gems + 10, PlayerManager.Gems);
 			Assert.Equal(items + 3, ItemCount(0));
-			// once: the collect button no longer acts
+			// once: the collect button and the loot's text are gone
 			Assert.False(Welcome().HasAction);
-			Assert.True(GameRun.Tap("Action1Button"));
+			Assert.False(InnerScreenBook.instance.ActionDescriptionLabel_T.gameObject.activeInHierarchy);
+			Assert.False(GameRun.Tap("Action1Button"));
 			Rules.Settle();
 			Assert.Equal(gems + 10, PlayerManager.Gems);
 		}

@@ -45,6 +45,8 @@ namespace Tests
 			Assert.True(GameRun.Until(() => PopupDialog.Instance != null && PopupDialog.Instance.Text_UILabel.text == LocalizationManager.GetText("tutorial_ember_0")));
 			Assert.True(GameRun.Until(() => Game.playerCanUseInput || GameRun.Tap("TapArea") && false));
 			Assert.True(ScreenHUD.instance.ScreenFlashRight_T.gameObject.activeSelf);
+			Assert.Equal("Tap here to attack!", ScreenHUD.instance.TutorialRightLBL_UILabel.text);
+			Assert.False(ScreenHUD.instance.TutorialLeftLBL_T.gameObject.activeInHierarchy);
 			for (int i = 0; i < 3; i++)
 			{
 				Minigames.Touch(new Vector3(Screen.width * 0.75f, Screen.height / 2, 0f), 0.1f);
@@ -68,6 +70,7 @@ namespace Tests
 			Assert.True(GameRun.Tap("HandbookTab"));
 			Assert.True(GameRun.Until(() => GameRun.Tap("TabPerks")));
 			Assert.True(GameRun.Until(() => PopupDialog.Instance != null && PopupDialog.Instance.Text_UILabel.text == "These are your perks."));
+			Assert.Equal("Moxy", PopupDialog.Instance.SpeakerName_UILabel.text);
 			Assert.True(GameRun.Until(() => UI.activePopup == null || GameRun.Tap("TapArea") && false));
 
 			// the options show their texts and open the language list only on its button
