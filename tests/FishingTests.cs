@@ -127,6 +127,8 @@ namespace Tests
 			Assert.Equal(1, PlayerManager.GetItemInstance(fish.Def.itemDefId).count);
 			Assert.Equal(1, PlayerManager.GetItemInstance(81).count);
 			Assert.Equal(fish.CalculateScore(), FishingManager.anglerData.GetNookInstance(0).score);
+			// the nook's record is ranked among the anglers' there
+			Assert.NotEqual(0, FishingManager.anglerData.GetNookInstance(0).rank);
 			Assert.Equal(durability, FishingManager.anglerData.rodDurability, 3);
 		}
 

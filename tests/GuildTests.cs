@@ -73,6 +73,13 @@ namespace Tests
 			Assert.True(GameRun.Until(() => InnerScreenGuild.instance.NoGuild_T.gameObject.activeSelf == false));
 			Assert.Null(InnerScreenBook.instance.Action1Button_TinyButton.clickCallback);
 			Assert.Null(InnerScreenBook.instance.Action2Button_TinyButton.clickCallback);
+			// renamed, the player's own entry shows the new name at once
+			UI.ShowPopup(UISubType.PopupGuildMemberNameEntry);
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupGuildMemberNameEntry && UI.activePopup.state == UIBase.State.Active));
+			((PopupGuildMemberNameEntry)UI.activePopup).NameInput_UIInput.value = "Renamed";
+			Assert.True(GameRun.Tap("SaveButton"));
+			Assert.True(GameRun.Until(() => UI.activePopup == null));
+			Assert.StartsWith("Renamed", EngineLoop.SceneObjects().Single(go => go.name == "Member" && go.activeInHierarchy).GetComponent<UILabel>().text);
 			Assert.True(GameRun.Tap("Member"));
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupMemberDetails));
 		}

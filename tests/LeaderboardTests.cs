@@ -68,6 +68,10 @@ namespace Tests
 			OtherPlayer runner = OtherPlayer.SignUp();
 			runner.Call("BattleService.SyncBattleState", new JObject { ["distance"] = distance + 1000 });
 			runner.Call("BattleService.SyncBattleState", new JObject { ["distance"] = 1 });
+			// and one who ran further, but more than a week ago
+			OtherPlayer old = OtherPlayer.SignUp();
+			old.Call("BattleService.SyncBattleState", new JObject { ["distance"] = distance + 2000 });
+			old.Stored["playerData"]["weekScores"]["3:-1"]["madeUnixTime"] = GameServer.Server.Now - 8 * 86400;
 			// the player ranks after the runner and any player stored before them who ran as far
 			int rank = GameServer.Server.store.Players.Count(p => ((int?)p["playerData"]["furthestDistance"] ?? 0) >= distance);
 
@@ -77,6 +81,7 @@ namespace Tests
 			Assert.Equal(LocalizationManager.GetText("ui_leaderboard_distance_title"), board.Name_UILabel.text);
 			Assert.Equal("Top 100", board.TopLabel_UILabel.text);
 			Assert.True(Listed((distance + 1000).ToString("N0")));
+			Assert.True(Listed((distance + 2000).ToString("N0")));
 			Assert.Equal(rank.ToString(), board.YourRank_UILabel.text);
 			// without the Renowned Stone the player's line is replaced by the notice
 			Assert.False(board.YourInfoContainer_T.gameObject.activeSelf);
@@ -86,6 +91,8 @@ namespace Tests
 			Assert.True(board.Spinner_T.gameObject.activeSelf);
 			board = Shown();
 			Assert.Equal("Top 100 This Week", board.TopLabel_UILabel.text);
+			Assert.True(Listed((distance + 1000).ToString("N0")));
+			Assert.False(Listed((distance + 2000).ToString("N0")));
 			// the overall board fetched a moment ago comes back without asking the server
 			Assert.True(GameRun.Tap("TabOverall"));
 			Assert.False(board.Spinner_T.gameObject.activeSelf);

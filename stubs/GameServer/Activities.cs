@@ -163,6 +163,7 @@ namespace GameServer
 			}
 			int score = (int?)request["score"] ?? 0;
 			inst["highestScore"] = Math.Max((int?)inst["highestScore"] ?? 0, score);
+			Social.Made(Loot.Data(player), Social.BOARD_MINIGAME, (int)def["id"], score);
 			JObject rewardData = Loot.NewRewardData();
 			foreach (string[] prizes in new string[][] { new[] { "prizes", "claimedPrizeIds" }, new[] { "oneTimePrizes", "oneTimePrizeIds" } })
 			{
@@ -252,6 +253,11 @@ namespace GameServer
 				angler["rodDurability"] = Math.Min(MaxDurability(data), (float)angler["rodDurability"] + ticks * ((float?)file["durabilityReplenish"] ?? 0f));
 				angler["lastRodRepairTickUnixTimestamp"] = (int)angler["lastRodRepairTickUnixTimestamp"] + ticks * interval;
 			}
+			// each nook's record ranked among every player's at that nook (its overall leaderboard rank)
+			foreach (JObject nook in Play.Array(angler, "nookInstances").Children<JObject>())
+			{
+				nook["rank"] = Social.Rank(data, Social.BOARD_FISHING, (int)nook["id"]);
+			}
 			return angler;
 		}
 
@@ -334,7 +340,7 @@ namespace GameServer
 					if (item != null)
 					{
 						items.Add(item);
-						nook["score"] = Math.Max((int?)nook["score"] ?? 0, (int)Math.Round(((int?)def["score"] ?? 0) * ((double?)fish["sizeModifier"] ?? 1)));
+						nook["score"] = Math.Max((int?)nook["score"] ?? 0, Social.Made(data, Social.BOARD_FISHING, (int)nook["id"], (int)Math.Round(((int?)def["score"] ?? 0) * ((double?)fish["sizeModifier"] ?? 1))));
 					}
 				}
 			}

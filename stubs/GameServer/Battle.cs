@@ -292,6 +292,7 @@ namespace GameServer
 				data["monsterStats"] = monsterStats;
 			}
 			int distance = (int?)request["distance"] ?? 0;
+			Social.Made(data, Social.BOARD_DISTANCE, -1, distance);
 			if (distance > ((int?)data["furthestDistance"] ?? 0))
 			{
 				data["furthestDistance"] = distance;

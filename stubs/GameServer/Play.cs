@@ -782,6 +782,7 @@ namespace GameServer
 			if ((bool?)request["completed"] ?? false)
 			{
 				inst["completedTimes"] = (int)inst["completedTimes"] + 1;
+				Social.Made(Loot.Data(player), Social.BOARD_DUNGEON, dungeonId, (int)time);
 				long previous = (long)inst["fastestTimeMiliseconds"];
 				if (time > 0 && (previous <= 0 || time < previous))
 				{

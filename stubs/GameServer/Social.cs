@@ -1,6 +1,7 @@
 // Stands in for the game's server: what players share. Mail (MailDefs' templates delivered to every player, their
 // rewards retrieved once), guilds (kept beside the players; a player out of any guild is invited at sign-in to the
-// first guild with room, one opening when none has) and the leaderboards, ranked over every stored player's records.
+// first guild with room, one opening when none has) and the leaderboards, ranked over every stored player's records
+// (the weekly boards over each player's best of the week, kept with when it was made).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,12 +18,16 @@ namespace GameServer
 		const int RANK_MEMBER = 3;
 		// GuildBannerUnlockSubTypes.Default: a banner every member has
 		const int BANNER_DEFAULT = 0;
-		// LeaderboardType, and LeaderboardTimeframe.Overall
-		const int BOARD_MINIGAME = 0;
-		const int BOARD_DUNGEON = 1;
-		const int BOARD_FISHING = 2;
-		const int BOARD_DISTANCE = 3;
+		// LeaderboardType, and LeaderboardTimeframe.Overall and Weekly
+		public const int BOARD_MINIGAME = 0;
+		public const int BOARD_DUNGEON = 1;
+		public const int BOARD_FISHING = 2;
+		public const int BOARD_DISTANCE = 3;
 		const int TIMEFRAME_OVERALL = 1;
+		const int TIMEFRAME_WEEKLY = 2;
+		// The week begins on Monday at 00:00 UTC: the first Monday of Unix time (1970-01-05), and a week's length.
+		const int FIRST_MONDAY_UNIX = 4 * 86400;
+		const int WEEK_SECONDS = 7 * 86400;
 		// How many entries a leaderboard shows.
 		const int LEADERBOARD_ENTRIES = 100;
 
@@ -403,7 +408,7 @@ namespace GameServer
 
 		// Each stored player's record on the board: a minigame's best score, a dungeon's fastest time (lowest first), a
 		// fishing nook's best score (all nooks' added up for defId -1), the furthest distance, or the xp of all classes.
-		// Every timeframe ranks the records as they stand.
+		// The weekly board ranks the week's bests instead (WeekScore); the other timeframes, the records as they stand.
 		static int? Score(JObject data, int type, int defId)
 		{
 			JObject inst;
@@ -430,6 +435,56 @@ namespace GameServer
 			return xp;
 		}
 
+		// When this week began (see FIRST_MONDAY_UNIX).
+		static int WeekStart()
+		{
+			return Server.Now - (Server.Now - FIRST_MONDAY_UNIX) % WEEK_SECONDS;
+		}
+
+		// A score made now (a run's distance, a minigame's score, a dungeon's time, a fish's score at its nook) is kept, with
+		// when it was made, as the player's best of the week on its board when it beats the one kept or that one was made
+		// before this week began. Answers the score.
+		public static int Made(JObject data, int type, int defId, int score)
+		{
+			JObject week = Play.Object(data, "weekScores");
+			JObject kept = week[type + ":" + defId] as JObject;
+			if (score > 0 && (kept == null || (int)kept["madeUnixTime"] < WeekStart() || (type == BOARD_DUNGEON ? score < (int)kept["score"] : score > (int)kept["score"])))
+			{
+				week[type + ":" + defId] = new JObject { ["score"] = score, ["madeUnixTime"] = Server.Now };
+			}
+			return score;
+		}
+
+		// The player's best on the board made this week (each nook's added up for the fishing board of all nooks).
+		static int? WeekScore(JObject data, int type, int defId)
+		{
+			List<int> made = ((data["weekScores"] as JObject) ?? new JObject()).Properties()
+				.Where(p => p.Name == type + ":" + defId || (type == BOARD_FISHING && defId == -1 && p.Name.StartsWith(type + ":")))
+				.Where(p => (int)p.Value["madeUnixTime"] >= WeekStart()).Select(p => (int)p.Value["score"]).ToList();
+			return made.Count > 0 ? made.Sum() : (int?)null;
+		}
+
+		// The stored players with a score on the board in the timeframe, best first.
+		static List<KeyValuePair<JObject, int>> Ranked(int type, int defId, int timeframe)
+		{
+			List<KeyValuePair<JObject, int>> scored = new List<KeyValuePair<JObject, int>>();
+			foreach (JObject other in Server.store.Players)
+			{
+				int? score = timeframe == TIMEFRAME_WEEKLY ? WeekScore(Loot.Data(other), type, defId) : Score(Loot.Data(other), type, defId);
+				if (score.HasValue)
+				{
+					scored.Add(new KeyValuePair<JObject, int>(other, score.Value));
+				}
+			}
+			return (type == BOARD_DUNGEON ? scored.OrderBy(s => s.Value) : scored.OrderByDescending(s => s.Value)).ToList();
+		}
+
+		// The player's (their data's) overall rank on the board; 0 without a score on it.
+		public static int Rank(JObject data, int type, int defId)
+		{
+			return Ranked(type, defId, TIMEFRAME_OVERALL).FindIndex(s => Loot.Data(s.Key) == data) + 1;
+		}
+
 		// The top entries and the asker's own; prevRank is the rank each player was last shown. An overall rank is also
 		// written where the game keeps it (the minigame, dungeon or nook record, or the angler's overall rank).
 		static JObject GetLeaderboard(JObject request, JObject player)
@@ -438,16 +493,7 @@ namespace GameServer
 			int defId = (int?)request["defId"] ?? -1;
 			int timeframe = (int?)request["timeframe"] ?? TIMEFRAME_OVERALL;
 			string key = type + ":" + defId + ":" + timeframe;
-			List<KeyValuePair<JObject, int>> scored = new List<KeyValuePair<JObject, int>>();
-			foreach (JObject other in Server.store.Players)
-			{
-				int? score = Score(Loot.Data(other), type, defId);
-				if (score.HasValue)
-				{
-					scored.Add(new KeyValuePair<JObject, int>(other, score.Value));
-				}
-			}
-			scored = (type == BOARD_DUNGEON ? scored.OrderBy(s => s.Value) : scored.OrderByDescending(s => s.Value)).ToList();
+			List<KeyValuePair<JObject, int>> scored = Ranked(type, defId, timeframe);
 			JArray entries = new JArray();
 			for (int i = 0; i < scored.Count; i++)
 			{

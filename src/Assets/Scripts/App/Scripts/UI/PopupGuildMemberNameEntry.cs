@@ -68,6 +68,9 @@ namespace CALNEVEL
 			{
 				PlayerManager.displayData.name = response.name;
 				Game.SaveCharacterDisplayDataToDisk(PlayerManager.displayData);
+				// the player's own guild member entry carries the display data, so the guild's list shows the new name
+				PlayerManager.RefreshDisplayData();
+				InnerScreenGuild.instance.RefreshMainContent();
 			}
 			CloseThis();
 		}
