@@ -79,10 +79,10 @@ namespace Tests
 		[Fact]
 		public void FishCaughtWithAGoldenLureIsRecordedByTheServerWithTheLureUsedUpAndTheRodWorn()
 		{
-			// an angler with a rod and two golden lures
+			// a new player holds the Wooden Rod; given two golden lures
 			string device = "fishing-" + Guid.NewGuid().ToString("N");
 			GameRun.ToGameScreen(device);
-			Send(new DEBUG_BasicRequest { function = "DebugService.BecomeAnAngler" });
+			Assert.True(PlayerManager.keyItems.HasKeyItem((int)KeyItemTypes.WoodenRod));
 			Send(new DEBUG_GiveItemRequest { function = "DebugService.GiveItem", itemDefId = 81, count = 2 });
 			GameRun.Launch(device);
 			Minigames.ToNode(1801);
@@ -121,6 +121,8 @@ namespace Tests
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupCaughtAFish && GameRun.Tap("OkButton")));
 			Assert.True(GameRun.Until(() => UI.activePopup == null && GameRun.Tap("FishingControlButton")));
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame && !FishyRequest.inRequest || GameRun.Tap("ContinueButton") && false));
+			// having fished, the player is not shown the instructions again
+			Assert.True(PlayerManager.keyItems.HasKeyItem((int)KeyItemTypes.Fishing));
 
 			GameRun.Launch(device);
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame));

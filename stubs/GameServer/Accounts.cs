@@ -159,10 +159,9 @@ namespace GameServer
 					Play.Equip(data, classId, Play.SlotOf(gear), 0, (long)gear["id"]);
 				}
 			}
-			JObject wallet = Play.FirstWallet();
-			if (wallet != null)
+			foreach (JObject keyItem in Play.FirstKeyItems())
 			{
-				((JArray)data["keyItemData"]).Add(wallet);
+				((JArray)data["keyItemData"]).Add(keyItem);
 			}
 			Play.RefreshDisplayData(data);
 			return data;

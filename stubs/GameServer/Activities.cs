@@ -13,6 +13,8 @@ namespace GameServer
 		// KeyItemCategory.FishingRod, and KeyItemTypes.WoodenRod whose RodUpgradeDef a player without a rod fishes with.
 		const int KEY_ITEM_CATEGORY_FISHING_ROD = 2;
 		const int WOODEN_ROD = 10;
+		// KeyItemTypes.Fishing: held once the player has fished, so the nook's instructions are shown no more.
+		const int FISHING = 20;
 		// How many fish a nook is stocked with, and how long an emptied nook takes to fill again by itself.
 		const int FISH_PER_NOOK = 5;
 		const int NOOK_REFILL_SECONDS = 24 * 60 * 60;
@@ -30,7 +32,9 @@ namespace GameServer
 			Server.authenticated["FishingService.FishingDataUpdate"] = (request, player) =>
 			{
 				RodWear(request, Loot.Data(player));
-				return FishingUpdate(request, player, Play.Result(true));
+				JObject response = Play.Result(true);
+				response["newKeyItemInst"] = Loot.AddKeyItem(Loot.Data(player), FISHING) ?? new JObject { ["keyItemId"] = -1 };
+				return FishingUpdate(request, player, response);
 			};
 			Server.authenticated["FishingService.RestockNookRequest"] = RestockNook;
 			Server.authenticated["FishingService.RepairRod"] = RepairRod;

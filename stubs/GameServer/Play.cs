@@ -20,6 +20,7 @@ namespace GameServer
 		const int MERCHANT_ITEM = 1;
 		const int MERCHANT_KEY_ITEM = 3;
 		const int KEY_ITEM_CATEGORY_WALLET = 1;
+		const int KEY_ITEM_CATEGORY_FISHING_ROD = 2;
 		const int KEY_ITEM_ACTIVE = 1;
 
 		// How long a merchant's stock lasts, and how many pieces of gear it holds.
@@ -590,12 +591,18 @@ namespace GameServer
 			return limit;
 		}
 
-		// The first wallet (KeyItems.FirstInCategory(Wallet)), which every player holds.
-		public static JObject FirstWallet()
+		// The first wallet and the first rod, the Wooden Rod (KeyItems.FirstInCategory of each), which every player holds.
+		public static IEnumerable<JObject> FirstKeyItems()
 		{
-			JObject first = Server.defs.List("KeyItemDefs", "defs").Where(d => ((int?)d["category"] ?? 0) == KEY_ITEM_CATEGORY_WALLET)
-				.OrderBy(d => (int?)d["categoryPosition"] ?? 0).FirstOrDefault();
-			return first == null ? null : new JObject { ["keyItemId"] = (int)first["id"], ["status"] = KEY_ITEM_ACTIVE, ["createdAtUnixTime"] = Server.Now };
+			foreach (int category in new int[] { KEY_ITEM_CATEGORY_WALLET, KEY_ITEM_CATEGORY_FISHING_ROD })
+			{
+				JObject first = Server.defs.List("KeyItemDefs", "defs").Where(d => ((int?)d["category"] ?? 0) == category)
+					.OrderBy(d => (int?)d["categoryPosition"] ?? 0).FirstOrDefault();
+				if (first != null)
+				{
+					yield return new JObject { ["keyItemId"] = (int)first["id"], ["status"] = KEY_ITEM_ACTIVE, ["createdAtUnixTime"] = Server.Now };
+				}
+			}
 		}
 
 		#endregion

@@ -731,6 +731,7 @@ namespace CALNEVEL
 			{
 				anglerData.UpdateAnglerData(fr.anglerData);
 				fr.AddNewFishItemInsts();
+				PlayerManager.keyItems.AddKeyItem(fr.newKeyItemInst);
 				QuestManager.AddQuestProgress(TaskType.FishingScore, defId: -1, count: anglerData.FishScore(), increment: false);
 			}
 		}

@@ -2,13 +2,14 @@ using System;
 
 namespace CALNEVEL
 {
-	// The server's fishing state after an update, with the items of the fish caught.
+	// The server's fishing state after an update, with the items of the fish caught and the key item fishing gave.
 	[Serializable]
 	public class FishyResponse : BaseServerResponse
 	{
 		public bool success;
 		public AnglerData anglerData;
 		public ItemInst[] newFishItemInsts;
+		public KeyItemInst newKeyItemInst;
 
 		public void AddNewFishItemInsts()
 		{
