@@ -92,6 +92,27 @@ namespace Tests
 			Assert.True(GameRun.Until(() => PopupDialog.Instance != null && PopupDialog.Instance.Text_UILabel.text == LocalizationManager.GetText("tip_25_body_0")));
 			Assert.NotEqual("tip_25_body_0", PopupDialog.Instance.Text_UILabel.text);
 			Assert.False(DefManager.NewNews());
+			// its hand points at the gear's upgrade button, and a finger on that button passes it: the gear is upgraded and
+			// the tip is seen
+			Assert.True(GameRun.Until(() => UI.guideHand.IsActive || GameRun.Tap("TapArea") && false));
+			GameRun.Frames(1f);
+			Vector3 hand = GameObject.Find("CmpGuideHand").transform.Find("Hand").position;
+			Collider2D button = null;
+			foreach (GameObject go in EngineLoop.SceneObjects())
+			{
+				if (go.name == "UpgradeButton" && go.activeInHierarchy && (button == null
+					|| Vector2.Distance(go.transform.position, hand) < Vector2.Distance(button.transform.position, hand)))
+				{
+					button = go.GetComponent<Collider2D>();
+				}
+			}
+			Vector3 viewport = UI.camera.WorldToViewportPoint(button.bounds.center);
+			long gold = PlayerManager.Gold;
+			Minigames.Touch(new Vector3(viewport.x * Screen.width, viewport.y * Screen.height, 0f), 0.05f);
+			Assert.False(UI.guideHand.IsActive);
+			GameRun.Tap(button.gameObject);
+			Assert.True(GameRun.Until(() => PlayerManager.Gold < gold));
+			Assert.True(GameRun.Until(() => TipManager.HasSeenTip(TipType.GearUpgrading) || GameRun.Tap("TapArea") && false));
 
 			Application.logMessageReceived -= log;
 			Assert.Empty(exceptions);
