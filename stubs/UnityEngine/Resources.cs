@@ -10,9 +10,9 @@
 //    own components their properties: "size", "offset", "radius", "isTrigger", "color", "sortingOrder", ...).
 //    A field holding an engine object is written {"ref": "child/path"} (a GameObject of this prefab, "" = the root;
 //    with "component": "TypeName" a component on it) or {"asset": "path/in/Resources"} (another resource).
-//    All keys but "type" are optional. Loading gives the prefab as an asset outside the scene (no Awake, no Update,
-//    not found by FindObjectOfType); Instantiate clones it into the scene. Load<SomeComponent> gives that component
-//    of the prefab's root.
+//    All keys but "type" are optional; an object without a "layer" is on its parent's. Loading gives the prefab as an
+//    asset outside the scene (no Awake, no Update, not found by FindObjectOfType); Instantiate clones it into the
+//    scene. Load<SomeComponent> gives that component of the prefab's root.
 //  * ScriptableObject, "<path>.asset.json": the values of its fields, same rules; its type is the "type" key
 //    ("Namespace.TypeName") or else the requested type.
 //  * TextAsset, "<path>.txt": its text.
@@ -234,7 +234,7 @@ namespace UnityEngine
 			GameObject go = new GameObject((string)data["name"] ?? "GameObject", false);
 			go._activeSelf = data["active"] == null || (bool)data["active"];
 			go.tag = (string)data["tag"];
-			go.layer = data["layer"] == null ? 0 : (int)data["layer"];
+			go.layer = data["layer"] != null ? (int)data["layer"] : parent != null ? parent.gameObject.layer : 0;
 			Transform t = go.transform;
 			t._localPosition = ReadVector(data["localPosition"], Vector3.zero);
 			t._localScale = ReadVector(data["localScale"], Vector3.one);
