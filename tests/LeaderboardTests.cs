@@ -42,7 +42,9 @@ namespace Tests
 			Assert.True(GameRun.Until(() => Game.state == GameState.Playing && Map.currentSection != null));
 			Game.WarpToNode(Map.CurrentMap.GetMapNode(1801));
 			Assert.True(GameRun.Until(() => FishingManager.currentNookInstance != null));
-			Assert.True(GameRun.Until(() => GameRun.Tap("NookLeaderBoardButt")));
+			// a new angler first reads the nook's instructions; the nook's info then holds its board's button
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupFishingInstructions && GameRun.Tap("OkButton")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("NookInfoLeaderBoardButton")));
 			PopupLeaderboard board = Shown();
 
 			Assert.Equal(DefManager.GetFishingNookDefById(0).NookName, board.Name_UILabel.text);
