@@ -29,5 +29,10 @@ public class TweenLetters : UITweener
 		{
 			letterFactors[i] = Mathf.Clamp01(factor * count - i);
 		}
+		// the letters that have all hovered out leave the label unseen; its users set its alpha back before a new run
+		if (isFinished && factor >= 1f && label != null)
+		{
+			label.alpha = 0f;
+		}
 	}
 }
