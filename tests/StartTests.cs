@@ -91,6 +91,8 @@ namespace Tests
 			Assert.Equal("Aventure", InnerScreenBattle.instance.Adventure_T.Find("AdventureLBL").GetComponent<UILabel>().text);
 			Assert.True(GameRun.Until(() => PopupDialog.Instance != null && PopupDialog.Instance.Text_UILabel.text == LocalizationManager.GetText("tip_25_body_0")));
 			Assert.NotEqual("tip_25_body_0", PopupDialog.Instance.Text_UILabel.text);
+			// it opens on the battle page, the one in the middle of the screen
+			Assert.InRange(UI.camera.WorldToViewportPoint(InnerScreenBattle.instance.transform.position).x, 0.45f, 0.55f);
 			Assert.False(DefManager.NewNews());
 			// its hand points at the gear's upgrade button, and a finger on that button passes it: the gear is upgraded and
 			// the tip is seen
