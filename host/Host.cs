@@ -5,6 +5,7 @@
 //               the touch is delivered as NGUI's UICamera delivers one
 //   tap NAME N  the same on the Nth (from 1, in the order `list` prints) of several objects of that name
 //   keys TEXT   TEXT typed into the selected input field
+//   back        the phone's back button pressed and let go (KeyCode.Escape, down during the next frame)
 //   list        the names of the active objects on the screen that take clicks, then (after "world:") the names of
 //               the world's objects drawn on the screen (not their parts) and where (X Y)
 //   text [PART] the texts the screen shows: each active, visible label on the screen (whose name holds PART, if given)
@@ -115,6 +116,10 @@ public static class Host
 				Console.WriteLine("keys: no input field is selected");
 			}
 		}
+		else if (command == "back")
+		{
+			Input.PressKey(KeyCode.Escape);
+		}
 		else if (command == "list")
 		{
 			foreach (GameObject go in EngineLoop.SceneObjects())
@@ -152,7 +157,7 @@ public static class Host
 		}
 		else if (command.Length > 0)
 		{
-			Console.WriteLine("commands: tap NAME, keys TEXT, list, text [PART], touch X Y [SECONDS], touch NAME [SECONDS], swipe X1 Y1 X2 Y2 [SECONDS]");
+			Console.WriteLine("commands: tap NAME, keys TEXT, back, list, text [PART], touch X Y [SECONDS], touch NAME [SECONDS], swipe X1 Y1 X2 Y2 [SECONDS]");
 		}
 	}
 

@@ -1,5 +1,6 @@
 // Part of the stand-in for the Unity engine: Input and Touch. There is no input device: nothing is pressed or touched
-// unless the host or a test moves the mouse with SetMouse (not Unity API), as a finger on the screen would.
+// unless the host or a test moves the mouse with SetMouse (not Unity API), as a finger on the screen would, or
+// presses a key with PressKey (not Unity API), as the phone's back button (KeyCode.Escape) would.
 namespace UnityEngine
 {
 	public struct Touch
@@ -14,6 +15,8 @@ namespace UnityEngine
 		private static bool _held;
 		private static int _changedFrame = -1;
 		private static Vector3 _position;
+		private static KeyCode _key;
+		private static int _keyFrame = -1;
 
 		public static Vector3 mousePosition { get { return _position; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
@@ -21,12 +24,12 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key)
 		{
-			return false;
+			return GetKeyDown(key);
 		}
 
 		public static bool GetKeyDown(KeyCode key)
 		{
-			return false;
+			return key == _key && _keyFrame == Time._frameCount;
 		}
 
 		public static bool GetMouseButton(int button)
@@ -56,8 +59,16 @@ namespace UnityEngine
 			_position = position;
 		}
 
+		// Not Unity API: a key pressed and let go; it is seen held and down during the next frame only.
+		public static void PressKey(KeyCode key)
+		{
+			_key = key;
+			_keyFrame = Time._frameCount + 1;
+		}
+
 		internal static void Reset()
 		{
+			_keyFrame = -1;
 			_held = false;
 			_changedFrame = -1;
 			_position = Vector3.zero;
