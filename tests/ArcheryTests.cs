@@ -85,6 +85,8 @@ namespace Tests
 		public void DiscoveredMinigameStartsOncePerFreePlayThenTheServerRefuses()
 		{
 			Rules.NewPlayer();
+			// a new player signs in with every free play
+			Assert.Equal(DefManager.miniGameDataFile.maxFreeCharges, PlayerManager.minigameData.freePlayCharges);
 			Assert.False(Started(0));
 			bool discovered = false;
 			PlayerManager.DiscoverMinigame(0, success => discovered = success);

@@ -21,9 +21,13 @@ namespace Tests
 			ProgressRun.StartAdventure();
 			Assert.True(GameRun.Until(() => Game.ActiveMonsters.Any(m => m.IsAlive()), 120f));
 			Monster monster = Game.ActiveMonsters.First(m => m.IsAlive());
+			monster.TakeDamage(new DamageData { amount = 1, source = Game.player });
+			CmpHpBar bar = monster.hpBar;
 			ProgressRun.HitMonsters(m => m == monster);
 			int monsterId = monster.monsterDef.id;
 			Assert.True(GameRun.Until(() => PlayerManager.monsterMastery.GetKillCount(monsterId) > 0));
+			// the killed monster's health bar leaves the screen
+			Assert.True(GameRun.Until(() => !bar.gameObject.activeSelf));
 			long kills = PlayerManager.monsterMastery.GetKillCount(monsterId);
 			ProgressRun.QuitRun();
 
@@ -34,6 +38,9 @@ namespace Tests
 			Assert.True(GameRun.Tap("HandbookTab"));
 			Assert.Equal(InnerScreenType.InnerScreenBook, ScreenGame.selectedInnerScreenType);
 			Assert.True(GameRun.Tap("TabBeastiary"));
+			// its pages scroll in their own view, the book stays in the middle of the screen
+			GameRun.Frames(1f);
+			Assert.InRange(UI.camera.WorldToViewportPoint(InnerScreenBook.instance.transform.position).x, 0.45f, 0.55f);
 			GameRun.Tap(InnerScreenBook.instance.beastSlots.First(s => s.monsterDef.id == monsterId).Bg_TinyButton.gameObject);
 			Assert.Equal(kills.ToString(), InnerScreenBook.instance.Beastiary_MonsterKillsVal_UILabel.text);
 			Assert.Equal(monster.monsterDef.FoundIn, InnerScreenBook.instance.Beastiary_FoundInVal_UILabel.text);

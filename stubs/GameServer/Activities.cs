@@ -482,14 +482,15 @@ namespace GameServer
 			return response;
 		}
 
-		// What the player's data carries at sign-in beside what is stored in it: their wait on the rush that is on, and the
-		// Rydian nodes (all of RydianDefs') where he may show up.
+		// What the player's data carries at sign-in beside what is stored in it: their wait on the rush that is on, the Rydian
+		// nodes (all of RydianDefs') where he may show up, and the minigames' free plays as they stand.
 		public static void SignIn(JObject player)
 		{
 			JObject data = Loot.Data(player);
 			JObject active = Server.defs.List("RushDefs", "rushDefs").FirstOrDefault(d => { int end; return Loot.SpanActive(d["timeSpan"] as JObject, out end); });
 			data["rushData"] = active == null ? null : Play.Object(player, "rushes")[((int)active["rushId"]).ToString()];
 			data["availableRydianNodeDefIds"] = new JArray(Server.defs.List("RydianDefs", "nodes").Select(n => (int)n["id"]));
+			MinigameData(player);
 		}
 
 		#endregion

@@ -885,8 +885,8 @@ namespace CALNEVEL
 
 		static void UpdateBars()
 		{
-			TickList(currentHPBars, 0f, b => b.dead, (b, t) => b.SetPosition(), b => { });
-			TickList(currentEnemyStatusEffectBars, 0f, b => b.dead, (b, t) => b.SetPosition(), b => { });
+			TickList(currentHPBars, 0f, b => b.dead, (b, t) => b.SetPosition(), b => b.Despawn());
+			TickList(currentEnemyStatusEffectBars, 0f, b => b.dead, (b, t) => b.SetPosition(), b => b.Despawn());
 		}
 
 		static void UpdatePaletteAnims(float deltaTime)

@@ -665,7 +665,7 @@ namespace CALNEVEL {
             } else if (haveNewBundle) {
                 //C : this is going to interfere with showing other popups, but alot of bundles don't show up on app open, so we need to display what popup should show instead.
                 CheckForNewIAPShopBundles();
-            } else if(Game.localDataInstance.neverRateUs == false && Time.timeSinceLevelLoad > TIME_SANITY_CHECK) {
+            } else if(Game.localDataInstance.neverRateUs == false && Game.localDataInstance.laterSet == false && Time.timeSinceLevelLoad > TIME_SANITY_CHECK) {
                 UI.ShowPopup(UISubType.PopupRateUs);
             } else {
 				Game.Run(CheckTipsCR());
