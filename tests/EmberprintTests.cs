@@ -59,5 +59,16 @@ namespace Tests
 			Assert.Null(PlayerManager.emberPrint);
 			Assert.Equal(-1, (int)ProgressRun.ServerData()["emberPrint"]["startingNodeId"]);
 		}
+
+		[Fact]
+		public void RunLeftWhileTheBlessingsShowTakesThemAway()
+		{
+			WalkIntoTheOutpost();
+			Assert.True(GameRun.Until(() => UI.activeSubscreen is SubScreenEmberprint && UI.activeSubscreen.state == UIBase.State.Active));
+			Assert.True(GameRun.Tap("Options"));
+			Assert.True(GameRun.Until(() => GameRun.Tap("QuitButton")));
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenBattleOver));
+			Assert.Null(UI.activeSubscreen);
+		}
 	}
 }

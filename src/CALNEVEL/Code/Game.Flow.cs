@@ -346,6 +346,11 @@ namespace CALNEVEL
 		{
 			SetGameState(GameState.Quitting);
 			playerCanUseInput = false;
+			// what the stop on the road shows (the outpost's blessings) goes with the run
+			if (UI.activeSubscreen != null)
+			{
+				UI.activeSubscreen.Close();
+			}
 			if (ScreenHUD.instance != null)
 			{
 				ScreenHUD.instance.CleanUpUnclaimedGearDroplets();
