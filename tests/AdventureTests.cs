@@ -393,6 +393,25 @@ namespace Tests
 		}
 
 		[Fact]
+		public void RunEndedAtAPortalTakesItsChoiceAwaySoTheNextRunCantWarpFromTheStart()
+		{
+			ProgressRun.ToGameScreenClear();
+			ProgressRun.StartAdventure();
+			Game.WarpToNode(Map.CurrentMap.GetMapNode(505));
+			// a monster fells the player who stops at the portal
+			Assert.True(GameRun.Until(() => Game.player.inStopWalkingCR, LONG));
+			Monster monster = ActorFactory.CreateMonster(Game.Def.MonsterDefs.GetDefOfId(1), 1, 0, Game.player.transform.position + Vector3.up * 4f);
+			Game.player.TakeDamage(new DamageData { amount = 99999, damageType = DamageType.Physical, source = monster });
+			Assert.True(GameRun.Until(() => ScreenHUD.instance.showingReviveUI && GameRun.Tap("SkipButton")));
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenBattleOver && UI.activeScreen.state == UIBase.State.Active));
+			GameRun.Tap(((ScreenBattleOver)UI.activeScreen).ContinueButton_TinyButton.gameObject);
+			ProgressRun.BackOnGameScreen();
+
+			ProgressRun.StartAdventure();
+			Assert.False(GameRun.Until(() => GameRun.Tap("EnterButton"), 5f));
+		}
+
+		[Fact]
 		public void WithNoAdEverReadyLeavingAfterDeathEndsTheRun()
 		{
 			ProgressRun.ToGameScreenClear();

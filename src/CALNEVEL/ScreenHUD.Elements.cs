@@ -153,6 +153,15 @@ namespace CALNEVEL
 			{
 				topInfoBar = CmpTopInfo.Spawn(ScreenHUD_T.gameObject);
 			}
+			// a sign's choice still up when the last run ended (the player fell or left at it) goes with that run
+			if (cmpGameModeChoice != null && cmpGameModeChoice.gameObject.activeSelf)
+			{
+				cmpGameModeChoice.Destroy();
+			}
+			if (cmpAreaSplitChoice != null && cmpAreaSplitChoice.gameObject.activeSelf)
+			{
+				cmpAreaSplitChoice.Destroy();
+			}
 			if (!_initializedHUDElements)
 			{
 				_initializedHUDElements = true;
