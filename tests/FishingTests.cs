@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Reflection;
 using CALNEVEL;
+using GameServer;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -79,12 +80,14 @@ namespace Tests
 		[Fact]
 		public void FishCaughtWithAGoldenLureIsRecordedByTheServerWithTheLureUsedUpAndTheRodWorn()
 		{
-			// a new player holds the Wooden Rod; given two golden lures
+			// a new player holds the Wooden Rod, and one saved without it holds it from the next sign-in; given two golden lures
 			string device = "fishing-" + Guid.NewGuid().ToString("N");
 			GameRun.ToGameScreen(device);
 			Assert.True(PlayerManager.keyItems.HasKeyItem((int)KeyItemTypes.WoodenRod));
+			Play.FindIn(Play.Array(ProgressRun.ServerData(), "keyItemData"), "keyItemId", (int)KeyItemTypes.WoodenRod).Remove();
 			Send(new DEBUG_GiveItemRequest { function = "DebugService.GiveItem", itemDefId = 81, count = 2 });
 			GameRun.Launch(device);
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame && PlayerManager.keyItems.HasKeyItem((int)KeyItemTypes.WoodenRod)));
 			Minigames.ToNode(1801);
 
 			// the first visit explains fishing; then the golden lure is picked from the lures

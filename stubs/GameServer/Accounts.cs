@@ -159,10 +159,6 @@ namespace GameServer
 					Play.Equip(data, classId, Play.SlotOf(gear), 0, (long)gear["id"]);
 				}
 			}
-			foreach (JObject keyItem in Play.FirstKeyItems())
-			{
-				((JArray)data["keyItemData"]).Add(keyItem);
-			}
 			Play.RefreshDisplayData(data);
 			return data;
 		}
@@ -171,6 +167,11 @@ namespace GameServer
 		{
 			string token = Guid.NewGuid().ToString("N");
 			player["authToken"] = token;
+			// the first wallet and rod, held by every player (and so by one made before they were given)
+			foreach (JObject keyItem in Play.FirstKeyItems())
+			{
+				Loot.AddKeyItem(Loot.Data(player), (int)keyItem["keyItemId"]);
+			}
 			Social.DeliverMail(player);
 			Activities.SignIn(player);
 			response["newAuthToken"] = token;
