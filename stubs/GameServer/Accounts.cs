@@ -168,9 +168,9 @@ namespace GameServer
 			string token = Guid.NewGuid().ToString("N");
 			player["authToken"] = token;
 			// the first wallet and rod, held by every player (and so by one made before they were given)
-			foreach (JObject keyItem in Play.FirstKeyItems())
+			foreach (int keyItemId in Play.FirstKeyItems())
 			{
-				Loot.AddKeyItem(Loot.Data(player), (int)keyItem["keyItemId"]);
+				Loot.AddKeyItem(Loot.Data(player), keyItemId);
 			}
 			Social.DeliverMail(player);
 			Activities.SignIn(player);

@@ -592,7 +592,7 @@ namespace GameServer
 		}
 
 		// The first wallet and the first rod, the Wooden Rod (KeyItems.FirstInCategory of each), which every player holds.
-		public static IEnumerable<JObject> FirstKeyItems()
+		public static IEnumerable<int> FirstKeyItems()
 		{
 			foreach (int category in new int[] { KEY_ITEM_CATEGORY_WALLET, KEY_ITEM_CATEGORY_FISHING_ROD })
 			{
@@ -600,7 +600,7 @@ namespace GameServer
 					.OrderBy(d => (int?)d["categoryPosition"] ?? 0).FirstOrDefault();
 				if (first != null)
 				{
-					yield return new JObject { ["keyItemId"] = (int)first["id"], ["status"] = KEY_ITEM_ACTIVE, ["createdAtUnixTime"] = Server.Now };
+					yield return (int)first["id"];
 				}
 			}
 		}
