@@ -54,7 +54,19 @@ namespace Tests
 		{
 			WalkIntoTheOutpost();
 			Assert.True(GameRun.Until(() => UI.activeSubscreen is SubScreenEmberprint && GameRun.Tap("ContinueButton")));
-			Assert.True(GameRun.Until(() => UI.activeSubscreen == null && GameRun.Tap("OutpostSkipSave")));
+			// Mixy's shop, opened by a touch on her and left, gives the outpost's buttons back
+			Clickable mixy = null;
+			foreach (GameObject go in EngineLoop.SceneObjects())
+			{
+				Clickable c = go.GetComponent<Clickable>();
+				mixy = c != null && go.activeInHierarchy && c.currentNodeCmp.clickType == ClickableNC.ClickableType.Mixy ? c : mixy;
+			}
+			Assert.True(GameRun.Until(() => UI.activeSubscreen == null));
+			Minigames.Touch(Minigames.ScreenPoint(mixy.Renderer_SpriteRenderer.bounds.center), 0.05f);
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenShop && UI.activeScreen.state == UIBase.State.Active && GameRun.Tap("Exit")));
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenHUD));
+			GameRun.Frames(1f);
+			Assert.True(GameRun.Tap("OutpostSkipSave"));
 			Assert.True(GameRun.Until(() => Game.player.onSection.currentNode.id == 505));
 			Assert.Null(PlayerManager.emberPrint);
 			Assert.Equal(-1, (int)ProgressRun.ServerData()["emberPrint"]["startingNodeId"]);

@@ -179,7 +179,8 @@ namespace CALNEVEL
 			InitAbilityButtons();
 			InitToolButton();
 			InitSuperButton();
-			ShowElementBits(SHOW_NOTHING);
+			// back from a screen opened during the run (a merchant's, the shop), the run's elements come back as they were
+			ShowElementBits(Game.state == GameState.Playing ? currentMask : SHOW_NOTHING);
 			base.Init();
 			if (OnInitialization != null)
 			{
