@@ -334,5 +334,21 @@ namespace Tests
 			monster.monsterDef.rarity = MonsterRarity.Basic;
 			Assert.True(monster.AddStatusEffect(new StatusEffect(StatusEffectType.Stun, player, 1)));
 		}
+
+		// GameDef's MonsterLevelLootDropThreshold: a monster of the player's own level drops gear once the drop ticker is
+		// full and the tier's roll passes, which empties the ticker
+		[Fact]
+		public void MonsterOfThePlayersLevelDropsGear()
+		{
+			Player player = Rules.NewFighter();
+			Monster monster = Spawn(player.GetLevel());
+			player.currentArea = ScriptableObject.CreateInstance<MapAreaDef>();
+			player.gearDropTicker = 100f;
+			for (int i = 0; i < 100 && player.gearDropTicker > 0f; i++)
+			{
+				Game.TryLootDrop(player, monster, Blow(1f), 0);
+			}
+			Assert.Equal(0f, player.gearDropTicker);
+		}
 	}
 }

@@ -120,7 +120,9 @@ namespace Tests
 			float durability = FishingManager.anglerData.rodDurability;
 			Assert.True(durability < FishingManager.maxRodDurability);
 
-			// the catch is admired, then the player leaves the nook: what happened there is sent
+			// the catch is admired, by its name, then the player leaves the nook: what happened there is sent
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupCaughtAFish));
+			Assert.Equal(fish.Def.ItemDef.LocalizedName, ((PopupCaughtAFish)UI.activePopup).FishName_UILabel.text);
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupCaughtAFish && GameRun.Tap("OkButton")));
 			Assert.True(GameRun.Until(() => UI.activePopup == null && GameRun.Tap("FishingControlButton")));
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame && !FishyRequest.inRequest || GameRun.Tap("ContinueButton") && false));

@@ -119,6 +119,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void MerchantSellsTheRenownStone()
+		{
+			ProgressRun.ToGameScreenClear();
+			ScreenShop shop = OpenMerchant();
+			Assert.True(GameRun.Tap("Tab_Other"));
+			CmpInventorySlot slot = shop.invSlotData.totalInvSlots.Find(s => s.data is KeyItemInst && ((KeyItemInst)s.data).keyItemId == KeyItemDefId.RenownedStone);
+			GameRun.Tap(slot.gameObject);
+			Assert.True(GameRun.Tap("BuySell"));
+			Assert.True(GameRun.Until(() => PlayerManager.keyItems.HasKeyItem(KeyItemDefId.RenownedStone)));
+			Assert.Equal(100 - 50, PlayerManager.Gold);
+			Assert.Equal(PlayerManager.Gold, (long)ProgressRun.ServerData()["gold"]);
+		}
+
+		[Fact]
 		public void MerchantTakesOnlyWhatThePlayerHasAndPaysWithinTheWallet()
 		{
 			Rules.NewPlayer();

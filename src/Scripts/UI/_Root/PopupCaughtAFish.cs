@@ -6,13 +6,14 @@ namespace CALNEVEL
 	/// <summary>
 	/// The popup celebrating a caught fish; the player admires the catch until it closes, then fishing goes on (the
 	/// bobber came back while the player admired it, so leaving is offered now).
-	/// Children: "BGDim" (UISprite), "OkButton" (TinyButton).
+	/// Children: "BGDim" (UISprite), "FishName" (UILabel: the caught fish's name), "OkButton" (TinyButton).
 	/// </summary>
 	public class PopupCaughtAFish : UIBase
 	{
 		public static bool admiringCatch;
 
 		[NonSerialized] public UISprite BGDim_UISprite;
+		[NonSerialized] public UILabel FishName_UILabel;
 		[NonSerialized] public TinyButton OkButton_TinyButton;
 
 		void Awake()
@@ -24,6 +25,7 @@ namespace CALNEVEL
 		public override void SetContent(UIRequest request)
 		{
 			base.SetContent(request);
+			FishName_UILabel.text = ((UICaughtAFishRequest)request).caught.Def.ItemDef.LocalizedName;
 			FishingManager.popupCaughtAFish = this;
 			admiringCatch = true;
 		}
