@@ -2,7 +2,8 @@
 // loading the first scene would) and runs the engine stand-in's frames, 60 a second, until Application.Quit or for
 // the seconds given on the command line. The player's touches come as lines on standard input, handled between frames:
 //   tap NAME    a finger down on the middle of the active object of that name on the screen, lifted a frame later;
-//               the touch is delivered as NGUI's UICamera delivers one
+//               the touch is delivered as NGUI's UICamera delivers one; while a popup or sub screen stands, only its
+//               own objects are on the screen to tap (and to list)
 //   tap NAME N  the same on the Nth (from 1, in the order `list` prints) of several objects of that name
 //   keys TEXT   TEXT typed into the selected input field
 //   back        the phone's back button pressed and let go (KeyCode.Escape, down during the next frame)
@@ -268,7 +269,7 @@ public static class Host
 		Vector3 point;
 		if (target == null || !ShownAt(target, out point))
 		{
-			Console.WriteLine("tap: no active object " + name + " on the screen takes clicks");
+			Console.WriteLine("tap: no active object " + name + " on the screen takes clicks" + (Top() != null ? " in " + Top().name + ", which covers the screen" : ""));
 			return;
 		}
 		_fingerFrom = point;
@@ -326,12 +327,20 @@ public static class Host
 		return point.x >= 0f && point.x <= Screen.width && point.y >= 0f && point.y <= Screen.height;
 	}
 
-	// An active object on the screen with an enabled collider and a script that handles OnClick.
-	static bool TakesClicks(GameObject go)
+	// The popup or sub screen standing, if one does: it covers the screen under it, and the UI gives it the focus.
+	static UIBase Top()
+	{
+		return UI.activePopup != null ? UI.activePopup : UI.activeSubscreen;
+	}
+
+	// An active object on the screen, not under a popup or sub screen, with an enabled collider and a script that handles
+	// OnClick.
+	public static bool TakesClicks(GameObject go)
 	{
 		Collider2D collider = go.GetComponent<Collider2D>();
 		Vector3 point;
-		if (!go.activeInHierarchy || collider == null || !collider.enabled || !ShownAt(go, out point))
+		if (!go.activeInHierarchy || collider == null || !collider.enabled || !ShownAt(go, out point)
+			|| Top() != null && !go.transform.IsChildOf(Top().transform))
 		{
 			return false;
 		}

@@ -99,6 +99,17 @@ namespace UnityEngine
 			return _children[index];
 		}
 
+		// Whether this is parent or one of its children, theirs, and so on.
+		public bool IsChildOf(Transform parent)
+		{
+			Transform t = this;
+			while (t != null && t != parent)
+			{
+				t = t._parent;
+			}
+			return t != null;
+		}
+
 		public Vector3 TransformPoint(Vector3 position)
 		{
 			Vector3 p = _localPosition + _localRotation * Vector3.Scale(_localScale, position);
