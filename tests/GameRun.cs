@@ -149,6 +149,16 @@ namespace Tests
 			return true;
 		}
 
+		// A touch on that object with the finger on that screen point for a frame, as the host's `tap` gives it.
+		public static void Tap(GameObject target, Vector3 screenPoint)
+		{
+			Input.SetMouse(true, screenPoint);
+			UICamera.Notify(target, "OnPress", true);
+			Frames(FRAME_TIME);
+			Input.SetMouse(false, screenPoint);
+			Tap(target);
+		}
+
 		// A touch on that object.
 		public static void Tap(GameObject target)
 		{

@@ -94,8 +94,9 @@ namespace Tests
 			// it opens on the battle page, the one in the middle of the screen
 			Assert.InRange(UI.camera.WorldToViewportPoint(InnerScreenBattle.instance.transform.position).x, 0.45f, 0.55f);
 			Assert.False(DefManager.NewNews());
-			// its hand points at the gear's upgrade button, and a finger on that button passes it: the gear is upgraded and
-			// the tip is seen
+			// its hand points at the gear's upgrade button; a finger there on the options' music switch (over the button)
+			// leaves it waiting, and the switch is saved as the options close; a finger on the button passes it: the gear is
+			// upgraded and the tip is seen
 			Assert.True(GameRun.Until(() => UI.guideHand.IsActive || GameRun.Tap("TapArea") && false));
 			GameRun.Frames(1f);
 			Vector3 hand = GameObject.Find("CmpGuideHand").transform.Find("Hand").position;
@@ -109,10 +110,17 @@ namespace Tests
 				}
 			}
 			Vector3 viewport = UI.camera.WorldToViewportPoint(button.bounds.center);
+			Vector3 point = new Vector3(viewport.x * Screen.width, viewport.y * Screen.height, 0f);
+			Assert.True(GameRun.Tap("Options"));
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupOptions && UI.activePopup.state == UIBase.State.Active));
+			GameRun.Tap(((PopupOptions)UI.activePopup).MusicVolumeButton_T.gameObject, point);
+			Assert.True(GameRun.Tap("CancelButton"));
+			Assert.True(GameRun.Until(() => UI.activePopup == null));
+			Assert.True(UI.guideHand.IsActive);
+			Assert.False(Game.LoadGameSettingsDataFromDisk().musicEnabled);
 			long gold = PlayerManager.Gold;
-			Minigames.Touch(new Vector3(viewport.x * Screen.width, viewport.y * Screen.height, 0f), 0.05f);
+			GameRun.Tap(button.gameObject, point);
 			Assert.False(UI.guideHand.IsActive);
-			GameRun.Tap(button.gameObject);
 			Assert.True(GameRun.Until(() => PlayerManager.Gold < gold));
 			Assert.True(GameRun.Until(() => TipManager.HasSeenTip(TipType.GearUpgrading) || GameRun.Tap("TapArea") && false));
 

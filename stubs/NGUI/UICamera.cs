@@ -15,6 +15,9 @@ public class UICamera : MonoBehaviour
 
 	internal static UICamera first;
 
+	// The object the finger is on while it is down (set by the OnPress events Notify sends).
+	public static GameObject hoveredObject;
+
 	public EventType eventType;
 	public LayerMask eventReceiverMask;
 	public bool eventsGoToColliders;
@@ -48,6 +51,10 @@ public class UICamera : MonoBehaviour
 	// Sends a touch event (OnPress, OnClick, ...) to every script on the object, as a touch on it would.
 	public static void Notify(GameObject go, string funcName, object obj)
 	{
+		if (funcName == "OnPress")
+		{
+			hoveredObject = (bool)obj ? go : null;
+		}
 		if (go != null && go.activeInHierarchy)
 		{
 			go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);

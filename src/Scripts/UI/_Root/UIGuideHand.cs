@@ -6,7 +6,8 @@ namespace CALNEVEL
 {
 	/// <summary>
 	/// The hand that points the player at a UI element in tips (UI.guideHand). PointAt shows it moving to the target,
-	/// bobbing there and following it, until the player taps the element to pass (or hovers it, with EndOnHover).
+	/// bobbing there and following it, until the player's touch reaches the element to pass (a tap on it, or any touch
+	/// on it with EndOnHover).
 	/// Prefab Resources/UI/Components/CmpGuideHand: children "Hand" (UISprite) and "Shield" (UISprite dimming the screen).
 	/// </summary>
 	public class UIGuideHand
@@ -14,7 +15,6 @@ namespace CALNEVEL
 		public const float MOVE_TIME = 0.4f;
 		public const float BOB_SPEED = 6f;
 		public const float BOB_HEIGHT = 4f;
-		public const float PASS_SIZE = 0.05f;
 
 		Transform _root;
 		Transform _hand;
@@ -83,10 +83,9 @@ namespace CALNEVEL
 					break;
 				}
 				_target = pos.Value;
-				Bounds passBounds = PassBounds(passTarget);
-				Vector3 pointer = UI.camera.ScreenToWorldPoint(Input.mousePosition);
-				pointer.z = passBounds.center.z;
-				bool over = passBounds.Contains(pointer);
+				// a touch reaches the target when NGUI's touch is on it (or on the button it is drawn on), not on what lies over it
+				GameObject pressed = UICamera.hoveredObject;
+				bool over = pressed != null && (pressed.transform.IsChildOf(passTarget) || passTarget.IsChildOf(pressed.transform));
 				if (over && ((flags & GuideHandFlags.EndOnHover) != 0 || Input.GetMouseButtonDown(0)))
 				{
 					break;
@@ -94,21 +93,6 @@ namespace CALNEVEL
 				yield return null;
 			}
 			Hide();
-		}
-
-		static Bounds PassBounds(Transform passTarget)
-		{
-			UIWidget widget = passTarget.GetComponent<UIWidget>();
-			if (widget != null)
-			{
-				return widget.GetWorldBounds();
-			}
-			BoxCollider2D box = passTarget.GetComponent<BoxCollider2D>();
-			if (box != null)
-			{
-				return box.bounds;
-			}
-			return new Bounds(passTarget.position, Vector3.one * PASS_SIZE);
 		}
 	}
 }
