@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
 	// Dungeon 7, the Goblin Fortress (area 7: nodes 701, 702 with the heart boss and the dungeon's end; DungeonDefs: level
-	// 3 needed, 30 minutes between plays not found on the road).
+	// 3 needed and 30 minutes between plays, neither for one found on the road).
 	[Collection("Game")]
 	public class DungeonTests : IDisposable
 	{
@@ -35,20 +35,11 @@ namespace Tests
 		public void DungeonFoundOnTheRoadIsPlayedFromTheDungeonsScreenToItsEndAndTimed()
 		{
 			ProgressRun.ToGameScreenClear();
-			// found on the road by a new player, who is too weak to take it on
+			// found on the road by a new player, below its level: it starts there as a dungeon all the same (the road leads
+			// into it), and the run is left
 			ProgressRun.StartAdventure();
 			Game.WarpToNode(Map.CurrentMap.GetMapNode(701));
-			Rules.Settle();
-			Assert.True(PlayerManager.dungeonData.HasDiscoveredDungeon(DungeonId.GoblinFortress));
-			Assert.False(Game.InDungeon);
-			// past its end the road goes on
-			Game.WarpToNode(Map.CurrentMap.GetMapNode(702));
-			Game.JumpToComponentOnNode(Game.player.onSection.currentNode, 19);
-			Assert.True(GameRun.Until(() =>
-			{
-				ProgressRun.HitMonsters(m => true);
-				return Game.player.onSection.currentNode.id == 506;
-			}));
+			Assert.True(GameRun.Until(() => Game.InDungeon));
 			ProgressRun.QuitRun();
 
 			ProgressRun.GiveXp(100 + 150);
@@ -59,7 +50,7 @@ namespace Tests
 			Assert.Equal(StartGameEntryPoint.DungeonScreen, Game.currentStartGameParams.entryPoint);
 			Assert.Equal(701, Game.player.onSection.currentNode.id);
 			Assert.True(Game.player.HasStatusEffect(StatusEffectType.PowerLevel));
-			Assert.Equal(1, (int)ServerDungeon()["attempts"]);
+			Assert.Equal(2, (int)ServerDungeon()["attempts"]);
 
 			// the road to the boss and past it to the end, the run's clock going: the monsters of the road and the boss's
 			// waves brought down, the heart boss's roots tapped as they come up (it falls only to hits on its roots, after its
@@ -101,7 +92,7 @@ namespace Tests
 			Assert.True(GameRun.Tap("YesButton"));
 			Assert.True(GameRun.Until(() => Game.InDungeon && Game.state == GameState.Playing));
 			Assert.Equal(20 - cost, (long)ProgressRun.ServerData()["gems"]);
-			Assert.Equal(2, (int)ServerDungeon()["attempts"]);
+			Assert.Equal(3, (int)ServerDungeon()["attempts"]);
 		}
 
 		[Fact]

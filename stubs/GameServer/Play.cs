@@ -742,19 +742,21 @@ namespace GameServer
 			return response;
 		}
 
-		// A dungeon found on the way is free; otherwise it needs the cooldown (the DungeonDef's minuteCooldown) over
-		// or a bonus play, and starts the cooldown again.
+		// A dungeon found on the way is free and open at any level (the player's road leads into it); otherwise it needs
+		// the DungeonDef's requiredPlayerLevel and the cooldown (its minuteCooldown) over or a bonus play, and starts the
+		// cooldown again.
 		static JObject StartDungeon(JObject request, JObject player)
 		{
 			int dungeonId = (int)request["dungeonDefId"];
 			JObject def = Server.defs.Find("DungeonDefs", "dungeonDefs", "dungeonId", dungeonId);
 			JObject dungeons = DungeonData(player);
 			JObject inst = FindIn(Array(dungeons, "dungeonInsts"), "dungeonDefId", dungeonId);
-			if (def == null || inst == null || Level((JObject)player["playerData"]) < ((int?)def["requiredPlayerLevel"] ?? 0))
+			bool foundNaturally = (bool?)request["foundNaturally"] ?? false;
+			if (def == null || inst == null || !foundNaturally && Level((JObject)player["playerData"]) < ((int?)def["requiredPlayerLevel"] ?? 0))
 			{
 				return Result(false);
 			}
-			if (!((bool?)request["foundNaturally"] ?? false))
+			if (!foundNaturally)
 			{
 				if (Server.Now < (int)dungeons["freePlayTimestampUnix"])
 				{
