@@ -95,6 +95,23 @@ namespace Tests
 			Assert.Equal(3, (int)ServerDungeon()["attempts"]);
 		}
 
+		// The dungeon holds a strong player's power to its level while it's played; a run left in it gives it back.
+		[Fact]
+		public void StatsAfterARunLeftInADungeonAreThePlayersOwn()
+		{
+			// the inventory's HP
+			Func<float> hp = () => Game.player.GetCurrentPlayerAttributes().GetAttributeValue(Attrib.Health);
+			ProgressRun.ToGameScreenClear();
+			ProgressRun.GiveXp(3000);
+			float own = hp();
+			ProgressRun.StartAdventure();
+			Game.WarpToNode(Map.CurrentMap.GetMapNode(701));
+			Assert.True(GameRun.Until(() => Game.InDungeon));
+			Assert.True(hp() < own);
+			ProgressRun.QuitRun();
+			Assert.Equal(own, hp());
+		}
+
 		[Fact]
 		public void DungeonStartsOnlyAtItsLevelAndOnceAWaitUnlessFoundOnTheRoad()
 		{

@@ -273,6 +273,7 @@ namespace CALNEVEL
 				currentMinigame = null;
 			}
 			currentDungeon = null;
+			player.RemoveStatusEffectType(StatusEffectType.PowerLevel);
 			currentBoss = null;
 			nodeToWarpBackTo = null;
 			gameOverInTransition = false;
