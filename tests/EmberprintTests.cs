@@ -82,5 +82,17 @@ namespace Tests
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenBattleOver));
 			Assert.Null(UI.activeSubscreen);
 		}
+
+		[Fact]
+		public void RunLeftBeforeTheBlessingsShowTakesThemAway()
+		{
+			WalkIntoTheOutpost();
+			Assert.Single(UI.SubScreenRequests);
+			Assert.True(GameRun.Tap("Options"));
+			Assert.True(GameRun.Until(() => GameRun.Tap("QuitButton")));
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenBattleOver));
+			GameRun.Frames(1f);
+			Assert.Null(UI.activeSubscreen);
+		}
 	}
 }
