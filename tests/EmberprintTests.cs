@@ -16,8 +16,9 @@ namespace Tests
 			Rules.Finish();
 		}
 
-		// From node 503 the player walks into the outpost and stops at its middle; the road's monsters fall on the way.
-		static void WalkIntoTheOutpost()
+		// From node 503 the player walks into the outpost and stops at its middle (or is still slowing down to it); the
+		// road's monsters fall on the way.
+		static void WalkIntoTheOutpost(bool toItsMiddle = true)
 		{
 			ProgressRun.ToGameScreenClear();
 			ProgressRun.StartAdventure();
@@ -25,7 +26,7 @@ namespace Tests
 			Assert.True(GameRun.Until(() =>
 			{
 				ProgressRun.HitMonsters(m => true);
-				return Game.player.InOutpost && Game.player.reachedOutpostCenter;
+				return Game.player.InOutpost && (toItsMiddle ? Game.player.reachedOutpostCenter : Game.player.inStopWalkingCR);
 			}));
 			Assert.Equal(504, Game.player.onSection.currentNode.id);
 		}
@@ -84,12 +85,12 @@ namespace Tests
 		}
 
 		[Fact]
-		public void RunLeftBeforeTheBlessingsShowTakesThemAway()
+		public void RunLeftAsThePlayerWalksIntoTheOutpostShowsNoBlessings()
 		{
-			WalkIntoTheOutpost();
-			Assert.Single(UI.SubScreenRequests);
+			WalkIntoTheOutpost(false);
 			Assert.True(GameRun.Tap("Options"));
-			Assert.True(GameRun.Until(() => GameRun.Tap("QuitButton")));
+			GameRun.Frames(1f);
+			Assert.True(GameRun.Tap("QuitButton"));
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenBattleOver));
 			GameRun.Frames(1f);
 			Assert.Null(UI.activeSubscreen);

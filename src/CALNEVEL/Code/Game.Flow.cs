@@ -347,12 +347,11 @@ namespace CALNEVEL
 		{
 			SetGameState(GameState.Quitting);
 			playerCanUseInput = false;
-			// what the stop on the road shows or has still waiting to show (the outpost's blessings) goes with the run
+			// what the stop on the road shows (the outpost's blessings) goes with the run
 			if (UI.activeSubscreen != null)
 			{
 				UI.activeSubscreen.Close();
 			}
-			UI.SubScreenRequests.Clear();
 			if (ScreenHUD.instance != null)
 			{
 				ScreenHUD.instance.CleanUpUnclaimedGearDroplets();

@@ -24,10 +24,11 @@ namespace CALNEVEL
 			StopWalking(distanceToCenter, OutpostCentered);
 		}
 
+		// A quit stops the player at once, short of the middle: the run is over, so the outpost doesn't open (its blessings).
 		void OutpostCentered()
 		{
 			reachedOutpostCenter = true;
-			if (OnOutpostAtCenter != null)
+			if (OnOutpostAtCenter != null && Game.state != GameState.Quitting)
 			{
 				OnOutpostAtCenter(true);
 			}
