@@ -95,21 +95,24 @@ namespace Tests
 			Assert.Equal(3, (int)ServerDungeon()["attempts"]);
 		}
 
-		// The dungeon holds a strong player's power to its level while it's played; a run left in it gives it back.
+		// The dungeon holds a strong player's power (their level, their gear's) to its level while it's played; a run left
+		// in it gives it back.
 		[Fact]
 		public void StatsAfterARunLeftInADungeonAreThePlayersOwn()
 		{
-			// the inventory's HP
-			Func<float> hp = () => Game.player.GetCurrentPlayerAttributes().GetAttributeValue(Attrib.Health);
+			// the inventory's ATK
+			Func<float> atk = () => Game.player.GetCurrentPlayerAttributes().GetAttributeValue((Attrib)DisplayAttrib.ATK);
 			ProgressRun.ToGameScreenClear();
 			ProgressRun.GiveXp(3000);
-			float own = hp();
+			Game.player.WeaponInst.level = 20;
+			Game.player.RefreshAttributes();
+			float own = atk();
 			ProgressRun.StartAdventure();
 			Game.WarpToNode(Map.CurrentMap.GetMapNode(701));
 			Assert.True(GameRun.Until(() => Game.InDungeon));
-			Assert.True(hp() < own);
+			Assert.True(atk() < own);
 			ProgressRun.QuitRun();
-			Assert.Equal(own, hp());
+			Assert.Equal(own, atk());
 		}
 
 		[Fact]

@@ -274,6 +274,7 @@ namespace CALNEVEL
 			}
 			currentDungeon = null;
 			player.RemoveStatusEffectType(StatusEffectType.PowerLevel);
+			player.RefreshAttributes();
 			currentBoss = null;
 			nodeToWarpBackTo = null;
 			gameOverInTransition = false;
