@@ -273,6 +273,8 @@ namespace CALNEVEL
 				currentMinigame = null;
 			}
 			currentDungeon = null;
+			player.RemoveStatusEffectType(StatusEffectType.PowerLevel);
+			player.RefreshAttributes();
 			currentBoss = null;
 			nodeToWarpBackTo = null;
 			gameOverInTransition = false;
