@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 using CALNEVEL;
 using GameServer;
@@ -100,6 +101,12 @@ namespace Tests
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupLureInventory && GameRun.Tap("CmpLureInventorySlot", 2)));
 			Assert.True(GameRun.Tap("EquipButton"));
 			Assert.Equal(1, FishingManager.GetCurrentLureInst().defId);
+			// opened again, the lures show once each
+			Assert.True(GameRun.Until(() => UI.activePopup == null));
+			GameRun.Tap(ScreenHUD.instance.lureButton.button.gameObject);
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupLureInventory && UI.activePopup.state == UIBase.State.Active));
+			Assert.Equal(2, EngineLoop.SceneObjects().Count(go => go.name == "CmpLureInventorySlot" && go.activeInHierarchy));
+			Assert.True(GameRun.Tap("CloseButton"));
 
 			// a line cast and held in comes back to the shore
 			Assert.True(GameRun.Until(() => FishingManager.IsIdle()));

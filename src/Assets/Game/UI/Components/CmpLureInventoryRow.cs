@@ -47,6 +47,7 @@ namespace CALNEVEL
 				var slot = CmpLureInventorySlot.Spawn(Grid_T);
 				slot.SetContent(lures[i]);
 				inventorySlots.Add(slot);
+				_slots.Add(slot);
 			}
 
 			Grid_UIGrid.Reposition();
@@ -56,6 +57,7 @@ namespace CALNEVEL
 		public override void Destroy()
 		{
 			base.Destroy();
+			UIComponents.CleanupTinyCmpList(_slots);
 			ObjectPooling.Despawn(this, CMP_NAME);
 		}
 	}
