@@ -269,7 +269,8 @@ public static class Host
 		Vector3 point;
 		if (target == null || !ShownAt(target, out point))
 		{
-			Console.WriteLine("tap: no active object " + name + " on the screen takes clicks" + (Top() != null ? " in " + Top().name + ", which covers the screen" : ""));
+			Console.WriteLine("tap: no active object " + name + " on the screen takes clicks"
+				+ (Top() != null ? " in " + Top().name + ", which covers the screen" : ""));
 			return;
 		}
 		_fingerFrom = point;

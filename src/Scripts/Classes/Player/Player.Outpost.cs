@@ -24,7 +24,8 @@ namespace CALNEVEL
 			StopWalking(distanceToCenter, OutpostCentered);
 		}
 
-		// A quit stops the player at once, short of the middle: the run is over, so the outpost doesn't open (its blessings).
+		// A quit stops the player at once, short of the middle: the run is over, so the outpost doesn't open (its
+		// blessings).
 		void OutpostCentered()
 		{
 			reachedOutpostCenter = true;

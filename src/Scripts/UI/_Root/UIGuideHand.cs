@@ -83,7 +83,8 @@ namespace CALNEVEL
 					break;
 				}
 				_target = pos.Value;
-				// a touch reaches the target when NGUI's touch is on it (or on the button it is drawn on), not on what lies over it
+				// a touch reaches the target when NGUI's touch is on it (or on the button it is drawn on), not on what lies
+				// over it
 				GameObject pressed = UICamera.hoveredObject;
 				bool over = pressed != null && (pressed.transform.IsChildOf(passTarget) || passTarget.IsChildOf(pressed.transform));
 				if (over && ((flags & GuideHandFlags.EndOnHover) != 0 || Input.GetMouseButtonDown(0)))
