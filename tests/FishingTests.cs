@@ -79,14 +79,14 @@ namespace Tests
 		}
 
 		[Fact]
-		public void FishCaughtWithAGoldenLureIsRecordedByTheServerWithTheLureUsedUpAndTheRodWorn()
+		public void FishCaughtWithTheLastGoldenLureIsRecordedByTheServerWithTheLureUsedUpAndTheRodWorn()
 		{
-			// a new player holds the Wooden Rod, and one saved without it holds it from the next sign-in; given two golden lures
+			// a new player holds the Wooden Rod, and one saved without it holds it from the next sign-in; given a golden lure
 			string device = "fishing-" + Guid.NewGuid().ToString("N");
 			GameRun.ToGameScreen(device);
 			Assert.True(PlayerManager.keyItems.HasKeyItem((int)KeyItemTypes.WoodenRod));
 			Play.FindIn(Play.Array(ProgressRun.ServerData(), "keyItemData"), "keyItemId", (int)KeyItemTypes.WoodenRod).Remove();
-			Send(new DEBUG_GiveItemRequest { function = "DebugService.GiveItem", itemDefId = 81, count = 2 });
+			Send(new DEBUG_GiveItemRequest { function = "DebugService.GiveItem", itemDefId = 81, count = 1 });
 			GameRun.Launch(device);
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame && PlayerManager.keyItems.HasKeyItem((int)KeyItemTypes.WoodenRod)));
 			Minigames.ToNode(1801);
@@ -123,7 +123,7 @@ namespace Tests
 
 			Assert.True(FishUntilACatch(150f));
 			FishInstance fish = ((IList)Field("_caughtFish"))[0] as FishInstance;
-			Assert.Equal(1, FishingManager.GetCurrentLureInst().lureCount);
+			Assert.Equal(0, FishingManager.GetCurrentLureInst().defId);
 			float durability = FishingManager.anglerData.rodDurability;
 			Assert.True(durability < FishingManager.maxRodDurability);
 
@@ -131,6 +131,12 @@ namespace Tests
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupCaughtAFish));
 			Assert.Equal(fish.Def.ItemDef.LocalizedName, ((PopupCaughtAFish)UI.activePopup).FishName_UILabel.text);
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupCaughtAFish && GameRun.Tap("OkButton")));
+			// the lure used up is held no more: the lures list the plain one only
+			Assert.True(GameRun.Until(() => UI.activePopup == null));
+			GameRun.Tap(ScreenHUD.instance.lureButton.button.gameObject);
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupLureInventory && UI.activePopup.state == UIBase.State.Active));
+			Assert.Equal(1, EngineLoop.SceneObjects().Count(go => go.name == "CmpLureInventorySlot" && go.activeInHierarchy));
+			Assert.True(GameRun.Tap("CloseButton"));
 			Assert.True(GameRun.Until(() => UI.activePopup == null && GameRun.Tap("FishingControlButton")));
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame && !FishyRequest.inRequest || GameRun.Tap("ContinueButton") && false));
 			// having fished, the player is not shown the instructions again
@@ -139,7 +145,7 @@ namespace Tests
 			GameRun.Launch(device);
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame));
 			Assert.Equal(1, PlayerManager.GetItemInstance(fish.Def.itemDefId).count);
-			Assert.Equal(1, PlayerManager.GetItemInstance(81).count);
+			Assert.Null(PlayerManager.GetItemInstance(81));
 			Assert.Equal(fish.CalculateScore(), FishingManager.anglerData.GetNookInstance(0).score);
 			// the nook's record is ranked among the anglers' there
 			Assert.NotEqual(0, FishingManager.anglerData.GetNookInstance(0).rank);

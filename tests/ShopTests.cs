@@ -124,12 +124,15 @@ namespace Tests
 			ProgressRun.ToGameScreenClear();
 			ScreenShop shop = OpenMerchant();
 			Assert.True(GameRun.Tap("Tab_Other"));
+			long purse = ScreenShop.content.merchantResponse.merchantData.merchantGold;
 			CmpInventorySlot slot = shop.invSlotData.totalInvSlots.Find(s => s.data is KeyItemInst && ((KeyItemInst)s.data).keyItemId == KeyItemDefId.RenownedStone);
 			GameRun.Tap(slot.gameObject);
 			Assert.True(GameRun.Tap("BuySell"));
 			Assert.True(GameRun.Until(() => PlayerManager.keyItems.HasKeyItem(KeyItemDefId.RenownedStone)));
 			Assert.Equal(100 - 50, PlayerManager.Gold);
 			Assert.Equal(PlayerManager.Gold, (long)ProgressRun.ServerData()["gold"]);
+			// the price goes into the merchant's purse
+			Assert.Equal(purse + 50, ScreenShop.content.merchantResponse.merchantData.merchantGold);
 		}
 
 		[Fact]

@@ -494,6 +494,7 @@ namespace GameServer
 				{
 					return Result(false);
 				}
+				merchant["merchantGold"] = (long)merchant["merchantGold"] + (((bool?)def["costsGems"] ?? false) ? 0 : (int?)def["cost"] ?? 0);
 				stock.Remove();
 				JObject keyItem = new JObject { ["keyItemId"] = itemId, ["status"] = KEY_ITEM_ACTIVE, ["createdAtUnixTime"] = Server.Now };
 				Array(data, "keyItemData").Add(keyItem);

@@ -41,7 +41,8 @@ namespace CALNEVEL
 			SelectedName_UILabel.text = string.Empty;
 			EquipButton_TinyButton.EnableButton(false);
 			List<List<LureInstance>> rows = new List<List<LureInstance>>();
-			List<LureInstance> lures = FishingManager.anglerData.lureInstances;
+			// the lures held (a used-up one stays in lureInstances until the nook's update is sent)
+			List<LureInstance> lures = FishingManager.anglerData.lureInstances.FindAll(x => x.lureCount > 0 || x.defId == DefManager.fishingDefFile.defaultLureDefId);
 			for (int i = 0; i < lures.Count; i += SLOTS_PER_ROW)
 			{
 				rows.Add(lures.GetRange(i, Mathf.Min(SLOTS_PER_ROW, lures.Count - i)));
