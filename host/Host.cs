@@ -304,12 +304,14 @@ public static class Host
 
 	// Whether the screens holding an object of the UI (ScreenGame's inner screens among them) have their middles on
 	// the screen, not moved off or hidden away. Their parts are laid out without the art's sizes, so a part's own middle
-	// may fall outside.
+	// may fall outside; not a part of the top bar, laid out by its anchors at the screen's top, whose own middle counts:
+	// the shop's shortcuts are slid up off the screen but on the shop page.
 	static bool ScreensShown(GameObject go)
 	{
 		for (Transform t = go.transform; t != null && UI.camera != null; t = t.parent)
 		{
-			if ((t.GetComponent<UIBase>() != null || t.GetComponent<UIInnerScreen>() != null) && !OnScreen(ScreenPoint(UI.camera, t.position)))
+			if ((t.GetComponent<UIBase>() != null || t.GetComponent<UIInnerScreen>() != null) && !OnScreen(ScreenPoint(UI.camera, t.position))
+				|| t.GetComponent<CmpTopInfo>() != null && !OnScreen(ScreenPoint(UI.camera, go.transform.position)))
 			{
 				return false;
 			}

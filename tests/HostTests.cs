@@ -22,5 +22,16 @@ namespace Tests
 			Assert.False(Host.TakesClicks(adventure));
 			Assert.True(Host.TakesClicks(((PopupConfirm)UI.activePopup).NoButton_TinyButton.gameObject));
 		}
+
+		// the shop's shortcuts are slid up off the screen on the battle page: `tap ButtonChestsIcon` takes them on the shop page
+		[Fact]
+		public void TheShopsShortcutsAreTakenOnTheShopPage()
+		{
+			ProgressRun.ToGameScreenClear();
+			GameObject chests = CmpTopInfo.instance.ButtonChestsIcon_T.gameObject;
+			Assert.False(Host.TakesClicks(chests));
+			Assert.True(GameRun.Tap("ShopTab"));
+			Assert.True(GameRun.Until(() => Host.TakesClicks(chests)));
+		}
 	}
 }
