@@ -23,7 +23,7 @@ namespace Tests
 			Assert.True(Host.TakesClicks(((PopupConfirm)UI.activePopup).NoButton_TinyButton.gameObject));
 		}
 
-		// the shop's shortcuts are slid up off the screen on the battle page: `tap ButtonChestsIcon` takes them on the shop page
+		// `tap ButtonChestsIcon` takes the shop's shortcuts on the shop page, not the battle page: slid off the screen
 		[Fact]
 		public void TheShopsShortcutsAreTakenOnTheShopPage()
 		{
