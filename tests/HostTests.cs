@@ -22,5 +22,16 @@ namespace Tests
 			Assert.False(Host.TakesClicks(adventure));
 			Assert.True(Host.TakesClicks(((PopupConfirm)UI.activePopup).NoButton_TinyButton.gameObject));
 		}
+
+		// `tap ButtonChestsIcon` takes the shop's shortcuts on the shop page, not the battle page: slid off the screen
+		[Fact]
+		public void TheShopsShortcutsAreTakenOnTheShopPage()
+		{
+			ProgressRun.ToGameScreenClear();
+			GameObject chests = CmpTopInfo.instance.ButtonChestsIcon_T.gameObject;
+			Assert.False(Host.TakesClicks(chests));
+			Assert.True(GameRun.Tap("ShopTab"));
+			Assert.True(GameRun.Until(() => Host.TakesClicks(chests)));
+		}
 	}
 }
