@@ -150,12 +150,8 @@ namespace Tests
 			float xp = Game.currentStats.xpEarned;
 			int loot = Game.currentStats.collectedLoot.Count;
 
-			// the autorun strikes the roots; the waves the boss calls are brought down by the player's hits
-			Assert.True(GameRun.Until(() =>
-			{
-				ProgressRun.HitMonsters(m => m != monster);
-				return boss.died;
-			}, LONG));
+			// the autorun strikes the roots and brings down the waves the boss calls, which come to the player standing
+			Assert.True(GameRun.Until(() => boss.died, LONG));
 			Assert.Equal(0f, monster.CurHP);
 			Assert.True(boss.root1.curHeath < boss.root1.curDef.health || boss.root2.curHeath < boss.root2.curDef.health);
 			// the boss's kill counts, with those of the waves it called
