@@ -66,6 +66,8 @@ namespace Tests
 			Assert.True(GameRun.Until(() => GameRun.Tap("ContinueButton")));
 			Assert.True(GameRun.Until(() => Game.player.onSection.currentNode.id == 505 && Game.playerCanUseInput));
 			Assert.Null(Game.currentMinigame);
+			// the sign's road is no minigame's: the options' quit there ends the run
+			ProgressRun.QuitRun();
 
 			// the server keeps the best score
 			GameRun.Launch(device);

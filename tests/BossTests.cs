@@ -27,12 +27,7 @@ namespace Tests
 		[InlineData(2005, typeof(ZaruBoss))]
 		public void BossIsMetOnItsNodeAndFoughtThroughItsPhasesToItsDefeat(int nodeId, Type handler)
 		{
-			ProgressRun.ToGameScreenClear();
-			ProgressRun.GiveXp(3000);
-			ProgressRun.StartAdventure();
-			Game.WarpToNode(Map.CurrentMap.GetMapNode(nodeId));
-			Rules.Settle();
-			Game.JumpToComponentOnNode(Game.player.onSection.currentNode, nodeId);
+			MeetBoss(nodeId);
 			// the player's hits are the autorun's, as the HUD's AutorunToggle sets it
 			Game.autoModeEnabled = true;
 			BossHandler boss = null;
@@ -51,6 +46,32 @@ namespace Tests
 			Assert.Equal(7, phasesSeen);
 			Assert.True(Game.player.IsAlive());
 			Assert.True(PlayerManager.monsterMastery.HasKilledMonster(boss.monsterDef.id));
+		}
+
+		static void MeetBoss(int nodeId)
+		{
+			ProgressRun.ToGameScreenClear();
+			ProgressRun.GiveXp(3000);
+			ProgressRun.StartAdventure();
+			Game.WarpToNode(Map.CurrentMap.GetMapNode(nodeId));
+			Rules.Settle();
+			Game.JumpToComponentOnNode(Game.player.onSection.currentNode, nodeId);
+		}
+
+		[Fact]
+		public void BossKilledInTheFrameItsStateEndsDiesAndPaysAndLetsThePlayerWalkOn()
+		{
+			MeetBoss(2005);
+			Assert.True(GameRun.Until(() => Game.currentBoss != null && Game.currentBoss.currentState != null));
+			BossHandler boss = Game.currentBoss;
+			int kills = Game.currentStats.kills;
+			// the state's end leaves no state until the next tick picks one; the killing blow lands in between
+			boss.EndCurrentState();
+			ProgressRun.HitMonsters(monster => monster.IsBoss);
+			Assert.True(GameRun.Until(() => boss.died && Game.currentBoss == null));
+			Assert.Equal(kills + 1, Game.currentStats.kills);
+			float y = Game.player.transform.position.y;
+			Assert.True(GameRun.Until(() => Game.player.transform.position.y > y + 1f));
 		}
 	}
 }

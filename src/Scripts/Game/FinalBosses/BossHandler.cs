@@ -201,7 +201,7 @@ namespace CALNEVEL {
 
         virtual public void OnTakeDamage(DamageData damageData) {
             float hp = monster.CurHP;
-            if (currentState == null || currentState.invincible || !playedIntro || died || !Game.player.IsAlive()) {
+            if ((currentState == null || currentState.invincible) && hp > 0f || !playedIntro || died || !Game.player.IsAlive()) {
                 OnHitInvincible();
                 return;
             }
