@@ -19,14 +19,15 @@ namespace Tests
 			BackOnGameScreen();
 		}
 
-		// The game screen once the popups it starts with (and the ask for a rating) are closed.
+		// The game screen once the popups it starts with (and the ask for a rating, a quest step's reward) are closed.
 		public static void BackOnGameScreen()
 		{
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame && UI.activeScreen.state == UIBase.State.Active
 				&& !Game.inStartGameLaunchSequence && UI.activePopup == null
 				&& UI.activeSubscreen == null && UI.PopupRequests.Count == 0 && UI.SubScreenRequests.Count == 0
 				|| Close(UI.activePopup is PopupNews, "CloseButton") || Close(UI.activeSubscreen is SubScreenNewIAPBundle, "CloseBundleButton")
-				|| Close(UI.activePopup is PopupRateUs, "LaterButton")));
+				|| Close(UI.activePopup is PopupRateUs, "LaterButton")
+				|| Close(UI.activePopup is PopupBonusCollected, "OkButton")));
 		}
 
 		static bool Close(bool showing, string button)
