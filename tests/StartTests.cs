@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using CALNEVEL;
+using GameServer;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -120,12 +122,36 @@ namespace Tests
 			Assert.False(Game.LoadGameSettingsDataFromDisk().musicEnabled);
 			long gold = PlayerManager.Gold;
 			GameRun.Tap(button.gameObject, point);
-			Assert.False(UI.guideHand.IsActive);
+			Assert.True(GameRun.Until(() => !UI.guideHand.IsActive));
 			Assert.True(GameRun.Until(() => PlayerManager.Gold < gold));
 			Assert.True(GameRun.Until(() => TipManager.HasSeenTip(TipType.GearUpgrading) || GameRun.Tap("TapArea") && false));
 
 			Application.logMessageReceived -= log;
 			Assert.Empty(exceptions);
+		}
+
+		// The upgrade tip on gear of another tab than the weapons' points at that tab first; the tap that passes the hand
+		// fills the tab's page, and the hand goes on to the gear's upgrade button
+		[Fact]
+		public void UpgradeTipOnTheArmorLeadsThroughItsTabToItsUpgradeButton()
+		{
+			ProgressRun.ToGameScreenClear();
+			Game.localDataInstance.playerTips[(int)TipType.GearUpgrading] = TipState.NotSeen;
+			Game.SaveLocalDataToDisk();
+			Play.FindIn(Play.Array(ProgressRun.ServerData(), "gear"), "gearDefId", 0)["upgradeLevel"] = 5;
+			GameRun.Relaunch();
+			Assert.True(GameRun.Until(() => UI.guideHand.IsActive || GameRun.Tap("TapArea") && false));
+			Assert.Equal(InnerScreenInventory.InventoryType.Weapons, InnerScreenInventory.instance.selectedInventoryType);
+			// a finger on the tab for a frame, then lifted, as the host's `tap`, once the hand has come to it
+			GameRun.Frames(1f);
+			GameObject tab = InnerScreenInventory.instance.ArmorTab_T.gameObject;
+			Vector3 viewport = UI.camera.WorldToViewportPoint(tab.GetComponent<Collider2D>().bounds.center);
+			GameRun.Tap(tab, new Vector3(viewport.x * Screen.width, viewport.y * Screen.height, 0f));
+			Assert.True(GameRun.Until(() => InnerScreenInventory.instance.selectedInventoryType == InnerScreenInventory.InventoryType.Armor
+				&& UI.guideHand.IsActive));
+			long gold = PlayerManager.Gold;
+			Assert.True(GameRun.Tap("UpgradeButton"));
+			Assert.True(GameRun.Until(() => PlayerManager.Gold < gold));
 		}
 	}
 }

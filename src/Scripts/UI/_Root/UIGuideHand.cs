@@ -89,6 +89,11 @@ namespace CALNEVEL
 				bool over = pressed != null && (pressed.transform.IsChildOf(passTarget) || passTarget.IsChildOf(pressed.transform));
 				if (over && ((flags & GuideHandFlags.EndOnHover) != 0 || Input.GetMouseButtonDown(0)))
 				{
+					// the finger lifted first, so that the tip goes on after the button's click (a tab's page filled)
+					while (Input.GetMouseButton(0))
+					{
+						yield return null;
+					}
 					break;
 				}
 				yield return null;
