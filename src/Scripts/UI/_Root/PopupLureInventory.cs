@@ -42,7 +42,8 @@ namespace CALNEVEL
 			EquipButton_TinyButton.EnableButton(false);
 			List<List<LureInstance>> rows = new List<List<LureInstance>>();
 			// the lures held (a used-up one stays in lureInstances until the nook's update is sent)
-			List<LureInstance> lures = FishingManager.anglerData.lureInstances.FindAll(x => x.lureCount > 0 || x.defId == DefManager.fishingDefFile.defaultLureDefId);
+			int defaultId = DefManager.fishingDefFile.defaultLureDefId;
+			List<LureInstance> lures = FishingManager.anglerData.lureInstances.FindAll(x => x.lureCount > 0 || x.defId == defaultId);
 			for (int i = 0; i < lures.Count; i += SLOTS_PER_ROW)
 			{
 				rows.Add(lures.GetRange(i, Mathf.Min(SLOTS_PER_ROW, lures.Count - i)));
