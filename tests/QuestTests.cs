@@ -176,9 +176,9 @@ namespace Tests
 			Assert.True(GameRun.Until(() => GameRun.Tap("CmpDialogButton", 1)));
 			Assert.True(GameRun.Until(() => PopupDialog.Instance.ContinueArrow_T.gameObject.activeSelf));
 			Assert.Equal(LocalizationManager.GetText("dlg_mixy_thanks"), PopupDialog.Instance.Text_UILabel.text);
-			Assert.True(GameRun.Tap("TapArea"));
-			// the rewards come once the quest-complete banner has gone
+			// the rewards come once the quest-complete banner has gone, over her line left standing: the talk ends with it
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupBonusCollected));
+			Assert.False(DialogueTreeManager.dialogueActive);
 
 			Assert.True(QuestManager.IsQuestComplete(1));
 			Assert.Null(PlayerManager.GetItemInstance(90));

@@ -161,7 +161,7 @@ namespace Tests
 		public void BlacksmithForgesGearFromItemsAndGoldAndSpeedsItUpForGems()
 		{
 			ProgressRun.ToGameScreenClear();
-			ProgressRun.GiveItems(50, 5);
+			ProgressRun.GiveItems(50, 2);
 			// Dash Town's blacksmith stands on the road where each run begins, and is touched
 			ProgressRun.StartAdventure();
 			Assert.True(GameRun.Until(() =>
@@ -177,6 +177,18 @@ namespace Tests
 				return Shown(UI.activeSubscreen as SubScreenBlacksmith);
 			}));
 			int gear = PlayerManager.GetGearCount();
+
+			// with gold enough and scraps short, only the scraps missing are named
+			Assert.True(GameRun.Tap("ForgeButton"));
+			Assert.True(GameRun.Until(() => Shown(UI.activePopup as PopupNotEnoughGold)));
+			PopupNotEnoughGold popup = (PopupNotEnoughGold)UI.activePopup;
+			Assert.Equal("", popup.Body_UILabel.text);
+			Assert.Equal("Goblin Tooth x3\n", popup.Items_UILabel.text);
+			Assert.True(GameRun.Tap("CancelButton"));
+			ProgressRun.GiveItems(50, 3);
+			// the forges turned through to the first again count the scraps anew
+			Assert.True(GameRun.Until(() => UI.activePopup == null && GameRun.Tap("NextButton")));
+			Assert.True(GameRun.Tap("PrevButton"));
 
 			// forge 1 at level 1: 5 scraps and 100 gold, for 300 seconds
 			Assert.True(GameRun.Tap("ForgeButton"));

@@ -135,6 +135,25 @@ namespace Tests
 		[Fact]
 		public void UpgradeTipOnTheArmorLeadsThroughItsTabToItsUpgradeButton()
 		{
+			ArmorTabTip();
+			TapArmorTabThenUpgrade();
+		}
+
+		// The credits opened and closed while the tip's hand waits at the armor's tab leave it waiting for that tap
+		[Fact]
+		public void UpgradeTipsHandWaitsThroughTheCredits()
+		{
+			ArmorTabTip();
+			Assert.True(GameRun.Tap("Options"));
+			Assert.True(GameRun.Until(() => GameRun.Tap("CreditsButton")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("SkipButton")));
+			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame && UI.guideHand.IsActive));
+			Assert.Equal(InnerScreenInventory.InventoryType.Weapons, InnerScreenInventory.instance.selectedInventoryType);
+			TapArmorTabThenUpgrade();
+		}
+
+		static void ArmorTabTip()
+		{
 			ProgressRun.ToGameScreenClear();
 			Game.localDataInstance.playerTips[(int)TipType.GearUpgrading] = TipState.NotSeen;
 			Game.SaveLocalDataToDisk();
@@ -142,6 +161,10 @@ namespace Tests
 			GameRun.Relaunch();
 			Assert.True(GameRun.Until(() => UI.guideHand.IsActive || GameRun.Tap("TapArea") && false));
 			Assert.Equal(InnerScreenInventory.InventoryType.Weapons, InnerScreenInventory.instance.selectedInventoryType);
+		}
+
+		static void TapArmorTabThenUpgrade()
+		{
 			// a finger on the tab for a frame, then lifted, as the host's `tap`, once the hand has come to it
 			GameRun.Frames(1f);
 			GameObject tab = InnerScreenInventory.instance.ArmorTab_T.gameObject;

@@ -231,6 +231,11 @@ namespace CALNEVEL
 		public override void Cleanup()
 		{
 			base.Cleanup();
+			// a last line whose popup another request closed (a quest's reward) ends as a tap would have ended it
+			if (_data != null && _data.oneShot)
+			{
+				EndLine();
+			}
 			_data = null;
 			_typing = false;
 			ClearChoices();

@@ -35,7 +35,8 @@ namespace CALNEVEL
 		{
 			base.SetContent(request);
 			_request = request as UINotEnoughGoldPopupRequest;
-			Body_UILabel.text = LocalizationManager.GetText("ui_not_enough_gold_body").Replace("{AMOUNT}", _request.goldAmount.ToString());
+			// the gold line only where gold is short (the items missing are listed below it)
+			Body_UILabel.text = _request.goldAmount > 0 ? LocalizationManager.GetText("ui_not_enough_gold_body").Replace("{AMOUNT}", _request.goldAmount.ToString()) : string.Empty;
 			_gemCost = _request.goldAmount > 0 ? DefManager.GetGemCostForGoldAmount(_request.goldAmount) : 0;
 			StringBuilder items = new StringBuilder();
 			for (int i = 0; i < _request.items.Count; i++)

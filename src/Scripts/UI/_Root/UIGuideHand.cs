@@ -75,7 +75,7 @@ namespace CALNEVEL
 				_target = Vector3.Lerp(start, pos.Value, t / MOVE_TIME);
 				yield return null;
 			}
-			while (passTarget != null && passTarget.gameObject.activeInHierarchy)
+			while (passTarget != null)
 			{
 				Vector3? pos = targetPos();
 				if (pos == null)
@@ -83,11 +83,14 @@ namespace CALNEVEL
 					break;
 				}
 				_target = pos.Value;
+				// a target only hidden (the credits over its screen) keeps the hand waiting, out of sight, until it shows again
+				bool shown = passTarget.gameObject.activeInHierarchy;
+				_root.gameObject.SetActive(shown);
 				// a touch reaches the target when NGUI's touch is on it (or on the button it is drawn on), not on what lies
 				// over it
 				GameObject pressed = UICamera.hoveredObject;
 				bool over = pressed != null && (pressed.transform.IsChildOf(passTarget) || passTarget.IsChildOf(pressed.transform));
-				if (over && ((flags & GuideHandFlags.EndOnHover) != 0 || Input.GetMouseButtonDown(0)))
+				if (shown && over && ((flags & GuideHandFlags.EndOnHover) != 0 || Input.GetMouseButtonDown(0)))
 				{
 					// the finger lifted first, so that the tip goes on after the button's click (a tab's page filled)
 					while (Input.GetMouseButton(0))
