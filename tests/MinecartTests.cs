@@ -56,5 +56,23 @@ namespace Tests
 			Assert.True(GameRun.Until(() => UI.activeScreen is ScreenGame));
 			Assert.Equal(score, PlayerManager.minigameData.GetInst(1).highestScore);
 		}
+
+		// found, the Tracks' sign stands where its node (1901) is the map's current one, whose links Continue and Enter take
+		[Fact]
+		public void FoundTracksSignByTheForksRightWayWalksOnToNode505OrEntersTheRide()
+		{
+			GameRun.ToGameScreen();
+			bool found = false;
+			PlayerManager.DiscoverMinigame(1, success => found = success);
+			Rules.Wait(() => found);
+			Minigames.ToNode(1803);
+			Assert.True(GameRun.Until(() => GameRun.Tap("RightButton")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("ContinueButton")));
+			Assert.True(GameRun.Until(() => Game.player.onSection?.currentNode.id == 505));
+			Game.WarpToNode(Map.CurrentMap.GetMapNode(1803));
+			Assert.True(GameRun.Until(() => GameRun.Tap("RightButton")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("EnterButton")));
+			Assert.True(GameRun.Until(() => Game.currentMinigame is MinecartMadness && MinecartMadness.info.initialized));
+		}
 	}
 }
