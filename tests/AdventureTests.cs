@@ -93,6 +93,8 @@ namespace Tests
 			Assert.True(Game.autoModeEnabled);
 
 			Assert.True(GameRun.Until(() => Game.currentStats.kills >= 3, LONG));
+			// the HUD shows the distance run
+			Assert.InRange(int.Parse(ScreenHUD.instance.CurrentDistance_UILabel.text), (int)Game.currentStats.distance - 1, (int)Game.currentStats.distance);
 
 			// the switch at the road's end (node 506): stepped on in the middle lane it is the wrong one and pays nothing;
 			// from the right lane, taken with a swipe on node 505, it is the right one and pays gold

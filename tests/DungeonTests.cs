@@ -51,6 +51,8 @@ namespace Tests
 			Assert.Equal(701, Game.player.onSection.currentNode.id);
 			Assert.True(Game.player.HasStatusEffect(StatusEffectType.PowerLevel));
 			Assert.Equal(2, (int)ServerDungeon()["attempts"]);
+			// the HUD's clock shows its time in minutes and seconds
+			Assert.True(GameRun.Until(() => ScreenHUD.instance.CurDungeonTime_UILabel.text == "00:02"));
 
 			// the road to the boss and past it to the end, the run's clock going: the monsters of the road and the boss's
 			// waves brought down, the heart boss's roots tapped as they come up (it falls only to hits on its roots, after its

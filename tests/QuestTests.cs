@@ -187,6 +187,11 @@ namespace Tests
 			JObject server = ProgressRun.ServerData();
 			Assert.Null(Play.FindIn(Play.Array(server, "itemData"), "itemDefId", 90));
 			Assert.Equal(PlayerManager.Gold, (long)server["gold"]);
+
+			// the quest done, her talk no longer asks for the letters
+			Assert.True(GameRun.Until(() => GameRun.Tap("OkButton")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("Chat")));
+			Assert.True(GameRun.Until(() => PopupDialog.Instance.Text_UILabel.text == "Welcome back, traveller! Thank you again for finding my letters."));
 		}
 	}
 }

@@ -109,6 +109,7 @@ namespace Tests
 			// GlobalGearValues' sellRate: 25% of the potion's 25 gold
 			Assert.True(GameRun.Tap("Sell"));
 			SelectItem(shop, 0);
+			Assert.Equal("Sell now", shop.cmpBuySell.BuySellNowLbl_UILabel.text);
 			Assert.True(GameRun.Until(() => GameRun.Tap("BuySell")));
 			Assert.True(GameRun.Until(() => PlayerManager.GetItemInstance(0) == null));
 			Assert.Equal(100 + 6, PlayerManager.Gold);

@@ -323,6 +323,15 @@ namespace CALNEVEL
 			RefreshSuperUI();
 			UpdateStatusEffects(dt);
 			CheckForLootDrops();
+			if (Game.currentStats != null)
+			{
+				CurrentDistance_UILabel.text = ((int)Game.currentStats.distance).ToString();
+			}
+			if (Game.currentDungeon != null)
+			{
+				TimeSpan dungeonTime = TimeSpan.FromSeconds(Game.currentDungeon.currentDungeonTime);
+				CurDungeonTime_UILabel.text = string.Format("{0,-2:00}:{1,-2:00}", dungeonTime.Minutes, dungeonTime.Seconds);
+			}
 			if (playerPerkProgAnimCD > 0f)
 			{
 				playerPerkProgAnimCD -= dt;
