@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using CALNEVEL;
 using GameServer;
 using Newtonsoft.Json.Linq;
@@ -44,6 +45,9 @@ namespace Tests
 
 			ProgressRun.GiveXp(100 + 150);
 			Assert.Equal(3, PlayerManager.PlayerLevel);
+			// a slower clear (10:00) held before this one
+			PlayerManager.dungeonData.GetInst(7).fastestTimeMiliseconds = 600000;
+			ServerDungeon()["fastestTimeMiliseconds"] = 600000;
 			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeons")));
 			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeon", 1)));
 			Assert.True(GameRun.Until(() => Game.InDungeon && Game.state == GameState.Playing));
@@ -76,7 +80,7 @@ namespace Tests
 			Rules.Settle();
 			DungeonInst inst = PlayerManager.dungeonData.GetInst(7);
 			Assert.Equal(1, inst.completedTimes);
-			Assert.InRange(inst.fastestTimeMiliseconds, 10000, 600000);
+			Assert.InRange(inst.fastestTimeMiliseconds, 10000, 599999);
 			Assert.Equal(inst.fastestTimeMiliseconds, (long)ServerDungeon()["fastestTimeMiliseconds"]);
 			Assert.Equal(1, (int)ServerDungeon()["completedTimes"]);
 			Assert.Null(Game.currentDungeon);
@@ -85,6 +89,8 @@ namespace Tests
 			// on its wait the dungeon is refused, and the wait shown with its gems to play now
 			ProgressRun.ContinueToGameScreen();
 			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeons")));
+			string best = TimeSpan.FromMilliseconds(inst.fastestTimeMiliseconds).ToHMSTimeLeftString();
+			Assert.True(GameRun.Until(() => EngineLoop.SceneObjects().Any(go => go.name == "Info" && go.activeInHierarchy && go.GetComponent<UILabel>().text == best)));
 			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeon", 1)));
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupConfirm && UI.activePopup.state == UIBase.State.Active));
 			int cost = DefManager.dungeonsDefFile.GemCost;

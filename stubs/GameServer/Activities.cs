@@ -344,7 +344,7 @@ namespace GameServer
 					if (item != null)
 					{
 						items.Add(item);
-						nook["score"] = Math.Max((int?)nook["score"] ?? 0, Social.Made(data, Social.BOARD_FISHING, (int)nook["id"], (int)Math.Round(((int?)def["score"] ?? 0) * ((double?)fish["sizeModifier"] ?? 1))));
+						nook["score"] = Math.Max((int?)nook["score"] ?? 0, Social.Made(data, Social.BOARD_FISHING, (int)nook["id"], (int)Math.Round((float)(((int?)def["score"] ?? 0) * (float)((double?)fish["sizeModifier"] ?? 1)))));
 					}
 				}
 			}

@@ -38,6 +38,12 @@ namespace CALNEVEL
 			DungeonTemplate_T.gameObject.SetActive(false);
 		}
 
+		// the game screen brings the page back after a dungeon (centred on it): its rows show the records as they stand
+		void OnEnable()
+		{
+			Init();
+		}
+
 		public override void Init()
 		{
 			base.Init();

@@ -88,7 +88,7 @@ namespace CALNEVEL
 			
 			if (_dungeonInsts.TryGetValue(dungeonDefId, out dungeonInst) == true)
 			{
-				if (dungeonInst.fastestTimeMiliseconds < newFastestTimeMiliSeconds)
+				if (dungeonInst.fastestTimeMiliseconds == 0 || newFastestTimeMiliSeconds < dungeonInst.fastestTimeMiliseconds)
 				{
 					dungeonInst.hasBetterLocalScore = true;
 					
