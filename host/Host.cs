@@ -305,11 +305,17 @@ public static class Host
 	// Whether the screens holding an object of the UI (ScreenGame's inner screens among them) have their middles on
 	// the screen, not moved off or hidden away. Their parts are laid out without the art's sizes, so a part's own middle
 	// may fall outside; not a part of the top bar, laid out by its anchors at the screen's top, whose own middle counts:
-	// the shop's shortcuts are slid up off the screen but on the shop page.
+	// the shop's shortcuts are slid up off the screen but on the shop page. As NGUI's UICamera, none is shown whose own
+	// alpha, or a parent widget's or panel's, is 0 (a faded side page).
 	static bool ScreensShown(GameObject go)
 	{
 		for (Transform t = go.transform; t != null && UI.camera != null; t = t.parent)
 		{
+			UIRect rect = t.GetComponent<UIRect>();
+			if (rect != null && rect.alpha < 0.001f)
+			{
+				return false;
+			}
 			if ((t.GetComponent<UIBase>() != null || t.GetComponent<UIInnerScreen>() != null) && !OnScreen(ScreenPoint(UI.camera, t.position))
 				|| t.GetComponent<CmpTopInfo>() != null && !OnScreen(ScreenPoint(UI.camera, go.transform.position)))
 			{

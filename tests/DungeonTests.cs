@@ -91,6 +91,7 @@ namespace Tests
 			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeons")));
 			string best = TimeSpan.FromMilliseconds(inst.fastestTimeMiliseconds).ToHMSTimeLeftString();
 			Assert.True(GameRun.Until(() => EngineLoop.SceneObjects().Any(go => go.name == "Info" && go.activeInHierarchy && go.GetComponent<UILabel>().text == best)));
+			Assert.Equal(-100f, EngineLoop.SceneObjects().First(go => go.name == "Info" && go.activeInHierarchy && go.GetComponent<UILabel>().text == best).transform.parent.localPosition.x);
 			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeon", 1)));
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupConfirm && UI.activePopup.state == UIBase.State.Active));
 			int cost = DefManager.dungeonsDefFile.GemCost;

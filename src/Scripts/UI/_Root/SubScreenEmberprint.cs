@@ -47,6 +47,7 @@ namespace CALNEVEL
 			}
 			for (int i = 0; i < _icons.Count; i++)
 			{
+				_icons[i].transform.SetParent(null);
 				Destroy(_icons[i]);
 			}
 			_icons.Clear();

@@ -51,6 +51,7 @@ namespace CALNEVEL
 			Rush_T.SetActive(Rushes.ActiveRush() != null);
 			for (int i = 0; i < _rows.Count; i++)
 			{
+				_rows[i].transform.SetParent(null);
 				Destroy(_rows[i]);
 			}
 			_rows.Clear();

@@ -49,6 +49,7 @@ namespace CALNEVEL
 		{
 			for (int i = 0; i < _memberEntries.Count; i++)
 			{
+				_memberEntries[i].transform.SetParent(null);
 				Destroy(_memberEntries[i]);
 			}
 			_memberEntries.Clear();

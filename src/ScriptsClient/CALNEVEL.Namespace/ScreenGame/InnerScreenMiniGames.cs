@@ -39,6 +39,7 @@ namespace CALNEVEL
 			startingMinigame = false;
 			for (int i = 0; i < _rows.Count; i++)
 			{
+				_rows[i].transform.SetParent(null);
 				Destroy(_rows[i]);
 			}
 			_rows.Clear();

@@ -71,6 +71,7 @@ namespace CALNEVEL
 		{
 			for (int i = 0; i < _rows.Count; i++)
 			{
+				_rows[i].transform.SetParent(null);
 				Destroy(_rows[i]);
 			}
 			_rows.Clear();

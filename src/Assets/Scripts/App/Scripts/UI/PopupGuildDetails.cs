@@ -36,6 +36,7 @@ namespace CALNEVEL
 				: pending != null && pending.id == guildId ? pending : null;
 			for (int i = 0; i < _rows.Count; i++)
 			{
+				_rows[i].transform.SetParent(null);
 				Destroy(_rows[i]);
 			}
 			_rows.Clear();
