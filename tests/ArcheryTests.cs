@@ -59,11 +59,16 @@ namespace Tests
 			// out of free plays, the minigames screen leads to the sign again; the refused start shows when the next play
 			// comes, and the player leaves back to the sign and walks on
 			ProgressRun.ServerData()["minigameData"]["freePlayCharges"] = 0;
+			// Choose a Chest, found before, stops the player at its sign on the Archery sign's continue path
+			bool found = false;
+			PlayerManager.DiscoverMinigame(2, success => found = success);
+			Assert.True(GameRun.Until(() => found));
 			Assert.True(GameRun.Until(() => GameRun.Tap("MiniGames")));
-			Assert.True(GameRun.Until(() => GameRun.Tap("MiniGame")));
+			Assert.True(GameRun.Until(() => GameRun.Tap("MiniGame", 1)));
 			Assert.True(GameRun.Until(() => GameRun.Tap("EnterButton")));
 			Assert.True(GameRun.Until(() => UI.activeSubscreen is SubScreenMiniEntrance && GameRun.Tap("LeaveButton")));
 			Assert.True(GameRun.Until(() => GameRun.Tap("ContinueButton")));
+			Assert.True(GameRun.Until(() => Game.player.onSection != null && Game.player.onSection.currentNode.id == 1605 && GameRun.Tap("ContinueButton")));
 			Assert.True(GameRun.Until(() => Game.player.onSection.currentNode.id == 505 && Game.playerCanUseInput));
 			Assert.Null(Game.currentMinigame);
 			// the sign's road is no minigame's: the options' quit there ends the run

@@ -7,7 +7,8 @@ using Xunit;
 
 namespace Tests
 {
-	// Choose a Chest (minigame 2, node 1603 in area 16: its sign, three chest props and the start).
+	// Choose a Chest (minigame 2): its sign at node 1605, on the Archery sign's continue path, discovers it; node 1603 in
+	// area 16 holds three chest props and the start.
 	[Collection("Game")]
 	public class ChooseChestTests : IDisposable
 	{
@@ -45,7 +46,7 @@ namespace Tests
 		{
 			string device = "chest-" + Guid.NewGuid().ToString("N");
 			GameRun.ToGameScreen(device);
-			Minigames.ToNode(1603);
+			Minigames.ToNode(1605);
 			Assert.True(GameRun.Until(() => Game.currentMinigame is ChooseChestMinigame && Choosing));
 			ChooseChestMinigame.ChooseChestGameInfo info = ChooseChestMinigame.info;
 			int hearts = info.health;
@@ -57,6 +58,7 @@ namespace Tests
 				return UI.activePopup is PopupChooseChestRoundOver;
 			}));
 			Assert.True(info.score >= ChooseChestMinigame.chooseChestDef.GetRoundDef(0).numCoins * ChooseChestMinigame.chooseChestDef.pointsPerCoin);
+			Assert.Equal(info.score.ToCommaString(), ScreenHUD.instance.ChooseChestScoreVal_UILabel.text);
 			Assert.True(GameRun.Until(() => GameRun.Tap("ContinueButton")));
 			Assert.True(GameRun.Until(() => info.round == 2 && Choosing));
 

@@ -49,7 +49,7 @@ namespace Tests
 			PlayerManager.dungeonData.GetInst(7).fastestTimeMiliseconds = 600000;
 			ServerDungeon()["fastestTimeMiliseconds"] = 600000;
 			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeons")));
-			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeon", 1)));
+			Assert.True(GameRun.Until(() => !ScreenGame.inTransition && GameRun.Tap("Dungeon", 1)));
 			Assert.True(GameRun.Until(() => Game.InDungeon && Game.state == GameState.Playing));
 			Assert.Equal(StartGameEntryPoint.DungeonScreen, Game.currentStartGameParams.entryPoint);
 			Assert.Equal(701, Game.player.onSection.currentNode.id);
@@ -86,13 +86,22 @@ namespace Tests
 			Assert.Null(Game.currentDungeon);
 			Assert.False(Game.player.HasStatusEffect(StatusEffectType.PowerLevel));
 
-			// on its wait the dungeon is refused, and the wait shown with its gems to play now
+			// Continue comes back to the dungeons; on its wait the dungeon is refused, and the wait shown with its gems to play
+			// now
 			ProgressRun.ContinueToGameScreen();
-			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeons")));
 			string best = TimeSpan.FromMilliseconds(inst.fastestTimeMiliseconds).ToHMSTimeLeftString();
 			Assert.True(GameRun.Until(() => EngineLoop.SceneObjects().Any(go => go.name == "Info" && go.activeInHierarchy && go.GetComponent<UILabel>().text == best)));
 			Assert.Equal(-100f, EngineLoop.SceneObjects().First(go => go.name == "Info" && go.activeInHierarchy && go.GetComponent<UILabel>().text == best).transform.parent.localPosition.x);
-			Assert.True(GameRun.Until(() => GameRun.Tap("Dungeon", 1)));
+			// its Back goes to the battle page, and so does the phone's back
+			GameObject adventure = InnerScreenBattle.instance.Adventure_T.gameObject;
+			Assert.True(GameRun.Until(() => !ScreenGame.inTransition && GameRun.Tap("Back")));
+			Assert.True(GameRun.Until(() => !ScreenGame.inTransition && Host.TakesClicks(adventure)));
+			Assert.True(GameRun.Tap("Dungeons"));
+			Assert.True(GameRun.Until(() => !ScreenGame.inTransition && !Host.TakesClicks(adventure)));
+			Input.PressKey(KeyCode.Escape);
+			Assert.True(GameRun.Until(() => !ScreenGame.inTransition && Host.TakesClicks(adventure)));
+			Assert.True(GameRun.Tap("Dungeons"));
+			Assert.True(GameRun.Until(() => !ScreenGame.inTransition && GameRun.Tap("Dungeon", 1)));
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupConfirm && UI.activePopup.state == UIBase.State.Active));
 			int cost = DefManager.dungeonsDefFile.GemCost;
 			Assert.InRange(cost, 17, 18);

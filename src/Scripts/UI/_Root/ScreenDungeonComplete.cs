@@ -56,9 +56,20 @@ namespace CALNEVEL
 
 		void ClickedContinue()
 		{
-			ScreenGame.innerScreenToDefaultTo = InnerScreenType.InnerScreenDungeons;
+			ScreenGame.innerScreenToDefaultTo = InnerScreenType.InnerScreenBattle;
 			UI.ShowScreen(UISubType.ScreenGame);
 			Game.SetGameState(GameState.Idle);
+			Game.StartCR(ShowDungeonsCR());
+		}
+
+		// the dungeons slide in over the battle page once the game screen is in, as its Dungeons button brings them
+		static IEnumerator ShowDungeonsCR()
+		{
+			while (!(UI.activeScreen is ScreenGame) || UI.activeScreen.state != State.Active)
+			{
+				yield return null;
+			}
+			ScreenGame.ShowDungeons();
 		}
 
 		public override IEnumerator TransInCR()

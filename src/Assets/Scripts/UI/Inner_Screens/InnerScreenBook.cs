@@ -841,7 +841,7 @@ namespace CALNEVEL
 
             if (Input.GetKey(KeyCode.Escape) && gameObject.activeSelf)
             {
-                ScreenGame.RecenterInventory();
+                ScreenGame.RecenterBattle();
             }
         }
 

@@ -284,6 +284,7 @@ namespace CALNEVEL
 				int unopened = _chests.FindAll(x => !x.opened).Count;
 				int bonus = unopened * chooseChestDef.pointsPerCoin;
 				info.score += bonus;
+				ScreenHUD.instance.UpdateChooseChestUI(info);
 				ludwig.PlayAnimation("Cheer");
 				UI.ShowChooseChestRoundOverPopup(unopened, info.health, info.round, bonus, NextRound);
 			}
