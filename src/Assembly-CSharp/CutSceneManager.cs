@@ -42,6 +42,8 @@ namespace CALNEVEL
             _cutScenePlayer = null;
             // Prepare for new cut scene
             _resumeKey = KeyItemTypes.None;
+            _nodeWarp = -1;
+            _subNC = -1;
             _resumeCondition = CutsceneResumeType.None;
             _screen = UISubType.None;
             _onSuspend = suspend;
@@ -409,6 +411,8 @@ namespace CALNEVEL
         }
 
         public static void ReturnCameraControl() {
+            if (!_camControlled)
+                return;
             _camControlled = false;
             CameraController.camTransform.parent = _cameraFormerParent;
             CameraController.SetState(_previousCamState);
@@ -423,11 +427,13 @@ namespace CALNEVEL
         }
 
         static IEnumerator OverrideCameraCR(Transform camParent, float time) {
+            if (!_camControlled) {
+                _previousCamState = CameraController.state;
+                _cameraFormerParent = CameraController.camTransform.parent;
+            }
             _camControlled = true;
             _cameraContainer = camParent;
-            _previousCamState = CameraController.state;
             CameraController.SetState(CameraState.StayStill);
-            _cameraFormerParent = CameraController.camTransform.parent;
             CameraController.camTransform.parent = _cameraContainer;
             var dest = new Vector3(0, 0, CameraController.camTransform.position.z);
             yield return Utils.Coroutines.Move(CameraController.camTransform, CameraController.camTransform.localPosition, dest, time, null, false, 0f, null, null, false);
