@@ -89,6 +89,8 @@ namespace CALNEVEL
 			{
 				cmp.Instafind();
 			}
+			cmp._unselectable = false;
+			cmp.CmpLureInventorySlot_TinyButton.clickCallback = cmp.Selected;
 			return cmp;
 		}
 
