@@ -301,6 +301,7 @@ namespace CALNEVEL {
 				SkullGrid_UIGrid.PopulateWithSprites(Game.Def.uiAtlas, difficultyStars, 10);
 
 				rewards.RunFuncOnAll (x => x.Destroy ());
+				rewards.Clear ();
 				for (int i = 0; i < activeRush.rushRewardGear.Length; i++) {
 					var reward = activeRush.rushRewardGear [i];
 					if (reward.isExclusive) {
