@@ -522,7 +522,7 @@ namespace CALNEVEL {
             
             int flatIncreaseChance = lootScore;
             
-            if (betterQualityRarePercentChance == 0 && betterQualityMythicalPercentChance == 0 && betterQualityLegendaryPercentChance == 0) {
+            if (flatIncreaseChance == 0 && betterQualityRarePercentChance == 0 && betterQualityMythicalPercentChance == 0 && betterQualityLegendaryPercentChance == 0) {
                 return;
             }
 
