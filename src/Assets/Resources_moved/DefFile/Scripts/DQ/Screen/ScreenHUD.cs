@@ -519,6 +519,9 @@ namespace CALNEVEL
 			else
 			{
 				PlayerManager.emberPrint = null;
+				UIComponents.HideSpinner(OutpostSpinner_TinyUIAnim);
+				OutpostSkipSave_T.SetActive(emberPrintActive);
+				OutpostQuit_T.SetActive(emberPrintActive);
 			}
 			processingServerRequest = false;
 		}
