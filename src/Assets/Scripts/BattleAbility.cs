@@ -491,13 +491,15 @@ namespace CALNEVEL
             Audio.PlaySounds(AbilityDef.useSounds);
             Audio.PlaySequence(this.AbilityDef.soundSequence);
 
+            int apCost = GetApCost();
+
             this.StartCooldown();
 
             _player.SetCurrentAbility(this); 
 
             if (!freeCast)
             {
-                _player.ModifyAP(-GetApCost());
+                _player.ModifyAP(-apCost);
             }
 
             _player.FlashForItemOrAbilityUse();
