@@ -209,7 +209,6 @@ namespace CALNEVEL
                 if (_superAbilityData.animations.introEffects.Length > 0)
                 {
                     CreateEffectList(_superAbilityData.animations.introEffects, _introEffects);
-                    _introEffects[0].finishedCallback = IntroEffectFinished;
                 }
                 else
                 {
@@ -247,14 +246,24 @@ namespace CALNEVEL
             for (int i = 0; i < effects.Length; i++)
             {
                 SuperAnimationEffect effect = effects[i];
+                bool isFirstIntro = i == 0 && effectList == _introEffects;
                 if (effect.delay > 0)
                 {
-                    Game.DelayedFunction(() => { CreateEffect(effect, effectList); }, effect.delay);
+                    Game.DelayedFunction(() => { CreateEffect(effect, effectList); if (isFirstIntro) SetLastIntroEffectCallback(); }, effect.delay);
                 }
                 else
                 {
                     CreateEffect(effect, effectList);
+                    if (isFirstIntro) SetLastIntroEffectCallback();
                 }
+            }
+        }
+
+        private void SetLastIntroEffectCallback()
+        {
+            if (_currentState == SuperAbilityState.Intro && _introEffects.Count > 0)
+            {
+                _introEffects[_introEffects.Count - 1].finishedCallback = IntroEffectFinished;
             }
         }
 
@@ -314,6 +323,11 @@ namespace CALNEVEL
 
         public virtual void SuperDeactivated()
         {
+            if (_currentState == SuperAbilityState.Intro)
+            {
+                _superAnimator.onFinishedPlayingClip -= IntroAnimationFinished;
+                CleanupEffectList(_introEffects);
+            }
             _currentState = SuperAbilityState.NotActive;
 
             var playerIsDead = !_player.IsAlive();
