@@ -121,6 +121,7 @@ namespace CALNEVEL {
 			for (int i = 0; i < permanentBonuses.Count; ++i) {
 				var bonus = permanentBonuses[i];
 				if (bonus.statusEffect != null) {
+					if (bonus.isLooping) { bonus.statusEffect.infiniteDuration = true; }
 					bonus.statusEffect.ApplyToPlayer(Game.player, this);
 				}
 			}
