@@ -94,6 +94,9 @@ namespace Tests
 			// the first visit explains fishing; then the golden lure is picked from the lures
 			Assert.True(GameRun.Until(() => UI.activePopup is PopupFishingInstructions && GameRun.Tap("OkButton")));
 			Assert.True(GameRun.Until(() => (bool)Field("_castingEnabled")));
+			// the rod's next mending falls whole intervals after its last one, as the server counts them
+			Assert.Equal(0, (FishingManager.NextRepairTimeStamp - FishingManager.anglerData.lastRodRepairTickUnixTimestamp)
+				% DefManager.fishingDefFile.durabilityReplenishIntervalSeconds);
 			// the rod mends itself on the clock (FishingManager's next mending falls anywhere in 600 s): put past the test,
 			// so that the wear is there to be seen
 			typeof(FishingManager).GetField("_nextRepair", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, int.MaxValue);

@@ -165,6 +165,10 @@ namespace CALNEVEL
 			{
 				yield return null;
 			}
+			if(!fishing)
+			{
+				yield break;
+			}
 			BeginFishingAtNook(nookNC);
 			while(!_playerReady)
 			{
@@ -277,8 +281,14 @@ namespace CALNEVEL
 			_readyToFish = false;
 			_castingEnabled = false;
 			_playerReady = false;
-			_rod_T.SetActive(false);
-			bobber.FinishWithoutPullin();
+			if(_rod_T != null)
+			{
+				_rod_T.SetActive(false);
+			}
+			if(bobber != null)
+			{
+				bobber.FinishWithoutPullin();
+			}
 			
 			if(exitNeeded)
 			{
@@ -691,7 +701,7 @@ namespace CALNEVEL
 				anglerData.SetNookData(response.nookInstance);
 				if (anglerData.lastRodRepairTickUnixTimestamp > 0)
                 {
-					_nextRepair = ((anglerData.lastRodRepairTickUnixTimestamp) % (DefManager.fishingDefFile.durabilityReplenishIntervalSeconds)) + ServerManager.CurrentUnixTime;
+					_nextRepair = ServerManager.CurrentUnixTime + DefManager.fishingDefFile.durabilityReplenishIntervalSeconds - ((ServerManager.CurrentUnixTime - anglerData.lastRodRepairTickUnixTimestamp) % (DefManager.fishingDefFile.durabilityReplenishIntervalSeconds));
                 }
 				else
                 {
