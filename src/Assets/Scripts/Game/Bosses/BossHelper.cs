@@ -124,7 +124,7 @@ namespace CALNEVEL
 
             PlayAnimation("walkEmpty", !walkingLeft);
             float newWalkTime = GetDistanceBasedWalkTime(helper.transform.Pos2(), homePos) / 1.5f;
-            yield return Coroutines.Move(helper.transform, target, homePos, newWalkTime, Game.Def.curves.fastToSlow);
+            yield return Coroutines.Move(helper.transform, helper.transform.position, homePos, newWalkTime, Game.Def.curves.fastToSlow);
             Kill();
             yield break;
         }
