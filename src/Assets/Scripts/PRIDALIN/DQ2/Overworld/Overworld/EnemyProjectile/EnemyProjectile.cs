@@ -133,7 +133,7 @@ namespace CALNEVEL {
                     this.ProjSprite_TinyAnimator.PlayAnimationName(this._flyAnimationName, out tinyAnimationClip, true, 1f, this.currentDef.randomXFlip ? Utils.Random.Bool() : false);
                     initialized = true;
 
-                    if (this.currentDef.statusEffectType != StatusEffectType.None) {
+                    if (this.currentDef.statusEffectType != StatusEffectType.None && monster != null) {
                         this._statusEffect = new StatusEffect(this.currentDef.statusEffectType, monster, monster.level);
                     }
 
@@ -252,6 +252,9 @@ namespace CALNEVEL {
                 if (this.customDeath) {
                     if (!this.inCustomDeath) {
                         this.inCustomDeath = true;
+                        if (this.currentDef != null && this.currentDef.flickerDeath && !this.currentDef.dropletDeath) {
+                            this.DeathFlicker();
+                        }
                     }
                 }
             }
