@@ -46,7 +46,7 @@ namespace CALNEVEL
                 {
                     var moveDistance = Game.dt * data.spikeMoveSpeed;
                     curPos = Vector2.MoveTowards(curPos, monster.Position.AddOffset(data.gotoOffset), moveDistance);
-                    totalDistance = Vector2.Distance(curPos, monster.Position);
+                    totalDistance = Vector2.Distance(curPos, monster.Position.AddOffset(data.gotoOffset));
                     var curEffectDist = Vector2.Distance(curPos, lastEffectPos);
                     var curRockDist = Vector2.Distance(curPos, lastRockPos);
                     if(totalDistance < data.constrainMonsterDist)
