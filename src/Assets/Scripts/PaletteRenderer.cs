@@ -150,6 +150,7 @@ namespace CALNEVEL
             
             fadeOutAnim = false;
             animDead = false;
+            usingPlayTime = false;
 
             curCycleTime = 0;
             animVariation = 0;
