@@ -534,7 +534,7 @@ namespace CALNEVEL
 		public static int GetInvSize()
 		{
 			KeyItemInst bestInvInst = keyItems.BestItemInCategory(KeyItemCategory.InvExpansion);
-			int toReturn = MaxGearInventorySpace();
+			int toReturn = NumGearInventoryRows * 5;
 			if (bestInvInst != null)
 			{
 				toReturn += (int)bestInvInst.Def.value;
@@ -2154,6 +2154,10 @@ namespace CALNEVEL
 							successCallback(true);
 						}
 					});
+				}
+				else if (successCallback != null)
+				{
+					successCallback(false);
 				}
 			});
 		}
