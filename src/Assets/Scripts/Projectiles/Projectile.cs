@@ -281,7 +281,7 @@ namespace CALNEVEL
         public void SetTypeSpecificData()
         {
             _collisionCallback              = null;
-            _pierceAmount                   = currentDef.pierceAmount;
+            _pierceAmount                   = currentDef.aiType == ProjectileAI.Boomerang ? -1 : currentDef.pierceAmount;
 
             int specialDamageIncrease = 0;
 
@@ -535,6 +535,8 @@ namespace CALNEVEL
                 {
                     Player player   = damageData.source as Player;
                     bool usePlayer  = player != null;
+                    var baseAmount  = damageData.amount;
+                    bool baseCrit   = damageData.isCriticalHit;
 
                     if (type == ProjectileType.BladeShot && usePlayer)
                     {
@@ -563,6 +565,8 @@ namespace CALNEVEL
                     }
 
                     monster.TakeDamage(damageData);
+                    damageData.amount               = baseAmount;
+                    damageData.isCriticalHit        = baseCrit;
 
                     _collidedObjects.Add(monster.GetInstanceID(), monster);
 
