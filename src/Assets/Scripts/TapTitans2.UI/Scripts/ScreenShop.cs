@@ -936,6 +936,12 @@ namespace CALNEVEL
 
                 MetricManager.Submit(MetricType.GemsMerchantRefresh);
             }
+            else
+            {
+                invSlotData.slotClickingDisabled = false;
+                UIComponents.HideSpinner(RefreshSpinner_TinyUIAnim);
+                RefreshNowBg_T.gameObject.SetActive(true);
+            }
             activeServerRequest = false;
         }
 
