@@ -178,6 +178,9 @@ namespace Tests
 			Assert.True(GameRun.Tap("Action1Button"));
 			Rules.Settle();
 			Assert.False(PlayerManager.IsInGuild());
+			// the refusal lets the mail be answered again: its spinner gone and its request over
+			Assert.False(InnerScreenBook.instance.Spinner_TinyUIAnim.gameObject.activeSelf);
+			Assert.False(first.makingServerRequest);
 
 			GameRun.Relaunch();
 			MailInstance second = Invite();

@@ -1708,6 +1708,10 @@ namespace CALNEVEL
 
                 SetMailManaged(response.mailId);
             }
+            else
+            {
+                ClearMailRequest();
+            }
         }
 
         public void RewardsRetrievedResponse(String responseJSON)
@@ -1730,6 +1734,20 @@ namespace CALNEVEL
                 }
 
                 Game.HandleRewards(response.rewardData, null, onMonsterQueueShown, onRewardedShown, null, false);
+            }
+            else
+            {
+                ClearMailRequest();
+            }
+        }
+
+        private void ClearMailRequest()
+        {
+            ShowActionSpinnerMail(false);
+
+            for (Int32 i = 0; i < PlayerManager.MailBox.Count; i++)
+            {
+                PlayerManager.MailBox[i].makingServerRequest = false;
             }
         }
 
