@@ -85,7 +85,7 @@ public class RushDef {
             this._previewDateTime = new DateTime(sundayTime.Year, sundayTime.Month, sundayTime.Day, this._previewDateTime.Hour, this._previewDateTime.Minute, this._previewDateTime.Second);
         } else if (this.timeSpan.isMonthly) {
             DateTime currentTime = ServerManager.CurrentDateTime;
-            this._previewDateTime = new DateTime(currentTime.Year, currentTime.Month, this._previewDateTime.Day, this._previewDateTime.Hour, this._previewDateTime.Minute, this._previewDateTime.Second);        
+            this._previewDateTime = new DateTime(currentTime.Year, currentTime.Month, Math.Min(this._previewDateTime.Day, DateTime.DaysInMonth(currentTime.Year, currentTime.Month)), this._previewDateTime.Hour, this._previewDateTime.Minute, this._previewDateTime.Second);        
         }
 
         this.initialized = true;
