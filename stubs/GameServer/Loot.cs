@@ -395,6 +395,10 @@ namespace GameServer
 			{
 				DateTime day = now.AddDays((int)start.DayOfWeek - (int)now.DayOfWeek);
 				start = new DateTime(day.Year, day.Month, day.Day, start.Hour, start.Minute, start.Second);
+				if (start > now && start.AddDays(-7) + length > now)
+				{
+					start = start.AddDays(-7);
+				}
 			}
 			else if ((bool?)span["isMonthly"] ?? false)
 			{

@@ -55,7 +55,12 @@ namespace CALNEVEL
 			if (isWeekly)
 			{
 				DateTime day = now.AddDays((int)start.DayOfWeek - (int)now.DayOfWeek);
-				return new DateTime(day.Year, day.Month, day.Day, start.Hour, start.Minute, start.Second);
+				DateTime weekly = new DateTime(day.Year, day.Month, day.Day, start.Hour, start.Minute, start.Second);
+				if (weekly > now && weekly.AddDays(-7) + (Parse(endTime) - start) > now)
+				{
+					weekly = weekly.AddDays(-7);
+				}
+				return weekly;
 			}
 			if (isMonthly)
 			{
