@@ -80,6 +80,7 @@ namespace PRIDALIN
 
 			//for chaining animations
 			Queue<TinyAnimationClip> _queuedAnimation = new Queue<TinyAnimationClip>();
+			Queue<string> _queuedAnimationKeys = new Queue<string>();
 
 			//******************************************************************************************CALCULATED
             #endregion
@@ -232,7 +233,7 @@ namespace PRIDALIN
 				} else {
 					if (newClip.alternateAnimationCheck != null && !ignoreAlt && newClip.alternateAnimationCheck() && newClip.alternateAnimation != null) {
 						var alt = newClip.alternateAnimation();
-						if (!string.IsNullOrEmpty(alt)) {
+						if (!string.IsNullOrEmpty(alt) && GetClip(alt) != null) {
 							newClip = GetClip(alt);
 						}
 					}
@@ -278,6 +279,7 @@ namespace PRIDALIN
 				TinyAnimationClip result;
 				if (clips.TryGetValue(name, out result)) {
 					_queuedAnimation.Enqueue(result);
+					_queuedAnimationKeys.Enqueue(name);
 					return result;
 				}
 				else {
@@ -288,6 +290,7 @@ namespace PRIDALIN
 
 			public void ClearQueued() {
 				_queuedAnimation.Clear();
+				_queuedAnimationKeys.Clear();
 			}
 
 			void OnEnterFrame() {
@@ -382,8 +385,9 @@ namespace PRIDALIN
 			TinyAnimationClip UpdateQueuedAnimation() {
 				if (_queuedAnimation.Count > 0) {
 					TinyAnimationClip currentClip = _queuedAnimation.Dequeue();
+					string currentKey = _queuedAnimationKeys.Dequeue();
 					TinyAnimationClip result;
-					if (PlayAnimationName(currentClip.name, out result)) {
+					if (PlayAnimationName(currentKey, out result)) {
 						return result;
 					}
 				}
