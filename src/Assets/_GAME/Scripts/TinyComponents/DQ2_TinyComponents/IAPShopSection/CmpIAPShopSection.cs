@@ -576,6 +576,14 @@ namespace CALNEVEL
 
                                 ItemsContainer_T.gameObject.SetActive(true);
                             }
+                            else
+                            {
+                                sectionData.isRefreshing = false;
+
+                                UIComponents.HideSpinner(LoadingSpinner_TinyUIAnim);
+
+                                ItemsContainer_T.gameObject.SetActive(true);
+                            }
                         });
 
                         ItemsContainer_T.gameObject.SetActive(false);
