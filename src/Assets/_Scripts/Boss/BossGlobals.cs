@@ -410,9 +410,13 @@ public class BattleTriggerAction {
     }
 
     public void EndAction() {
+        if (_targets == null) {
+            return;
+        }
         for (int i = 0; i < _targets.Length; i++) {
             EndActionOnTarget(i);
         }
+        _targets = null;
     }
 
     public void FindTargets() {
@@ -430,7 +434,7 @@ public class BattleTriggerAction {
         if(_definition.targetCount < 0) {
             _targets = ActorFactory.currentOnScreenMonsters.ToArray();
         } else {
-            List<Monster> monsters = Game.ActiveMonsters;
+            List<Monster> monsters = new List<Monster>(Game.ActiveMonsters);
             List<Monster> finalMonsters = new List<Monster>();
             while(finalMonsters.Count < _definition.targetCount && monsters.Count > 0) {
                 int randNum = Random.Range(0, monsters.Count);
@@ -608,7 +612,7 @@ public class BattleTriggerAttributeAction : BattleTriggerAction {
         if (_changeDef.isRawBonus) {
             _rawBonus = new RawAttributeBonus(_changeDef.affectedAttribute, _changeDef.baseIncrease, 0f);
         }else {
-            _finalBonus = new FinalAttributeBonus(_changeDef.affectedAttribute, _changeDef.baseIncrease, _changeDef.multiplier, float.MinValue);
+            _finalBonus = new FinalAttributeBonus(_changeDef.affectedAttribute, _changeDef.baseIncrease, _changeDef.multiplier, _changeDef.useMinimum ? _changeDef.minimum : float.MinValue);
         }
     }
 
