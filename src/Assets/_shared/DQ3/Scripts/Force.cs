@@ -22,7 +22,7 @@ namespace CALNEVEL
                     if (forceVector.x < 0)
                         forceVector.x = 0;
                 }
-                else
+                else if (deccel.x > 0)
                 {
                     if (forceVector.x > 0)
                         forceVector.x = 0;
@@ -33,7 +33,7 @@ namespace CALNEVEL
                     if (forceVector.y < 0)
                         forceVector.y = 0;
                 }
-                else
+                else if (deccel.y > 0)
                 {
                     if (forceVector.y > 0)
                         forceVector.y = 0;
