@@ -381,7 +381,7 @@ namespace CALNEVEL
 			bool spawnByRadius = ignoreRadius || Game.PlayerWithinRadius(WorldPos,radius);
 			bool seenThisEventNodeAlready = false;
 			
-			if(!Game.localDataInstance.seenNodeEventIds.Contains(globalId))
+			if((!oneShot || (cond && spawnByRadius)) && !Game.localDataInstance.seenNodeEventIds.Contains(globalId))
 			{
 				Game.localDataInstance.seenNodeEventIds.Add(globalId);
 				seenThisEventNodeAlready = true;
