@@ -664,9 +664,30 @@ namespace CALNEVEL
 			{
 				// web request occurring on separate thread
 				var url = string.Format("{0}/data.tar", ServerManager.versionedUrl);
-				var defDataRequest = new WWW(url);
-				yield return new WaitWhile(() => defDataRequest.isDone == false);
-				defsByFilename = ReadDataZipFile(defDataRequest.bytes);
+				bool defsDownloaded = false;
+				while (!defsDownloaded)
+				{
+					var defDataRequest = new WWW(url);
+					yield return new WaitWhile(() => defDataRequest.isDone == false);
+					if (string.IsNullOrEmpty(defDataRequest.error))
+					{
+						defsByFilename = ReadDataZipFile(defDataRequest.bytes);
+						defsDownloaded = true;
+					}
+					else
+					{
+						bool retryClicked = false;
+						var okRequest = new OkRequest
+						{
+							title = TEXT ("ui_common_error"),
+							body = TEXT ("ui_server_check_connection"),
+							yesText = TEXT ("ui_confirmation_retry"),
+							confirmCallBack = () => { retryClicked = true; },
+						};
+						UI.ShowConfirmation(okRequest);
+						yield return new WaitWhile(() => !retryClicked);
+					}
+				}
 			}
 			DefManager.LoadAllDefs(defsByFilename: defsByFilename);
 			screenLoad.ItemLoaded ();
@@ -785,6 +806,7 @@ namespace CALNEVEL
 				catch (Exception e)
 				{
 					errorMessage = "[IAP] Exception: " + e.ToString();
+					iapInitialized = true;
 				}
 
 				yield return new WaitWhile(() => iapInitialized == false);
