@@ -261,7 +261,10 @@ namespace CALNEVEL
 					break;
 				case 256: //Wild Thorns
 					if (PlayerPassesExecutionChance(Attrib.WildThornsChance))
+					{
+						hasExecuted = true;
 						ProjectileManager.CreateProjectile(ProjectileType.WildThorns, gearInst.level, Game.player.CenterPos, Game.player, Vector2.up);
+					}
 					break;
 			}
 			if (hasExecuted)
