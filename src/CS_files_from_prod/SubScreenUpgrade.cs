@@ -395,6 +395,8 @@ namespace CALNEVEL
 				currentUpgradeData.RemoveCurrentMaterials(currentLevel);
 				StartCoroutine(LevelUpSequence());
 			}
+			else
+				StartCoroutine(BuyContainer_UIWidget.Fade(0, 1, FLASH_TIME));
 
 			UIComponents.HideSpinner(WaitingSpinner_TinyUIAnim);
 			inRequest = false;
