@@ -736,6 +736,10 @@ namespace CALNEVEL
 				PlayerManager.SetGuildData(rSVPToGuildInviteResponse.guildData, rSVPToGuildInviteResponse.guildMemberData);
 				SetMailManaged(rSVPToGuildInviteResponse.mailId);
 			}
+			else
+			{
+				ClearServerRequest();
+			}
 		}
 
 		public void RewardsRetrievedResponse(string responseJSON)
@@ -753,6 +757,19 @@ namespace CALNEVEL
 					onTransferClose = OnItemTransferClose;
 				}
 				Game.HandleRewards(retrieveMailRewardsResponse.rewardData, null, onTransferShow, onTransferClose);
+			}
+			else
+			{
+				ClearServerRequest();
+			}
+		}
+
+		private void ClearServerRequest()
+		{
+			ShowActionSpinner(show: false);
+			for (int i = 0; i < PlayerManager.MailBox.Count; i++)
+			{
+				PlayerManager.MailBox[i].makingServerRequest = false;
 			}
 		}
 
