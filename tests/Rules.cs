@@ -141,7 +141,7 @@ namespace Tests
 					}
 					object value = field.GetValue(null);
 					_startValues[field] = value;
-					if (value is System.Collections.ICollection collection && collection.Count == 0)
+					if (value is System.Collections.ICollection collection && collection.Count == 0 && !(value is Array))
 					{
 						_emptyAtStart.Add(value);
 					}

@@ -23,6 +23,7 @@ namespace CALNEVEL
 		static List<TaskInstance> _tasksWithProgressAndCleanParents;
 		
 		static List<ItemIdCountPair> _turnIn;
+		static QuestInstance[] _sentCompletedSteps = new QuestInstance[0];
 
 		public static bool SyncTaskProgress(TaskDef def, TaskInstance inst, QuestInstance parent)
 		{
@@ -313,13 +314,14 @@ namespace CALNEVEL
 				QuestInstance quest = _questsWithCompletedSteps[i];
 				quest.currentStepRewards = quest.accumulatedRewards.ToArray();
 			}
+			_sentCompletedSteps = _questsWithCompletedSteps.ToArray();
 
 			QuestsStepCompleteRequest request = new QuestsStepCompleteRequest()
 			{
 				function = "QuestService.SubmitStepComplete",
 				dirtyTasks = _tasksWithProgressAndCleanParents.ToArray(),
 				newQuests = _newQuests.ToArray(),
-				stepsCompleteQuestInst = _questsWithCompletedSteps.ToArray(),
+				stepsCompleteQuestInst = _sentCompletedSteps,
 				usedItems = _turnIn?.ToArray() ?? new ItemIdCountPair[0],
 			};
 
@@ -346,7 +348,14 @@ namespace CALNEVEL
 					Game.HandleRewards(r.rewardData);
 				}
 
+				List<QuestInstance> pendingSteps = _questsWithCompletedSteps.FindAll(q => Array.IndexOf(_sentCompletedSteps, q) < 0);
+				_questsWithCompletedSteps.RemoveAll(q => pendingSteps.Contains(q));
 				CleanDirtyCompletedSteps();
+				for (int i = 0; i < pendingSteps.Count; i++)
+				{
+					_questsWithCompletedSteps.Add(pendingSteps[i]);
+					_questsWithCompletedStepsLookup.Add(pendingSteps[i].questId, pendingSteps[i]);
+				}
 				CleanMinorDirtyQuestComponents();
 				RefreshTaskTracking();
 			}
@@ -359,6 +368,11 @@ namespace CALNEVEL
 					PlayerManager.RemoveItemAmount(item.itemDefId, item.count);
 				}
 				_turnIn.Clear();
+			}
+
+			if (r.success && !sendingInStepComplete && _questsWithCompletedSteps.Count > 0)
+			{
+				StepCompleteRequest();
 			}
 		}
 
@@ -608,9 +622,9 @@ namespace CALNEVEL
 			for (int i = 0; i < questData.activeTasks.Length; ++i)
 			{
 				TaskInstance task = questData.activeTasks[i];
-				if (newQuestTaskList || (currentTaskQuest != null && task.questId != currentTaskQuest.questId))
+				if (newQuestTaskList || currentTaskQuest == null || task.questId != currentTaskQuest.questId)
 				{
-					if (!newQuestTaskList)
+					if (!newQuestTaskList && currentTaskQuest != null)
 					{
 						currentTaskQuest.currentStepTasks = currentTaskList.ToArray();
 						currentTaskList.Clear();
