@@ -20,8 +20,11 @@ namespace CALNEVEL
 			EffectManager.PlayBgEffect(EffectType.ThrustBg, _player.transform.position, _player.transform, false, ThrustComplete, 0f, _player);
 			
 			// shadow stuff - a bit of a hack
-			_shadowOriginalOffset = _player.Shadow_T.localPosition;
-			_shadowOriginalParent = _player.Shadow_T.parent;
+			if (!_didDoubleThrust)
+			{
+				_shadowOriginalOffset = _player.Shadow_T.localPosition;
+				_shadowOriginalParent = _player.Shadow_T.parent;
+			}
 			_player.Shadow_T.SetParent(_player.Body_T);
 			
 			// damage
