@@ -357,7 +357,7 @@ namespace CALNEVEL
 
         public static CharacterClassDef GetCharacterDefForClass(CharacterClass classType)
         {
-            return (((int)classType >= 0) && ((int)classType < (int)CharacterClass.Count)) ? _classDefs[classType] : null;
+            return (((int)classType >= 0) && ((int)classType < (int)CharacterClass.Count) && _classDefs.ContainsKey(classType)) ? _classDefs[classType] : null;
         }
 
         public static CharacterLevelDef GetLevelDef(int level)
