@@ -1406,7 +1406,7 @@ namespace CALNEVEL
                     if (damageData.attackType == AttackType.Melee)
                         player.OnMonsterTakeMeleeDamage(num4);
                     if (Utils.Random.PassesRandomRoll(player.GetAttributeValue(Attrib.BrackenChance)))
-                        this.AddStatusEffect(new StatusEffect(StatusEffectType.Muddle, (Actor)player, player.WeaponInst.level, false));
+                        this.AddStatusEffect(new StatusEffect(StatusEffectType.Muddle, (Actor)player, player.WeaponInst == null ? 1 : player.WeaponInst.level, false));
                 }
                 if ((double)this.curOnDamageSpeedBoost <= 0.0 && (double)this.monsterDef.moveSpeedOnDmgBonus > 0.0)
                     this.curOnDamageSpeedBoost = this.monsterDef.moveSpeedOnDmgBonus;
@@ -2140,6 +2140,22 @@ namespace CALNEVEL
                 }
                 yield return (object)null;
             }
+            if (canConsume)
+            {
+                for (int i = 0; i < flames.Count; ++i)
+                {
+                    if ((UnityEngine.Object)flames[i] != (UnityEngine.Object)null)
+                        flames[i].Kill();
+                }
+                if ((UnityEngine.Object)vortex != (UnityEngine.Object)null)
+                    vortex.Kill();
+                for (int i = 0; i < this.genericMonsterCollection.Count; ++i)
+                {
+                    Monster monster = this.genericMonsterCollection[i];
+                    if ((UnityEngine.Object)monster != (UnityEngine.Object)null)
+                        monster.currentAIType = monster.monsterDef.aiType;
+                }
+            }
             this.inSpecial = false;
             this.DoingAction = false;
         }
@@ -2244,11 +2260,11 @@ namespace CALNEVEL
                     if (movingToSummonPos)
                     {
                         int num = 0;
-                        if (Vector3.Distance(this.transform.position, topMidPos) < 0.01f)
+                        if (Vector3.Distance(this.Position, topMidPos) < 0.01f)
                             ++num;
-                        if (Vector3.Distance(this.companions[0].transform.position, botLeft) < 0.01f)
+                        if (Vector3.Distance(this.companions[0].Position, botLeft) < 0.01f)
                             ++num;
-                        if (Vector3.Distance(this.companions[1].transform.position, botRight) < 0.01f)
+                        if (Vector3.Distance(this.companions[1].Position, botRight) < 0.01f)
                             ++num;
                         if (num == 3)
                         {
