@@ -179,7 +179,7 @@ namespace CALNEVEL
         {
             get
             {
-                float secondsDifference = Time.timeSinceLevelLoad - _lastTimeSinceLevelLoad;
+                float secondsDifference = Time.realtimeSinceStartup - _lastTimeSinceLevelLoad;
                 return _lastServerTime + (int)secondsDifference;
             }
         }
@@ -374,12 +374,17 @@ namespace CALNEVEL
         {
             yield return currentWWW;
 
-            ProcessRequest(currentWWW, currentRequest);
+            try
+            {
+                ProcessRequest(currentWWW, currentRequest);
+            }
+            finally
+            {
+                currentRequest = null;
+                currentWWW = null;
 
-            currentRequest = null;
-            currentWWW = null;
-
-            TrySendingRequest();
+                TrySendingRequest();
+            }
         }
 
         /// <summary>
@@ -428,7 +433,7 @@ namespace CALNEVEL
             }
 
             string jsonText = JsonUtility.ToJson(request);
-            byte[] postData = Encoding.ASCII.GetBytes(jsonText.ToCharArray());
+            byte[] postData = Encoding.UTF8.GetBytes(jsonText.ToCharArray());
 
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers.Add("Content-Type", "application/json");
@@ -498,7 +503,7 @@ namespace CALNEVEL
 
                     //  Update serverTime estimate
                     _lastServerTime = baseServerResponse.serverTime;
-                    _lastTimeSinceLevelLoad = Time.timeSinceLevelLoad;
+                    _lastTimeSinceLevelLoad = Time.realtimeSinceStartup;
 
                     if(baseServerResponse.maintenanceStartUnixTime != -1)
                     {
