@@ -138,6 +138,7 @@ namespace CALNEVEL
             else
             {
                 Debug.LogError("[GOOGLE] Error opening game file. Status: " + Status);
+                if(OnSaveFileOpenFail != null) { OnSaveFileOpenFail(); }
             }
         }
 
