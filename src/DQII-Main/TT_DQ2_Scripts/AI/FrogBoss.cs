@@ -344,7 +344,7 @@ namespace CALNEVEL
             {
                 t = 0f;
 
-                while (t < data.hitWallTime)
+                while (t < data.cryTime)
                 {
                     t += Game.dt;
                     if (t < data.cryTime)
