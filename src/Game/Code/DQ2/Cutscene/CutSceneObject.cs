@@ -22,7 +22,7 @@ namespace CALNEVEL
         private bool _useGameSortOrder;
         private bool _usePlayerSortOrder;
 
-        private static CutSceneObjectType _usesGameSortOrder = CutSceneObjectType.Camera | CutSceneObjectType.NPC | CutSceneObjectType.Monster;
+        private static CutSceneObjectType _usesGameSortOrder = CutSceneObjectType.Prop | CutSceneObjectType.NPC | CutSceneObjectType.Monster;
 
         public static CutSceneObject Spawn(CutSceneObjectDef definition)
         {
