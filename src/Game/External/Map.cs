@@ -93,6 +93,7 @@ namespace CALNEVEL
             if (nextSection != null)
             {
                 DespawnSection(nextSection);
+                nextSection = null;
             }
         }
 
@@ -159,10 +160,11 @@ namespace CALNEVEL
                 Game.state == GameState.ViewingTownNode)
             {
                 // Check if it's time to despawn the old section and populate a new next section
-                if (currentSection.TilemapWorldBounds.max.y < camBotY)
+                if (nextSection != null && currentSection.TilemapWorldBounds.max.y < camBotY)
                 {
                     DespawnSection(currentSection);
                     currentSection = nextSection;
+                    nextSection = null;
                     currentMapNode = nextMapNode;
                     SpawnInOrderNextSection(currentSection.currentPath.type);
                 }
@@ -185,7 +187,7 @@ namespace CALNEVEL
 
                     if (ConditionalNodeSwapCheck(out newMapNode, out newNodeLink))
                     {
-                        if (newMapNode.id != nextSection.currentNode.id)
+                        if (nextSection == null || newMapNode.id != nextSection.currentNode.id)
                         {
                             SwapInNewNextNode(newMapNode);
                         }
@@ -347,6 +349,11 @@ namespace CALNEVEL
             else if (CurrentArea.areaType == MapAreaType.Overworld)
             {
                 nextMapNode = CurrentMap.GetFirstNodeOfArea(CurrentArea);
+                if (nextMapNode != null)
+                {
+                    SetNextSection(nextMapNode, MapPathType.Straight);
+                    nextSection.InitNodeData(nextMapNode);
+                }
             }
             else
             {
@@ -438,7 +445,7 @@ namespace CALNEVEL
             {
                 return currentSection;
             }
-            return nextSection;
+            return nextSection != null ? nextSection : currentSection;
         }
     }
 }
