@@ -265,8 +265,11 @@ namespace CALNEVEL
                 if (cur.enterCondition.type == MonsterStateConditionType.PlayerMadeNoise)
                 {
                     curMonster.targetPlayer.OnNoiseMade -= PlayerMadeNoise;
+                    if (curStateTree != null)
+                        EndState(Game.dt);
                     curStateTree = cur;
                     StartState(Game.dt);
+                    break;
                 }
             }
             
