@@ -66,6 +66,11 @@ namespace CALNEVEL
                 if (pool.Count > 0)
                 {
                     go = pool.Dequeue();
+                    if (go == null)
+                    {
+                        Game.Log("Trying to spawn non-existent game object from object pool", LogType.Warning);
+                        return Spawn(prefab, name, pos, rot, parent);
+                    }
                     var trans = go.transform;
                     trans.SetParent(parent, false);
                     trans.position = pos;
