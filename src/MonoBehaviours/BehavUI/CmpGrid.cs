@@ -26,8 +26,17 @@ namespace CALNEVEL
 				cmpGrid.grid.cellWidth = cellWidth;
 				cmpGrid.grid.pivot = pivot;
 				cmpGrid.grid.hideInactive = true;
-				cmpGrid.widget.width = childCount * cellWidth;
-				cmpGrid.widget.height = cellHeight;
+				cmpGrid.grid.arrangement = arrangement;
+				if (arrangement == UIGrid.Arrangement.Vertical)
+				{
+					cmpGrid.widget.width = cellWidth;
+					cmpGrid.widget.height = childCount * cellHeight;
+				}
+				else
+				{
+					cmpGrid.widget.width = childCount * cellWidth;
+					cmpGrid.widget.height = cellHeight;
+				}
 			}
 			return cmpGrid;
 		}
