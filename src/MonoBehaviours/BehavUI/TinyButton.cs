@@ -93,7 +93,10 @@ namespace CALNEVEL
 		void OnPress(bool isPressed)
 		{
 			_pressed = isPressed && isEnabled;
-			_longPressed = false;
+			if (isPressed)
+			{
+				_longPressed = false;
+			}
 			holdTime = 0f;
 		}
 
