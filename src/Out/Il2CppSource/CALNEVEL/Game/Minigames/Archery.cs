@@ -570,9 +570,10 @@ namespace CALNEVEL {
 			}
 
 			private void GoBackOnRandTrack() {
-				Track track = GetRandomTrackOfRarity(targetDef.targetRarity);
+				Track newTrack = GetRandomTrackOfRarity(targetDef.targetRarity);
 				goingRight = !goingRight;
-				if (track != null) {
+				if (newTrack != null) {
+					track = newTrack;
 					Vector2 spawnPos = goingRight ? track.leftSpawnPos.AddX(-halfWidth) : track.rightSpawnPos.AddX(halfWidth);
 					visual.transform.position = spawnPos;
 					SetRandMoveSpeedMod();
@@ -1029,6 +1030,9 @@ namespace CALNEVEL {
 				if (currentRoundDef.useIdWeights && idWeights.Length > 0) {
 					int id = ids[Utils.Array.Weights(idWeights)];
 					randomTargetDef = ArcheryDefs.GetTargetDef(id);
+					if (randomTargetDef != null) {
+						randomRarity = randomTargetDef.targetRarity;
+					}
 				} else if (!currentRoundDef.useIdWeights && weights.Length > 0) {
 					randomRarity = raritys[Utils.Array.Weights(weights)];
 					randomTargetDef = GetRandTargetDefOfRarity(randomRarity);
