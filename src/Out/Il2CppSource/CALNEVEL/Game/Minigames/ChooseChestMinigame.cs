@@ -78,6 +78,7 @@ namespace CALNEVEL
 		static bool _started;
 		static int _coinsLeft;
 		static int _roundsWithoutHeart;
+		static int _roundGen;
 
 		public bool RequiresSceneCleanup()
 		{
@@ -158,6 +159,7 @@ namespace CALNEVEL
 		IEnumerator RoundCR()
 		{
 			ChooseChestRoundDef roundDef = chooseChestDef.GetRoundDef(info.round - 1);
+			int gen = _roundGen;
 			bool roundShown = false;
 			ScreenHUD.instance.ShowMinigameRound(info.round, () => roundShown = true);
 			ScreenHUD.instance.UpdateChooseChestUI(info);
@@ -165,6 +167,10 @@ namespace CALNEVEL
 			while (!roundShown)
 			{
 				yield return null;
+			}
+			if (gen != _roundGen)
+			{
+				yield break;
 			}
 			if (_chests.Count == 0)
 			{
@@ -179,6 +185,10 @@ namespace CALNEVEL
 			}
 			ludwig.PlayAnimation("Whistle");
 			yield return new WaitUntil(REVEAL_TIME / Mathf.Max(0.01f, roundDef.contentRevealSpeedMultiplier), Game.NotPaused);
+			if (gen != _roundGen)
+			{
+				yield break;
+			}
 			for (int i = 0; i < _chests.Count; i++)
 			{
 				_chests[i].Close();
@@ -187,8 +197,16 @@ namespace CALNEVEL
 			for (int s = 0; s < roundDef.numChestShuffles; s++)
 			{
 				yield return new WaitUntil(roundDef.shuffleDelay, Game.NotPaused);
+				if (gen != _roundGen)
+				{
+					yield break;
+				}
 				ShufflePairs(roundDef);
 				yield return new WaitUntil(roundDef.shuffleTime, Game.NotPaused);
+				if (gen != _roundGen)
+				{
+					yield break;
+				}
 			}
 			_choosing = true;
 		}
@@ -338,6 +356,7 @@ namespace CALNEVEL
 		public void Cleanup()
 		{
 			_choosing = false;
+			_roundGen++;
 			for (int i = 0; i < _chests.Count; i++)
 			{
 				_chests[i].Cleanup();
