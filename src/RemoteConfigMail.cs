@@ -129,7 +129,7 @@ namespace CALNEVEL {
                 var ret = createdAtUnixTimestamp;
                 if (mailType == MailType.Admin && isNew)
                 {
-                    ret *= 2; // Always make admin messages slightly more important
+                    ret = int.MaxValue - (int.MaxValue - ret) / 2; // Always make admin messages slightly more important
                 }
                 return ret;
             }
