@@ -153,9 +153,9 @@ namespace CALNEVEL
         }
 
         public Vector3 SplineCurveEvaluate(int curveIndex, float dist){
-            Vector3 p0 = points[curveIndex];
-            Vector3 p1 = points[curveIndex + 1];
-            Vector3 p2 = points[curveIndex + 2];
+            Vector3 p0 = points[curveIndex * 2];
+            Vector3 p1 = points[curveIndex * 2 + 1];
+            Vector3 p2 = points[curveIndex * 2 + 2];
 
             var subProg = Mathf.Clamp01(dist / minMaxDists[curveIndex].totalDist);
 		    return Utils.Math.QuardBezierPoint(subProg, p0, p1, p2);
@@ -190,7 +190,7 @@ namespace CALNEVEL
 
         public void Segment(int segCount) {
             if (segmentPoints == null)
-                return;
+                segmentPoints = new List<Vector3>();
 
             segmentPoints.Clear();
             var step = 1.0f / segCount;
