@@ -260,7 +260,7 @@ namespace CALNEVEL
 			if (instanceId != -1)
 			{
 				AbilityInst instance = GetAbilityInstance((int)instanceId);
-				battleAbility = CreateBattleAbility(instance);
+				battleAbility = instance != null ? CreateBattleAbility(instance) : null;
 				if (battleAbility != null)
 				{
 					battleAbility.SetAbilityInst(instance);
