@@ -152,7 +152,7 @@ namespace CALNEVEL
                 if ( dist <= _gravitationRadius + m.circleCollider.radius )
                 {
                     // Monster is now under our influence.
-                    if ( ! m.positionContrained )
+                    if ( ! m.positionContrained && ! _affectedMonsters.ContainsKey( id ) )
                     {
                         var data = new BlackHoleMonsterData()
                         {

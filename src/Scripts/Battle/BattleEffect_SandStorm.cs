@@ -68,7 +68,7 @@ namespace CALNEVEL
 			for (int i = 0; i < monsters.Count; i++)
 			{
 				Monster m = monsters[i];
-				if (!m.IsAlive() || m.inSpecial || m.inSummonCycle || m.IsBoss || m.positionContrained)
+				if (!m.IsAlive() || m.inSpecial || m.inSummonCycle || m.IsBoss || m.positionContrained || _caughtMonsters.Contains(m))
 				{
 					continue;
 				}
