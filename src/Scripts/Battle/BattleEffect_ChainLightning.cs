@@ -40,7 +40,7 @@ namespace CALNEVEL
 
             for ( int step_i = 1; step_i < steps; step_i++ )
             {
-                currentStepPosition -= dir;
+                currentStepPosition -= step;
 
                 var lightning = Game.CreateGenEffect( currentStepPosition, GenEffectType.ChainLightningMiddle );
                 lightning.transform.up = dir;
