@@ -482,11 +482,11 @@ namespace CALNEVEL {
         }
 
         void SetShadowSizeFromHeight(float height){
-            if (height <= _data.bobberMidHeight && _shadowClip.Name != ANIM_LARGE_SHADOW) {
-                Shadow_TinyAnimator.PlayAnimationName(ANIM_LARGE_SHADOW, out _shadowClip);
+            if (height <= _data.bobberMidHeight) {
+                if (_shadowClip.Name != ANIM_LARGE_SHADOW) Shadow_TinyAnimator.PlayAnimationName(ANIM_LARGE_SHADOW, out _shadowClip);
             }
-            else if (height <= _data.bobberMaxHeight && _shadowClip.Name != ANIM_MEDIUM_SHADOW) {
-                Shadow_TinyAnimator.PlayAnimationName(ANIM_MEDIUM_SHADOW, out _shadowClip);
+            else if (height <= _data.bobberMaxHeight) {
+                if (_shadowClip.Name != ANIM_MEDIUM_SHADOW) Shadow_TinyAnimator.PlayAnimationName(ANIM_MEDIUM_SHADOW, out _shadowClip);
             }
             else if (_shadowClip.Name != ANIM_SMALL_SHADOW) {
                 Shadow_TinyAnimator.PlayAnimationName(ANIM_SMALL_SHADOW, out _shadowClip);
