@@ -464,8 +464,8 @@ namespace CALNEVEL
 		{
 			if (showingReviveUI && AdManager.IsVideoReady())
 			{
-				PrepareAdButton();
-				EnableAdReviveCallback();
+				if (PrepareAdButton())
+					EnableAdReviveCallback();
 			}
 		}
 		
@@ -473,8 +473,8 @@ namespace CALNEVEL
 		{
 			if (showingReviveUI)
 			{
-				PreparePhoenixPlumeButton();
-				EnablePhoenixReviveCallback();
+				if (PreparePhoenixPlumeButton())
+					EnablePhoenixReviveCallback();
 			}
 		}
 		
