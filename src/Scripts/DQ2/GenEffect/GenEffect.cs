@@ -258,7 +258,8 @@ namespace CALNEVEL
                 if (currentDef.fadesIn && gameObject.activeSelf)
                     StartCoroutine(Coroutines.Fade(Sprite_SpriteRenderer, 0, 1, currentDef.fadeInTime, currentDef.fadesInCurve));
 
-                UpdateTweenPos(0);
+                if (tweenPosition)
+                    UpdateTweenPos(0);
 
                 curDeathTime = currentDef.deathTime;
             }
