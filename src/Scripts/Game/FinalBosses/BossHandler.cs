@@ -468,13 +468,13 @@ namespace CALNEVEL {
         public IEnumerator GoToHomePosCR() {
             bool atHome = false;
             GoToHomePos(() => atHome = true);
-            yield return new WaitWhile(() => !atHome && !Game.IsPaused());
+            yield return new WaitWhile(() => !atHome);
         }
 
         public IEnumerator GoToPlayerPosCR() {
             bool atPlayer = false;
             GoToPlayer(() => atPlayer = true);
-            yield return new WaitWhile(() => !atPlayer && !Game.IsPaused());
+            yield return new WaitWhile(() => !atPlayer);
         }
 
         public IEnumerator GoToCamCenterCR() {
@@ -485,7 +485,7 @@ namespace CALNEVEL {
         public IEnumerator GoToPosCR(Vector3 worldPos) {
             bool atPos = false;
             TryGoToPos(worldPos, () => atPos = true);
-            yield return new WaitWhile(() => !atPos && !Game.IsPaused());
+            yield return new WaitWhile(() => !atPos);
         }
 
         public IEnumerator GoToRandomHomePositionCR() {
@@ -499,7 +499,7 @@ namespace CALNEVEL {
             }
             else {
                 TryGoToPos(newPos, () => atPos = true);
-                yield return new WaitWhile(() => !atPos && !Game.IsPaused());
+                yield return new WaitWhile(() => !atPos);
             }
         }
 
