@@ -39,7 +39,7 @@ namespace CALNEVEL
 
         [Header("SpawnSpecific")]
         public bool spawnSpecificItem = false;
-        private LootItemSpecificType specificItemType;
+        [SerializeField] private LootItemSpecificType specificItemType;
         public int specificCount;
         public int specificId;
 
