@@ -370,12 +370,12 @@ namespace CALNEVEL
             Game.CreateGenEffect(burstPos, GenEffectType.SnakeBurstBG);
             yield return new WaitUntil(data.spikeBurstWait, Game.NotPaused);
             GenEffect SnakeBurst = Game.CreateGenEffect(burstPos, GenEffectType.SnakeBurstFG);
-            if (Game.PlayerOverlapCircle(burstPos, finalPetrifyDamage.maximumRadius))
+            if (Game.PlayerOverlapCircle(burstPos, finalSpikeDamage.maximumRadius))
             {
                 Game.player.Jump(data.spikeBurstJumpAmount);
-                Game.DelayedFunction(() => Game.DamagePlayersInRadius(burstPos, finalPetrifyDamage.maximumRadius, monster, finalPetrifyDamage, null, OnPlayerBlocked)
+                Game.DelayedFunction(() => Game.DamagePlayersInRadius(burstPos, finalSpikeDamage.maximumRadius, monster, finalSpikeDamage, null, OnPlayerBlocked)
                     , data.spikeDamageWait);
-                Game.DelayedFunction(() => Game.player.TakeDamage(finalPetrifyDamage), data.spikeDamageWait * 2);
+                Game.DelayedFunction(() => Game.DamagePlayersInRadius(burstPos, finalSpikeDamage.maximumRadius, monster, finalSpikeDamage, null, OnPlayerBlocked), data.spikeDamageWait * 2);
             }
         }
 
