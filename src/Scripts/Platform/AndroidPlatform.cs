@@ -72,6 +72,10 @@ namespace CALNEVEL
                             _googlePlayerId = r.foundAccount ? r.googlePlayerId : string.Empty;
                             callback.SafeInvoke(playerData, r.foundAccount, r.guid);
                         }
+                        else
+                        {
+                            callback.SafeInvoke(null, false, string.Empty);
+                        }
                     });
                 }
                 else
@@ -165,6 +169,7 @@ namespace CALNEVEL
                 {
                     OkRequest request = new OkRequest { title = LocalizationManager.GetText("ui_common_error"), body = LocalizationManager.GetText("ui_account_failed_to_login_body") };
                     UI.ShowConfirmation(request);
+                    onFinished.SafeInvoke(false);
                 }
             });
         }
