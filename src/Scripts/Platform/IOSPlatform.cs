@@ -128,21 +128,7 @@ namespace CALNEVEL
 
                         _checkForAccountCallback = callback;
 
-                        IOSCheckForAccountRequest request = new IOSCheckForAccountRequest
-                        {
-                            function = "IOSPlatformService.CheckForAccount",
-                            gameCenterId = socialId
-                        };
-                        ServerManager.SendRequest(request, (string jsonData) =>
-                        {
-                            IOSCheckForAccountResponse r = UnityEngine.JsonUtility.FromJson<IOSCheckForAccountResponse>(jsonData);
-                            if (r.success == true)
-                            {
-                                PlayerData playerData = r.foundAccount ? r.playerData : null;
-                                _gameCenterId = r.foundAccount ? r.gameCenterId : string.Empty;
-                                _checkForAccountCallback.SafeInvoke(playerData, r.foundAccount, r.guid);
-                            }
-                        });
+                        SendCheckForAccountRequest(socialId);
                     }
                     else
                     {
@@ -151,6 +137,36 @@ namespace CALNEVEL
                     }
                 });
             }
+            else
+            {
+                PlatformManager.socialId = UnityEngine.Social.localUser.id;
+                _checkForAccountCallback = callback;
+                SendCheckForAccountRequest(PlatformManager.socialId);
+            }
+        }
+
+        private void SendCheckForAccountRequest(string socialId)
+        {
+            IOSCheckForAccountRequest request = new IOSCheckForAccountRequest
+            {
+                function = "IOSPlatformService.CheckForAccount",
+                gameCenterId = socialId
+            };
+            ServerManager.SendRequest(request, (string jsonData) =>
+            {
+                IOSCheckForAccountResponse r = UnityEngine.JsonUtility.FromJson<IOSCheckForAccountResponse>(jsonData);
+                if (r.success == true)
+                {
+                    PlayerData playerData = r.foundAccount ? r.playerData : null;
+                    _gameCenterId = r.foundAccount ? r.gameCenterId : string.Empty;
+                    _checkForAccountCallback.SafeInvoke(playerData, r.foundAccount, r.guid);
+                }
+                else
+                {
+                    OkRequest errorRequest = new OkRequest { title = LocalizationManager.GetText("ui_common_error"), body = LocalizationManager.GetText("ui_account_failed_to_login_body") };
+                    UI.ShowConfirmation(errorRequest);
+                }
+            });
         }
 
         public void CreatePlayer(CreatePlayerData data, Action<PlayerData> callback)
