@@ -259,7 +259,7 @@ namespace CALNEVEL
                 {
                     float baseValue = currentDef.value1;
                     float growthValue = currentDef.value2;
-                    float healValue = (baseValue + (1+ (modLevel/100)) * growthValue) * stacks;
+                    float healValue = (baseValue + (1+ (modLevel/100f)) * growthValue) * stacks;
                     Game.player.HealHP(healValue, true);
                     Game.player.RemoveStatusEffectType(StatusEffectType.Harvester);
                 }
@@ -273,7 +273,7 @@ namespace CALNEVEL
 
         public IEnumerator ReleaseSoulsCR(int modLevel)
         {
-            List<Monster> onScreenMonsters = ActorFactory.currentOnScreenMonsters;
+            List<Monster> onScreenMonsters = new List<Monster>(ActorFactory.currentOnScreenMonsters);
             Game.player.PlayFullPaletteAnim(Game.def.animPaletteDefs.iceAnim);
             while (Game.player.SoulStacks > 0)
             {
