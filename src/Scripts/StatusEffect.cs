@@ -121,6 +121,10 @@ namespace CALNEVEL
             else
             {
                 Initialize(statusEffect.level);
+                if (target != null)
+                {
+                    SetTarget(target);
+                }
             }
         }
 
