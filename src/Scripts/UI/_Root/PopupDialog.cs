@@ -201,9 +201,17 @@ namespace CALNEVEL
 			DialogueData data = _data;
 			_data = null;
 			ClearChoices();
+			if (data != null && data.oneShot)
+			{
+				Close();
+			}
 			if (data != null && data.choiceCallback != null)
 			{
 				data.choiceCallback(choiceId);
+			}
+			if (data != null && data.onEnd != null)
+			{
+				data.onEnd();
 			}
 		}
 
