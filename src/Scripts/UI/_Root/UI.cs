@@ -1807,6 +1807,17 @@ namespace CALNEVEL
                         _queuedScreenEvents[subType].Clear();
                     }
 
+                    if (_queuedScreenEvents.ContainsKey(UISubType.None))
+                    {
+                        List<CmpEventContent> anyScreenEvents = _queuedScreenEvents[UISubType.None];
+                        for (int i = 0; i < anyScreenEvents.Count; i++)
+                        {
+                            obj.QueueEvent(anyScreenEvents[i]);
+                        }
+
+                        anyScreenEvents.Clear();
+                    }
+
 
                     activeScreen = obj;
                     sortOrder = currentSettings.screenSortOrder;
