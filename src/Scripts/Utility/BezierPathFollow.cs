@@ -60,6 +60,7 @@ namespace CALNEVEL
 			{
 				Bezier2.GetPathSpeedModifiers(pathSpeedModifiers, 10, 1f, data.apexSpeedMod);
 			}
+			curWaypointIndex = 0;
 			curWayPoint = pathWayPoints[0];
 			followingBezierPath = true;
 			followsBezierPath = true;
