@@ -152,6 +152,20 @@ namespace Tests
 			TapArmorTabThenUpgrade();
 		}
 
+		// Sign-in from the options, refused by Google Play: the error is shown, and the spinner gives way to the status again
+		[Fact]
+		public void RefusedSignInFromTheOptionsStopsItsSpinner()
+		{
+			ProgressRun.ToGameScreenClear();
+			Assert.True(GameRun.Tap("Options"));
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupOptions && UI.activePopup.state == UIBase.State.Active));
+			PopupOptions options = (PopupOptions)UI.activePopup;
+			Assert.True(GameRun.Tap("SignInButton"));
+			Assert.True(GameRun.Until(() => UI.PopupRequests.Count > 0 || UI.activePopup is PopupConfirm));
+			Assert.False(options.SignInSpinner_TinyUIAnim.gameObject.activeSelf);
+			Assert.True(options.SignInStatusLbl_T.gameObject.activeSelf);
+		}
+
 		static void ArmorTabTip()
 		{
 			ProgressRun.ToGameScreenClear();

@@ -637,6 +637,8 @@ namespace CALNEVEL
 		{
 			if (!success)
 			{
+				UIComponents.HideSpinner(SignInSpinner_TinyUIAnim);
+				SignInStatusLbl_T.SetActive(true);
 				return;
 			}
 			SetSignInDetails();
