@@ -159,11 +159,11 @@ namespace CALNEVEL
 				{
 					Awake();
 				}
-				this.Obstacle_T.position = new Vector3(this.Obstacle_T.position.x + this.curDef.positionOffset.x, this.Obstacle_T.position.y + this.curDef.positionOffset.y, 0f);
 				this.randomPositions = new List<Vector2>
 				{
 					this.Obstacle_T.position
 				};
+				this.Obstacle_T.position = new Vector3(this.Obstacle_T.position.x + this.curDef.positionOffset.x, this.Obstacle_T.position.y + this.curDef.positionOffset.y, 0f);
 				this.Renderer_SpriteRenderer.sprite = null;
 				this.Renderer_SpriteRenderer.color = Color.white;
 				this.Renderer_SpriteRenderer.sortingLayerName = Game.GetSortingLayerName(this.curDef.sortingLayer);
@@ -336,7 +336,7 @@ namespace CALNEVEL
 			if ((UnityEngine.Object)this.curDef.appearClip != (UnityEngine.Object)null)
 			{
 				this._appearing = true;
-				if (this.curDef.onAppear != null && (UnityEngine.Object)Game.player != (UnityEngine.Object)null)
+				if (this.curDef.onAppear != null && (UnityEngine.Object)Game.player != (UnityEngine.Object)null && (UnityEngine.Object)Game.player.currentArea != (UnityEngine.Object)null)
 				{
 					this.curDef.onAppear.Spawn(this.Obstacle_T.position, Game.player.currentArea.id);
 				}
