@@ -482,7 +482,7 @@ namespace CALNEVEL
                     yield return new WaitUntil(summonTime, Game.NotPaused);
                 }
                 inSummonSequence = false;
-                if (currentState != null && currentState.stateId != STUNNED_SMALL_ID) {
+                if (currentState != null && currentState.stateId != STUNNED_SMALL_ID && currentState.stateId != STUNNED_LARGE_ID) {
                     GoToIdleState();
                 }
             }
