@@ -226,6 +226,7 @@ namespace CALNEVEL {
 				if( Game.CircleWithinCircle( pos, projectile.transform.position.AddOffset( projectile.currentDef.colliderOffset ), radius, projectile.currentDef.colliderRadius ) )
 				{
 					found = true;
+					thingHit = projectile.transform.position;
 					break;
 				}
 			}
