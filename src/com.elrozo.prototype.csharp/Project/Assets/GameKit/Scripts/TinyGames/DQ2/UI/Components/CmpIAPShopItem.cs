@@ -451,6 +451,9 @@ namespace CALNEVEL
 
             RealMoneyLabel_T.gameObject.SetActive(false);
             FreeLabel_T.gameObject.SetActive(false);
+            CostLabel_T.gameObject.SetActive(true);
+            CostLabel_UILabel.alpha = 1f;
+            CurrencyIcon_T.gameObject.SetActive(true);
             CurrencyQuantityIcon_T.SetActive(false);
             CurrencyQuantity_T.localPosition = new Vector3(24f, -59f, 0f);
 
@@ -621,6 +624,7 @@ namespace CALNEVEL
             {
                 IAPShopBlessingDef def = this.shopItem as IAPShopBlessingDef;
                 iconBackingSpriteName = RarityExtensions.GetRarityFrameName(def.GetIAPShopRarity());
+                this.IconBacking_UISprite.spriteName = iconBackingSpriteName;
                 this.Icon_UISprite.atlas = Game.Def.miscAtlas;
 
                 IconBacking_UISprite.MakePixelPerfect();
@@ -636,6 +640,7 @@ namespace CALNEVEL
             {
                 IAPShopKeyItemDef def = this.shopItem as IAPShopKeyItemDef;
                 iconBackingSpriteName = RarityExtensions.GetRarityFrameName(def.GetIAPShopRarity());
+                this.IconBacking_UISprite.spriteName = iconBackingSpriteName;
 
                 IconBacking_UISprite.MakePixelPerfect();
                 Icon_UISprite.MakePixelPerfect();
