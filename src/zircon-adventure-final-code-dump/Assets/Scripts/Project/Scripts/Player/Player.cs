@@ -1040,7 +1040,7 @@ namespace CALNEVEL {
 		private void TickTimers(float dt)
 		{
 			// Remove the current Pyromaniac ability after a few seconds
-			if (Game.DecrementTimer(ref _currentPyromaniacTimer, dt))
+			if (Game.DecrementTimer(ref _mindSurgeSkillTimer, dt))
 			{
 				_mindSurgeSkillCastCounter = 0;
 			}
