@@ -30,6 +30,20 @@ namespace Tests
 			return item != null ? (int)item["count"] : 0;
 		}
 
+		// Three potions given, then equipped from the inventory in the first item slot
+		static ItemInst EquipPotions()
+		{
+			ProgressRun.ToGameScreenClear();
+			ItemInst potions = ProgressRun.GiveItems(0, 3);
+			Assert.True(GameRun.Until(() => GameRun.Tap("CharTab")));
+			Assert.True(GameRun.Until(() => InnerScreenInventory.instance != null && GameRun.Tap("ItemTab")));
+			CmpInventoryItem item = null;
+			Assert.True(GameRun.Until(() => (item = InnerScreenInventory.instance.GetComponentForInventoryItem(potions)) != null));
+			GameRun.Tap(item.EquipButton_T.gameObject);
+			Assert.True(GameRun.Until(() => UI.activePopup is PopupEquipSlots && GameRun.Tap("Slot0")));
+			return potions;
+		}
+
 		static long ServerSlot(EquipSlotType type, int index)
 		{
 			JObject slot = Play.Array(Loot.CurrentClass(ProgressRun.ServerData()), "equipSlots").Children<JObject>()
@@ -254,14 +268,7 @@ namespace Tests
 		[Fact]
 		public void PotionOfTheItemSlotHealsAndTheOneUsedIsTakenOffOnTheServer()
 		{
-			ProgressRun.ToGameScreenClear();
-			ItemInst potions = ProgressRun.GiveItems(0, 3);
-			Assert.True(GameRun.Until(() => GameRun.Tap("CharTab")));
-			Assert.True(GameRun.Until(() => InnerScreenInventory.instance != null && GameRun.Tap("ItemTab")));
-			CmpInventoryItem item = null;
-			Assert.True(GameRun.Until(() => (item = InnerScreenInventory.instance.GetComponentForInventoryItem(potions)) != null));
-			GameRun.Tap(item.EquipButton_T.gameObject);
-			Assert.True(GameRun.Until(() => UI.activePopup is PopupEquipSlots && GameRun.Tap("Slot0")));
+			ItemInst potions = EquipPotions();
 			Assert.True(GameRun.Until(() => UI.activePopup == null && GameRun.Tap("BattleTab")));
 			ProgressRun.StartAdventure();
 
@@ -282,6 +289,31 @@ namespace Tests
 			ProgressRun.QuitRun();
 			Rules.Settle();
 			Assert.Equal(2, ServerItemCount(0));
+		}
+
+		// Buy more, on the inventory's equipped potion: one more for its 25 gold; one the server refuses (its gold spent
+		// meanwhile) gives the item's buttons back
+		[Fact]
+		public void EquippedPotionIsBoughtOnceMoreAndARefusedPurchaseGivesItsButtonsBack()
+		{
+			ItemInst potions = EquipPotions();
+			CmpInventoryItem item = null;
+			long gold = PlayerManager.Gold;
+			int count = potions.count;
+			Assert.True(GameRun.Until(() => UI.activePopup == null && (item = InnerScreenInventory.instance.GetComponentForInventoryItem(potions)).ItemBuyMoreButton_T.gameObject.activeInHierarchy));
+			GameRun.Tap(item.ItemBuyMoreButton_T.gameObject);
+			Assert.True(GameRun.Until(() => PlayerManager.GetItemInstance(0).count == count + 1));
+			Assert.Equal(gold - 25, PlayerManager.Gold);
+			Assert.Equal(count + 1, ServerItemCount(0));
+
+			ProgressRun.ServerData()["gold"] = 0;
+			Assert.True(GameRun.Until(() => (item = InnerScreenInventory.instance.GetComponentForInventoryItem(potions)).ItemBuyMoreButton_T.gameObject.activeInHierarchy));
+			GameRun.Tap(item.ItemBuyMoreButton_T.gameObject);
+			Assert.True(potions.activeServerRequest);
+			Assert.True(GameRun.Until(() => !potions.activeServerRequest, 10f));
+			item = InnerScreenInventory.instance.GetComponentForInventoryItem(potions);
+			Assert.True(GameRun.Until(() => item.ItemBuyMoreButton_T.gameObject.activeSelf && !item.Spinner_T.gameObject.activeSelf));
+			Assert.Equal(count + 1, PlayerManager.GetItemInstance(0).count);
 		}
 
 		[Fact]

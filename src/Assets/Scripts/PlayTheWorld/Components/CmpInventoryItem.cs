@@ -1005,6 +1005,11 @@ namespace CALNEVEL
 						itemRef.activeServerRequest = false;
 						InnerScreenInventory.instance.RefreshUI(false);
 					}
+					else
+					{
+						itemRef.activeServerRequest = false;
+						InnerScreenInventory.instance.RefreshUI(false);
+					}
 				});
 				
 				
