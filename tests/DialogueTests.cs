@@ -63,6 +63,9 @@ namespace Tests
 			Assert.True(GameRun.Until(() => popup.ContinueArrow_T.gameObject.activeSelf && GameRun.Tap("TapArea")));
 			Assert.True(GameRun.Until(() => !DialogueTreeManager.dialogueActive && UI.activePopup == null));
 			Assert.Equal(1, QuestManager.GetQuestInstanceById(1).currentStepId);
+			// a talk's condition on a quest not complete holds for a quest the player never started
+			Assert.Null(QuestManager.GetQuestInstanceById(2));
+			Assert.True(new DialogueCondition { condition = DialogConditionType.QuestComplete, comparison = ConditionComparison.NotEqualTo, defId = 2 }.Evaluate());
 		}
 
 		[Fact]

@@ -116,9 +116,9 @@ namespace CALNEVEL {
 			QuestInstance questInst = QuestManager.GetQuestInstanceById(defId);
 			if (questInst != null) {
 				evalResult = questInst.completeCount > 0;
-				if (comparison == ConditionComparison.NotEqualTo) {
-					evalResult = !evalResult;
-				}
+			}
+			if (comparison == ConditionComparison.NotEqualTo) {
+				evalResult = !evalResult;
 			}
 			return evalResult;
 		}
