@@ -50,7 +50,7 @@ namespace CALNEVEL
 
 			pathBezier = new Bezier2(p0,p2,p1);
 
-			Bezier2.GetPointsFromCurve(pathBezier, pathWayPoints);
+			Bezier2.GetPointsFromCurve(pathBezier, ref pathWayPoints);
 			
 			if (data.curve != null)
 			{

@@ -264,7 +264,7 @@ namespace CALNEVEL
 
                     _pathBezier                         = new Bezier2(Projectile_T.position, control, end);
 
-                    Bezier2.GetPointsFromCurve(_pathBezier, pathWayPoints, 10);
+                    Bezier2.GetPointsFromCurve(_pathBezier, ref pathWayPoints, 10);
 
                     Bezier2.GetPathSpeedModifiers(pathSpeedModifiers, 10, 1.0f, boomData.apexSpeedMod);
 
@@ -849,7 +849,7 @@ namespace CALNEVEL
 
             _pathBezier                     = new Bezier2(Projectile_T.position, control, new Vector3(startPos.x, playerSource.HeadPos.y));
 
-            Bezier2.GetPointsFromCurve(_pathBezier, pathWayPoints, 10);
+            Bezier2.GetPointsFromCurve(_pathBezier, ref pathWayPoints, 10);
 
             Bezier2.GetPathSpeedModifiers(pathSpeedModifiers, 10, boomData.apexSpeedMod, 1f);
 

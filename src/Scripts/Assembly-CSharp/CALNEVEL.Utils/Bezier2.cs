@@ -38,7 +38,7 @@ namespace CALNEVEL
         /// <param name="curve">curve to extract points from</param>
         /// <param name="points">list of points to populate - if null it is created</param>
         /// <param name="pointCount">how many points to extract</param>
-        public static void GetPointsFromCurve(Bezier2 curve, List<Vector2> points, int pointCount = 10)
+        public static void GetPointsFromCurve(Bezier2 curve, ref List<Vector2> points, int pointCount = 10)
         {
             if (points == null)
                 points = new List<Vector2>();

@@ -38,7 +38,7 @@ namespace CALNEVEL
 
 		void SetPath(Bezier2 curve, float startSpeed, float endSpeed)
 		{
-			Bezier2.GetPointsFromCurve(curve, _wayPoints, PATH_POINT_COUNT);
+			Bezier2.GetPointsFromCurve(curve, ref _wayPoints, PATH_POINT_COUNT);
 			Bezier2.GetPathSpeedModifiers(_speedModifiers, PATH_POINT_COUNT, startSpeed, endSpeed);
 			_wayPointIndex = 0;
 		}
