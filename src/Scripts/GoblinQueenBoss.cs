@@ -12,7 +12,7 @@ namespace CALNEVEL {
 		// Animation IDS
 		private const int IDLE_CALM_ID = 0;
 		private const int IDLE_MAD_ID = 1;
-		private const int ROCKFALL_ID = 1;
+		private const int ROCKFALL_ID = 5;
 		private const int FEAST_ID = 6;
 		private const int DEATH_ID = 8;
 		private const int STUNNED_ID = 9;
