@@ -47,6 +47,11 @@ namespace CALNEVEL
             {
                 GooglePlaySignIn(socialId, callback);
             }
+            else
+            {
+                // already signed in: Authenticate answers success at once, and the account is checked as after a sign in
+                GooglePlaySignIn(socialId, callback);
+            }
         }
 
         public void GooglePlaySignIn(string socialId, Action<PlayerData, bool, string> callback)
