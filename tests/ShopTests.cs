@@ -1,5 +1,6 @@
 using System;
 using CALNEVEL;
+using GameServer;
 using UnityEngine;
 using Xunit;
 
@@ -384,11 +385,26 @@ namespace Tests
 				}
 				return rydian != null;
 			}));
-			Assert.True(GameRun.Until(() =>
+			Func<bool> touched = () =>
 			{
 				Minigames.Touch(Minigames.ScreenPoint(rydian.Renderer_SpriteRenderer.bounds.center), 0.05f);
 				return UI.activeSubscreen is SubScreenRydian;
-			}));
+			};
+			// his trades refused by the server the first time: the spinner gives way, and the next opening loads them
+			Handler load = Server.authenticated["RydianService.LoadData"];
+			Server.authenticated["RydianService.LoadData"] = (request, player) => Play.Result(false);
+			try
+			{
+				Assert.True(GameRun.Until(touched));
+				Assert.True(GameRun.Until(() => Shown(UI.activeSubscreen as SubScreenRydian) && !SubScreenRydian.instance.Spinner_T.gameObject.activeSelf, 10f));
+			}
+			finally
+			{
+				Server.authenticated["RydianService.LoadData"] = load;
+			}
+			Assert.True(GameRun.Tap("ExitButton"));
+			Assert.True(GameRun.Until(() => UI.activeSubscreen == null));
+			Assert.True(GameRun.Until(touched));
 			Assert.True(GameRun.Until(() => Shown(UI.activeSubscreen as SubScreenRydian) && GameRun.Tap("TradeButton")));
 			Assert.True(GameRun.Until(() => PlayerManager.HasItemCount(2, 1)));
 			Assert.Null(PlayerManager.GetItemInstance(90));

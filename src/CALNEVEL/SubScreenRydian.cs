@@ -267,10 +267,10 @@ namespace CALNEVEL
         private void OnGetRydianDataCallback(string jsonData)
         {
             var loadRydianDataResponse = JsonUtility.FromJson<LoadRydianDataResponse>(jsonData);
+            _fetchingData = false;
+            UIComponents.HideSpinner(Spinner_TinyUIAnim);
             if (loadRydianDataResponse.success)
             {
-                _fetchingData = false;
-                UIComponents.HideSpinner(Spinner_TinyUIAnim);
                 ScrollBar_T.gameObject.SetActive(true);
                 Scroll_T.gameObject.SetActive(true);
                 SetRydianData(loadRydianDataResponse.rydianData);
