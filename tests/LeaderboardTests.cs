@@ -77,6 +77,22 @@ namespace Tests
 			// the player ranks after the runner and any player stored before them who ran as far
 			int rank = GameServer.Server.store.Players.Count(p => ((int?)p["playerData"]["furthestDistance"] ?? 0) >= distance);
 
+			// a board the server refuses: the spinner gives way to the board, which the next opening asks for again
+			GameServer.Handler get = GameServer.Server.authenticated["LeaderboardService.GetLeaderboard"];
+			GameServer.Server.authenticated["LeaderboardService.GetLeaderboard"] = (request, player) => GameServer.Play.Result(false);
+			try
+			{
+				Assert.True(GameRun.Until(() => GameRun.Tap("Options")));
+				Assert.True(GameRun.Until(() => GameRun.Tap("LeaderBoardButton")));
+				Assert.True(Shown().Scroll_T.gameObject.activeSelf);
+			}
+			finally
+			{
+				GameServer.Server.authenticated["LeaderboardService.GetLeaderboard"] = get;
+			}
+			Assert.True(GameRun.Tap("Close"));
+			Assert.True(GameRun.Until(() => UI.activePopup == null));
+
 			Assert.True(GameRun.Until(() => GameRun.Tap("Options")));
 			Assert.True(GameRun.Until(() => GameRun.Tap("LeaderBoardButton")));
 			PopupLeaderboard board = Shown();

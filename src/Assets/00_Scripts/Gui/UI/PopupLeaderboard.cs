@@ -435,13 +435,13 @@ namespace CALNEVEL {
 
 		void OnGetLeaderboardCallback( string jsonData ) {
 			var response = JsonUtility.FromJson<GetLeaderboardResponse>( jsonData );
-			if( response.success ) {
-				// Hide spinner
-				UIComponents.HideSpinner( Spinner_TinyUIAnim );
-				TopContainerContent_T.gameObject.SetActive( true );
-				Scroll_T.gameObject.SetActive( true );
-				ScrollBar_T.gameObject.SetActive( true );
+			// Hide spinner
+			UIComponents.HideSpinner( Spinner_TinyUIAnim );
+			TopContainerContent_T.gameObject.SetActive( true );
+			Scroll_T.gameObject.SetActive( true );
+			ScrollBar_T.gameObject.SetActive( true );
 
+			if( response.success ) {
 				var leaderboardData = response.leaderboardData;
 				var key = GetLeaderboardCacheKey( leaderboardData.type, leaderboardData.defId, leaderboardData.timeframe );
 
