@@ -231,7 +231,8 @@ namespace CALNEVEL
 			panel.UpdateAnchors();
 		}
 
-		// moves a bottom anchored widget up (or a top anchored one down) by the offset of the safe area, from its prefab values
+		// moves a widget's anchors by the offset of the safe area, from its prefab values: a bottom anchored widget up by
+		// UI.BOTTOM_BAR_OFFSET, a top anchored one down by UI.TOP_BAR_OFFSET (negative)
 		public void OffsetTopAndBottomAnchors(UIRect rect, int offset)
 		{
 			Vector2 original;
